@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty type with no members.
+/// </summary>
+public class AvatarData
+{
+	
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CellsSet : MonoBehaviour {
+    [SerializeField] private GameObject[] items;
+
+    public GameObject[] Items {
+        get {
+            return items;
+        }
+    }
+}
