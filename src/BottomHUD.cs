@@ -144,7 +144,7 @@ public class BottomHUD : MonoBehaviour
             else if (currentScreen == "Contacts")
             {
                 ContactsScreen contactsScreen = uiManager.CurrentUIScreen as ContactsScreen;
-                if (contactsScreen != null && contactsScreen.CurrentType != ContactsScreen.ContactsType.MAIN)
+                if (contactsScreen != null && contactsScreen.CurrentType != ContactsScreen.ScreenType.Normal)
                 {
                     isShopPurchaseOkButton = true;
                 }

@@ -21,7 +21,7 @@ public class CustColourPicker : MonoBehaviour
 
     public void Initialize()
     {
-        colourObjPool = new gtObjectPooler(20, ColourPrefab.gameObject, isGuiObject: true, keepOnSceneChange: true);
+        colourObjPool = new gtObjectPooler(20, ColourPrefab.gameObject, keep: true);
     }
 
     public void Setup(string colourCategory, List<StoreColourItem> colourInfos, CustomizationHandler customizationHandler, CustScreen.ColourSelectedCallback callback, CustItem selectedCustItem)

@@ -123,11 +123,11 @@ public class CustItem : MonoBehaviour
         }
         else if (custInfo.SoftCost > 0)
         {
-            PopupManager.Instance.PopupNotEnoughCurrency("cash", custInfo.SoftCost, explicitDeclineCallback:ResetWaitForPopup, acceptCallback: ResetWaitForPopup);
+            PopupManager.Instance.PopupNotEnoughCurrency("cash", custInfo.SoftCost, onClickCallback: ResetWaitForPopup, onIAPCloseCallback: ResetWaitForPopup);
         }
         else
         {
-            PopupManager.Instance.PopupNotEnoughCurrency("gems", custInfo.HardCost, explicitDeclineCallback:ResetWaitForPopup, acceptCallback: ResetWaitForPopup);
+            PopupManager.Instance.PopupNotEnoughCurrency("gems", custInfo.HardCost, onClickCallback: ResetWaitForPopup, onIAPCloseCallback: ResetWaitForPopup);
         }
 
         // Set after the popup call, so if a popup fires its callback at once the flag still ends

@@ -44,25 +44,25 @@ public class CustItemIcon : MonoBehaviour
 
     switch(item.ColourCategory){
       case "eye_colour":
-        if (player.Sex == Sex.Boy)
+        if (player.Sex == Player.SexType.boy)
           iconName = "iris_boy_eye_[1]_colourable";
         else
           iconName = "iris_girl_eye_[1]_colourable";
         isColoured = true;
         break;
       case "eyebrow_colour":
-        if (player.Sex == Sex.Boy)
+        if (player.Sex == Player.SexType.boy)
           iconName = "eye_boy_eyebrow_[1]";
         else
           iconName = "eye_girl_eyebrow_[1]";
         break;
       case "beard_colour":
-        if (player.Sex == Sex.Boy)
+        if (player.Sex == Player.SexType.boy)
           iconName = "head_boy_facialhair_[1]";
         break;
       case "hair_colour":
         // Beard has no girl image; iconName stays empty and no base layer is added.
-        if (player.Sex == Sex.Boy)
+        if (player.Sex == Player.SexType.boy)
           iconName = "head_boy_hair_[1]";
         else
           iconName = "head_girl_hair_[1]";

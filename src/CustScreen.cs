@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using pellaNo.UI;
-using gtLogger = pellaNo.Logger;
 
 [RequireComponent(typeof(gtCanvas))]
 public class CustScreen : UISceneScreen, gtScrollRectItemCreator

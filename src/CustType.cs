@@ -50,7 +50,7 @@ public class CustType : MonoBehaviour
         this.id = id;
         this.callback = callback;
 
-        if (sex == Player.SexType.Male) {
+        if (sex == Player.SexType.boy) {
             // Hiding returns early, so the callout state is left untouched for hidden tabs.
             if (hideForMale) {
                 gameObject.SetActive(false);

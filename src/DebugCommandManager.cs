@@ -1397,7 +1397,7 @@ public class DebugCommandManager
 		// Sends the ids as a "targets" array to this player's follow endpoint. When the request
 		// completes, the friend list is fetched again so the new friends appear.
 		var request = gtRequest.GetRequestGameObject("FRIENDS");
-		request.Init(callAsync:true);
+		request.Init();
 		request.SetEndpoint("/follow/" + GameManager.Instance.GetGtComponent<Player>().PlayerId);
 		request.BodyData = MiniJSON.Json.Serialize(new Dictionary<string, object>()
 		{

@@ -273,7 +273,7 @@ public class EntranceUIObject : pellaNo.Objects.gtBehaviour
                 string title = "Locked!";
                 string body = "Sorry, you can't go there now. Try completing more quests or leveling up!";
 
-                GameManager.Instance.GetGtComponent<PopupManager>().PopupSimple(title, body, popupSpriteName : "popup_lock");
+                GameManager.Instance.GetGtComponent<PopupManager>().PopupSimple(title, body, "ok", iconName : "popup_lock");
             }
         }
     }

@@ -278,7 +278,7 @@ public class FeedUI : UISceneScreen, gtScrollRectItemCreator
 
     void UpdateBottomHudOkButton()
     {
-        BottomHUD.UpdateOkButton(true, "OK", onPressed: OnBackClicked);
+        BottomHUD.UpdateOkButton(true, "OK", buttonCallback: OnBackClicked);
     }
 
     public override void AndroidClose()
@@ -705,7 +705,7 @@ public class FeedUI : UISceneScreen, gtScrollRectItemCreator
                     Player.SexType playerSex = GameManager.Instance.GetGtComponent<Player>().Sex;
 
                     //check to see if this news item is hidden for the player's sex
-                    if (!((post.ShowToGender == 0 && playerSex == Player.SexType.male) ||
+                    if (!((post.ShowToGender == 0 && playerSex == Player.SexType.boy) ||
                         (post.ShowToGender == 1 && playerSex == Player.SexType.girl)))
                     {
                         loadedPosts.Add(post);

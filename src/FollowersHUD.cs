@@ -93,11 +93,12 @@ public class FollowersHUD : MonoBehaviour, IPersistentUI {
         double currentFollowers = this.fameManager.GetPlayerFollowers();
 
 		if (this.displayedFollowers != currentFollowers) {
+			float newDisplayValue;
 			// lerp the number towards the actual value
 			{
 				// Moves by delta times deltaTime per frame, a fraction of the gap. Example: a gap
 				// of 5000 at deltaTime 0.02 gives a step of 100.
-				float newDisplayValue = (float)(currentFollowers - this.displayedFollowers) * Time.deltaTime;
+				newDisplayValue = (float)(currentFollowers - this.displayedFollowers) * Time.deltaTime;
 				
 				float sign = Mathf.Sign( newDisplayValue );
 				newDisplayValue = Mathf.Abs( newDisplayValue );

@@ -42,7 +42,7 @@ public class GiftContentsPopup : SimplePopup
       // The ContentsItem prefab is cloned and used through its ClothingItem component.
       ClothingItem contentsItem = Instantiate<GameObject>(contentsItemPrefab.gameObject).GetComponent<ClothingItem>();
       contentsItem.transform.SetParent(eventRewardContainer.transform);
-      contentsItem.Init(reward);
+      contentsItem.Init(reward, null);
     }
   }
 
@@ -78,7 +78,7 @@ public class GiftContentsPopup : SimplePopup
       if (rewards != null)
       {
         System.Array.ForEach(rewards, delegate(PromoReward reward){
-          if (reward.RewardType == PromoReward.TypeOfReward.CLOTHING)
+          if (reward.RewardType == PromoRewardTypes.Clothing)
             giftItems.Add(reward.StringValue1);
         });
       }

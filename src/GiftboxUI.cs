@@ -284,7 +284,7 @@ public class GiftboxUI : MonoBehaviour {
         foreach (GachaDataManager.GiftboxItem giftItem in giftbox.GiftboxItems.Values) {
             // && binds tighter than ||, so this keeps clothes matching the player's sex plus every
             // sticker, whatever its sex.
-            if (giftItem.ItemType == GachaDataManager.ItemType.Clothes &&
+            if (giftItem.ItemType == GachaDataManager.ItemType.Clothing &&
                 giftItem.Sex == plyr.Sex ||
                 giftItem.ItemType == GachaDataManager.ItemType.Sticker) {
                 // Default Behaviour: if the type matches, we add.

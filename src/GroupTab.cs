@@ -81,8 +81,8 @@ public class GroupTab : MonoBehaviour
         
         // Both pools are created here, so nothing may call ShowGroup or GetContactUIObject before
         // Start has run.
-        contactPool = new gtObjectPooler(1, contactsScreen.ContactObject, isGuiObject: true, keepOnSceneChange: true);
-        invitePool = new gtObjectPooler(2, groupInviteButtonPrefab.gameObject, isGuiObject: true, keepOnSceneChange: true); 
+        contactPool = new gtObjectPooler(1, contactsScreen.ContactObject, keep: true);
+        invitePool = new gtObjectPooler(2, groupInviteButtonPrefab.gameObject, keep: true); 
     }
 
     void OnDestroy()

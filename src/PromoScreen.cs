@@ -200,7 +200,7 @@ public class PromoScreen : UICanvasScreen
         AnalyticsManager manager = GameManager.Instance.GetGtComponent<AnalyticsManager>();
         Dictionary<string, object> dictValues = new Dictionary<string, object>();
         manager.AddPlayerData(dictValues);
-        manager.LogEvent("w_ctr_cstore", "ECO", "BRAND", null, (uint)player.Data.CurrentLevel, 0, dictValues );
+        manager.LogEvent("w_ctr_cstore", "ECO", "BRAND", null, player.Data.CurrentLevel, 0, dictValues );
         
         GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("Customization", "featured_" + CurrentPromo.FeaturedId, string.Empty);
     }
@@ -314,7 +314,7 @@ public class PromoScreen : UICanvasScreen
             AnalyticsManager manager = GameManager.Instance.GetGtComponent<AnalyticsManager>();
             Dictionary<string, object> dictValues = new Dictionary<string, object>();
             manager.AddPlayerData(dictValues);
-            manager.LogEvent("w_ctr_web", "ECO", "BRAND", null, (uint)player.Data.CurrentLevel, 0, dictValues );
+            manager.LogEvent("w_ctr_web", "ECO", "BRAND", null, player.Data.CurrentLevel, 0, dictValues );
             
             Application.OpenURL( CurrentPromo.ExternalLink );
         }
@@ -609,7 +609,7 @@ public class PromoScreen : UICanvasScreen
                     analytics.AddPlayerData( dictValues );
                     // The cost is logged in hundredths, e.g. 4.99 is logged as 499. The int cast
                     // truncates any further fraction.
-                    analytics.LogEvent( eventName, "IAP", "IAP_PROMO", null, (uint)player.Data.CurrentLevel, (int)(product.Cost * 100), dictValues );
+                    analytics.LogEvent( eventName, "IAP", "IAP_PROMO", null, player.Data.CurrentLevel, (int)(product.Cost * 100), dictValues );
                 }
             break;
 
@@ -901,7 +901,7 @@ public class PromoScreen : UICanvasScreen
         Dictionary<string, object> dictValues = new Dictionary<string, object>();
         manager.AddPlayerData(dictValues);
         manager.LogEvent("w_views", "ECO", "BRAND", null, 
-                         (uint)player.Data.CurrentLevel, varTable.GetValue( "w_views" ), dictValues );
+                         player.Data.CurrentLevel, varTable.GetValue( "w_views" ), dictValues );
         
         if ( !string.IsNullOrEmpty( CurrentPromo.ExternalLink ) && urlButton != null )
         {
@@ -950,7 +950,7 @@ public class PromoScreen : UICanvasScreen
             }
 
             noThanksText.SetText( okTitle );
-            BottomHUD.BottomHubButtonPressed kkhLaunchAction = new BottomHUD.BottomHubButtonPressed( LaunchKKH );
+            BottomHUD.BottomHubButtonPressed kkhLaunchAction = new BottomHUD.BottomHubButtonPressed( () => LaunchKKH() );
             BottomHUD.UpdateOkButton( true, transitionTitle, 0, 0, 0, null, kkhLaunchAction );
         }
         else // Show the iOS-only crossover promo

@@ -1068,7 +1068,7 @@ public partial class QuestManager : gtQuestManager
 					NPC npc = npcManager.GetNPCByUniqueId(activeChatWindow.SpeakerFactory.NPCUniqueId);
 					if (npc != null)
 					{
-						projectManager.StartDate(projectDefinition.ProjectScenes[0].SceneName, npc);
+						projectManager.StartDate(projectDefinition.ProjectScenes[0].SceneName, npc, null);
 					}
 				}
 			}
@@ -1329,7 +1329,7 @@ public partial class QuestManager : gtQuestManager
 			if (npc != null)
 			{
 				varTable.SetValue("num_dates", varTable.GetValue("num_dates") + 1);
-				GameManager.Instance.GetGtComponent<ProjectManager>().StartDate(npc.HomeLocationId, npc);
+				GameManager.Instance.GetGtComponent<ProjectManager>().StartDate(npc.HomeLocationId, npc, null);
 			}
 			break;
 		}

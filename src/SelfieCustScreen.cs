@@ -188,7 +188,7 @@ public class SelfieCustScreen : UISceneScreen
 				KrewVipData kVData = data as KrewVipData;
 
 				//Force VIP puchase and show
-				if ((selfieDataSource.TutChoseKendall && data.Id == "kendall_style01") || (selfieDataSource.TutChoseKylie && data.Id == "kylie_style01"))
+				if ((selfieDataSource.TutChoseDordania && data.Id == "kendall_style01") || (selfieDataSource.TutChoseSyvania && data.Id == "kylie_style01"))
 				{
 					selfieDataSource.PurchaseOption(data);
 					selfieEngine.SetVIPSelected(kVData);
@@ -895,7 +895,7 @@ public class SelfieCustScreen : UISceneScreen
 
 				// Immediately process the next salve state now that the costs are removed.
 				HandleNextButtonPressed();
-			});
+			}, null);
 		}
 
 		// Returns false while the unpaid popup is open; progression continues from the popup

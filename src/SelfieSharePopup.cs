@@ -137,7 +137,7 @@ public class SelfieSharePopup : Popup {
                 // The callback runs later, when the platform reports the share, and uses the same
                 // path that the feed post uses.
                 CustomAndroidUtils.Instance.SetImageShareCallback( delegate() {
-					GameManager.Instance.GetGtComponent<SocialManager>().ServeContent( SelfieCache.GetPlayerSelfieSavePath() + GetSelfieSavePath(), socialText );
+					GameManager.Instance.GetGtComponent<SocialManager>().ServeContent( SelfieCache.GetPlayerSelfieSavePath() + GetSelfieSavePath(), socialText, null );
 					GameManager.Instance.GetGtComponent<MasteryManager>().AwardMastery("share",1);
                 } );
             } 

@@ -442,7 +442,7 @@ public class SocialManager : gtComponent
     };
     string bodyData = MiniJSON.Json.Serialize(bodyObject);
 
-    gtr.Init(-1f, forceOver: true, dontDestroy: true); // Timeout in seconds (<= 0 goes for default), force over existing, dont destroy
+    gtr.Init(-1f, true, true); // Timeout in seconds (<= 0 goes for default), force over existing, dont destroy
     gtr.SetEndpoint(endpoint);
     gtr.BodyData = bodyData;
     gtr.Method = gtRequest.RequestMethod.Post;
@@ -466,7 +466,7 @@ public class SocialManager : gtComponent
 
     if (gtr != null)
     {
-      gtr.Init(-1f, true, dontDestroy: true); // Timeout in seconds (<= 0 goes for default), force over existing, dont destroy
+      gtr.Init(-1f, true, true); // Timeout in seconds (<= 0 goes for default), force over existing, dont destroy
       gtr.SetEndpoint(endpoint);
       gtr.Method = gtRequest.RequestMethod.Get;
 
@@ -865,7 +865,7 @@ public class SocialManager : gtComponent
         PopupManager popupManager = GameManager.Instance.GetGtComponent<PopupManager>();
         if (popupManager)
         {
-          popupManager.PopupSaveGameFound(saveFoundSaves.ToArray(), true, noCallback: UsedCurrentSave, noClose: string.Empty);
+          popupManager.PopupSaveGameFound(saveFoundSaves.ToArray(), true, OnUseCurrent: UsedCurrentSave);
         }
       }
       // The current save is the most recent one.
@@ -897,7 +897,7 @@ public class SocialManager : gtComponent
 
     if (gtr != null)
     {
-      gtr.Init(-1f, forceOver: true, dontDestroy: true); // Timeout in seconds (<= 0 goes for default), force over existing, dont destroy
+      gtr.Init(-1f, true, true); // Timeout in seconds (<= 0 goes for default), force over existing, dont destroy
       gtr.SetEndpoint(endpoint);
       gtr.BodyData = body;
       gtr.Method = gtRequest.RequestMethod.Post;

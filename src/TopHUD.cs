@@ -220,7 +220,7 @@ public class TopHUD : MonoBehaviour
                 // Closing Options here also resets the bottom OK button, which OpenScreen does not
                 // do.
                 BottomHUD.UpdateOkButton(false);
-                currentScreen.Close();
+                currentScreen.Close(null, null);
             }
         }
     }

@@ -1185,7 +1185,7 @@ namespace pellaNo.torveLio
 			// remaining and 30 possible gives a deficit of 30.
 			double deficit = target - (target * progress) - totalMoxiePossible;
 
-			return "Calculated deficit is " + (int)Math.Round(deficit);
+			return "Calculated deficit is " + (int)System.Math.Round(deficit);
 		}
 
 		private string GivePlayerXp(string commandName, string[] args)
@@ -1381,7 +1381,7 @@ namespace pellaNo.torveLio
 				tier = args[7];
 			}
 
-			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogIAP(price, args[1], args[2], args[3], tier, hardCurrencyBalance, softCurrencyBalance, secondsInGame);
+			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogIAP(price, args[1], args[2], args[3], tier, hardCurrencyBalance, softCurrencyBalance, secondsInGame, null);
 
 			return "Fired iap analytics event.";
 		}
@@ -1442,7 +1442,7 @@ namespace pellaNo.torveLio
 				return string.Format("Unable to parse seconds in game.\n{0}", usage);
 			}
 
-			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogCurrencySource(cost, currency, args[2], args[3], args[4], args[5], args[6], tier, hardCurrencyBalance, softCurrencyBalance, secondsInGame);
+			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogCurrencySource(cost, currency, args[2], args[3], args[4], args[5], args[6], tier, hardCurrencyBalance, softCurrencyBalance, secondsInGame, null);
 
 			return "Fired currency source analytics event.";
 		}
@@ -1500,7 +1500,7 @@ namespace pellaNo.torveLio
 				return string.Format("Unable to parse seconds in game.\n{0}", usage);
 			}
 
-			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogCurrencySink(cost, currency, args[2], args[3], args[4], args[5], args[6], tier, hardCurrencyBalance, softCurrencyBalance, secondsInGame);
+			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogCurrencySink(cost, currency, args[2], args[3], args[4], args[5], args[6], tier, hardCurrencyBalance, softCurrencyBalance, secondsInGame, null);
 
 			return "Fired currency sink analytics event.";
 		}
@@ -1547,7 +1547,7 @@ namespace pellaNo.torveLio
 				return string.Format("Unable to parse seconds in game.\n{0}", usage);
 			}
 
-			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogMissionResolution(resolution, args[1], args[2], args[3], tier, hardCurrencyBalance, softCurrencyBalance, secondsInGame);
+			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogMissionResolution(resolution, args[1], args[2], args[3], tier, hardCurrencyBalance, softCurrencyBalance, secondsInGame, null);
 
 			return "Fired mission resolution analytics event.";
 		}
@@ -1574,7 +1574,7 @@ namespace pellaNo.torveLio
 				return string.Format("Unable to parse seconds in game.\n{0}", usage);
 			}
 
-			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogTutorialStepComplete(args[0], stepNumber, secondsInGame);
+			GameManager.Instance.GetGtComponent<gtAnalyticsManager>().LogTutorialStepComplete(args[0], stepNumber, secondsInGame, null);
 
 			return "Fired tutorial step analytics event.";
 		}

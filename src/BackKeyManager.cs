@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Keeps the open popups and UI screens in the order they opened, so the Android back key can be
+/// sent to the one on top. Each popup and screen adds itself when created and removes itself when
+/// it closes.
+/// </summary>
+public class BackKeyManager
+{
+    private static BackKeyManager instance;
+
+    private readonly List<GameObject> stack = new List<GameObject>();
+
+    public static BackKeyManager Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = new BackKeyManager();
+            }
+            return instance;
+        }
+    }
+
+    /// <summary>
+    /// True while the levelup popup is open as a cost confirmation (the back key then cancels),
+    /// false when it opens as a levelup (the back key then confirms).
+    /// </summary>
+    public bool CustomizationPopup { get; set; }
+
+    /// <summary>
+    /// An object already on the stack is not added twice.
+    /// </summary>
+    public void AddToStack(GameObject obj)
+    {
+        if (obj != null && !stack.Contains(obj))
+        {
+            stack.Add(obj);
+        }
+    }
+
+    public void removeFromStack(GameObject obj)
+    {
+        stack.Remove(obj);
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using pellaNo.GameSystems;
+using pellaNo.Social;
+
+/// <summary>
+/// The game's Facebook component: tells listeners when a Facebook session opens and handles the
+/// outcome of a login started from the Facebook login popup (which offers FacebookLoginRewards).
+/// </summary>
+public class FacebookManager : gtFacebook
+{
+	/// <summary>Raised when a Facebook session opens.</summary>
+	public event Action OnFacebookLogin = delegate { };
+
+	/// <summary>
+	/// The rewards the login popup offers; the popup manager shares its list here.
+	/// </summary>
+	public List<TaskCurrency> FacebookLoginRewards { get; set; }
+
+	/// <summary>
+	/// Login started from the popup succeeded: the popup's rewards are given.
+	/// </summary>
+	public void OnFacebookLoginFromPopup()
+	{
+		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// Login started from the popup failed: the popup's handlers are dropped again, so a later
+	/// login does not act on them.
+	/// </summary>
+	public void OnFacebookFailLoginFromPopup(Prime31.P31Error error)
+	{
+		OnFacebookLogin -= OnFacebookLoginFromPopup;
+		if (ASocial_Wrapper.Instance != null)
+		{
+			ASocial_Wrapper.Instance.OnFacebookLoginFail -= OnFacebookFailLoginFromPopup;
+		}
+		gtLogger.Log("social", "Facebook login from the popup failed.");
+	}
+
+	protected override void HandleSessionOpenedEvent()
+	{
+		base.HandleSessionOpenedEvent();
+		OnFacebookLogin();
+	}
+}

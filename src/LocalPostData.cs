@@ -1,0 +1,6 @@
+/// <summary>
+/// A post the player made, kept on the device (SocialNetwork.PlayerPosts).
+/// </summary>
+public class LocalPostData : SocialPostData
+{
+}

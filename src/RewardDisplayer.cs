@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Fills a popup's reward area with one reward item (icon and amount) per entry.
+/// </summary>
+public class RewardDisplayer
+{
+    /// <summary>
+    /// Adds a reward item under container for each name and amount; asRewards shows the amounts
+    /// as gains ("+10"), false as plain amounts (costs).
+    /// </summary>
+    public void DisplayRewards(Dictionary<string, int> rewards, Transform container, bool asRewards = true)
+    {
+        throw new NotImplementedException();
+    }
+}

@@ -1,0 +1,110 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One post in the feed: author, text, image (selfie, news image or video), likes, followers, a
+/// project's stars and a link button. The feed sizes its rows from the parts' sizes.
+/// </summary>
+public class SocialPost : MonoBehaviour
+{
+    [SerializeField] private Text bodyText = null;
+    [SerializeField] private Text secondaryText = null;
+    [SerializeField] private GameObject postLayout = null;
+    [SerializeField] private GameObject projectStars = null;
+    [SerializeField] private int selfieImageSize = 0;
+    [SerializeField] private float followersHeight = 0f;
+    [SerializeField] private float likesHeight = 0f;
+    [SerializeField] private float urlButtonHeight = 0f;
+
+    /// <summary>The post shown.</summary>
+    public SocialPostData PostData { get; private set; }
+
+    /// <summary>The selfie image shown, once loaded.</summary>
+    public Texture2D PostImage { get; private set; }
+
+    public Text BodyText
+    {
+        get { return bodyText; }
+    }
+
+    public Text SecondaryText
+    {
+        get { return secondaryText; }
+    }
+
+    /// <summary>The size of the body text's area.</summary>
+    public Vector2 BodyTextRectSize
+    {
+        get { return bodyText.rectTransform.rect.size; }
+    }
+
+    /// <summary>The object laying out the post's parts.</summary>
+    public GameObject PostLayout
+    {
+        get { return postLayout; }
+    }
+
+    public GameObject ProjectStars
+    {
+        get { return projectStars; }
+    }
+
+    /// <summary>The height the post's image takes.</summary>
+    public int SelfieImageSize
+    {
+        get { return selfieImageSize; }
+    }
+
+    public float FollowersHeight
+    {
+        get { return followersHeight; }
+    }
+
+    public float LikesHeight
+    {
+        get { return likesHeight; }
+    }
+
+    public float UrlButtonHeight
+    {
+        get { return urlButtonHeight; }
+    }
+
+    /// <summary>
+    /// Shows the post; the fame manager gives its likes and followers, the feed handles taps.
+    /// </summary>
+    public void Initialize(SocialPostData post, FameManager fameManager, FeedUI feed)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// Clears the image before the post is reused; showImage says whether an image area is shown.
+    /// </summary>
+    public void ResetPostImage(bool showImage)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// Shows a loaded selfie (SocialNetwork.LoadSelfie's callback).
+    /// </summary>
+    public void SetSelfieImage(Texture2D selfie)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SetNewsImage(Texture2D image)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// Whether the post shows its followers line.
+    /// </summary>
+    public bool ShouldShowFollowersText(SocialPostData post)
+    {
+        throw new NotImplementedException();
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+
+/// <summary>
+/// The game's variable table: gtVariableTable's numbers and strings, plus removing a string,
+/// filling variables into text, and a notification whenever a number is set.
+/// </summary>
+public class VariableTable : gtVariableTable
+{
+	/// <summary>Raised with the variable's name and new value each time a number is set.</summary>
+	public event Action<string, int> OnValueSetEvent = delegate { };
+
+	public override void SetValue(string key, int value)
+	{
+		base.SetValue(key, value);
+
+		// The base refuses a variable without a name; nothing was set then, so nothing is raised.
+		if (!string.IsNullOrEmpty(key))
+		{
+			OnValueSetEvent(key, value);
+		}
+	}
+
+	/// <summary>
+	/// Forgets the string variable, so it reads empty again.
+	/// </summary>
+	public void RemoveString(string key)
+	{
+		if (key != null)
+		{
+			strings.Remove(key);
+		}
+	}
+
+	/// <summary>
+	/// The text with the variables it names replaced by their values (goal and quest names,
+	/// location names, posts written by quest outcomes).
+	/// </summary>
+	public string FillInString(string text)
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using pellaNo;
+using pellaNo.Objects;
+using pellaNo.Web;
+
+/// <summary>
+/// The game's link to its server: which server to talk to (liveServer in release builds,
+/// debugServer in debug builds; both set in the inspector, or by the player stand-in), the request
+/// timeout, the remote constants, and the soft update: the update check lists the asset bundles
+/// and videos to download, and the Updater keeps track of what is still needed.
+/// </summary>
+public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
+{
+    /// <summary>
+    /// One server: the scheme and host ("https://host:port") and the path of the game's service
+    /// on it ("/game").
+    /// </summary>
+    [Serializable]
+    public class ServerInfo
+    {
+        public string hostServer = string.Empty;
+        public string gamePath = string.Empty;
+    }
+
+    /// <summary>
+    /// Answer of the update check: whether it reached the server, how many assets need
+    /// downloading, the update's title and message, and the app's entry of the answer.
+    /// </summary>
+    public delegate void UpdateCheckCallback(bool success, int numAssets, string updateTitle, string updateMsg, object appJSONNode);
+
+    #region Inspector
+
+    public ServerInfo liveServer = new ServerInfo();
+    public ServerInfo debugServer = new ServerInfo();
+
+    /// <summary>Seconds a request may take before it counts as failed.</summary>
+    public float normalRequestTimeout = 30f;
+
+    /// <summary>Server the debug web builds are fetched from.</summary>
+    public string webBuildServerAddress = string.Empty;
+
+    #endregion
+
+    #region Fields
+
+    readonly List<gtBundleDef> softUpdateBundles = new List<gtBundleDef>();
+    readonly List<gtBundleDef> softUpdateVideos = new List<gtBundleDef>();
+    readonly gtRemoteConstantsManager remoteConstantManager = new gtRemoteConstantsManager();
+    readonly AssetUpdater updater = new AssetUpdater();
+
+    #endregion
+
+    #region Properties
+
+    /// <summary>
+    /// True while a network manager component exists.
+    /// </summary>
+    public static bool Exists()
+    {
+        return Instance != null;
+    }
+
+    /// <summary>
+    /// The base URL of every endpoint: host and game path of the server this build uses.
+    /// </summary>
+    public string HostPath
+    {
+        get
+        {
+            ServerInfo server = gtApplication.GetApplicationBuildType() == gtApplication.BuildType.Debug ? debugServer : liveServer;
+            if (server == null)
+            {
+                return string.Empty;
+            }
+
+            return (server.hostServer ?? string.Empty) + (server.gamePath ?? string.Empty);
+        }
+    }
+
+    public gtRemoteConstantsManager RemoteConstantManager
+    {
+        get { return remoteConstantManager; }
+    }
+
+    /// <summary>
+    /// What of the soft update is still to download, and what has been loaded.
+    /// </summary>
+    public AssetUpdater Updater
+    {
+        get { return updater; }
+    }
+
+    #endregion
+
+    #region Soft update
+
+    /// <summary>
+    /// Asks the server for the soft update (asset bundles, videos, level packs, remote constants,
+    /// server time); callback gets the answer. False when the request could not be sent.
+    /// </summary>
+    public bool CheckForUpdates(UpdateCheckCallback callback)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>Number of soft-update asset bundles the last update check listed.</summary>
+    public int BundleCount()
+    {
+        return softUpdateBundles.Count;
+    }
+
+    public gtBundleDef GetBundle(int index)
+    {
+        return index >= 0 && index < softUpdateBundles.Count ? softUpdateBundles[index] : null;
+    }
+
+    /// <summary>Number of soft-update videos the last update check listed.</summary>
+    public int VideoCount()
+    {
+        return softUpdateVideos.Count;
+    }
+
+    public gtBundleDef GetVideoBundle(int index)
+    {
+        return index >= 0 && index < softUpdateVideos.Count ? softUpdateVideos[index] : null;
+    }
+
+    /// <summary>
+    /// Shows or hides the debug panel for joining asset groups; answers what it did.
+    /// </summary>
+    public string ToggleAssetGroupPanel()
+    {
+        throw new NotImplementedException();
+    }
+
+    #endregion
+
+    #region Helpers
+
+    /// <summary>
+    /// Escapes text for use inside a URL (a group name in a query string).
+    /// </summary>
+    public static string EscapeURL(string text)
+    {
+        return WWW.EscapeURL(text ?? string.Empty);
+    }
+
+    #endregion
+
+    /// <summary>
+    /// Bookkeeping of the soft update: the bundles still needed, the level packs and level videos
+    /// the update check listed (each with the player level from which it is downloaded in the
+    /// background, and the level from which the game waits for it), and what has been loaded.
+    /// Bundles and videos are told apart by URL and version.
+    /// </summary>
+    public class AssetUpdater
+    {
+        readonly List<gtBundleDef> neededBundles = new List<gtBundleDef>();
+        readonly List<gtBundleDef> levelPacks = new List<gtBundleDef>();
+        readonly List<gtBundleDef> levelVideos = new List<gtBundleDef>();
+        readonly List<gtBundleDef> loadedBundles = new List<gtBundleDef>();
+        readonly List<gtBundleDef> loadedVideos = new List<gtBundleDef>();
+
+        /// <summary>Bundles listed by the update check and not loaded yet.</summary>
+        public List<gtBundleDef> NeededBundles
+        {
+            get { return neededBundles; }
+        }
+
+        /// <summary>The folder downloaded videos are kept in, ending in '/'.</summary>
+        public string FullVideoFolderPath
+        {
+            get { return Application.persistentDataPath + "/videos/"; }
+        }
+
+        /// <summary>
+        /// Marks a bundle as loaded; it is no longer needed.
+        /// </summary>
+        public void RegisterBundleLoaded(gtBundleDef bundle)
+        {
+            if (bundle == null)
+            {
+                return;
+            }
+
+            neededBundles.RemoveAll(needed => SameAsset(needed, bundle));
+            if (!loadedBundles.Exists(loaded => SameAsset(loaded, bundle)))
+            {
+                loadedBundles.Add(bundle);
+            }
+        }
+
+        /// <summary>
+        /// True when the update check listed a level pack with this URL and version.
+        /// </summary>
+        public bool HasLevelPack(string url, int version)
+        {
+            return levelPacks.Exists(pack => pack.version == version && string.Equals(pack.url, url, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Fills the level packs not loaded yet that a player of this level must wait for
+        /// (immediate) and those to fetch in the background; true when either has any.
+        /// </summary>
+        public bool CheckLevelPack(int playerLevel, ref List<gtBundleDef> immediateBundles, ref List<gtBundleDef> backgroundBundles)
+        {
+            return SplitByLevel(levelPacks, loadedBundles, playerLevel, ref immediateBundles, ref backgroundBundles);
+        }
+
+        /// <summary>
+        /// Fills the level videos not loaded yet that a player of this level fetches in the
+        /// background; true when there are any.
+        /// </summary>
+        public bool GetBackgroundLevelVideos(int playerLevel, ref List<gtBundleDef> backgroundVideos)
+        {
+            List<gtBundleDef> immediate = null;
+            SplitByLevel(levelVideos, loadedVideos, playerLevel, ref immediate, ref backgroundVideos);
+            return backgroundVideos.Count > 0;
+        }
+
+        /// <summary>
+        /// Fills the level videos not loaded yet that a player of this level must wait for; true
+        /// when there are any.
+        /// </summary>
+        public bool GetImmediateLevelVideos(int playerLevel, ref List<gtBundleDef> immediateVideos)
+        {
+            List<gtBundleDef> background = null;
+            SplitByLevel(levelVideos, loadedVideos, playerLevel, ref immediateVideos, ref background);
+            return immediateVideos.Count > 0;
+        }
+
+        public bool IsVideoLoaded(gtBundleDef video)
+        {
+            return video != null && loadedVideos.Exists(loaded => SameAsset(loaded, video));
+        }
+
+        /// <summary>
+        /// Stores a downloaded video in the video folder and marks it loaded.
+        /// </summary>
+        public void RegisterVideoLoaded(gtBundleDef video, byte[] bytes)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Tells the file manager where the video called name is kept.
+        /// </summary>
+        public void UpdateFileManagerWithVideo(string name, string fullPath)
+        {
+            throw new NotImplementedException();
+        }
+
+        static bool SplitByLevel(List<gtBundleDef> listed, List<gtBundleDef> loaded, int playerLevel, ref List<gtBundleDef> immediate, ref List<gtBundleDef> background)
+        {
+            if (immediate == null)
+            {
+                immediate = new List<gtBundleDef>();
+            }
+
+            if (background == null)
+            {
+                background = new List<gtBundleDef>();
+            }
+
+            immediate.Clear();
+            background.Clear();
+            for (int i = 0; i < listed.Count; ++i)
+            {
+                gtBundleDef asset = listed[i];
+                if (loaded.Exists(done => SameAsset(done, asset)))
+                {
+                    continue;
+                }
+
+                if (asset.immediateLevel > 0 && playerLevel >= asset.immediateLevel)
+                {
+                    immediate.Add(asset);
+                }
+                else if (playerLevel >= asset.backgroundLevel)
+                {
+                    background.Add(asset);
+                }
+            }
+
+            return immediate.Count > 0 || background.Count > 0;
+        }
+
+        static bool SameAsset(gtBundleDef a, gtBundleDef b)
+        {
+            return a.version == b.version && string.Equals(a.url, b.url, StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}

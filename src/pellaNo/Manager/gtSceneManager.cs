@@ -1,0 +1,317 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using pellaNo.GameSystems;
+using pellaNo.Objects;
+using pellaNo.Rendering;
+
+namespace pellaNo.Manager
+{
+	/// <summary>
+	/// Knows the game's locations and moves the player between them. A transition fades out
+	/// (components get OnPreSceneChange), loads the location's Unity scene, initialises the scene's
+	/// gtLocation and main flash scene, lets every component react (OnPostSceneChange), waits for the
+	/// flash scenes' sprites, then fades in (OnPreFadeIn, OnPostFadeIn) and reports the change done.
+	/// </summary>
+	public class gtSceneManager : gtStaticComponent<gtSceneManager>
+	{
+		#region Types
+
+		/// <summary>Where the current transition stands (InScene when there is none).</summary>
+		public enum TransitionType
+		{
+			InScene,
+			FadeOut,
+			Loading
+		}
+
+		#endregion
+
+		#region Fields
+
+		/// <summary>Every location of the game.</summary>
+		public gtLocationData[] scenesInBuild = new gtLocationData[0];
+
+		/// <summary>Location id the game starts in (the saved location replaces it).</summary>
+		[SerializeField]
+		protected string defaultSceneName = string.Empty;
+
+		/// <summary>Location id of the character creation scene.</summary>
+		[SerializeField]
+		protected string playerSelectSceneName = "PlayerSelect";
+
+		/// <summary>Unity scene shown while the game loads (and after a restart).</summary>
+		[SerializeField]
+		protected string loadSceneName = "Loading";
+
+		/// <summary>Seconds of each fade of a transition.</summary>
+		[SerializeField]
+		protected float transitionDuration = 0.5f;
+
+		TransitionType transitionStage = TransitionType.Loading;
+		bool isChangingScenes;
+		bool isFlashScenesFinishedLoading = true;
+
+		#endregion
+
+		#region Events
+
+		/// <summary>Raised once the flash scenes of a newly loaded location have their sprites.</summary>
+		public event Action OnFlashScenesFinishedLoading;
+
+		/// <summary>Raised when a transition has finished fading in.</summary>
+		public event Action OnScenesFinishedChanging;
+
+		#endregion
+
+		#region Properties
+
+		public TransitionType TransitionStage
+		{
+			get { return transitionStage; }
+		}
+
+		public bool IsChangingScenes
+		{
+			get { return isChangingScenes; }
+		}
+
+		public bool IsFlashScenesFinishedLoading
+		{
+			get { return isFlashScenesFinishedLoading; }
+		}
+
+		public float TransitionDuration
+		{
+			get { return transitionDuration; }
+		}
+
+		#endregion
+
+		#region Locations
+
+		public gtLocationData[] GetScenesInBuild()
+		{
+			return scenesInBuild;
+		}
+
+		/// <summary>
+		/// The location with that id, or null.
+		/// </summary>
+		public gtLocationData GetLocationDataFromLocationId(string locationId)
+		{
+			if (string.IsNullOrEmpty(locationId) || scenesInBuild == null)
+			{
+				return null;
+			}
+
+			for (int i = 0; i < scenesInBuild.Length; ++i)
+			{
+				if (scenesInBuild[i] != null && scenesInBuild[i].UniqueId == locationId)
+				{
+					return scenesInBuild[i];
+				}
+			}
+
+			return null;
+		}
+
+		/// <summary>
+		/// The location the game starts in: the default (or saved) one, else the first location
+		/// that is not a UI screen.
+		/// </summary>
+		public gtLocationData GetDefaultScene()
+		{
+			gtLocationData location = GetLocationDataFromLocationId(defaultSceneName);
+			if (location != null)
+			{
+				return location;
+			}
+
+			if (scenesInBuild != null)
+			{
+				for (int i = 0; i < scenesInBuild.Length; ++i)
+				{
+					if (scenesInBuild[i] != null && !scenesInBuild[i].isUIScreen)
+					{
+						return scenesInBuild[i];
+					}
+				}
+			}
+
+			gtLogger.LogError("scenes", "No default location: \"{0}\" is not a known location.", defaultSceneName);
+			return null;
+		}
+
+		public gtLocationData GetPlayerSelectScene()
+		{
+			return GetLocationDataFromLocationId(playerSelectSceneName);
+		}
+
+		/// <summary>
+		/// The Unity scene of the loading screen.
+		/// </summary>
+		public string GetLoadScene()
+		{
+			return loadSceneName;
+		}
+
+		/// <summary>
+		/// Tells the navigation buttons of the scene to recheck their entrances; the game's scene
+		/// manager keeps the buttons.
+		/// </summary>
+		public virtual void RefreshAllEntrancesInScene() { }
+
+		#endregion
+
+		#region Transitions
+
+		/// <summary>
+		/// Moves to the location, showing transitionText while it loads. Ignored while another
+		/// transition runs.
+		/// </summary>
+		public void StartSceneTransition(gtLocationData sceneData, string transitionText = "")
+		{
+			if (sceneData == null)
+			{
+				gtLogger.LogError("scenes", "Cannot change to a missing location.");
+				return;
+			}
+
+			if (isChangingScenes)
+			{
+				gtLogger.LogWarning("scenes", "Already changing scenes; {0} ignored.", sceneData.UniqueId);
+				return;
+			}
+
+			BeginSceneTransition(sceneData, transitionText);
+		}
+
+		/// <summary>
+		/// Moves to the location with that id.
+		/// </summary>
+		public void StartSceneTransition(string locationId, string transitionText = "")
+		{
+			gtLocationData sceneData = GetLocationDataFromLocationId(locationId);
+			if (sceneData == null)
+			{
+				gtLogger.LogError("scenes", "No location \"{0}\" to change to.", locationId);
+				return;
+			}
+
+			StartSceneTransition(sceneData, transitionText);
+		}
+
+		/// <summary>
+		/// Loads the current location again.
+		/// </summary>
+		public void ReloadScene()
+		{
+			gtLocation location = gtLocation.CurrentLocation;
+			if (location == null || location.Data == null)
+			{
+				StartSceneTransition(GetDefaultScene());
+				return;
+			}
+
+			StartSceneTransition(location.Data);
+		}
+
+		protected virtual void BeginSceneTransition(gtLocationData sceneData, string transitionText = "")
+		{
+			isChangingScenes = true;
+			transitionStage = TransitionType.FadeOut;
+			StartCoroutine(RunSceneTransition(sceneData, transitionText));
+		}
+
+		/// <summary>
+		/// Runs once the new scene is loaded and its location initialised: every component's
+		/// OnPostSceneChange.
+		/// </summary>
+		protected virtual void PostSceneChange(gtLocationData sceneData)
+		{
+			gtGameManager.Instance.PostSceneChange(sceneData);
+		}
+
+		IEnumerator RunSceneTransition(gtLocationData sceneData, string transitionText)
+		{
+			gtLogger.Log("scenes", "Changing to {0}{1}", sceneData.UniqueId, string.IsNullOrEmpty(transitionText) ? string.Empty : " (" + transitionText + ")");
+
+			gtGameManager.Instance.PreSceneChange(sceneData);
+			yield return new WaitForSeconds(transitionDuration);
+
+			transitionStage = TransitionType.Loading;
+			isFlashScenesFinishedLoading = false;
+
+			gtLocation previous = gtLocation.CurrentLocation;
+			if (previous != null)
+			{
+				gtLocationData previousData = previous.Data;
+				if (previousData != null)
+				{
+					gtLocation.SetPrevLocationData(previousData);
+				}
+			}
+
+			Application.LoadLevel(sceneData.SceneName);
+			// The level loads at the end of this frame; its objects are awake on the next.
+			yield return null;
+
+			gtLocation location = gtLocation.CurrentLocation;
+			if (location != null)
+			{
+				location.Init(sceneData);
+				if (location.mainScene != null && !location.mainScene.Initialized)
+				{
+					location.mainScene.InitFlashScene(null);
+				}
+			}
+			else
+			{
+				gtLogger.LogWarning("scenes", "Scene {0} has no location object.", sceneData.SceneName);
+			}
+
+			PostSceneChange(sceneData);
+
+			while (!AreFlashScenesLoaded())
+			{
+				yield return null;
+			}
+
+			isFlashScenesFinishedLoading = true;
+			if (OnFlashScenesFinishedLoading != null)
+			{
+				OnFlashScenesFinishedLoading();
+			}
+
+			gtGameManager.Instance.PreFadeIn(sceneData);
+			yield return new WaitForSeconds(transitionDuration);
+
+			transitionStage = TransitionType.InScene;
+			isChangingScenes = false;
+
+			gtGameManager.Instance.PostFadeIn(sceneData);
+
+			if (OnScenesFinishedChanging != null)
+			{
+				OnScenesFinishedChanging();
+			}
+		}
+
+		static bool AreFlashScenesLoaded()
+		{
+			gtFlashScene[] flashScenes = FindObjectsOfType<gtFlashScene>();
+			for (int i = 0; i < flashScenes.Length; ++i)
+			{
+				if (flashScenes[i] != null && flashScenes[i].Initialized && !flashScenes[i].doneLoadingSprites)
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		#endregion
+	}
+}

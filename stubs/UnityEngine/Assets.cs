@@ -1,0 +1,100 @@
+// Stand-in for Unity's engine asset types Texture, Texture2D, Sprite, Material, Font, CharacterInfo,
+// FontStyle and AudioClip: blank data holders (nothing is drawn or played).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public int width { get; internal set; }
+		public int height { get; internal set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+
+		/// <summary>
+		/// A valid PNG of the texture's size, all transparent (the stand-in holds no pixels).
+		/// </summary>
+		public byte[] EncodeToPNG() { return ImageBytes.BlankPng(width, height); }
+
+		/// <summary>
+		/// A valid JPEG of one grey pixel (the stand-in holds no pixels).
+		/// </summary>
+		public byte[] EncodeToJPG(int quality) { return ImageBytes.BlankJpeg(); }
+	}
+
+	public sealed class Sprite : Object
+	{
+		internal Sprite(Texture2D texture, Rect rect)
+		{
+			this.texture = texture;
+			this.rect = rect;
+		}
+
+		public Rect rect { get; private set; }
+		public Texture2D texture { get; private set; }
+	}
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+		public Material(Material source)
+		{
+			name = source.name;
+			colors = new Dictionary<string, Color>(source.colors);
+			textures = new Dictionary<string, Texture>(source.textures);
+		}
+
+		public Texture mainTexture
+		{
+			get { Texture t; return textures.TryGetValue("_MainTex", out t) ? t : null; }
+			set { textures["_MainTex"] = value; }
+		}
+
+		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
+		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
+	}
+
+	public enum FontStyle
+	{
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldAndItalic = 3,
+	}
+
+	public struct CharacterInfo
+	{
+		public int index;
+	}
+
+	public sealed class Font : Object
+	{
+		public Font(string name) { this.name = name; }
+
+		public CharacterInfo[] characterInfo { get; set; }
+
+		/// <summary>
+		/// Unity renders the glyphs into the font texture; the stand-in has none to render.
+		/// </summary>
+		public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
+	}
+
+	public sealed class AudioClip : Object
+	{
+		internal AudioClip() { }
+
+		/// <summary>
+		/// Seconds; a placeholder clip is empty.
+		/// </summary>
+		public float length { get; internal set; }
+	}
+}

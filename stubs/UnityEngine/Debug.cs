@@ -1,0 +1,29 @@
+// Stand-in for Unity's engine type UnityEngine.Debug: each log call writes one entry to standard output.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		/// <summary>
+		/// The stand-in runs as a development build (the game registers its console commands only in one).
+		/// </summary>
+		public static bool isDebugBuild { get { return true; } }
+
+		public static void Log(object message) { Write("", message); }
+		public static void LogWarning(object message) { Write("Warning: ", message); }
+		public static void LogError(object message) { Write("Error: ", message); }
+
+		public static void LogFormat(string format, params object[] args)
+		{
+			Write("", args == null || args.Length == 0 ? format : string.Format(format, args));
+		}
+
+		public static void LogException(Exception exception) { Write("Exception: ", exception); }
+
+		static void Write(string prefix, object message)
+		{
+			Console.Out.WriteLine(prefix + (message != null ? message.ToString() : "Null"));
+		}
+	}
+}

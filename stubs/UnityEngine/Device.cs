@@ -1,0 +1,62 @@
+// Stand-in for Unity's engine types about the device: Screen, Input, SystemInfo, Profiler,
+// TouchScreenKeyboard (+ TouchScreenKeyboardType) and FullScreenMovieControlMode. Plain values; the
+// on-screen keyboard is an object whose text and active flag the game (or a test) sets.
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width { get { return 1080; } }
+		public static int height { get { return 1920; } }
+	}
+
+	public static class Input
+	{
+		public static bool multiTouchEnabled { get; set; } = true;
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceModel { get { return "Stand-in Device"; } }
+	}
+
+	public static class Profiler
+	{
+		public static int maxNumberOfSamplesPerFrame { get; set; }
+	}
+
+	public enum FullScreenMovieControlMode
+	{
+		Full = 0,
+		Minimal = 1,
+		CancelOnInput = 2,
+		Hidden = 3,
+	}
+
+	public enum TouchScreenKeyboardType
+	{
+		Default = 0,
+		ASCIICapable = 1,
+	}
+
+	public sealed class TouchScreenKeyboard
+	{
+		TouchScreenKeyboard(string text)
+		{
+			this.text = text;
+			active = true;
+		}
+
+		/// <summary>
+		/// Opens a keyboard holding the text; it stays active until closed (active = false: done).
+		/// </summary>
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
+		{
+			return new TouchScreenKeyboard(text);
+		}
+
+		public string text { get; set; }
+		public bool active { get; set; }
+		public bool wasCanceled { get; internal set; }
+		public bool done { get { return !active && !wasCanceled; } }
+	}
+}
