@@ -1,0 +1,44 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using pellaNo.Manager;
+using pellaNo.Objects;
+
+// The game keeps its state in statics (the engine stand-in, the manager singleton, the console's
+// command table, the time offset), so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// A GameManager on a fresh engine, holding only the components a test names, kept the way
+	/// gtGameManager keeps the components it creates (GetGtComponent finds them).
+	/// </summary>
+	internal static class GameHost
+	{
+		public static GameManager Start(params Type[] components)
+		{
+			FrameDriver.Reset();
+			GameManager manager = new GameObject("GameManager").AddComponent<GameManager>();
+
+			// gtGameManager.Awake asks the native AtlasWriter plugin for the rendering device; off
+			// the device there is none, so Awake stops before it makes its component list. Make it
+			// here as Awake does (no core components).
+			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			if (typeof(gtGameManager).GetField("componentList", flags).GetValue(manager) == null)
+			{
+				typeof(gtGameManager).GetMethod("CreateCoreComponents", flags).Invoke(manager, null);
+			}
+
+			foreach (Type type in components)
+			{
+				GameObject holder = new GameObject(type.Name);
+				holder.transform.SetParent(manager.transform);
+				manager.AddUpdatableGtComponent((IGtComponent)holder.AddComponent(type));
+			}
+
+			return manager;
+		}
+	}
+}
