@@ -43,8 +43,11 @@ public class AudioManager : gtAudioManager
 		PlaySound(clip, overlap);
 	}
 
+	/// <summary>
+	/// Stops the background music (before the air travel sound, for example).
+	/// </summary>
 	public void StopBGM()
 	{
-		throw new NotImplementedException();
+		StopMusic();
 	}
 }

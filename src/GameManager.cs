@@ -101,13 +101,15 @@ public class GameManager : gtGameManager
     }
 
     /// <summary>
-    /// The debug console commands of DebugCommandManager need the game components (SocialManager),
-    /// so they are added when loading completes; AddCommands only registers once.
+    /// The console commands are added when loading completes: DebugCommandManager's need the game
+    /// components (SocialManager), and the framework's (torveLioCommands, which Awake adds only in a
+    /// debug build) come with them. Both only register once.
     /// </summary>
     protected override void LoadComplete()
     {
         base.LoadComplete();
         StoreTimeInGame();
+        SetupDebugCommands();
         DebugCommandManager.AddCommands();
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// The game's variable table: gtVariableTable's numbers and strings, plus removing a string,
@@ -33,10 +34,31 @@ public class VariableTable : gtVariableTable
 
 	/// <summary>
 	/// The text with the variables it names replaced by their values (goal and quest names,
-	/// location names, posts written by quest outcomes).
+	/// location names, posts written by quest outcomes). A variable is named as %name% (the form
+	/// the project texts use for %project_name%): a string variable gives its text, a number
+	/// variable its value; a name that is neither stays as it is.
 	/// </summary>
 	public string FillInString(string text)
 	{
-		throw new NotImplementedException();
+		if (string.IsNullOrEmpty(text))
+		{
+			return text;
+		}
+
+		return VariablePattern.Replace(text, match =>
+		{
+			string key = match.Groups[1].Value;
+			if (strings.ContainsKey(key))
+			{
+				return strings[key];
+			}
+			if (values.ContainsKey(key))
+			{
+				return values[key].ToString();
+			}
+			return match.Value;
+		});
 	}
+
+	static readonly Regex VariablePattern = new Regex("%([A-Za-z0-9_]+)%");
 }

@@ -10,8 +10,16 @@ public class gtAudioManager : gtComponent
 {
     protected bool isMuted = false;
 
+    /// <summary>Folder under Resources (or in a bundle) that holds the music, one clip per sound category.</summary>
+    [SerializeField]
+    protected string musicDirectory = string.Empty;
+
     /// <summary>The one-shot sound played last, while it plays.</summary>
     gtAudioController lastSound;
+
+    /// <summary>The background music playing, and its sound category.</summary>
+    protected gtAudioController bgm;
+    protected string bgmCategory = string.Empty;
 
     /// <summary>
     /// Turns all sound off (true) or back on (false).
@@ -19,15 +27,62 @@ public class gtAudioManager : gtComponent
     public virtual void Mute(bool mute)
     {
         isMuted = mute;
+        if (bgm != null)
+        {
+            bgm.IsMuted = mute;
+        }
         gtLogger.Log("audio", mute ? "Sound off" : "Sound on");
     }
 
     /// <summary>
     /// Starts the background music of the given sound category.
     /// </summary>
+    /// <summary>
+    /// Starts the background music of the given sound category (the clip of that name in the
+    /// music folder), looping, in place of the music playing. The category already playing goes
+    /// on undisturbed.
+    /// </summary>
     public virtual void PlayBGM(string soundCategory)
     {
-        throw new NotImplementedException();
+        if (string.IsNullOrEmpty(soundCategory) || (bgm != null && bgm.IsPlaying && bgmCategory == soundCategory))
+        {
+            return;
+        }
+
+        AudioClip clip = gtFileManager.LoadResource<AudioClip>(new AssetPath(musicDirectory, soundCategory));
+        if (clip == null)
+        {
+            // LoadResource has logged the missing clip.
+            return;
+        }
+
+        StopMusic();
+
+        GameObject musicObject = new GameObject(clip.name);
+        musicObject.transform.SetParent(transform);
+        musicObject.AddComponent<AudioSource>();
+        bgm = musicObject.AddComponent<gtAudioController>();
+        bgm.Clip = clip;
+        bgm.IsLoop = true;
+        bgm.IsMuted = isMuted;
+        bgmCategory = soundCategory;
+        bgm.Play();
+        gtLogger.Log("audio", "Music: {0}", soundCategory);
+    }
+
+    /// <summary>
+    /// Stops the background music, if any plays.
+    /// </summary>
+    protected void StopMusic()
+    {
+        if (bgm != null)
+        {
+            bgm.Stop();
+            Destroy(bgm.gameObject);
+        }
+
+        bgm = null;
+        bgmCategory = string.Empty;
     }
 
     /// <summary>

@@ -16,6 +16,9 @@ public class gtChatDataManager : gtSingleton<gtChatDataManager>
     /// <summary>The chat trees by file name.</summary>
     readonly Dictionary<string, ChatTreeData> chatTrees = new Dictionary<string, ChatTreeData>();
 
+    /// <summary>The chat each entity has started and not finished, by entity id.</summary>
+    readonly Dictionary<string, ChatNodeData> activeChats = new Dictionary<string, ChatNodeData>();
+
     #endregion
 
     #region Events
@@ -38,11 +41,13 @@ public class gtChatDataManager : gtSingleton<gtChatDataManager>
     #region Setup
 
     /// <summary>
-    /// Reads the chat trees.
+    /// Readies the chat engine when loading completes (again after a restart): no chat has been
+    /// started. The chat trees are the ones in chatTrees.
     /// </summary>
     public void Init()
     {
-        throw new NotImplementedException();
+        activeChats.Clear();
+        gtLogger.Log("chat", "Chat data ready: {0} chat trees.", chatTrees.Count);
     }
 
     /// <summary>
@@ -50,7 +55,7 @@ public class gtChatDataManager : gtSingleton<gtChatDataManager>
     /// </summary>
     public void ClearActiveChats()
     {
-        throw new NotImplementedException();
+        activeChats.Clear();
     }
 
     #endregion
@@ -72,11 +77,52 @@ public class gtChatDataManager : gtSingleton<gtChatDataManager>
     }
 
     /// <summary>
-    /// The chat the phone caller of the given slot has to offer now; null when none.
+    /// The chat the phone caller of the given slot has to offer now; null when none. A call is a
+    /// chat tree whose start (its first node) is tied to no location; the first one, in tree
+    /// order, whose requirements the variables meet is offered. The game has one caller slot (0).
     /// </summary>
     public ChatNodeData GetChatNodeForEntity(int entitySlot)
     {
-        throw new NotImplementedException();
+        foreach (ChatTreeData tree in chatTrees.Values)
+        {
+            if (tree.nodes.Count == 0)
+            {
+                continue;
+            }
+
+            ChatNodeData start = tree.nodes[0];
+            if (string.IsNullOrEmpty(start.locationName) && RequirementsMet(start))
+            {
+                return start;
+            }
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// True when every requirement's variable is within its range: at least ranges[0], and at
+    /// most ranges[1] when the range has an upper end.
+    /// </summary>
+    static bool RequirementsMet(ChatNodeData node)
+    {
+        gtVariableTable variables = gtGameManager.Instance.GetGtComponent<gtVariableTable>();
+        for (int i = 0; i < node.requirements.Count; ++i)
+        {
+            ChatRequirementItem requirement = node.requirements[i];
+            if (requirement.ranges.Count == 0)
+            {
+                continue;
+            }
+
+            int value = variables != null ? variables.GetValue(requirement.requirementName) : 0;
+            if (value < requirement.ranges[0] || (requirement.ranges.Count > 1 && value > requirement.ranges[1]))
+            {
+                return false;
+            }
+        }
+
+        return true;
     }
 
     /// <summary>

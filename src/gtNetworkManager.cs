@@ -30,6 +30,9 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
     /// </summary>
     public delegate void UpdateCheckCallback(bool success, int numAssets, string updateTitle, string updateMsg, object appJSONNode);
 
+    const string UpdateCheckEndpoint = "/update_check";
+    const string UpdateCheckSalt = "SALT_UPDATE_CHECK_PLACEHOLDER";
+
     #region Inspector
 
     public ServerInfo liveServer = new ServerInfo();
@@ -102,7 +105,72 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
     /// </summary>
     public bool CheckForUpdates(UpdateCheckCallback callback)
     {
-        throw new NotImplementedException();
+        gtRequest request = gtRequest.GetRequestGameObject("UpdateCheckRequest");
+        request.transform.SetParent(transform);
+        request.Init();
+        request.Method = gtRequest.RequestMethod.Get;
+        gtErrorCode err = request.SetEndpoint(UpdateCheckEndpoint);
+        if (err == gtErrorCode.Success)
+        {
+            request.CallOnComplete = delegate(gtResponse response)
+            {
+                OnUpdateCheckComplete(response, callback);
+            };
+            err = request.Send(UpdateCheckSalt);
+        }
+
+        if (err != gtErrorCode.Success)
+        {
+            gtLogger.LogError("network", err, "Update check could not be sent to {0}", HostPath);
+            Destroy(request.gameObject);
+            return false;
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// Reads the update check's answer: remote constants, server time, and the app's entry
+    /// (title, message, bundles, videos, level packs, level videos).
+    /// </summary>
+    void OnUpdateCheckComplete(gtResponse response, UpdateCheckCallback callback)
+    {
+        Dictionary<string, object> answer = response.StatusCode == 200 ? MiniJSON.Json.Deserialize(response.ResponseString) as Dictionary<string, object> : null;
+        if (answer == null)
+        {
+            gtLogger.LogWarning("network", "Update check failed: {0}", response.GetStatusString());
+            if (callback != null)
+            {
+                callback(false, 0, string.Empty, string.Empty, null);
+            }
+            return;
+        }
+
+        Dictionary<string, object> constants = answer.ContainsKey("constants") ? answer["constants"] as Dictionary<string, object> : null;
+        if (constants != null)
+        {
+            foreach (KeyValuePair<string, object> constant in constants)
+            {
+                remoteConstantManager.Set(constant.Key, constant.Value);
+            }
+        }
+
+        if (answer.ContainsKey("server_time"))
+        {
+            long serverTime = Convert.ToInt64(answer["server_time"]);
+            gtLogger.Log("time", "Server time {0}, device time {1}", serverTime, gtTime.SecondsSince1970(false));
+        }
+
+        Dictionary<string, object> app = answer.ContainsKey("app") ? answer["app"] as Dictionary<string, object> : null;
+        ReadBundles(app, "bundles", softUpdateBundles);
+        ReadBundles(app, "videos", softUpdateVideos);
+        updater.SetListed(softUpdateBundles, ReadBundles(app, "level_packs", new List<gtBundleDef>()), ReadBundles(app, "level_videos", new List<gtBundleDef>()));
+
+        int numAssets = updater.NeededBundles.Count + softUpdateVideos.FindAll(video => !updater.IsVideoLoaded(video)).Count;
+        if (callback != null)
+        {
+            callback(true, numAssets, GetString(app, "title"), GetString(app, "msg"), app);
+        }
     }
 
     /// <summary>Number of soft-update asset bundles the last update check listed.</summary>
@@ -140,6 +208,45 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
     #region Helpers
 
     /// <summary>
+    /// Fills list with the bundles listed under key in the app's entry:
+    /// [{"url", "version", "background_level", "immediate_level", "requires_restart"}].
+    /// </summary>
+    static List<gtBundleDef> ReadBundles(Dictionary<string, object> app, string key, List<gtBundleDef> list)
+    {
+        list.Clear();
+        List<object> entries = app != null && app.ContainsKey(key) ? app[key] as List<object> : null;
+        if (entries == null)
+        {
+            return list;
+        }
+
+        for (int i = 0; i < entries.Count; ++i)
+        {
+            Dictionary<string, object> entry = entries[i] as Dictionary<string, object>;
+            if (entry == null || string.IsNullOrEmpty(GetString(entry, "url")))
+            {
+                gtLogger.LogWarning("softupdate", "Skipping a malformed entry of \"{0}\".", key);
+                continue;
+            }
+
+            list.Add(new gtBundleDef(GetString(entry, "url"), GetInt(entry, "version"), false, GetInt(entry, "background_level"), GetInt(entry, "immediate_level"),
+                entry.ContainsKey("requires_restart") && Convert.ToBoolean(entry["requires_restart"])));
+        }
+
+        return list;
+    }
+
+    static string GetString(Dictionary<string, object> node, string key)
+    {
+        return node != null && node.ContainsKey(key) && node[key] != null ? Convert.ToString(node[key]) : string.Empty;
+    }
+
+    static int GetInt(Dictionary<string, object> node, string key)
+    {
+        return node != null && node.ContainsKey(key) && node[key] != null ? Convert.ToInt32(node[key]) : 0;
+    }
+
+    /// <summary>
     /// Escapes text for use inside a URL (a group name in a query string).
     /// </summary>
     public static string EscapeURL(string text)
@@ -162,6 +269,19 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
         readonly List<gtBundleDef> levelVideos = new List<gtBundleDef>();
         readonly List<gtBundleDef> loadedBundles = new List<gtBundleDef>();
         readonly List<gtBundleDef> loadedVideos = new List<gtBundleDef>();
+
+        /// <summary>
+        /// Takes the update check's lists: the soft-update bundles not loaded yet are needed.
+        /// </summary>
+        internal void SetListed(List<gtBundleDef> bundles, List<gtBundleDef> packs, List<gtBundleDef> videos)
+        {
+            neededBundles.Clear();
+            neededBundles.AddRange(bundles.FindAll(bundle => !loadedBundles.Exists(loaded => SameAsset(loaded, bundle))));
+            levelPacks.Clear();
+            levelPacks.AddRange(packs);
+            levelVideos.Clear();
+            levelVideos.AddRange(videos);
+        }
 
         /// <summary>Bundles listed by the update check and not loaded yet.</summary>
         public List<gtBundleDef> NeededBundles

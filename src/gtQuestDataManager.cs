@@ -51,11 +51,15 @@ public class gtQuestDataManager
     #region Quests
 
     /// <summary>
-    /// Reads the quest definitions and the saved quests.
+    /// Reads the saved quests: the manager answers OnSaveStartup by handing them to
+    /// SetActiveQuests. The definitions are the ones in GetQuests().
     /// </summary>
     public void Init()
     {
-        throw new NotImplementedException();
+        if (OnSaveStartup != null)
+        {
+            OnSaveStartup();
+        }
     }
 
     /// <summary>
@@ -117,7 +121,88 @@ public class gtQuestDataManager
     /// </summary>
     public void GoalProgressCheck(int goalCategory, int goalData = 0, int amount = 0, int scale = 0)
     {
-        throw new NotImplementedException();
+        // A goal's data only says what counts and how many times, so each matching check counts
+        // once, whatever the amount.
+        List<ActiveQuest> running = new List<ActiveQuest>(activeQuests);
+        for (int i = 0; i < running.Count; ++i)
+        {
+            ActiveQuest quest = running[i];
+            if (quest.goalsComplete)
+            {
+                continue;
+            }
+
+            bool progressed = false;
+            for (int j = 0; j < quest.activeGoals.Count; ++j)
+            {
+                ActiveGoal goal = quest.activeGoals[j];
+                if (goal.currentStatus == GoalStatus.Complete || !GoalMatches(goal.linkedGoal, goalCategory, goalData))
+                {
+                    continue;
+                }
+
+                progressed = true;
+                ++goal.progressCount;
+                if (goal.progressCount >= goal.linkedGoal.timesToComplete)
+                {
+                    goal.currentStatus = GoalStatus.Complete;
+                    if (OnGoalComplete != null)
+                    {
+                        OnGoalComplete(quest, goal);
+                    }
+                }
+                else if (OnGoalProgressed != null)
+                {
+                    OnGoalProgressed(quest, goal);
+                }
+            }
+
+            if (!progressed)
+            {
+                continue;
+            }
+
+            if (FindNextActiveGoal(quest) == null)
+            {
+                quest.goalsComplete = true;
+                if (OnQuestComplete != null)
+                {
+                    OnQuestComplete(quest);
+                }
+            }
+
+            if (OnUpdateQuestInSave != null)
+            {
+                OnUpdateQuestInSave(quest);
+            }
+        }
+    }
+
+    /// <summary>
+    /// True when the goal counts this kind of progress: same category, and one of its ids
+    /// matches (a goal without ids takes any).
+    /// </summary>
+    static bool GoalMatches(QuestGoalData goal, int goalCategory, int goalData)
+    {
+        if (goal == null || gtHelpers.Hash(goal.goalCategory) != goalCategory)
+        {
+            return false;
+        }
+
+        if (goal.hashData.Count == 0)
+        {
+            return true;
+        }
+
+        for (int i = 0; i < goal.hashData.Count; ++i)
+        {
+            if (gtHelpers.Hash(goal.hashData[i]) == goalData)
+            {
+                return true;
+            }
+        }
+
+        return false;
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using pellaNo.Manager;
@@ -21,15 +20,6 @@ namespace Game.Tests
 		{
 			FrameDriver.Reset();
 			GameManager manager = new GameObject("GameManager").AddComponent<GameManager>();
-
-			// gtGameManager.Awake asks the native AtlasWriter plugin for the rendering device; off
-			// the device there is none, so Awake stops before it makes its component list. Make it
-			// here as Awake does (no core components).
-			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-			if (typeof(gtGameManager).GetField("componentList", flags).GetValue(manager) == null)
-			{
-				typeof(gtGameManager).GetMethod("CreateCoreComponents", flags).Invoke(manager, null);
-			}
 
 			foreach (Type type in components)
 			{

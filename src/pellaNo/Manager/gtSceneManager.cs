@@ -52,6 +52,9 @@ namespace pellaNo.Manager
 		bool isChangingScenes;
 		bool isFlashScenesFinishedLoading = true;
 
+		/// <summary>The location whose scene is loading, until its location is initialised.</summary>
+		gtLocationData loadingSceneData;
+
 		#endregion
 
 		#region Events
@@ -253,22 +256,15 @@ namespace pellaNo.Manager
 				}
 			}
 
+			// The level loads at the end of this frame; OnLevelWasLoaded initialises its location
+			// before the scene's objects start.
+			loadingSceneData = sceneData;
 			Application.LoadLevel(sceneData.SceneName);
-			// The level loads at the end of this frame; its objects are awake on the next.
 			yield return null;
 
-			gtLocation location = gtLocation.CurrentLocation;
-			if (location != null)
+			if (loadingSceneData != null)
 			{
-				location.Init(sceneData);
-				if (location.mainScene != null && !location.mainScene.Initialized)
-				{
-					location.mainScene.InitFlashScene(null);
-				}
-			}
-			else
-			{
-				gtLogger.LogWarning("scenes", "Scene {0} has no location object.", sceneData.SceneName);
+				InitLocation(loadingSceneData);
 			}
 
 			PostSceneChange(sceneData);
@@ -295,6 +291,35 @@ namespace pellaNo.Manager
 			if (OnScenesFinishedChanging != null)
 			{
 				OnScenesFinishedChanging();
+			}
+		}
+
+		void OnLevelWasLoaded(int level)
+		{
+			if (loadingSceneData != null)
+			{
+				InitLocation(loadingSceneData);
+			}
+		}
+
+		/// <summary>
+		/// Gives the loaded scene's location its data and readies its main flash scene.
+		/// </summary>
+		void InitLocation(gtLocationData sceneData)
+		{
+			loadingSceneData = null;
+
+			gtLocation location = gtLocation.CurrentLocation;
+			if (location == null)
+			{
+				gtLogger.LogWarning("scenes", "Scene {0} has no location object.", sceneData.SceneName);
+				return;
+			}
+
+			location.Init(sceneData);
+			if (location.mainScene != null && !location.mainScene.Initialized)
+			{
+				location.mainScene.InitFlashScene(null);
 			}
 		}
 

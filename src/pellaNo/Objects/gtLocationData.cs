@@ -32,12 +32,15 @@ namespace pellaNo.Objects
 		}
 
 		/// <summary>Location id, used by saves, quests, entrances and projects.</summary>
+		[field: UnityEngine.SerializeField]
 		public string UniqueId { get; private set; }
 
 		/// <summary>Name of the Unity scene loaded for the location.</summary>
+		[field: UnityEngine.SerializeField]
 		public string SceneName { get; private set; }
 
 		/// <summary>Name shown to the player.</summary>
+		[field: UnityEngine.SerializeField]
 		public string UserFacingSceneName { get; private set; }
 
 		/// <summary>Name of the scene's asset file (what scene lists, e.g. hidden-in lists, name).</summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using pellaNo.torveLio;
 
 /// <summary>
@@ -37,6 +38,7 @@ public static class torveLioConsole
 	/// </summary>
 	public static string RunCommand(string line)
 	{
+		Open();
 		string answer = gtCommandInterpreter.Instance.ProcessCommand(line);
 
 		gtDeveloperConsoleObject window = Object.FindObjectOfType<gtDeveloperConsoleObject>();
@@ -46,6 +48,25 @@ public static class torveLioConsole
 		}
 
 		return answer;
+	}
+
+	/// <summary>
+	/// Opens the console window (kept across scenes) unless it is open: a line is typed into it.
+	/// </summary>
+	static void Open()
+	{
+		if (Object.FindObjectOfType<gtDeveloperConsoleObject>() != null)
+		{
+			return;
+		}
+
+		GameObject windowObject = new GameObject("DeveloperConsole");
+		Object.DontDestroyOnLoad(windowObject);
+		gtDeveloperConsoleObject window = windowObject.AddComponent<gtDeveloperConsoleObject>();
+		GameObject textObject = new GameObject("Output");
+		textObject.transform.SetParent(windowObject.transform, false);
+		window.outputText = textObject.AddComponent<Text>();
+		window.outputText.text = string.Empty;
 	}
 
 	/// <summary>

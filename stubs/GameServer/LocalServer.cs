@@ -1,0 +1,284 @@
+// Stand-in for the game's server: a plain HTTP server on 127.0.0.1 (a free port) that keeps its state
+// in memory and answers the game's requests (pellaNo.Web.gtRequest) with JSON. The x-blammoapp-*
+// headers and their md5 are accepted unchecked (the game's salts are placeholders). Routes are listed
+// in AddRoutes, one line each; in a path, "{name}" takes one segment and "{*name}" the rest. Quiet:
+// only errors (an unknown route, a failing answer) are written, to standard error.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+
+namespace GameServer
+{
+	public sealed class LocalServer : IDisposable
+	{
+		/// <summary>The app version that is live, and the oldest one still allowed to play.</summary>
+		const string LiveVersion = "0.0.0";
+		const string MinVersion = "0.0.0";
+
+		/// <summary>The kill switches the update check hands out; 1 turns a feature off.</summary>
+		static readonly string[] KillSwitches =
+		{
+			"feed", "saving", "gacha", "clock_cheating", "headshots_save", "headshots_load", "social_post_upload",
+			"get_friends_on_resume", "remove_dupe_goals", "randomize_profs", "sdk_zenmetor_analytics", "sdk_upsight",
+			"sdk_crittercism", "sdk_facebook", "sdk_adcolony", "sdk_fyber", "sdk_adjust", "sdk_unity_ads", "sdk_mopub",
+			"sdk_kontagent", "sdk_helpshift", "sdk_applovin", "sdk_applovin_load", "sdk_inmobi", "sdk_inmobi_load"
+		};
+
+		delegate object Handler(Request request);
+
+		/// <summary>One request as the answers see it: path arguments, query and body.</summary>
+		sealed class Request
+		{
+			public string Method;
+			public string Path;
+			public Dictionary<string, string> Args = new Dictionary<string, string>();
+			public NameValueCollection Query;
+			public string Body;
+		}
+
+		sealed class Route
+		{
+			public string Method;
+			public string[] Segments;
+			public Handler Answer;
+		}
+
+		readonly HttpListener listener;
+		readonly Thread thread;
+		readonly List<Route> routes = new List<Route>();
+
+		/// <summary>"http://127.0.0.1:&lt;port&gt;": the game's server setting (host, no path).</summary>
+		public string BaseUrl { get; }
+
+		/// <summary>
+		/// Starts a server on a free loopback port; it answers until disposed.
+		/// </summary>
+		public static LocalServer Start()
+		{
+			for (int attempt = 1; ; attempt++)
+			{
+				int port = FreePort();
+				HttpListener listener = new HttpListener();
+				listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
+				try
+				{
+					listener.Start();
+					return new LocalServer(listener, port);
+				}
+				catch (HttpListenerException) when (attempt < 10)
+				{
+					// Another program took the port between the probe and the start.
+					listener.Close();
+				}
+			}
+		}
+
+		LocalServer(HttpListener listener, int port)
+		{
+			this.listener = listener;
+			BaseUrl = "http://127.0.0.1:" + port;
+			AddRoutes();
+			thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
+			thread.Start();
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+			thread.Join(2000);
+		}
+
+		void AddRoutes()
+		{
+			AddRoute("GET", "/update_check", UpdateCheck);
+			AddRoute("GET", "/version_check", VersionCheck);
+		}
+
+		#region Answers
+
+		/// <summary>
+		/// The soft update, which is also the server time sync: remote constants (kill switches), the
+		/// server's clock in Unix seconds, and the app's entry: update title and message, asset
+		/// bundles, videos, level packs and level videos (none; each would be {"url", "version",
+		/// "background_level", "immediate_level", "requires_restart"}).
+		/// </summary>
+		object UpdateCheck(Request request)
+		{
+			Dictionary<string, object> constants = new Dictionary<string, object>();
+			foreach (string name in KillSwitches)
+				constants[name] = 0;
+
+			return new Dictionary<string, object>
+			{
+				{ "server_time", DateTimeOffset.UtcNow.ToUnixTimeSeconds() },
+				{ "constants", constants },
+				{ "app", new Dictionary<string, object>
+					{
+						{ "title", "" },
+						{ "msg", "" },
+						{ "bundles", new object[0] },
+						{ "videos", new object[0] },
+						{ "level_packs", new object[0] },
+						{ "level_videos", new object[0] }
+					}
+				}
+			};
+		}
+
+		/// <summary>
+		/// The live app version and the oldest supported one; the game compares its own with them.
+		/// </summary>
+		object VersionCheck(Request request)
+		{
+			return new Dictionary<string, object> { { "live_version", LiveVersion }, { "min_version", MinVersion } };
+		}
+
+		#endregion
+
+		#region HTTP
+
+		void AddRoute(string method, string path, Handler answer)
+		{
+			routes.Add(new Route { Method = method, Segments = path.Trim('/').Split('/'), Answer = answer });
+		}
+
+		static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		void Serve()
+		{
+			while (true)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = listener.GetContext();
+				}
+				catch (Exception)
+				{
+					// Disposed: the listener stopped.
+					return;
+				}
+				Answer(context);
+			}
+		}
+
+		void Answer(HttpListenerContext context)
+		{
+			string what = context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath;
+			int status = 200;
+			object body;
+			try
+			{
+				Request request = Read(context.Request);
+				Route route = Find(request);
+				if (route == null)
+				{
+					Console.Error.WriteLine("GameServer: no route for " + what);
+					status = 404;
+					body = Error(status, "Not Found", "No route for " + what);
+				}
+				else
+				{
+					body = route.Answer(request);
+				}
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("GameServer: " + what + " failed: " + e);
+				status = 500;
+				body = Error(status, "Internal Server Error", e.Message);
+			}
+
+			try
+			{
+				byte[] bytes = JsonSerializer.SerializeToUtf8Bytes(body);
+				context.Response.StatusCode = status;
+				context.Response.ContentType = "application/json";
+				context.Response.ContentLength64 = bytes.Length;
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("GameServer: " + what + " could not be answered: " + e.Message);
+			}
+		}
+
+		static Request Read(HttpListenerRequest http)
+		{
+			using (StreamReader reader = new StreamReader(http.InputStream, Encoding.UTF8))
+			{
+				return new Request
+				{
+					Method = http.HttpMethod,
+					Path = http.Url.AbsolutePath,
+					Query = http.QueryString,
+					Body = reader.ReadToEnd()
+				};
+			}
+		}
+
+		/// <summary>
+		/// The route for the request's method and path, with its path arguments put into the request.
+		/// </summary>
+		Route Find(Request request)
+		{
+			string[] segments = request.Path.Trim('/').Split('/');
+			foreach (Route route in routes)
+			{
+				if (route.Method == request.Method && Match(route.Segments, segments, request.Args))
+					return route;
+				request.Args.Clear();
+			}
+			return null;
+		}
+
+		static bool Match(string[] pattern, string[] segments, Dictionary<string, string> args)
+		{
+			for (int i = 0; i < pattern.Length; i++)
+			{
+				string part = pattern[i];
+				if (part.StartsWith("{*"))
+				{
+					if (i >= segments.Length)
+						return false;
+					args[part.Substring(2, part.Length - 3)] = Uri.UnescapeDataString(string.Join("/", segments, i, segments.Length - i));
+					return true;
+				}
+				if (i >= segments.Length)
+					return false;
+				if (part.StartsWith("{"))
+					args[part.Substring(1, part.Length - 2)] = Uri.UnescapeDataString(segments[i]);
+				else if (part != segments[i])
+					return false;
+			}
+			return pattern.Length == segments.Length;
+		}
+
+		/// <summary>
+		/// The error body gtRequest logs: {"error": {"http_code_msg", "reason", "error_code"}}.
+		/// </summary>
+		static object Error(int code, string message, string reason)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "error", new Dictionary<string, object> { { "http_code_msg", message }, { "reason", reason }, { "error_code", code } } }
+			};
+		}
+
+		#endregion
+	}
+}

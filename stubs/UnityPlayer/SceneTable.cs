@@ -1,0 +1,70 @@
+// Stand-in for the game's Unity scenes, which are not written: when the game loads a scene, the engine's
+// player (Application.SceneLoader) builds only what the scene's root would hold, as a blank placeholder
+// carrying the game's component for it. A location gets a Location with a blank gtFlashScene as its main
+// scene; a screen scene also gets its screen. What the root then finds or creates is the game's code.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using pellaNo.Rendering;
+
+namespace UnityPlayer
+{
+	internal static class SceneTable
+	{
+		/// <summary>The boot scene's loading screen, also loaded again by a restart.</summary>
+		public const string LoadingScene = "Loading";
+
+		/// <summary>Scene name to the screen its root carries; any other scene is a location.</summary>
+		static readonly Dictionary<string, Type> Screens = new Dictionary<string, Type>
+		{
+			{ LoadingScene, typeof(LoadScene) },
+			{ "PlayerSelect", typeof(AvatarSelecter) },
+			{ "Customization", typeof(CustScreen) },
+			{ "Selfie", typeof(SelfieCustScreen) },
+			{ "Feed", typeof(FeedUI) },
+			{ "AirTravel", typeof(AirTravel) },
+		};
+
+		/// <summary>
+		/// Builds the roots of the named scene (Application.SceneLoader): each is built inactive, its
+		/// serialized fields filled, then activated, which wakes it.
+		/// </summary>
+		public static void Build(string sceneName)
+		{
+			List<GameObject> roots = new List<GameObject>();
+			Type screen;
+			Screens.TryGetValue(sceneName, out screen);
+
+			if (screen != typeof(LoadScene))
+			{
+				GameObject locationObject = new GameObject("Location");
+				locationObject.SetActive(false);
+				Location location = locationObject.AddComponent<Location>();
+				SceneObjects.FillSerializedFields(location);
+				if (screen == null)
+				{
+					GameObject mainScene = new GameObject(sceneName);
+					mainScene.transform.SetParent(locationObject.transform, false);
+					location.mainScene = mainScene.AddComponent<gtFlashScene>();
+					SceneObjects.FillSerializedFields(location.mainScene);
+				}
+				roots.Add(locationObject);
+			}
+
+			if (screen != null)
+			{
+				GameObject screenObject = new GameObject(screen.Name);
+				screenObject.SetActive(false);
+				MonoBehaviour script = (MonoBehaviour)screenObject.AddComponent(screen);
+				SceneObjects.FillSerializedFields(script);
+				StandInPlayer.AssignDataFiles(script);
+				roots.Add(screenObject);
+			}
+
+			foreach (GameObject root in roots)
+			{
+				root.SetActive(true);
+			}
+		}
+	}
+}

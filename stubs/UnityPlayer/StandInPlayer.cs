@@ -1,0 +1,336 @@
+// Stand-in for the engine's player (the program a Unity build starts with). It does the player's part
+// and no more: it builds the boot scene's objects (the GameManager object with its component prefab
+// lists and TextAsset fields, and the loading screen), as the editor would have saved them; it builds a
+// loaded scene's root from the small table in SceneTable; it starts the game server stand-in and points
+// the game's server setting at it; then it runs frames. Everything past that is the game's own code.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+using pellaNo.Manager;
+using pellaNo.Objects;
+using pellaNo.Utilities;
+using GameServer;
+
+namespace UnityPlayer
+{
+	public sealed class StandInPlayer : IDisposable
+	{
+		/// <summary>Frames run after each console line, so that coroutines and requests move on.</summary>
+		public const int FramesPerLine = 10;
+
+		/// <summary>
+		/// A frame lasts at least this long in real time, so the game's request timeouts (counted in
+		/// game time) leave the server stand-in time to answer.
+		/// </summary>
+		const int MinFrameMilliseconds = 2;
+
+		/// <summary>Frames a scene change started by a typed line may take before the next line.</summary>
+		const int MaxSceneChangeFrames = 600;
+
+		/// <summary>Real seconds the boot may take before the player gives up waiting.</summary>
+		const int BootTimeoutSeconds = 60;
+
+		/// <summary>
+		/// The game components in the order the boot scene's GameManager lists them: core ones are
+		/// made in Awake (the network manager first: other components read its remote constants while
+		/// waking; the save manager before the save is loaded; the variable table and crash reporter
+		/// before the player), the game ones after the save is loaded.
+		/// </summary>
+		static readonly Type[] CoreComponents =
+		{
+			typeof(NetworkManager), typeof(SaveGameManager), typeof(VariableTable), typeof(gtCrittercism),
+			typeof(UIManager), typeof(SceneManager),
+		};
+
+		static readonly Type[] GameComponents =
+		{
+			typeof(Player), typeof(PopupManager), typeof(QuestManager), typeof(ProjectManager), typeof(PromoManager),
+			typeof(SocialManager), typeof(GigManager), typeof(GroupManager), typeof(AdManager), typeof(AnalyticsManager),
+			typeof(IAPManager), typeof(NotificationTray), typeof(HomeManager), typeof(RewardManager), typeof(ListManager),
+			typeof(SelfieCustDataSource), typeof(HelpshiftManager), typeof(SceneAdditionFactory), typeof(HuntPeckManager),
+			typeof(NPCManager), typeof(CustIconCache), typeof(AudioManager), typeof(CustomizationEngine),
+			typeof(MasteryManager), typeof(FameManager), typeof(SocialNetwork), typeof(GachaManager), typeof(TaskManager),
+			typeof(HeadshotStudio), typeof(CrossoverManager), typeof(FurnitureManager), typeof(FacebookManager),
+			typeof(NotificationManager), typeof(GiftingEngine), typeof(SelfieEngine), typeof(MessagingManager),
+			typeof(CommunityEventManager), typeof(AWSManager),
+		};
+
+		/// <summary>
+		/// The data files the inspector assigns: component type, field, file under Resources.
+		/// </summary>
+		static readonly string[,] DataFiles =
+		{
+			{ "gtPlayer", "levelUpTable", "level_up_table" },
+			{ "Player", "startingValuesCSV", "starting_values" },
+			{ "AnalyticsManager", "ABCsv", "ab_groups" },
+			{ "gtIAP`1", "iapTextFile", "iap_products" },
+			{ "PopupManager", "facebookPopupData", "facebook_popup_data" },
+			{ "GroupManager", "GroupNamesFile", "group_names" },
+			{ "HomeManager", "playerHomeCSV", "player_home" },
+			{ "HomeManager", "npcHomeCSV", "npc_home" },
+			{ "FurnitureManager", "petsCsv", "pets" },
+			{ "SceneAdditionFactory", "sceneAnimsCSV", "scene_anims" },
+			{ "SelfieCustDataSource", "generalCustomizationsCsv", "general_customizations" },
+			{ "SelfieCustDataSource", "krewVipEmotionsCsv", "krew_vip_emotions" },
+			{ "PromoManager", "eventTimingCsv", "event_timing" },
+			{ "PromoManager", "offersCsv", "offers" },
+			{ "PromoManager", "freeOffersCsv", "free_offers" },
+			{ "LoadScene", "tipsAndroidFile", "tips_android" },
+			{ "gtGameManager", "linksCSV", "links" },
+		};
+
+		/// <summary>
+		/// The player's values (currencies and counters): the level table pays cash, energy and gems,
+		/// the community event counts droplets.
+		/// </summary>
+		static readonly string[] PlayerValues = { "energy", "xp", "cash", "gems", "droplets" };
+
+		/// <summary>The location the game starts in (the scene manager's inspector value).</summary>
+		const string DefaultLocation = "home_apartment";
+
+		LocalServer server;
+
+		StandInPlayer() { }
+
+		public GameManager Manager { get { return GameManager.Instance; } }
+
+		/// <summary>
+		/// Starts the game as the engine's player does: a fresh engine, saves and PlayerPrefs under
+		/// persistentDataPath, the server stand-in, the boot scene; then runs frames until loading is
+		/// done and the first scene is in (throws when it does not get there).
+		/// </summary>
+		public static StandInPlayer Boot(string persistentDataPath)
+		{
+			FrameDriver.Reset();
+			Application.persistentDataPath = persistentDataPath;
+			Application.SceneLoader = SceneTable.Build;
+
+			StandInPlayer player = new StandInPlayer();
+			player.server = LocalServer.Start();
+			try
+			{
+				BuildBootScene(player.server.BaseUrl);
+				player.RunUntil(IsFirstSceneIn, BootTimeoutSeconds);
+			}
+			catch
+			{
+				player.Dispose();
+				throw;
+			}
+			return player;
+		}
+
+		/// <summary>
+		/// Hands one typed line to the game's developer console, runs a few frames (and any scene
+		/// change the line started, to its end) and answers the console's text.
+		/// </summary>
+		public string Type(string line)
+		{
+			string answer = torveLioConsole.RunCommand(line);
+			RunFrames(FramesPerLine);
+			for (int i = 0; i < MaxSceneChangeFrames && IsChangingScenes() && !Application.HasQuit; i++)
+			{
+				Frame();
+			}
+			return answer;
+		}
+
+		public void RunFrames(int count)
+		{
+			for (int i = 0; i < count && !Application.HasQuit; i++)
+			{
+				Frame();
+			}
+		}
+
+		/// <summary>
+		/// Ends the game as a device does when the app is closed: the frame's work is finished, then
+		/// Application.Quit (OnApplicationQuit saves; PlayerPrefs are written).
+		/// </summary>
+		public void Quit()
+		{
+			RunFrames(FramesPerLine);
+			Application.Quit();
+			Dispose();
+		}
+
+		public void Dispose()
+		{
+			if (server != null)
+			{
+				server.Dispose();
+				server = null;
+			}
+		}
+
+		#region Boot scene
+
+		static void BuildBootScene(string serverUrl)
+		{
+			GameObject managerObject = new GameObject("GameManager");
+			managerObject.SetActive(false);
+			GameManager manager = managerObject.AddComponent<GameManager>();
+			SceneObjects.FillSerializedFields(manager);
+			manager.coreComponents = MakePrefabs(CoreComponents, serverUrl);
+			manager.gameComponents = MakePrefabs(GameComponents, serverUrl);
+			AssignDataFiles(manager);
+			manager.playerValues = new List<string>(PlayerValues);
+			SceneObjects.SetField(manager, "loadSceneName", SceneTable.LoadingScene);
+
+			managerObject.SetActive(true);
+
+			SceneTable.Build(SceneTable.LoadingScene);
+		}
+
+		/// <summary>
+		/// One blank prefab per component: an object carrying the component, its serialized fields
+		/// as a new object in the editor has them, plus the inspector values the player knows.
+		/// </summary>
+		static gtComponent[] MakePrefabs(Type[] types, string serverUrl)
+		{
+			gtComponent[] prefabs = new gtComponent[types.Length];
+			for (int i = 0; i < types.Length; i++)
+			{
+				GameObject prefab = new GameObject(types[i].Name);
+				prefab.SetActive(false);
+				gtComponent component = (gtComponent)prefab.AddComponent(types[i]);
+				SceneObjects.FillSerializedFields(component);
+				AssignDataFiles(component);
+
+				NetworkManager network = component as NetworkManager;
+				if (network != null)
+				{
+					network.liveServer.hostServer = serverUrl;
+					network.debugServer.hostServer = serverUrl;
+				}
+
+				gtSceneManager scenes = component as gtSceneManager;
+				if (scenes != null)
+				{
+					scenes.scenesInBuild = ReadLocations();
+					SceneObjects.SetField(scenes, "defaultSceneName", DefaultLocation);
+				}
+
+				Resources.Register("Prefabs/Components/" + types[i].Name, prefab);
+				prefabs[i] = component;
+			}
+			return prefabs;
+		}
+
+		/// <summary>
+		/// Sets each data file field the component (or a class it derives from) has.
+		/// </summary>
+		internal static void AssignDataFiles(Component component)
+		{
+			for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+			{
+				for (int i = 0; i < DataFiles.GetLength(0); i++)
+				{
+					if (type.Name == DataFiles[i, 0])
+					{
+						SceneObjects.SetField(component, DataFiles[i, 1], LoadData(DataFiles[i, 2]));
+					}
+				}
+			}
+
+			// The ad settings sit in a class the ad manager keeps.
+			AdManager ads = component as AdManager;
+			if (ads != null)
+			{
+				object moPub = SceneObjects.GetField(ads, "moPubManager");
+				SceneObjects.SetField(moPub, "settings", LoadData("ad_settings"));
+			}
+		}
+
+		static TextAsset LoadData(string path)
+		{
+			TextAsset asset = Resources.Load<TextAsset>(path);
+			if (asset == null)
+			{
+				throw new InvalidOperationException("No data file Resources/" + path);
+			}
+			return asset;
+		}
+
+		/// <summary>
+		/// The scene manager's location list, read from locations.csv (id, scene, name, ui_screen,
+		/// adjacent ids separated by ';', sound category, task category; row 0 is the header).
+		/// </summary>
+		static gtLocationData[] ReadLocations()
+		{
+			List<List<string>> rows = gtCSV.GetCSVDataFromTextAsset(LoadData("locations"));
+			List<gtLocationData> locations = new List<gtLocationData>();
+			for (int i = 1; i < rows.Count; i++)
+			{
+				List<string> row = rows[i];
+				if (row.Count < 7 || string.IsNullOrEmpty(row[0]))
+				{
+					continue;
+				}
+				gtLocationData location = new gtLocationData(row[0], row[1], row[2], row[3] == "1");
+				location.Adjacent.AddRange(row[4].Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
+				location.soundCatagory = row[5];
+				location.taskCatagory = row[6];
+				locations.Add(location);
+			}
+			return locations.ToArray();
+		}
+
+		#endregion
+
+		#region Frames
+
+		static bool IsFirstSceneIn()
+		{
+			GameManager manager = GameManager.Instance;
+			if (manager == null || manager.IsLoading)
+			{
+				return false;
+			}
+			gtSceneManager scenes = manager.GetGtComponent<gtSceneManager>();
+			return scenes != null && scenes.TransitionStage == gtSceneManager.TransitionType.InScene && !scenes.IsChangingScenes;
+		}
+
+		static bool IsChangingScenes()
+		{
+			GameManager manager = GameManager.Instance;
+			gtSceneManager scenes = manager != null ? manager.GetGtComponent<gtSceneManager>() : null;
+			return manager != null && (manager.IsLoading || (scenes != null && scenes.IsChangingScenes));
+		}
+
+		void RunUntil(Func<bool> done, int timeoutSeconds)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!done())
+			{
+				if (Application.HasQuit)
+				{
+					throw new InvalidOperationException("The game quit while starting.");
+				}
+				if (clock.Elapsed.TotalSeconds > timeoutSeconds)
+				{
+					GameManager manager = GameManager.Instance;
+					throw new TimeoutException(string.Format("The game did not reach its first scene in {0} s (loading: {1}, status: {2}, scene: {3}).",
+						timeoutSeconds, manager != null && manager.IsLoading, manager != null ? manager.GetLoadingMessage() : "no game manager",
+						Application.loadedLevelName));
+				}
+				Frame();
+			}
+		}
+
+		static void Frame()
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			FrameDriver.Step();
+			int rest = MinFrameMilliseconds - (int)clock.ElapsedMilliseconds;
+			if (rest > 0)
+			{
+				Thread.Sleep(rest);
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The game booted as the console player boots it (boot scene, server stand-in, load sequence,
+	/// first scene), then driven through its developer console.
+	/// </summary>
+	public class BootTests : IDisposable
+	{
+		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "boot-tests-" + Guid.NewGuid().ToString("N"));
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+		}
+
+		[Fact]
+		public void BootReachesTheFirstSceneAndTheConsoleAnswers()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.False(GameManager.Instance.IsLoading);
+				Assert.Equal("home_apartment", Application.loadedLevelName);
+
+				string help = player.Type("help");
+				Assert.Contains("appinfo (debug)", help);    // torveLioCommands
+				Assert.Contains("addcash (currency)", help); // DebugCommandManager
+				Assert.Contains("sgig (gig)", help);         // GigManager
+
+				Assert.Equal("1", player.Type("sessions"));
+				Assert.StartsWith("Unknown command: nosuchcommand", player.Type("nosuchcommand"));
+
+				int cash = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash");
+				Assert.Equal("Cash incremented by 250", player.Type("addcash 250"));
+				Assert.Equal(cash + 250, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"));
+			}
+		}
+
+		[Fact]
+		public void ASecondBootLoadsTheSave()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				player.Type("setv boot_test_value 42");
+				player.Type("loc downtown");
+				player.Type("save");
+				player.Quit();
+			}
+			Assert.True(File.Exists(Path.Combine(dataFolder, "save.json")));
+
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.Equal("downtown", Application.loadedLevelName);
+				Assert.Equal("key: boot_test_value, value: 42", player.Type("vars boot_test_value"));
+				Assert.Equal("2", player.Type("sessions"));
+			}
+		}
+	}
+}
