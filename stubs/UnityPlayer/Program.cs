@@ -3,13 +3,16 @@
 // when input ends. Saves and PlayerPrefs go to the folder given as `--data <folder>`, else to the
 // UNITY_PLAYER_DATA environment variable, else to a folder under the user's local application data.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
+using System.Threading;
 
 namespace UnityPlayer
 {
 	public static class Program
 	{
 		const string DataVariable = "UNITY_PLAYER_DATA";
+		const int IdleFrameMilliseconds = 33;
 
 		public static int Main(string[] args)
 		{
@@ -28,9 +31,29 @@ namespace UnityPlayer
 			}
 			Console.Out.WriteLine("[player] loaded; scene " + UnityEngine.Application.loadedLevelName + ". Type console commands (help lists them).");
 
-			string line;
-			while ((line = Console.In.ReadLine()) != null && !UnityEngine.Application.HasQuit)
+			// Lines are read on their own thread so that frames keep running while nobody types, as
+			// on a device (the game restarts when the wall clock jumps between two frames).
+			BlockingCollection<string> lines = new BlockingCollection<string>();
+			Thread reader = new Thread(() =>
 			{
+				string read;
+				while ((read = Console.In.ReadLine()) != null)
+				{
+					lines.Add(read);
+				}
+				lines.CompleteAdding();
+			});
+			reader.IsBackground = true;
+			reader.Start();
+
+			while (!lines.IsCompleted && !UnityEngine.Application.HasQuit)
+			{
+				string line;
+				if (!lines.TryTake(out line, IdleFrameMilliseconds))
+				{
+					player.RunFrames(1);
+					continue;
+				}
 				if (line.Trim().Length == 0)
 				{
 					continue;
