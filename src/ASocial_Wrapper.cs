@@ -1,9 +1,9 @@
 // Stand-in for the ASocial plugin wrapper (Facebook login/graph/invites and the store's social
 // service - Play Games sign-in and leaderboards - reached through one native wrapper). It lives in
 // src/ because its invite call takes the game's Zenmetor.Plugins.ASocial.Facebook.AppRequestType.
-// There are no real accounts here: signing in to the store service signs in a local player,
-// Facebook login fails (no account), graph requests answer with an error, and invites and
-// leaderboard scores only write their line.
+// There are no real accounts here: signing in to the store service or to Facebook signs in a
+// local player (a Facebook "me" with a local id and no friends), and invites and leaderboard
+// scores only write their line.
 using System;
 using System.Collections.Generic;
 using Prime31;
@@ -11,11 +11,13 @@ using Prime31;
 public class ASocial_Wrapper
 {
 	private const string LocalPlayerName = "Local Player";
+	private const string LocalFacebookId = "local_player";
 	private const string NotLoggedInError = "Not logged in to Facebook.";
 
 	private static readonly ASocial_Wrapper instance = new ASocial_Wrapper();
 
 	private bool signedIn;
+	private bool facebookLoggedIn;
 
 	public static ASocial_Wrapper Instance
 	{
@@ -69,36 +71,53 @@ public class ASocial_Wrapper
 
 	public bool IsFacebookLoggedIn()
 	{
-		return false;
+		return facebookLoggedIn;
 	}
 
 	public void LoginFB()
 	{
-		gtLogger.Log("social", "ASocial stand-in: Facebook login failed, there is no Facebook account.");
-		if (OnFacebookLoginFail != null)
+		facebookLoggedIn = true;
+		gtLogger.Log("social", "ASocial stand-in: Facebook login as the local player {0}.", LocalFacebookId);
+		if (OnFacebookLogin != null)
 		{
-			OnFacebookLoginFail(new P31Error());
+			OnFacebookLogin();
 		}
 	}
 
 	public void LogoutFB()
 	{
+		facebookLoggedIn = false;
 	}
 
 	public void GetMe(Action<string, FacebookMeResult> callback)
 	{
-		if (callback != null)
+		if (callback == null)
+		{
+			return;
+		}
+		if (!facebookLoggedIn)
 		{
 			callback(NotLoggedInError, null);
+			return;
 		}
+		FacebookMeResult me = new FacebookMeResult();
+		me.id = LocalFacebookId;
+		me.first_name = LocalPlayerName;
+		callback(null, me);
 	}
 
 	public void GetFriends(Action<string, FacebookFriendsResult> callback)
 	{
-		if (callback != null)
+		if (callback == null)
+		{
+			return;
+		}
+		if (!facebookLoggedIn)
 		{
 			callback(NotLoggedInError, null);
+			return;
 		}
+		callback(null, new FacebookFriendsResult());
 	}
 
 	public void RequestFacebookInvite(Dictionary<Zenmetor.Plugins.ASocial.Facebook.AppRequestType, string> inviteValues)
