@@ -3,6 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using UnityPlayer;
+using pellaNo.GameSystems;
 
 namespace Game.Tests
 {
@@ -43,6 +44,30 @@ namespace Game.Tests
 				int cash = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash");
 				Assert.Equal("Cash incremented by 250", player.Type("addcash 250"));
 				Assert.Equal(cash + 250, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"));
+			}
+		}
+
+		[Fact]
+		public void CostsArePaidFromThePlayersValues()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameManager manager = GameManager.Instance;
+				gtPlayerData data = manager.GetGtComponent<Player>().Data;
+				player.Type("addcash 100");
+				int cash = data.GetValue("cash");
+
+				Assert.True(manager.CheckCost("cash", cash));
+				Assert.False(manager.CheckCost("cash", cash + 1));
+				Assert.False(manager.SpendCost("cash", cash + 1));
+				Assert.Equal(cash, data.GetValue("cash"));
+				Assert.True(manager.SpendCost("cash", 40));
+				Assert.Equal(cash - 40, data.GetValue("cash"));
+
+				int gems = data.GetValue("gems");
+				Assert.False(manager.SpendCost("gems", gems + 1));
+				Assert.Equal(gems, data.GetValue("gems"));
 			}
 		}
 
