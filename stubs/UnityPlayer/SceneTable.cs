@@ -53,7 +53,8 @@ namespace UnityPlayer
 
 			if (screen != null)
 			{
-				GameObject screenObject = new GameObject(screen.Name);
+				// A screen is UI: its root is a canvas, as the scene's is.
+				GameObject screenObject = new GameObject(screen.Name, typeof(RectTransform), typeof(Canvas));
 				screenObject.SetActive(false);
 				MonoBehaviour script = (MonoBehaviour)screenObject.AddComponent(screen);
 				SceneObjects.FillSerializedFields(script);

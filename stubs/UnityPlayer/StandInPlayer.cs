@@ -10,6 +10,7 @@ using System.Threading;
 using UnityEngine;
 using pellaNo.Manager;
 using pellaNo.Objects;
+using pellaNo.UI;
 using pellaNo.Utilities;
 using GameServer;
 
@@ -206,6 +207,12 @@ namespace UnityPlayer
 					network.debugServer.hostServer = serverUrl;
 				}
 
+				gtUIManager ui = component as gtUIManager;
+				if (ui != null)
+				{
+					ui.UIPrefabs = new gtCanvas[] { MakeTransitionPrefab() };
+				}
+
 				gtSceneManager scenes = component as gtSceneManager;
 				if (scenes != null)
 				{
@@ -217,6 +224,26 @@ namespace UnityPlayer
 				prefabs[i] = component;
 			}
 			return prefabs;
+		}
+
+		/// <summary>
+		/// The UI manager's full-screen fade (a canvas with a transition object over an image), which
+		/// the game instantiates to fade to black before a restart.
+		/// </summary>
+		static gtCanvas MakeTransitionPrefab()
+		{
+			GameObject prefab = new GameObject("TransitionCanvas", typeof(RectTransform), typeof(Canvas));
+			prefab.SetActive(false);
+			gtCanvas canvas = prefab.AddComponent<gtCanvas>();
+			gtTransitionObject transition = prefab.AddComponent<gtTransitionObject>();
+			GameObject image = new GameObject("image", typeof(RectTransform));
+			image.transform.SetParent(prefab.transform);
+			transition.image = image.AddComponent<gtImage>();
+			transition.canvas = canvas;
+			SceneObjects.FillSerializedFields(canvas);
+			SceneObjects.FillSerializedFields(transition);
+			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
+			return canvas;
 		}
 
 		/// <summary>

@@ -72,6 +72,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WipeSaveRestartsTheGameOnAFreshSave()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				int startingCash = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash");
+				player.Type("addcash 100");
+				player.Type("save");
+
+				Assert.Equal("Save wiped. Now restarting...", player.Type("wipesave"));
+				player.RunFrames(300);
+
+				Assert.False(GameManager.Instance.IsLoading);
+				Assert.Equal("home_apartment", Application.loadedLevelName);
+				Assert.Equal(startingCash, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"));
+			}
+		}
+
+		[Fact]
 		public void ASecondBootLoadsTheSave()
 		{
 			FrameDriver.Reset();
