@@ -1,11 +1,12 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 using pellaNo.Manager;
 
 /// <summary>
 /// Finds the game's files: an asset is taken from a loaded asset bundle when one holds a copy
-/// with the same name, otherwise from Resources. Also names the tags that open the framework's
-/// binary files (gtFileHeader).
+/// with the same name, otherwise from Resources; a movie is a downloaded video when one was
+/// registered under its name, otherwise one built into the app. Also names the tags that open the
+/// framework's binary files (gtFileHeader).
 /// </summary>
 public static class gtFileManager
 {
@@ -14,6 +15,17 @@ public static class gtFileManager
 
     /// <summary>Tag of a framework file in the compact header layout (the one written).</summary>
     public const string UnityFileHeaderTag = "BLUH";
+
+    /// <summary>Downloaded videos: name (file name without extension) to full path.</summary>
+    private static readonly Dictionary<string, string> videoPaths = new Dictionary<string, string>();
+
+    /// <summary>
+    /// Records where the downloaded video called name is kept, for PlayMovieFile.
+    /// </summary>
+    public static void RegisterVideo(string name, string fullPath)
+    {
+        videoPaths[name] = fullPath;
+    }
 
     /// <summary>
     /// The asset at the path: the asset-bundle copy if there is one, otherwise the Resources one;
@@ -46,6 +58,12 @@ public static class gtFileManager
     /// </summary>
     public static void PlayMovieFile(string movieName, FullScreenMovieControlMode controlMode)
     {
-        throw new NotImplementedException();
+        string path;
+        if (!videoPaths.TryGetValue(movieName, out path))
+        {
+            path = movieName;
+        }
+        gtLogger.Log("files", "Playing movie {0}", path);
+        Handheld.PlayFullScreenMovie(path, Color.black, controlMode);
     }
 }

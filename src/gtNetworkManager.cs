@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 using pellaNo;
@@ -361,7 +362,14 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
         /// </summary>
         public void RegisterVideoLoaded(gtBundleDef video, byte[] bytes)
         {
-            throw new NotImplementedException();
+            string fileName = Path.GetFileName(video.url);
+            Directory.CreateDirectory(FullVideoFolderPath);
+            File.WriteAllBytes(FullVideoFolderPath + fileName, bytes);
+            if (!IsVideoLoaded(video))
+            {
+                loadedVideos.Add(video);
+            }
+            UpdateFileManagerWithVideo(Path.GetFileNameWithoutExtension(video.url), FullVideoFolderPath + fileName);
         }
 
         /// <summary>
@@ -369,7 +377,7 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
         /// </summary>
         public void UpdateFileManagerWithVideo(string name, string fullPath)
         {
-            throw new NotImplementedException();
+            gtFileManager.RegisterVideo(name, fullPath);
         }
 
         static bool SplitByLevel(List<gtBundleDef> listed, List<gtBundleDef> loaded, int playerLevel, ref List<gtBundleDef> immediate, ref List<gtBundleDef> background)

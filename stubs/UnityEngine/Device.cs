@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine types about the device: Screen, Input, SystemInfo, Profiler,
-// TouchScreenKeyboard (+ TouchScreenKeyboardType) and FullScreenMovieControlMode. Plain values; the
+// TouchScreenKeyboard (+ TouchScreenKeyboardType), Handheld and FullScreenMovieControlMode. Plain values; the
 // on-screen keyboard is an object whose text and active flag the game (or a test) sets.
 namespace UnityEngine
 {
@@ -22,6 +22,16 @@ namespace UnityEngine
 	public static class Profiler
 	{
 		public static int maxNumberOfSamplesPerFrame { get; set; }
+	}
+
+	/// <summary>Full-screen movies: nothing is shown here; the call is written to standard output.</summary>
+	public static class Handheld
+	{
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
+		{
+			System.Console.WriteLine("Handheld.PlayFullScreenMovie(\"" + path + "\", " + controlMode + ")");
+			return true;
+		}
 	}
 
 	public enum FullScreenMovieControlMode
