@@ -1,5 +1,4 @@
 using UnityEngine;
-using pellaNo;
 using pellaNo.UI;
 
 /// <summary>

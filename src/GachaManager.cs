@@ -31,13 +31,6 @@ public class GachaManager : gtComponent
 	/// </summary>
 	public class PendingItem
 	{
-		public PendingItem(string giftboxId, string itemId, int position)
-		{
-			GiftboxId = giftboxId;
-			ItemId = itemId;
-			Position = position;
-		}
-
 		public string GiftboxId { get; private set; }
 
 		public string ItemId { get; private set; }

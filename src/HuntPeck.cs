@@ -1,5 +1,4 @@
 using System;
-using pellaNo.GameSystems;
 
 /// <summary>
 /// The game's hunt-and-peck: a gtHuntPeck that keeps its availability in the hunt save data and

@@ -24,15 +24,6 @@ public class gtBuffer
         data = new byte[64];
     }
 
-    /// <summary>
-    /// A buffer holding the given bytes, to read from the start.
-    /// </summary>
-    public gtBuffer(byte[] bytes)
-    {
-        data = bytes != null ? (byte[])bytes.Clone() : new byte[0];
-        size = data.Length;
-    }
-
     #region Properties
 
     /// <summary>

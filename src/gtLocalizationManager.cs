@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
-using pellaNo;
 using pellaNo.Localization;
 using pellaNo.Manager;
 using pellaNo.Objects;

@@ -38,7 +38,6 @@ namespace pellaNo
 			{
 				public float from;
 				public float to;
-				public Func<float> get;
 				public Action<float> set;
 			}
 
@@ -76,13 +75,13 @@ namespace pellaNo
 			public Tween TweenAlpha(float to, float from)
 			{
 				SetAlpha(from);
-				return AddChannel(from, to, GetAlpha, SetAlpha);
+				return AddChannel(from, to, SetAlpha);
 			}
 
 			/// <summary>Moves the target's world y position.</summary>
 			public Tween TweenY(float to)
 			{
-				return AddChannel(GetPosition().y, to, () => GetPosition().y, y =>
+				return AddChannel(GetPosition().y, to, y =>
 				{
 					Vector3 position = GetPosition();
 					position.y = y;
@@ -93,7 +92,7 @@ namespace pellaNo
 			/// <summary>Moves the target's anchored y position.</summary>
 			public Tween TweenAnchoredY(float to)
 			{
-				return AddChannel(GetAnchored().y, to, () => GetAnchored().y, y =>
+				return AddChannel(GetAnchored().y, to, y =>
 				{
 					Vector2 anchored = GetAnchored();
 					anchored.y = y;
@@ -104,7 +103,7 @@ namespace pellaNo
 			/// <summary>Changes the target's width.</summary>
 			public Tween TweenSizeDeltaX(float to)
 			{
-				return AddChannel(GetSize().x, to, () => GetSize().x, x =>
+				return AddChannel(GetSize().x, to, x =>
 				{
 					Vector2 size = GetSize();
 					size.x = x;
@@ -115,7 +114,7 @@ namespace pellaNo
 			/// <summary>Changes the target's height.</summary>
 			public Tween TweenSizeDeltaY(float to)
 			{
-				return AddChannel(GetSize().y, to, () => GetSize().y, y =>
+				return AddChannel(GetSize().y, to, y =>
 				{
 					Vector2 size = GetSize();
 					size.y = y;
@@ -173,9 +172,9 @@ namespace pellaNo
 				return true;
 			}
 
-			Tween AddChannel(float from, float to, Func<float> get, Action<float> set)
+			Tween AddChannel(float from, float to, Action<float> set)
 			{
-				channels.Add(new Channel { from = from, to = to, get = get, set = set });
+				channels.Add(new Channel { from = from, to = to, set = set });
 				return this;
 			}
 

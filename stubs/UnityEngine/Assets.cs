@@ -66,14 +66,10 @@ namespace UnityEngine
 	public enum FontStyle
 	{
 		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3,
 	}
 
 	public struct CharacterInfo
 	{
-		public int index;
 	}
 
 	public sealed class Font : Object

@@ -5,11 +5,6 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		/// <summary>
-		/// The stand-in runs as a development build (the game registers its console commands only in one).
-		/// </summary>
-		public static bool isDebugBuild { get { return true; } }
-
 		public static void Log(object message) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }

@@ -36,15 +36,11 @@ namespace UnityEngine
 
 	public enum FullScreenMovieControlMode
 	{
-		Full = 0,
-		Minimal = 1,
-		CancelOnInput = 2,
 		Hidden = 3,
 	}
 
 	public enum TouchScreenKeyboardType
 	{
-		Default = 0,
 		ASCIICapable = 1,
 	}
 
@@ -67,6 +63,5 @@ namespace UnityEngine
 		public string text { get; set; }
 		public bool active { get; set; }
 		public bool wasCanceled { get; internal set; }
-		public bool done { get { return !active && !wasCanceled; } }
 	}
 }

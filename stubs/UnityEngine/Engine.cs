@@ -202,7 +202,6 @@ namespace UnityEngine
 				t.parentTransform = null;
 			}
 			RemoveRoot(go);
-			go.isPrefabAsset = true;
 			go.active = true;
 			if (!prefabs.Contains(go))
 				prefabs.Add(go);

@@ -37,15 +37,6 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Sends OnApplicationFocus to every live script (a test standing for the app losing or
-		/// regaining focus).
-		/// </summary>
-		public static void Focus(bool hasFocus)
-		{
-			Engine.SendToAll("OnApplicationFocus", hasFocus);
-		}
-
-		/// <summary>
 		/// Destroys every object (with OnDisable/OnDestroy), drops coroutines, pending destroys and
 		/// levels, registered prefabs, the PlayerPrefs read from disk (unsaved values are lost, as
 		/// when a device app is killed), and sets time and frame count back to 0.

@@ -11,10 +11,7 @@ namespace UnityEngine
 		[NonSerialized] internal Transform ownTransform;
 		[NonSerialized] internal bool active = true;
 		[NonSerialized] internal bool listedAsRoot;      // in Engine.roots: a root of the scene
-		[NonSerialized] internal bool isPrefabAsset;     // a root registered as a prefab: outside the scene
 		[NonSerialized] internal bool dontDestroyOnLoad;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) : this(name, true) { }
 

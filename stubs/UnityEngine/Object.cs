@@ -126,11 +126,6 @@ namespace UnityEngine
 			return (T)FindObjectOfType(typeof(T));
 		}
 
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return Engine.FindObjects(type, false).ToArray();
-		}
-
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<Object> found = Engine.FindObjects(typeof(T), false);

@@ -85,8 +85,6 @@ namespace UnityEngine
 			return Values.ints.ContainsKey(key) || Values.floats.ContainsKey(key) || Values.strings.ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key) { Remove(key); }
-
 		public static void DeleteAll()
 		{
 			Values.ints.Clear();

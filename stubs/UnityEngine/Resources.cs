@@ -10,32 +10,26 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		readonly byte[] data;
 		readonly string content;
 
 		public TextAsset(string text, string name)
 		{
 			content = text ?? "";
-			data = Encoding.UTF8.GetBytes(content);
 			this.name = name;
 		}
 
 		internal TextAsset(byte[] bytes, string name)
 		{
-			data = bytes;
 			content = new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF');
 			this.name = name;
 		}
 
 		public string text { get { return content; } }
-		public byte[] bytes { get { return data; } }
-		public override string ToString() { return content; }
 	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public static class Resources

@@ -4,11 +4,8 @@ namespace UnityEngine
 {
 	public struct TextGenerationSettings
 	{
-		public Font font;
-		public Color color;
 		public int fontSize;
 		public float lineSpacing;
-		public FontStyle fontStyle;
 		public float scaleFactor;
 		public Vector2 generationExtents;
 	}

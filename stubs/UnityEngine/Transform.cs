@@ -122,12 +122,6 @@ namespace UnityEngine
 			set { m_LocalPosition = value; }
 		}
 
-		public Quaternion localRotation
-		{
-			get { return m_LocalRotation; }
-			set { m_LocalRotation = value; }
-		}
-
 		public Vector3 localScale
 		{
 			get { return m_LocalScale; }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.EventSystems handler interfaces (IEventSystemHandler, pointer, drag,
-// select and submit handlers).
+// Stand-in for Unity's UnityEngine.EventSystems handler interfaces (IEventSystemHandler, pointer, select
+// and submit handlers).
 namespace UnityEngine.EventSystems
 {
 	public interface IEventSystemHandler { }
@@ -9,9 +9,6 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }

@@ -24,8 +24,6 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public GameObject currentSelectedGameObject { get { return selected; } }
-
 		public void SetSelectedGameObject(GameObject selectedObject)
 		{
 			if (selectedObject == selected)

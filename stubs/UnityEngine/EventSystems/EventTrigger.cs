@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventTrigger and EventTriggerType: a component that
-// passes the pointer and drag events it receives to the callbacks of its matching entries.
+// Stand-in for Unity's UnityEngine.EventSystems.EventTrigger and EventTriggerType: a component holding
+// the entries (event kind and callback) the game adds; the stand-in sends it no pointer events.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -10,18 +10,10 @@ namespace UnityEngine.EventSystems
 	/// </summary>
 	public enum EventTriggerType
 	{
-		PointerEnter = 0,
-		PointerExit = 1,
-		PointerDown = 2,
-		PointerUp = 3,
 		PointerClick = 4,
-		Drag = 5,
-		BeginDrag = 13,
-		EndDrag = 14,
 	}
 
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-		IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	public class EventTrigger : MonoBehaviour
 	{
 		public class TriggerEvent : UnityEvent<BaseEventData> { }
 
@@ -42,31 +34,6 @@ namespace UnityEngine.EventSystems
 				return entries;
 			}
 			set { entries = value; }
-		}
-
-		public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
-		public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
-		public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-		public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
-		public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
-		public virtual void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
-		public virtual void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
-		public virtual void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
-
-		/// <summary>
-		/// A disabled trigger, or one on an inactive object, lets the event pass unanswered, as the
-		/// event system would not send it there.
-		/// </summary>
-		void Execute(EventTriggerType id, BaseEventData eventData)
-		{
-			if (!isActiveAndEnabled)
-				return;
-
-			foreach (Entry entry in triggers.ToArray())
-			{
-				if (entry.eventID == id && entry.callback != null)
-					entry.callback.Invoke(eventData);
-			}
 		}
 	}
 }

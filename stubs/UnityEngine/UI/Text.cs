@@ -83,10 +83,7 @@ namespace UnityEngine.UI
 		{
 			TextGenerationSettings settings = new TextGenerationSettings();
 			settings.generationExtents = extents;
-			settings.font = font;
 			settings.fontSize = fontSize;
-			settings.fontStyle = fontStyle;
-			settings.color = color;
 			settings.lineSpacing = 1f;
 			settings.scaleFactor = 1f;
 			return settings;
