@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 using pellaNo.Manager;
@@ -19,6 +20,8 @@ namespace Game.Tests
 		public static GameManager Start(params Type[] components)
 		{
 			FrameDriver.Reset();
+			// PlayerPrefs and saves of earlier runs stay out of the test.
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			GameManager manager = new GameObject("GameManager").AddComponent<GameManager>();
 
 			foreach (Type type in components)
