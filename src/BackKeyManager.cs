@@ -45,4 +45,35 @@ public class BackKeyManager
     {
         stack.Remove(obj);
     }
+
+    /// <summary>
+    /// The Android back key: the newest popup or screen still there gets AndroidClose. A
+    /// destroyed one is dropped from the stack on the way.
+    /// </summary>
+    public void PressBackKey()
+    {
+        while (stack.Count > 0)
+        {
+            GameObject top = stack[stack.Count - 1];
+            if (top == null)
+            {
+                stack.RemoveAt(stack.Count - 1);
+                continue;
+            }
+
+            Popup popup = top.GetComponent<Popup>();
+            if (popup != null)
+            {
+                popup.AndroidClose();
+                return;
+            }
+
+            gtUIScreen screen = top.GetComponent<gtUIScreen>();
+            if (screen != null)
+            {
+                screen.AndroidClose();
+            }
+            return;
+        }
+    }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,6 +12,16 @@ public class RewardDisplayer
     /// </summary>
     public void DisplayRewards(Dictionary<string, int> rewards, Transform container, bool asRewards = true)
     {
-        throw new NotImplementedException();
+        if (rewards == null || container == null)
+        {
+            return;
+        }
+
+        foreach (KeyValuePair<string, int> reward in rewards)
+        {
+            RewardUIItem item = RewardUIItem.Create(reward.Key, container);
+            item.SetRewardIcon(reward.Key);
+            item.RewardText = asRewards ? "+" + gtHelpers.FormatNumber(reward.Value) : gtHelpers.FormatNumber(reward.Value);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using pellaNo.UI;
 
@@ -19,13 +20,38 @@ public abstract class UICanvasScreen : gtUIScreen
     /// </summary>
     public event Action OnFullClose = delegate { };
 
+    private gtCanvas screenCanvas;
+    private bool closing;
+    private bool waitForClose;
+    private bool canvasClosed;
+    private bool shutDownStarted;
+    private bool shutDown;
+    private bool fullyClosed;
+
     /// <summary>
     /// Shows the screen on the given canvas, playing the open animation (overrideAnim names
     /// another one).
     /// </summary>
     public virtual void Open(gtCanvas canvas, string overrideAnim = "")
     {
-        throw new NotImplementedException();
+        screenCanvas = canvas;
+        screenCanvas.OnStartClose += OnCanvasStartClose;
+        if (!screenCanvas.gameObject.activeSelf)
+        {
+            screenCanvas.Open();
+        }
+
+        TweenerAnimationCurve openAnim = FindAnimation(overrideAnim, "open");
+        if (openAnim != null)
+        {
+            openAnim.onFinished = OnOpenAnimFinished;
+            openAnim.Play();
+        }
+        else
+        {
+            // Without an animation the screen is filled once it has started, as after one.
+            StartCoroutine(FinishOpenNextFrame());
+        }
     }
 
     /// <summary>
@@ -40,7 +66,7 @@ public abstract class UICanvasScreen : gtUIScreen
     /// </summary>
     public virtual void OnBackButton()
     {
-        throw new NotImplementedException();
+        Shutdown(false);
     }
 
     /// <summary>
@@ -48,7 +74,41 @@ public abstract class UICanvasScreen : gtUIScreen
     /// </summary>
     protected virtual void Shutdown(bool waitForClose)
     {
-        throw new NotImplementedException();
+        if (closing)
+        {
+            return;
+        }
+
+        closing = true;
+        this.waitForClose = waitForClose;
+        CloseCanvas();
+        if (!waitForClose)
+        {
+            Shutdown();
+        }
+    }
+
+    /// <summary>
+    /// Leaves the UI manager's current screen and the back-key stack, and closes the canvas if
+    /// that has not begun yet.
+    /// </summary>
+    protected override void Shutdown()
+    {
+        if (shutDownStarted)
+        {
+            return;
+        }
+
+        shutDownStarted = true;
+        if (!closing)
+        {
+            closing = true;
+            CloseCanvas();
+        }
+
+        base.Shutdown();
+        shutDown = true;
+        FinishFullClose();
     }
 
     /// <summary>
@@ -57,5 +117,75 @@ public abstract class UICanvasScreen : gtUIScreen
     protected bool Use2xAssets()
     {
         return gtScreen.Use2xAssets();
+    }
+
+    private IEnumerator FinishOpenNextFrame()
+    {
+        yield return null;
+        OnOpenAnimFinished(null);
+    }
+
+    private TweenerAnimationCurve FindAnimation(string id, string fallbackId)
+    {
+        TweenerAnimationCurve anim = string.IsNullOrEmpty(id) ? null : TweenerAnimationCurve.FindTweenerAnimationCurveById(id, tweenerAnimationCurves);
+        return anim ?? TweenerAnimationCurve.FindTweenerAnimationCurveById(fallbackId, tweenerAnimationCurves);
+    }
+
+    private void CloseCanvas()
+    {
+        if (screenCanvas != null && screenCanvas.gameObject.activeSelf)
+        {
+            screenCanvas.Close();
+        }
+        else
+        {
+            OnCanvasClosed();
+        }
+    }
+
+    /// <summary>
+    /// The canvas' close: the close animation plays, then the canvas is told it is done.
+    /// </summary>
+    private void OnCanvasStartClose(gtCanvas.OnFinishCloseCallback finished)
+    {
+        TweenerAnimationCurve closeAnim = FindAnimation(null, "close");
+        if (closeAnim != null)
+        {
+            closeAnim.onFinished = tweener => { finished(true); OnCanvasClosed(); };
+            closeAnim.Play();
+        }
+        else
+        {
+            finished(true);
+            OnCanvasClosed();
+        }
+    }
+
+    private void OnCanvasClosed()
+    {
+        if (canvasClosed)
+        {
+            return;
+        }
+
+        canvasClosed = true;
+        if (waitForClose)
+        {
+            Shutdown();
+        }
+
+        FinishFullClose();
+    }
+
+    private void FinishFullClose()
+    {
+        if (!canvasClosed || !shutDown || fullyClosed)
+        {
+            return;
+        }
+
+        fullyClosed = true;
+        Destroy(gameObject);
+        OnFullClose();
     }
 }

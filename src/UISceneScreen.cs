@@ -1,4 +1,4 @@
-using System;
+using pellaNo.Manager;
 
 /// <summary>
 /// A UI screen that is a scene of its own (Customization, Feed, Selfie). Canvas screens can open
@@ -7,10 +7,12 @@ using System;
 public abstract class UISceneScreen : gtUIScreen
 {
     /// <summary>
-    /// Called when a canvas screen opened over this scene screen has closed.
+    /// Called when a canvas screen opened over this scene screen has closed: this screen is the
+    /// current one again.
     /// </summary>
     public virtual void OnUICanvasScreenClosed(string canvasScreenName)
     {
-        throw new NotImplementedException();
+        gtLogger.Log("ui", "{0} closed over {1}", canvasScreenName, ScreenName);
+        gtGameManager.Instance.GetGtComponent<gtUIManager>().SetCurrentScreen(this);
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +11,7 @@ public class ValueTicker : MonoBehaviour
     [SerializeField] private Text valueText = null;
     [SerializeField] private Image fillImage = null;
     [SerializeField] private float secondsToEnd = 1f;
+    [SerializeField] private Animator highlightAnimator = null;
 
     private float start;
     private float end;
@@ -64,7 +64,10 @@ public class ValueTicker : MonoBehaviour
     /// </summary>
     public void TriggerAnimation()
     {
-        throw new NotImplementedException();
+        if (highlightAnimator != null)
+        {
+            highlightAnimator.SetTrigger("Highlight");
+        }
     }
 
     private void Update()

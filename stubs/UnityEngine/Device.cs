@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine types about the device: Screen, Input, SystemInfo, Profiler,
+// Stand-in for Unity's engine types about the device: Screen, Input (+ KeyCode), SystemInfo, Profiler,
 // TouchScreenKeyboard (+ TouchScreenKeyboardType), Handheld and FullScreenMovieControlMode. Plain values; the
 // on-screen keyboard is an object whose text and active flag the game (or a test) sets.
 namespace UnityEngine
@@ -9,9 +9,30 @@ namespace UnityEngine
 		public static int height { get { return 1920; } }
 	}
 
+	public enum KeyCode
+	{
+		Escape = 27,
+	}
+
 	public static class Input
 	{
 		public static bool multiTouchEnabled { get; set; } = true;
+
+		static KeyCode pressedKey;
+		static int pressedFrame = -1;
+
+		/// <summary>True during the one frame in which the key was pressed (the device's part: PressKey).</summary>
+		public static bool GetKeyDown(KeyCode key)
+		{
+			return pressedKey == key && pressedFrame == Time.frameCount;
+		}
+
+		/// <summary>The device side: the key goes down in the next frame and is up again after it.</summary>
+		public static void PressKey(KeyCode key)
+		{
+			pressedKey = key;
+			pressedFrame = Time.frameCount + 1;
+		}
 	}
 
 	public static class SystemInfo

@@ -28,10 +28,20 @@ namespace UnityPlayer
 		/// </summary>
 		public static void FillSerializedFields(MonoBehaviour script)
 		{
-			Fill(script, script.gameObject, 0);
+			Fill(script, script.gameObject, 0, false);
 		}
 
-		static void Fill(object target, GameObject owner, int depth)
+		/// <summary>
+		/// As FillSerializedFields, for a UI object built as one tree (a HUD, screen or popup): a
+		/// reference to one of the game's scripts is a blank child carrying it (a button of the bar,
+		/// a list of the screen), unless its field names a prefab ("...Prefab").
+		/// </summary>
+		public static void FillUIFields(MonoBehaviour script)
+		{
+			Fill(script, script.gameObject, 0, true);
+		}
+
+		static void Fill(object target, GameObject owner, int depth, bool scriptsAsChildren)
 		{
 			for (Type type = target.GetType(); type != null && type != typeof(object) && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
 			{
@@ -41,7 +51,7 @@ namespace UnityPlayer
 					{
 						continue;
 					}
-					object value = BlankValue(field.FieldType, field.Name, owner, depth);
+					object value = BlankValue(field.FieldType, field.Name, owner, depth, scriptsAsChildren);
 					if (value != null)
 					{
 						field.SetValue(target, value);
@@ -59,7 +69,7 @@ namespace UnityPlayer
 			return field.IsPublic || field.IsDefined(typeof(SerializeField), false);
 		}
 
-		static object BlankValue(Type type, string name, GameObject owner, int depth)
+		static object BlankValue(Type type, string name, GameObject owner, int depth, bool scriptsAsChildren)
 		{
 			if (type == typeof(string))
 			{
@@ -88,6 +98,12 @@ namespace UnityPlayer
 				{
 					return BlankChild(owner, name).gameObject.AddComponent(type);
 				}
+				if (scriptsAsChildren && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
+				{
+					Component child = BlankChild(owner, name).gameObject.AddComponent(type);
+					Fill(child, child.gameObject, depth + 1, true);
+					return child;
+				}
 				return BlankPrefab(type, owner.name + "/" + name, depth);
 			}
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type) || depth >= MaxDepth)
@@ -99,7 +115,7 @@ namespace UnityPlayer
 				object value = type.GetConstructor(InstanceFields & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null
 					? Activator.CreateInstance(type, true)
 					: RuntimeHelpers.GetUninitializedObject(type);
-				Fill(value, owner, depth + 1);
+				Fill(value, owner, depth + 1, scriptsAsChildren);
 				return value;
 			}
 			return null;
@@ -129,14 +145,22 @@ namespace UnityPlayer
 			GameObject prefab = new GameObject(type.Name);
 			prefab.SetActive(false);
 			Component component = prefab.AddComponent(type);
-			Fill(component, prefab, depth + 1);
+			Fill(component, prefab, depth + 1, false);
+			// A canvas of a scene's object (the notification tray, a chat window) gives way to
+			// the screens and popups queued in its layer.
+			pellaNo.UI.gtCanvas canvas = component as pellaNo.UI.gtCanvas;
+			if (canvas != null)
+			{
+				canvas.priority = pellaNo.Manager.gtUIManager.Priority.ConcedePriority;
+			}
 			Resources.Register("Blank/" + path + "/" + prefab.GetInstanceID(), prefab);
 			return component;
 		}
 
 		static Transform BlankChild(GameObject owner, string name)
 		{
-			GameObject child = new GameObject(name);
+			// A child of a UI object is a UI object: it has a RectTransform.
+			GameObject child = owner.GetComponent<RectTransform>() != null ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 			child.transform.SetParent(owner.transform, false);
 			return child.transform;
 		}

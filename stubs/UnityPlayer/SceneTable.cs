@@ -48,6 +48,9 @@ namespace UnityPlayer
 					location.mainScene = mainScene.AddComponent<gtFlashScene>();
 					SceneObjects.FillSerializedFields(location.mainScene);
 				}
+				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
+				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);
+				new GameObject(UIPrefabs.ScreenNode).transform.SetParent(locationObject.transform, false);
 				roots.Add(locationObject);
 			}
 

@@ -124,12 +124,13 @@ namespace UnityPlayer
 		}
 
 		/// <summary>
-		/// Hands one typed line to the game's developer console, runs a few frames (and any scene
+		/// Hands one typed line to the device (tap, look, back: Touch) or else to the game's developer
+		/// console, runs a few frames (and any scene
 		/// change the line started, to its end) and answers the console's text.
 		/// </summary>
 		public string Type(string line)
 		{
-			string answer = torveLioConsole.RunCommand(line);
+			string answer = Touch.Handle(line) ?? torveLioConsole.RunCommand(line);
 			RunFrames(FramesPerLine);
 			for (int i = 0; i < MaxSceneChangeFrames && IsChangingScenes() && !Application.HasQuit; i++)
 			{
@@ -210,7 +211,13 @@ namespace UnityPlayer
 				gtUIManager ui = component as gtUIManager;
 				if (ui != null)
 				{
-					ui.UIPrefabs = new gtCanvas[] { MakeTransitionPrefab() };
+					UIPrefabs.Assign(ui, MakeTransitionPrefab());
+				}
+
+				PopupManager popups = component as PopupManager;
+				if (popups != null)
+				{
+					UIPrefabs.AssignPopups(popups);
 				}
 
 				gtSceneManager scenes = component as gtSceneManager;
@@ -235,6 +242,8 @@ namespace UnityPlayer
 			GameObject prefab = new GameObject("TransitionCanvas", typeof(RectTransform), typeof(Canvas));
 			prefab.SetActive(false);
 			gtCanvas canvas = prefab.AddComponent<gtCanvas>();
+			// The fade lies over everything, outside the layers' queues.
+			canvas.priority = gtUIManager.Priority.AlwaysOn;
 			gtTransitionObject transition = prefab.AddComponent<gtTransitionObject>();
 			GameObject image = new GameObject("image", typeof(RectTransform));
 			image.transform.SetParent(prefab.transform);

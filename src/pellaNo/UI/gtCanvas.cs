@@ -46,6 +46,10 @@ namespace pellaNo.UI
 		/// <summary>Kept across scene loads.</summary>
 		public bool keepOnSceneChange;
 
+		/// <summary>Opens through the UI manager when it starts, unless something opened it
+		/// before (popups, which are only instantiated).</summary>
+		public bool openOnStart;
+
 		/// <summary>Runs when the canvas starts opening (assigned or added to by its screen).</summary>
 		public OnStartOpenCallback OnStartOpen;
 
@@ -142,6 +146,14 @@ namespace pellaNo.UI
 			if (keepOnSceneChange)
 			{
 				DontDestroyOnLoad(gameObject);
+			}
+		}
+
+		protected virtual void Start()
+		{
+			if (openOnStart && reference == null)
+			{
+				AddToUIManager();
 			}
 		}
 
