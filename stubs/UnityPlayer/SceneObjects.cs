@@ -38,8 +38,13 @@ namespace UnityPlayer
 		/// </summary>
 		public static void FillUIFields(MonoBehaviour script)
 		{
+			uiRoot = script;
 			Fill(script, script.gameObject, 0, true);
+			uiRoot = null;
 		}
+
+		/// <summary>The script a UI tree is filled for: its parts' references to it point back at it.</summary>
+		static MonoBehaviour uiRoot;
 
 		static void Fill(object target, GameObject owner, int depth, bool scriptsAsChildren)
 		{
@@ -97,6 +102,10 @@ namespace UnityPlayer
 				if (IsEngineObject(type))
 				{
 					return BlankChild(owner, name).gameObject.AddComponent(type);
+				}
+				if (scriptsAsChildren && uiRoot != null && type.IsInstanceOfType(uiRoot))
+				{
+					return uiRoot;
 				}
 				if (scriptsAsChildren && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
 				{

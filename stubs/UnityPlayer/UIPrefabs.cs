@@ -28,6 +28,13 @@ namespace UnityPlayer
 			("giftboxButton", typeof(GiftboxButton), "giftbox_menu"), ("goalsButton", typeof(GoalsButton), "quest_menu"),
 		};
 
+		/// <summary>The animations a screen's code finds by id: screen, field of the container, ids.</summary>
+		static readonly (Type Screen, string Container, string[] Ids)[] Animations =
+		{
+			(typeof(IAPScreen), "listAnimationCurves", new string[] { "list_open", "list_close" }),
+			(typeof(PromoScreen), "tweenerAnimationCurves", new string[] { "next" }),
+		};
+
 		/// <summary>The HUD node of the scenes (gtUIManager.HudPrefab's default) and the screens' node.</summary>
 		public const string HudNode = "HudLayer";
 		public const string ScreenNode = "CanvasScreens";
@@ -96,8 +103,47 @@ namespace UnityPlayer
 			}
 			SceneObjects.FillUIFields(component);
 			SceneObjects.FillSerializedFields(canvas);
+			WireLists(component);
 			Resources.Register("Prefabs/UI/" + name, prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// A screen's scrolling lists ask the screen for their rows, and the animations its code
+		/// plays are there (blank ones, which end at once).
+		/// </summary>
+		static void WireLists(MonoBehaviour component)
+		{
+			SetItemCreator(component.transform, component is gtScrollRectItemCreator ? component.gameObject : null);
+			foreach (var animations in Animations)
+			{
+				if (animations.Screen == component.GetType())
+				{
+					GameObject container = (GameObject)SceneObjects.GetField(component, animations.Container);
+					foreach (string id in animations.Ids)
+					{
+						GameObject animation = new GameObject(id, typeof(RectTransform));
+						animation.transform.SetParent(container.transform, false);
+						animation.AddComponent<TweenerAnimationCurve>().id = id;
+					}
+				}
+			}
+		}
+
+		static void SetItemCreator(Transform node, GameObject creator)
+		{
+			gtScrollRect list = node.GetComponent<gtScrollRect>();
+			if (list != null)
+			{
+				list.ItemCreator = creator;
+				GameObject content = new GameObject("content", typeof(RectTransform));
+				content.transform.SetParent(list.transform, false);
+				list.content = content.GetComponent<RectTransform>();
+			}
+			for (int i = 0; i < node.childCount; i++)
+			{
+				SetItemCreator(node.GetChild(i), creator);
+			}
 		}
 
 		/// <summary>

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The UI shell as a user drives it in the player: taps on the bars open screens, the back key
+	/// closes them, popups wait while a canvas screen is open.
+	/// </summary>
+	public class UIShellTests : IDisposable
+	{
+		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "ui-tests-" + Guid.NewGuid().ToString("N"));
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+		}
+
+		static UIManager UI { get { return GameManager.Instance.GetGtComponent<UIManager>(); } }
+
+		static StandInPlayer BootPastTutorial(string folder)
+		{
+			StandInPlayer player = StandInPlayer.Boot(folder);
+			player.Type("skiptut");
+			CloseScreens(player);
+			return player;
+		}
+
+		/// <summary>The back key until no screen is open (a running event opens its promo screen by itself).</summary>
+		static void CloseScreens(StandInPlayer player)
+		{
+			for (int i = 0; i < 5 && UI.CurrentUIScreen != null; i++)
+			{
+				player.Type("back");
+			}
+		}
+
+		[Fact]
+		public void BarButtonsOpenTheirScreensAndTheBackKeyClosesThem()
+		{
+			using (StandInPlayer player = BootPastTutorial(dataFolder))
+			{
+				Assert.StartsWith("tapped", player.Type("tap TopHUD.ToggleOptions"));
+				Assert.Equal("Options", UI.CurrentUIScreenName);
+				Assert.Contains("screen: Options", player.Type("look"));
+				Assert.Contains("doneButtonText: Done", player.Type("look"));
+				player.Type("tap TopHUD.ToggleOptions");
+				Assert.NotEqual("Options", UI.CurrentUIScreenName);
+				Assert.DoesNotContain("[Options]", player.Type("look"));
+				CloseScreens(player);
+
+				player.Type("tap goalsButton");
+				Assert.Equal("Quest", UI.CurrentUIScreenName);
+				player.Type("tap contactsButton");
+				Assert.Equal("Contacts", UI.CurrentUIScreenName);
+				player.Type("back");
+				Assert.NotEqual("Contacts", UI.CurrentUIScreenName);
+				CloseScreens(player);
+
+				// A scene screen, then back to the location it was opened from.
+				player.Type("tap customizationButton");
+				Assert.Equal("Customization", Application.loadedLevelName);
+				Assert.Equal("Customization", UI.CurrentUIScreenName);
+
+				Assert.StartsWith("Nothing on the screen is", player.Type("tap NoSuchThing"));
+			}
+		}
+
+		[Fact]
+		public void ALockedButtonOpensNothingUntilItsVariableIsOne()
+		{
+			using (StandInPlayer player = BootPastTutorial(dataFolder))
+			{
+				player.Type("setv quest_menu 0");
+				player.Type("reload");
+				CloseScreens(player);
+				player.Type("tap goalsButton");
+				Assert.NotEqual("Quest", UI.CurrentUIScreenName);
+				CloseScreens(player);
+
+				player.Type("setv quest_menu 1");
+				player.Type("tap goalsButton");
+				Assert.Equal("Quest", UI.CurrentUIScreenName);
+			}
+		}
+
+		[Fact]
+		public void NotEnoughPopupOpensTheStoreAndPopupsWaitForAnOpenScreen()
+		{
+			using (StandInPlayer player = BootPastTutorial(dataFolder))
+			{
+				PopupManager popups = GameManager.Instance.GetGtComponent<PopupManager>();
+				popups.PopupNotEnoughCurrency("gems", 500);
+				Assert.Contains("NotEnoughPopup", player.Type("look"));
+				player.Type("tap NotEnoughPopup.OnGetClicked");
+				player.RunFrames(30);
+				Assert.Equal("IAP", UI.CurrentUIScreenName);
+				object filter = typeof(IAPScreen).GetField("currentFilter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UI.CurrentUIScreen);
+				Assert.Equal(IAPScreen.FilterType.KGems, filter);
+				CloseScreens(player);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<Popup>());
+
+				player.Type("tap goalsButton");
+				popups.PopupGoalComplete("Goal!", "Done", new Dictionary<string, int> { { "cash", 10 } });
+				player.RunFrames(10);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
+				player.Type("back");
+				Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
+				Assert.Contains("+10", player.Type("look"));
+
+				// The back key closes the popup on top.
+				player.RunFrames(30);
+				player.Type("back");
+				player.RunFrames(30);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
+			}
+		}
+	}
+}
