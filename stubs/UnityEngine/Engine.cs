@@ -78,7 +78,8 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour b in behaviours.ToArray())
 			{
-				if (!b.destroyed && b.awoken && IsInScene(b.owner))
+				// As in Unity, messages reach only scripts that are active and enabled.
+				if (!b.destroyed && b.awoken && b.isActiveAndEnabled && IsInScene(b.owner))
 					Send(b, message, args);
 			}
 		}

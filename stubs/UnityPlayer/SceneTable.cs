@@ -59,8 +59,11 @@ namespace UnityPlayer
 				// A screen is UI: its root is a canvas, as the scene's is.
 				GameObject screenObject = new GameObject(screen.Name, typeof(RectTransform), typeof(Canvas));
 				screenObject.SetActive(false);
+				pellaNo.UI.gtCanvas canvas = screenObject.AddComponent<pellaNo.UI.gtCanvas>();
 				MonoBehaviour script = (MonoBehaviour)screenObject.AddComponent(screen);
-				SceneObjects.FillSerializedFields(script);
+				UIPrefabs.UseOwnCanvas(script, canvas);
+				SceneObjects.FillUIFields(script);
+				UIPrefabs.WireLists(script);
 				StandInPlayer.AssignDataFiles(script);
 				roots.Add(screenObject);
 			}

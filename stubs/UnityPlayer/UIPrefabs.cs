@@ -89,14 +89,7 @@ namespace UnityPlayer
 			canvas.priority = priority;
 			canvas.canvasLayer = layer;
 			MonoBehaviour component = (MonoBehaviour)prefab.AddComponent(script);
-			for (Type type = script; type != typeof(MonoBehaviour); type = type.BaseType)
-			{
-				FieldInfo canvasField = type.GetField("canvas", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-				if (canvasField != null && canvasField.FieldType == typeof(gtCanvas))
-				{
-					canvasField.SetValue(component, canvas);
-				}
-			}
+			UseOwnCanvas(component, canvas);
 			if (setup != null)
 			{
 				setup(component);
@@ -109,12 +102,13 @@ namespace UnityPlayer
 		}
 
 		/// <summary>
-		/// A screen's scrolling lists ask the screen for their rows, and the animations its code
-		/// plays are there (blank ones, which end at once).
+		/// A screen's scrolling lists ask the nearest script above them that makes list rows (the
+		/// screen, or a list maker of its own) for their rows and show them in a blank content; the
+		/// animations its code plays are there (blank ones, which end at once).
 		/// </summary>
-		static void WireLists(MonoBehaviour component)
+		public static void WireLists(MonoBehaviour component)
 		{
-			SetItemCreator(component.transform, component is gtScrollRectItemCreator ? component.gameObject : null);
+			WireList(component.transform);
 			foreach (var animations in Animations)
 			{
 				if (animations.Screen == component.GetType())
@@ -130,19 +124,45 @@ namespace UnityPlayer
 			}
 		}
 
-		static void SetItemCreator(Transform node, GameObject creator)
+		static void WireList(Transform node)
 		{
 			gtScrollRect list = node.GetComponent<gtScrollRect>();
 			if (list != null)
 			{
-				list.ItemCreator = creator;
+				GameObject creator = null;
+				for (Transform t = node; t != null && creator == null; t = t.parent)
+				{
+					foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>())
+					{
+						if (script is gtScrollRectItemCreator)
+						{
+							creator = script.gameObject;
+						}
+					}
+				}
+				list.ItemCreator = creator ?? list.ItemCreator;
 				GameObject content = new GameObject("content", typeof(RectTransform));
 				content.transform.SetParent(list.transform, false);
 				list.content = content.GetComponent<RectTransform>();
 			}
 			for (int i = 0; i < node.childCount; i++)
 			{
-				SetItemCreator(node.GetChild(i), creator);
+				WireList(node.GetChild(i));
+			}
+		}
+
+		/// <summary>
+		/// The script's own gtCanvas field (a popup's, a screen's) is the canvas on its object.
+		/// </summary>
+		public static void UseOwnCanvas(MonoBehaviour component, gtCanvas canvas)
+		{
+			for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+			{
+				FieldInfo canvasField = type.GetField("canvas", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (canvasField != null && canvasField.FieldType == typeof(gtCanvas))
+				{
+					canvasField.SetValue(component, canvas);
+				}
 			}
 		}
 
