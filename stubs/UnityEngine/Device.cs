@@ -78,7 +78,16 @@ namespace UnityEngine
 		/// </summary>
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
 		{
-			return new TouchScreenKeyboard(text);
+			shown = new TouchScreenKeyboard(text);
+			return shown;
+		}
+
+		static TouchScreenKeyboard shown;
+
+		/// <summary>The device side: the keyboard on the screen, if one is open, or null.</summary>
+		public static TouchScreenKeyboard Shown
+		{
+			get { return shown != null && shown.active ? shown : null; }
 		}
 
 		public string text { get; set; }

@@ -43,6 +43,10 @@ namespace UnityPlayer
 			uiRoot = null;
 		}
 
+		/// <summary>The class the editor put on a part, where it is a subclass of the field's type
+		/// (the owner's type and the field's name give it; null: the field's type).</summary>
+		public static Func<Type, string, Type> ChildClass;
+
 		/// <summary>The script a UI tree is filled for: its parts' references to it point back at it.</summary>
 		static MonoBehaviour uiRoot;
 
@@ -56,7 +60,8 @@ namespace UnityPlayer
 					{
 						continue;
 					}
-					object value = BlankValue(field.FieldType, field.Name, owner, depth, scriptsAsChildren);
+					Type fieldType = ChildClass != null ? ChildClass(target.GetType(), field.Name) ?? field.FieldType : field.FieldType;
+					object value = BlankValue(fieldType, field.Name, owner, depth, scriptsAsChildren);
 					if (value != null)
 					{
 						field.SetValue(target, value);

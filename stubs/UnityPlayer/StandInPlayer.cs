@@ -124,13 +124,13 @@ namespace UnityPlayer
 		}
 
 		/// <summary>
-		/// Hands one typed line to the device (tap, look, back: Touch) or else to the game's developer
+		/// Hands one typed line to the device (tap, look, back, type: Touch) or else to the game's developer
 		/// console, runs a few frames (and any scene
 		/// change the line started, to its end) and answers the console's text.
 		/// </summary>
 		public string Type(string line)
 		{
-			string answer = Touch.Handle(line) ?? torveLioConsole.RunCommand(line);
+			string answer = Touch.Handle(line, this) ?? torveLioConsole.RunCommand(line);
 			RunFrames(FramesPerLine);
 			for (int i = 0; i < MaxSceneChangeFrames && IsChangingScenes() && !Application.HasQuit; i++)
 			{

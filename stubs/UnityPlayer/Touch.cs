@@ -1,7 +1,7 @@
 // Stand-in for the device's touch screen, display and back key, the player's own lines (not console
 // commands): `tap <target> [args]` does what a tap on that object does (the handler its editor-wired
 // button, its pointer-click handler or its OnClick reaches), `look` prints what the screen shows, `back`
-// presses the Android back key for one frame.
+// presses the Android back key for one frame, `type <text>` types on the on-screen keyboard and presses done.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,7 +22,7 @@ namespace UnityPlayer
 		/// <summary>
 		/// The answer to a player line, or null when the line is for the game's console.
 		/// </summary>
-		public static string Handle(string line)
+		public static string Handle(string line, StandInPlayer player)
 		{
 			string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			switch (words[0])
@@ -34,6 +34,8 @@ namespace UnityPlayer
 				case "back":
 					Input.PressKey(KeyCode.Escape);
 					return "back key pressed";
+				case "type":
+					return TypeOnKeyboard(line.Trim().Substring(4).Trim(), player);
 				default:
 					return null;
 			}
@@ -183,6 +185,22 @@ namespace UnityPlayer
 		}
 
 		#endregion
+
+		/// <summary>
+		/// The text goes into the open keyboard, which the game reads while it is open; then done.
+		/// </summary>
+		static string TypeOnKeyboard(string text, StandInPlayer player)
+		{
+			TouchScreenKeyboard keyboard = TouchScreenKeyboard.Shown;
+			if (keyboard == null)
+			{
+				return "No keyboard is open (tap a text field first)";
+			}
+			keyboard.text = text;
+			player.RunFrames(1);
+			keyboard.active = false;
+			return "typed " + text;
+		}
 
 		#region look
 

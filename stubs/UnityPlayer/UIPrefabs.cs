@@ -28,6 +28,24 @@ namespace UnityPlayer
 			("giftboxButton", typeof(GiftboxButton), "giftbox_menu"), ("goalsButton", typeof(GoalsButton), "quest_menu"),
 		};
 
+		/// <summary>Parts whose class is a subclass of their field's type: owner, field, class.</summary>
+		static readonly (Type Owner, string Field, Type Class)[] PartClasses =
+		{
+			(typeof(KeyboardPopup), "keyboardText", typeof(SelectableKeyboardText)),
+		};
+
+		public static Type PartClass(Type owner, string field)
+		{
+			foreach (var part in PartClasses)
+			{
+				if (part.Owner.IsAssignableFrom(owner) && part.Field == field)
+				{
+					return part.Class;
+				}
+			}
+			return null;
+		}
+
 		/// <summary>The animations a screen's code finds by id: screen, field of the container, ids.</summary>
 		static readonly (Type Screen, string Container, string[] Ids)[] Animations =
 		{
@@ -43,6 +61,7 @@ namespace UnityPlayer
 
 		public static void Assign(gtUIManager ui, gtCanvas transition)
 		{
+			SceneObjects.ChildClass = PartClass;
 			ui.UIPrefabs = new gtCanvas[] { transition, Make("SwipeGuide", typeof(SwipeGuide), gtUIManager.Priority.AlwaysOn) };
 
 			ui.ScreenPrefabs = new gtUIManager.ScreenPrefab[Screens.Length];

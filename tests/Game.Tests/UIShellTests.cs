@@ -124,5 +124,27 @@ namespace Game.Tests
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
 			}
 		}
+	
+		[Fact]
+		public void TheKeyboardPopupTakesATypedNameAndRefusesAnEmptyOne()
+		{
+			using (StandInPlayer player = BootPastTutorial(dataFolder))
+			{
+				GameManager.Instance.GetGtComponent<PopupManager>().PopupKeyboard("player_name", "", "Your name?");
+				player.RunFrames(30);
+				Assert.Contains("headerText: Your name?", player.Type("look"));
+
+				player.Type("tap SelectableKeyboardText");
+				player.Type("type  ");
+				Assert.Contains("Your name must be at least 1 character long", player.Type("look"));
+				player.RunFrames(30);
+				player.Type("tap SimplePopup.HandleButtonPressed");
+				player.RunFrames(30);
+
+				player.Type("tap SelectableKeyboardText");
+				Assert.Equal("typed Robin", player.Type("type Robin"));
+				Assert.Equal("Robin", GameManager.Instance.GetGtComponent<VariableTable>().GetString("player_name"));
+			}
+		}
 	}
 }
