@@ -108,6 +108,17 @@ namespace UnityPlayer
 				{
 					return BlankChild(owner, name).gameObject.AddComponent(type);
 				}
+				if (type == typeof(pellaNo.UI.gtCanvas))
+				{
+					// The canvas an object shows itself on (the notification tray's, a chat
+					// window's) is its own child; it gives way to the screens and popups queued in
+					// its layer.
+					GameObject canvasObject = BlankChild(owner, name).gameObject;
+					canvasObject.AddComponent<Canvas>();
+					pellaNo.UI.gtCanvas canvas = canvasObject.AddComponent<pellaNo.UI.gtCanvas>();
+					canvas.priority = pellaNo.Manager.gtUIManager.Priority.ConcedePriority;
+					return canvas;
+				}
 				if (scriptsAsChildren && uiRoot != null && type.IsInstanceOfType(uiRoot))
 				{
 					return uiRoot;
@@ -160,13 +171,7 @@ namespace UnityPlayer
 			prefab.SetActive(false);
 			Component component = prefab.AddComponent(type);
 			Fill(component, prefab, depth + 1, false);
-			// A canvas of a scene's object (the notification tray, a chat window) gives way to
-			// the screens and popups queued in its layer.
-			pellaNo.UI.gtCanvas canvas = component as pellaNo.UI.gtCanvas;
-			if (canvas != null)
-			{
-				canvas.priority = pellaNo.Manager.gtUIManager.Priority.ConcedePriority;
-			}
+
 			Resources.Register("Blank/" + path + "/" + prefab.GetInstanceID(), prefab);
 			return component;
 		}
