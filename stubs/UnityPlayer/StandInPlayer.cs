@@ -72,6 +72,8 @@ namespace UnityPlayer
 			{ "HomeManager", "playerHomeCSV", "player_home" },
 			{ "HomeManager", "npcHomeCSV", "npc_home" },
 			{ "FurnitureManager", "petsCsv", "pets" },
+			{ "FurnitureManager", "furnitureCsv", "furniture" },
+			{ "TaskManager", "tasksJson", "tasks" },
 			{ "SceneAdditionFactory", "sceneAnimsCSV", "scene_anims" },
 			{ "SelfieCustDataSource", "generalCustomizationsCsv", "general_customizations" },
 			{ "SelfieCustDataSource", "krewVipEmotionsCsv", "krew_vip_emotions" },
@@ -226,6 +228,8 @@ namespace UnityPlayer
 					scenes.scenesInBuild = ReadLocations();
 					SceneObjects.SetField(scenes, "defaultSceneName", DefaultLocation);
 				}
+
+				HomePrefabs.Assign(component);
 
 				Resources.Register("Prefabs/Components/" + types[i].Name, prefab);
 				prefabs[i] = component;

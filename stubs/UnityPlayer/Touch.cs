@@ -60,7 +60,7 @@ namespace UnityPlayer
 			}
 			if (found.Count > 1)
 			{
-				return "Several objects carry " + target + ", name one: " + string.Join(", ", found.Select(b => b.GetType().Name + "@" + b.gameObject.name));
+				return "Several objects carry " + target + ", name one (or the n-th: " + target + "#n): " + string.Join(", ", found.Select(b => b.GetType().Name + "@" + b.gameObject.name));
 			}
 
 			MonoBehaviour behaviour = found[0];
@@ -80,6 +80,14 @@ namespace UnityPlayer
 		/// </summary>
 		static List<MonoBehaviour> Find(string target)
 		{
+			// "Class#n" (or "Class@object#n") picks the n-th of several alike objects, in look's order.
+			int index = 0;
+			int hash = target.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(target.Substring(hash + 1), out index))
+			{
+				target = target.Substring(0, hash);
+			}
+
 			string objectName = null;
 			int at = target.IndexOf('@');
 			if (at > 0)
@@ -98,6 +106,10 @@ namespace UnityPlayer
 					found = active.Where(b => b.gameObject.name == target).ToList();
 				}
 				found = found.Take(1).ToList();
+			}
+			if (index > 0)
+			{
+				found = found.Skip(index - 1).Take(1).ToList();
 			}
 			return found;
 		}
