@@ -5,8 +5,8 @@ using pellaNo.GameSystems;
 /// <summary>
 /// The game's manager: the gtGameManager on the boot scene's object. On top of the base it counts
 /// sessions and play time (kept in PlayerPrefs; the total is mirrored into the variable "ttig"),
-/// answers the tutorial state, pays costs in any player value (cash, gems, ...), and registers the
-/// game's debug console commands once its components exist.
+/// answers the tutorial state, pays costs in any player value (cash, gems, ...), registers the
+/// game's debug console commands once its components exist, and has the player's messages checked.
 /// </summary>
 public class GameManager : gtGameManager
 {
@@ -16,6 +16,8 @@ public class GameManager : gtGameManager
     private const string TutorialDoneVariable = "kk_tutorial_done";
 
     private float sessionStartTime;
+    /// <summary>Game time of the last look for messages (-1: none yet).</summary>
+    private float lastMessageCheckTime = -1f;
     /// <summary>Seconds of this session already added to the stored total.</summary>
     private int sessionSecondsStored;
 
@@ -111,6 +113,27 @@ public class GameManager : gtGameManager
         StoreTimeInGame();
         SetupDebugCommands();
         DebugCommandManager.AddCommands();
+    }
+
+    /// <summary>
+    /// Once loaded, looks for this player's messages every message_check_delay seconds (once the
+    /// player has an id, that is a message box).
+    /// </summary>
+    protected override void OnUpdate(bool isLoading)
+    {
+        base.OnUpdate(isLoading);
+        if (isLoading || (lastMessageCheckTime >= 0f && Time.time - lastMessageCheckTime < GetMessageCheckDelay()))
+        {
+            return;
+        }
+
+        lastMessageCheckTime = Time.time;
+        MessagingManager messaging = GetGtComponent<MessagingManager>();
+        gtPlayer player = GetGtComponent<gtPlayer>();
+        if (messaging != null && player != null && !string.IsNullOrEmpty(player.PlayerId))
+        {
+            messaging.Check();
+        }
     }
 
     protected override void OnLoseFocus()

@@ -54,6 +54,9 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
     readonly gtRemoteConstantsManager remoteConstantManager = new gtRemoteConstantsManager();
     readonly AssetUpdater updater = new AssetUpdater();
 
+    /// <summary>The debug panel for joining asset groups, made when first shown.</summary>
+    GameObject assetGroupPanel;
+
     #endregion
 
     #region Properties
@@ -201,7 +204,17 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
     /// </summary>
     public string ToggleAssetGroupPanel()
     {
-        throw new NotImplementedException();
+        if (assetGroupPanel == null)
+        {
+            assetGroupPanel = new GameObject("AssetGroupPanel");
+            assetGroupPanel.transform.SetParent(transform);
+        }
+        else
+        {
+            assetGroupPanel.SetActive(!assetGroupPanel.activeSelf);
+        }
+
+        return "AssetGroupPanel " + (assetGroupPanel.activeSelf ? "enabled" : "disabled");
     }
 
     #endregion

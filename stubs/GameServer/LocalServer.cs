@@ -1,8 +1,9 @@
-// Stand-in for the game's server: a plain HTTP server on 127.0.0.1 (a free port) that keeps its state
-// in memory and answers the game's requests (pellaNo.Web.gtRequest) with JSON. The x-blammoapp-*
-// headers and their md5 are accepted unchecked (the game's salts are placeholders). Routes are listed
-// in AddRoutes, one line each; in a path, "{name}" takes one segment and "{*name}" the rest. Quiet:
-// only errors (an unknown route, a failing answer) are written, to standard error.
+// Stand-in for the game's server: a plain HTTP server on 127.0.0.1 (a free port, or the one asked for)
+// that keeps its state in memory and answers the game's requests (pellaNo.Web.gtRequest) with JSON. The
+// x-blammoapp-* headers and their md5 are accepted unchecked (the game's salts are placeholders). Routes
+// are listed in AddRoutes, one line each; in a path, "{name}" takes one segment and "{*name}" the rest.
+// Its remote constants (kill switches among them) are set by a console line (Command). Quiet: only
+// errors (an unknown route, a failing answer) are written, to standard error.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -49,9 +50,24 @@ namespace GameServer
 			public Handler Answer;
 		}
 
+		/// <summary>A message waiting in a player's box: its id, type, sender and data ({"msg_data": {...}}).</summary>
+		sealed class Message
+		{
+			public string Id;
+			public uint Type;
+			public string From;
+			public JsonElement Data;
+		}
+
 		readonly HttpListener listener;
 		readonly Thread thread;
 		readonly List<Route> routes = new List<Route>();
+
+		/// <summary>The state the answers share; taken by the server thread and by console lines.</summary>
+		readonly object state = new object();
+		readonly Dictionary<string, object> constants = new Dictionary<string, object>();
+		readonly Dictionary<string, List<Message>> messageBoxes = new Dictionary<string, List<Message>>();
+		int lastMessageId;
 
 		/// <summary>"http://127.0.0.1:&lt;port&gt;": the game's server setting (host, no path).</summary>
 		public string BaseUrl { get; }
@@ -79,10 +95,23 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>
+		/// Starts a server on the given loopback port; it answers until disposed.
+		/// </summary>
+		public static LocalServer Start(int port)
+		{
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
+			listener.Start();
+			return new LocalServer(listener, port);
+		}
+
 		LocalServer(HttpListener listener, int port)
 		{
 			this.listener = listener;
 			BaseUrl = "http://127.0.0.1:" + port;
+			foreach (string name in KillSwitches)
+				constants[name] = 0;
 			AddRoutes();
 			thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
 			thread.Start();
@@ -98,6 +127,35 @@ namespace GameServer
 		{
 			AddRoute("GET", "/update_check", UpdateCheck);
 			AddRoute("GET", "/version_check", VersionCheck);
+			AddRoute("GET", "/msg/{pid}", GetMessages);
+			AddRoute("POST", "/msg/{pid}", SendMessage);
+			AddRoute("POST", "/msg_delete/{pid}", DeleteMessages);
+		}
+
+		/// <summary>
+		/// One console line of the server: "set &lt;key&gt; &lt;value&gt;" sets a remote constant (a kill
+		/// switch is killed at 1), "constants" lists them. Answers what it did.
+		/// </summary>
+		public string Command(string line)
+		{
+			string[] words = (line ?? string.Empty).Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			lock (state)
+			{
+				if (words.Length == 3 && words[0] == "set")
+				{
+					int number;
+					constants[words[1]] = int.TryParse(words[2], out number) ? (object)number : words[2];
+					return words[1] + " = " + words[2];
+				}
+				if (words.Length == 1 && words[0] == "constants")
+				{
+					List<string> lines = new List<string>();
+					foreach (KeyValuePair<string, object> constant in constants)
+						lines.Add(constant.Key + " = " + constant.Value);
+					return string.Join("\n", lines);
+				}
+			}
+			return "Usage: set <key> <value> | constants";
 		}
 
 		#region Answers
@@ -110,14 +168,14 @@ namespace GameServer
 		/// </summary>
 		object UpdateCheck(Request request)
 		{
-			Dictionary<string, object> constants = new Dictionary<string, object>();
-			foreach (string name in KillSwitches)
-				constants[name] = 0;
+			Dictionary<string, object> sent;
+			lock (state)
+				sent = new Dictionary<string, object>(constants);
 
 			return new Dictionary<string, object>
 			{
 				{ "server_time", DateTimeOffset.UtcNow.ToUnixTimeSeconds() },
-				{ "constants", constants },
+				{ "constants", sent },
 				{ "app", new Dictionary<string, object>
 					{
 						{ "title", "" },
@@ -137,6 +195,70 @@ namespace GameServer
 		object VersionCheck(Request request)
 		{
 			return new Dictionary<string, object> { { "live_version", LiveVersion }, { "min_version", MinVersion } };
+		}
+
+		/// <summary>
+		/// The messages waiting for the player, oldest first:
+		/// {"messages": [{"id", "type", "from", "data": {"msg_data": {...}}}]}.
+		/// </summary>
+		object GetMessages(Request request)
+		{
+			List<object> listed = new List<object>();
+			lock (state)
+			{
+				foreach (Message message in MessageBox(request.Args["pid"]))
+				{
+					listed.Add(new Dictionary<string, object> { { "id", message.Id }, { "type", message.Type }, { "from", message.From }, { "data", message.Data } });
+				}
+			}
+			return new Dictionary<string, object> { { "messages", listed } };
+		}
+
+		/// <summary>
+		/// Puts a message into the player's box: ?id=&lt;sender&gt;&amp;type=&lt;type&gt;, the body is
+		/// its data. Answers {"id"} of the new message.
+		/// </summary>
+		object SendMessage(Request request)
+		{
+			Message message = new Message
+			{
+				Type = uint.Parse(request.Query["type"]),
+				From = request.Query["id"] ?? string.Empty,
+				Data = JsonSerializer.Deserialize<JsonElement>(request.Body)
+			};
+			lock (state)
+			{
+				message.Id = (++lastMessageId).ToString();
+				MessageBox(request.Args["pid"]).Add(message);
+			}
+			return new Dictionary<string, object> { { "id", message.Id } };
+		}
+
+		/// <summary>
+		/// Takes the messages {"ids": [...]} out of the player's box; answers {"deleted"}, how many.
+		/// </summary>
+		object DeleteMessages(Request request)
+		{
+			List<string> ids = new List<string>();
+			foreach (JsonElement id in JsonSerializer.Deserialize<JsonElement>(request.Body).GetProperty("ids").EnumerateArray())
+				ids.Add(id.GetString());
+			int deleted;
+			lock (state)
+			{
+				deleted = MessageBox(request.Args["pid"]).RemoveAll(message => ids.Contains(message.Id));
+			}
+			return new Dictionary<string, object> { { "deleted", deleted } };
+		}
+
+		List<Message> MessageBox(string playerId)
+		{
+			List<Message> box;
+			if (!messageBoxes.TryGetValue(playerId, out box))
+			{
+				box = new List<Message>();
+				messageBoxes[playerId] = box;
+			}
+			return box;
 		}
 
 		#endregion

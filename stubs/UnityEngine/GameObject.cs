@@ -182,6 +182,20 @@ namespace UnityEngine
 		}
 		#endregion
 
+		/// <summary>
+		/// Calls the method of that name taking one argument (public or not) on each script of the
+		/// object that has one; how a native plugin's answer reaches the game.
+		/// </summary>
+		public void SendMessage(string methodName, object value)
+		{
+			foreach (Component component in components.ToArray())
+			{
+				MonoBehaviour behaviour = component as MonoBehaviour;
+				if (behaviour != null && !behaviour.destroyed)
+					Engine.Send(behaviour, methodName, value);
+			}
+		}
+
 		#region find
 		/// <summary>
 		/// An active object of the scene by name, or by path "a/b" (a leading '/' anchors at a root).

@@ -2,6 +2,8 @@
 // each line read from standard input to the game's developer console and prints its answer, and ends
 // when input ends. Saves and PlayerPrefs go to the folder given as `--data <folder>`, else to the
 // UNITY_PLAYER_DATA environment variable, else to a folder under the user's local application data.
+// With `--server http://127.0.0.1:N` the game uses that server (stubs/GameServer run by itself, shared by
+// several players) instead of starting its own.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -22,7 +24,7 @@ namespace UnityPlayer
 			StandInPlayer player;
 			try
 			{
-				player = StandInPlayer.Boot(dataPath);
+				player = StandInPlayer.Boot(dataPath, Option(args, "--server"));
 			}
 			catch (Exception e)
 			{
@@ -65,6 +67,21 @@ namespace UnityPlayer
 
 			player.Quit();
 			return 0;
+		}
+
+		/// <summary>
+		/// The value after the option name, or null when the option is not given.
+		/// </summary>
+		static string Option(string[] args, string name)
+		{
+			for (int i = 0; i + 1 < args.Length; i++)
+			{
+				if (args[i] == name)
+				{
+					return args[i + 1];
+				}
+			}
+			return null;
 		}
 
 		static string DataPath(string[] args)

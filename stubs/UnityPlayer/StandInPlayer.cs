@@ -1,8 +1,9 @@
 // Stand-in for the engine's player (the program a Unity build starts with). It does the player's part
 // and no more: it builds the boot scene's objects (the GameManager object with its component prefab
 // lists and TextAsset fields, and the loading screen), as the editor would have saved them; it builds a
-// loaded scene's root from the small table in SceneTable; it starts the game server stand-in and points
-// the game's server setting at it; then it runs frames. Everything past that is the game's own code.
+// loaded scene's root from the small table in SceneTable; it starts the game server stand-in (unless
+// given the address of one that runs by itself) and points the game's server setting at it; then it
+// runs frames. Everything past that is the game's own code.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -99,20 +100,25 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// Starts the game as the engine's player does: a fresh engine, saves and PlayerPrefs under
-		/// persistentDataPath, the server stand-in, the boot scene; then runs frames until loading is
-		/// done and the first scene is in (throws when it does not get there).
+		/// persistentDataPath, the server stand-in (its own, or the one at serverUrl that other
+		/// players share), the boot scene; then runs frames until loading is done and the first
+		/// scene is in (throws when it does not get there).
 		/// </summary>
-		public static StandInPlayer Boot(string persistentDataPath)
+		public static StandInPlayer Boot(string persistentDataPath, string serverUrl = null)
 		{
 			FrameDriver.Reset();
 			Application.persistentDataPath = persistentDataPath;
 			Application.SceneLoader = SceneTable.Build;
 
 			StandInPlayer player = new StandInPlayer();
-			player.server = LocalServer.Start();
+			if (serverUrl == null)
+			{
+				player.server = LocalServer.Start();
+				serverUrl = player.server.BaseUrl;
+			}
 			try
 			{
-				BuildBootScene(player.server.BaseUrl);
+				BuildBootScene(serverUrl);
 				player.RunUntil(IsFirstSceneIn, BootTimeoutSeconds);
 			}
 			catch

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using UnityEngine;
+using Xunit;
+using GameServer;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The game booted against a server stand-in started on its own (as players sharing one server
+	/// are): messages, remote constants and kill switches set at the server, the clock check, and
+	/// the can't-connect alert while no server answers.
+	/// </summary>
+	public class ServerConnectionTests : IDisposable
+	{
+		static readonly HttpClient client = new HttpClient();
+
+		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "server-tests-" + Guid.NewGuid().ToString("N"));
+		LocalServer server;
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			pellaNo.gtTime.ResetDebugOffset();
+			if (server != null)
+			{
+				server.Dispose();
+			}
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+		}
+
+		/// <summary>
+		/// A device whose player was already created: its id is in PlayerPrefs.
+		/// </summary>
+		void GivePlayerId(string playerId)
+		{
+			FrameDriver.Reset();
+			Directory.CreateDirectory(dataFolder);
+			Application.persistentDataPath = dataFolder;
+			PlayerPrefs.SetString("player_id", playerId);
+			PlayerPrefs.Save();
+		}
+
+		/// <summary>Another player sends a message of that type to playerId, as its game would.</summary>
+		void SendAsAnotherPlayer(string from, string playerId, uint type, string json)
+		{
+			string url = string.Format("{0}/msg/{1}?id={2}&type={3}", server.BaseUrl, playerId, from, type);
+			client.PostAsync(url, new StringContent(json, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+		}
+
+		string MessageBox(string playerId)
+		{
+			return client.GetStringAsync(server.BaseUrl + "/msg/" + playerId).Result;
+		}
+
+		[Fact]
+		public void MessagesReachTheirHandlerOnceAndAreDeleted()
+		{
+			server = LocalServer.Start();
+			GivePlayerId("alice");
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				Assert.Equal(server.BaseUrl, player.Type("network"));
+				List<gtMessage> received = new List<gtMessage>();
+				GameManager.Instance.GetGtComponent<MessagingManager>().RegisterHandler(42, messages => received.AddRange(messages));
+
+				SendAsAnotherPlayer("bob", "alice", 42, "{\"msg_data\":{\"data\":7,\"moreData\":\"hi\"}}");
+				SendAsAnotherPlayer("bob", "alice", 7, "{\"msg_data\":{}}");
+				Assert.Equal("Test Message Sent!", player.Type("msgsnd"));
+				Assert.Equal("Messages being checked!", player.Type("msgchk"));
+				player.RunFrames(20);
+
+				Assert.Equal(2, received.Count);
+				Assert.Equal("bob", received[0].FromUuid);
+				Assert.Equal(7L, ((Dictionary<string, object>)received[0].MsgData["msg_data"])["data"]);
+				Assert.Equal("alice", received[1].FromUuid);
+				Assert.Equal("some more data", ((Dictionary<string, object>)received[1].MsgData["msg_data"])["moreData"]);
+				// Handled messages are gone from the box; the one of a type nobody handles stays.
+				Assert.Contains("\"type\":7", MessageBox("alice"));
+				Assert.DoesNotContain("\"type\":42", MessageBox("alice"));
+
+				player.Type("msgchk");
+				player.RunFrames(20);
+				Assert.Equal(2, received.Count);
+
+				// In web console mode the game looks for messages every second by itself.
+				player.Type("webcon");
+				SendAsAnotherPlayer("bob", "alice", 42, "{\"msg_data\":{\"data\":8,\"moreData\":\"\"}}");
+				player.RunFrames(60);
+				Assert.Equal(3, received.Count);
+
+				Assert.Equal("AssetGroupPanel enabled", player.Type("assetgroups"));
+				Assert.Equal("AssetGroupPanel disabled", player.Type("assetgroups"));
+			}
+		}
+
+		[Fact]
+		public void KillSwitchesAndConstantsSetAtTheServerHoldInAPlayerStartedAfter()
+		{
+			server = LocalServer.Start();
+			Assert.Equal("feed = 1", server.Command("set feed 1"));
+			server.Command("set enable_clock_manipulation_fix 0");
+			Assert.StartsWith("Usage:", server.Command("set feed"));
+
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				Assert.Equal("feed is  KILLED", player.Type("kill feed"));
+				Assert.Equal("gacha is  NOT killed", player.Type("kill gacha"));
+				Assert.Contains("KillSwitch feed is active.", player.Type("killswitches"));
+
+				// With the clock fix off at the server, a clock jump does not restart the game.
+				Player before = GameManager.Instance.GetGtComponent<Player>();
+				player.Type("timeskips 200");
+				player.RunFrames(120);
+				Assert.Same(before, GameManager.Instance.GetGtComponent<Player>());
+			}
+		}
+
+		[Fact]
+		public void AClockJumpRestartsTheGame()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Player before = GameManager.Instance.GetGtComponent<Player>();
+				player.Type("timeskips 200");
+				player.RunFrames(300);
+
+				Assert.False(GameManager.Instance.IsLoading);
+				Assert.NotSame(before, GameManager.Instance.GetGtComponent<Player>());
+			}
+		}
+
+		[Fact]
+		public void LoadingWaitsAtTheCantConnectAlertUntilTheServerAnswers()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			System.Threading.Tasks.Task.Delay(3000).ContinueWith(_ => server = LocalServer.Start(port));
+
+			TextWriter console = Console.Out;
+			StringWriter output = new StringWriter();
+			Console.SetOut(output);
+			Stopwatch clock = Stopwatch.StartNew();
+			try
+			{
+				using (StandInPlayer player = StandInPlayer.Boot(dataFolder, "http://127.0.0.1:" + port))
+				{
+					Assert.False(GameManager.Instance.IsLoading);
+				}
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+
+			Assert.True(clock.Elapsed.TotalSeconds >= 3);
+			Assert.Contains("\"Can't Connect\"", output.ToString());
+			Assert.Contains("alert answered(\"Try Again\")", output.ToString());
+		}
+	}
+}
