@@ -22,6 +22,8 @@ public class MessagingManager : gtComponent
 
 	/// <summary>True from a check's request until its handled messages are deleted.</summary>
 	bool checking;
+	/// <summary>A check was asked for while one was running: it runs when that one ends.</summary>
+	bool checkAgain;
 
 	readonly Dictionary<uint, List<Action<List<gtMessage>>>> handlers = new Dictionary<uint, List<Action<List<gtMessage>>>>();
 
@@ -104,7 +106,7 @@ public class MessagingManager : gtComponent
 
 		if (checking)
 		{
-			gtLogger.Log("messaging", "Messages are being checked already.");
+			checkAgain = true;
 			return;
 		}
 
@@ -142,7 +144,7 @@ public class MessagingManager : gtComponent
 		if (messages == null)
 		{
 			gtLogger.LogWarning("messaging", "Message check failed: {0}", response.GetStatusString());
-			checking = false;
+			EndCheck();
 			return;
 		}
 
@@ -174,7 +176,7 @@ public class MessagingManager : gtComponent
 		}
 		else
 		{
-			checking = false;
+			EndCheck();
 		}
 
 		foreach (uint type in types)
@@ -201,7 +203,7 @@ public class MessagingManager : gtComponent
 				{
 					gtLogger.LogWarning("messaging", "Handled messages were not deleted: {0}", response.GetStatusString());
 				}
-				checking = false;
+				EndCheck();
 			};
 			err = request.Send(DeleteSalt);
 		}
@@ -210,7 +212,17 @@ public class MessagingManager : gtComponent
 		{
 			gtLogger.LogError("messaging", err, "Handled messages could not be deleted");
 			Destroy(request.gameObject);
-			checking = false;
+			EndCheck();
+		}
+	}
+
+	void EndCheck()
+	{
+		checking = false;
+		if (checkAgain)
+		{
+			checkAgain = false;
+			Check();
 		}
 	}
 
