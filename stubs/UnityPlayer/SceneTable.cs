@@ -48,6 +48,9 @@ namespace UnityPlayer
 					location.mainScene = mainScene.AddComponent<gtFlashScene>();
 					SceneObjects.FillSerializedFields(location.mainScene);
 				}
+				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
+				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);
+				new GameObject(UIPrefabs.ScreenNode).transform.SetParent(locationObject.transform, false);
 				roots.Add(locationObject);
 			}
 
@@ -56,8 +59,11 @@ namespace UnityPlayer
 				// A screen is UI: its root is a canvas, as the scene's is.
 				GameObject screenObject = new GameObject(screen.Name, typeof(RectTransform), typeof(Canvas));
 				screenObject.SetActive(false);
+				pellaNo.UI.gtCanvas canvas = screenObject.AddComponent<pellaNo.UI.gtCanvas>();
 				MonoBehaviour script = (MonoBehaviour)screenObject.AddComponent(screen);
-				SceneObjects.FillSerializedFields(script);
+				UIPrefabs.UseOwnCanvas(script, canvas);
+				SceneObjects.FillUIFields(script);
+				UIPrefabs.WireLists(script);
 				StandInPlayer.AssignDataFiles(script);
 				roots.Add(screenObject);
 			}
