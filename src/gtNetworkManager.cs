@@ -54,7 +54,7 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
     readonly gtRemoteConstantsManager remoteConstantManager = new gtRemoteConstantsManager();
     readonly AssetUpdater updater = new AssetUpdater();
 
-    /// <summary>The debug panel for joining asset groups, made when first shown.</summary>
+    /// <summary>The debug panel (a canvas of its own) for joining asset groups, made when first shown.</summary>
     GameObject assetGroupPanel;
 
     #endregion
@@ -206,7 +206,7 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
     {
         if (assetGroupPanel == null)
         {
-            assetGroupPanel = new GameObject("AssetGroupPanel");
+            assetGroupPanel = new GameObject("AssetGroupPanel", typeof(RectTransform), typeof(Canvas));
             assetGroupPanel.transform.SetParent(transform);
         }
         else
