@@ -13,6 +13,11 @@ public class TweenerAnimationCurve : MonoBehaviour
     /// <summary>Called with this animation when it has played to its end.</summary>
     public Action<TweenerAnimationCurve> onFinished;
 
+    /// <summary>Seconds the animation lasts.</summary>
+    [SerializeField] private float duration = 0.3f;
+
+    private float elapsed = -1f;
+
     /// <summary>
     /// The animation with the given id on the container object or its children; null when there
     /// is none (or no container).
@@ -36,8 +41,30 @@ public class TweenerAnimationCurve : MonoBehaviour
         return null;
     }
 
+    /// <summary>
+    /// Plays the animation from its start (again, when it is playing); onFinished is called in
+    /// the frame it reaches its end.
+    /// </summary>
     public void Play()
     {
-        throw new NotImplementedException();
+        elapsed = 0f;
+    }
+
+    private void Update()
+    {
+        if (elapsed < 0f)
+        {
+            return;
+        }
+
+        elapsed += Time.deltaTime;
+        if (elapsed >= duration)
+        {
+            elapsed = -1f;
+            if (onFinished != null)
+            {
+                onFinished(this);
+            }
+        }
     }
 }

@@ -80,6 +80,7 @@ namespace UnityPlayer
 			{ "PromoManager", "freeOffersCsv", "free_offers" },
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
 			{ "gtGameManager", "linksCSV", "links" },
+			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
 		};
 
 		/// <summary>
@@ -213,6 +214,22 @@ namespace UnityPlayer
 					ui.UIPrefabs = new gtCanvas[] { MakeTransitionPrefab() };
 				}
 
+				NotificationTray tray = component as NotificationTray;
+				if (tray != null)
+				{
+					SceneObjects.SetField(tray, "trayItems", MakeTrayItems());
+				}
+
+				gtHuntPeckManager hunts = component as gtHuntPeckManager;
+				if (hunts != null)
+				{
+					// The hunt prefab carries the game's HuntPeck.
+					GameObject huntPrefab = new GameObject("HuntPeck");
+					huntPrefab.SetActive(false);
+					Resources.Register("Prefabs/HuntPeck", huntPrefab);
+					SceneObjects.SetField(hunts, "huntPeckPrefab", huntPrefab.AddComponent<HuntPeck>());
+				}
+
 				gtSceneManager scenes = component as gtSceneManager;
 				if (scenes != null)
 				{
@@ -244,6 +261,35 @@ namespace UnityPlayer
 			SceneObjects.FillSerializedFields(transition);
 			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// The notification tray's items as its inspector lists them: the name the game queues, a
+		/// blank prefab carrying the item's script, seconds shown, queue and priority (lower first).
+		/// </summary>
+		static List<NotificationTray.TrayItem> MakeTrayItems()
+		{
+			object[,] items =
+			{
+				{ "LocationNotif", typeof(LocationUI), NotificationTray.QueueType.Notification, 0f },
+				{ "goal_complete", typeof(GoalNotification), NotificationTray.QueueType.Notification, 1f },
+				{ "goal", typeof(GoalNotification), NotificationTray.QueueType.Notification, 2f },
+				{ "MasteryProgress", typeof(MasteryNotification), NotificationTray.QueueType.Notification, 3f },
+				{ "EventProgress", typeof(EventPopIn), NotificationTray.QueueType.Notification, 4f },
+				{ "project_5star", typeof(ProjectProgressUI), NotificationTray.QueueType.Hud, 5f },
+			};
+			List<NotificationTray.TrayItem> trayItems = new List<NotificationTray.TrayItem>();
+			for (int i = 0; i < items.GetLength(0); i++)
+			{
+				Type type = (Type)items[i, 1];
+				GameObject prefab = new GameObject(type.Name, typeof(RectTransform));
+				prefab.SetActive(false);
+				SceneObjects.FillSerializedFields((MonoBehaviour)prefab.AddComponent(type));
+				Resources.Register("Prefabs/Tray/" + items[i, 0], prefab);
+				trayItems.Add(new NotificationTray.TrayItem { Name = (string)items[i, 0], Prefab = prefab,
+					QueueType = (NotificationTray.QueueType)items[i, 2], Priority = (float)items[i, 3] });
+			}
+			return trayItems;
 		}
 
 		/// <summary>
