@@ -7,6 +7,9 @@ using pellaNo.Objects;
 /// </summary>
 public class gtAudioManager : gtComponent
 {
+    /// <summary>PlayerPrefs key keeping the mute switch over restarts (1 muted).</summary>
+    const string MutedPrefsKey = "audio_muted";
+
     protected bool isMuted = false;
 
     /// <summary>Folder under Resources (or in a bundle) that holds the music, one clip per sound category.</summary>
@@ -21,11 +24,29 @@ public class gtAudioManager : gtComponent
     protected string bgmCategory = string.Empty;
 
     /// <summary>
-    /// Turns all sound off (true) or back on (false).
+    /// Starts muted when the sound was off when the game last ran.
+    /// </summary>
+    public override void OnPostLoadInit()
+    {
+        base.OnPostLoadInit();
+        if (PlayerPrefs.GetInt(MutedPrefsKey) == 1)
+        {
+            Mute(true);
+        }
+    }
+
+    /// <summary>
+    /// Turns all sound off (true) or back on (false), the music and one-shot sounds playing as
+    /// well, and keeps the switch for the next start.
     /// </summary>
     public virtual void Mute(bool mute)
     {
         isMuted = mute;
+        PlayerPrefs.SetInt(MutedPrefsKey, mute ? 1 : 0);
+        if (lastSound != null)
+        {
+            lastSound.IsMuted = mute;
+        }
         if (bgm != null)
         {
             bgm.IsMuted = mute;
@@ -33,9 +54,6 @@ public class gtAudioManager : gtComponent
         gtLogger.Log("audio", mute ? "Sound off" : "Sound on");
     }
 
-    /// <summary>
-    /// Starts the background music of the given sound category.
-    /// </summary>
     /// <summary>
     /// Starts the background music of the given sound category (the clip of that name in the
     /// music folder), looping, in place of the music playing. The category already playing goes

@@ -218,6 +218,8 @@ namespace UnityPlayer
 				if (tray != null)
 				{
 					SceneObjects.SetField(tray, "trayItems", MakeTrayItems());
+					// The tray's canvas concedes: it is hidden while a screen or popup is shown.
+					((gtCanvas)SceneObjects.GetField(tray, "canvas")).priority = gtUIManager.Priority.ConcedePriority;
 				}
 
 				gtHuntPeckManager hunts = component as gtHuntPeckManager;

@@ -77,5 +77,76 @@ namespace Game.Tests
 				Assert.Empty(hunt.GetComponentsInChildren<gtButton>());
 			}
 		}
+
+		/// <summary>The tray item shown now: the active item's script name, else "".</summary>
+		static string Shown()
+		{
+			foreach (MonoBehaviour item in NotificationTray.Instance.GetComponentsInChildren<MonoBehaviour>())
+			{
+				if (item is LocationUI || item is GoalNotification || item is EventPopIn || item is ProjectProgressUI)
+				{
+					return item.GetType().Name;
+				}
+			}
+			return string.Empty;
+		}
+
+		[Fact]
+		public void TrayItemsShowInTurnAndCanBeRemoved()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.Equal("Item queued", player.Type("ntq LocationNotif"));
+				player.Type("ntq goal");
+				player.Type("ntq EventProgress");
+				Assert.Equal("Object does not exists in the list of tray items.", player.Type("ntq nosuchitem"));
+				Assert.Equal("LocationUI", Shown());
+
+				// Each shows for its display time, then the next opens.
+				player.Type("timeskips 4");
+				player.RunFrames(30);
+				Assert.Equal("GoalNotification", Shown());
+
+				// A scene change closes the tray; it opens again, on the next item, once faded in.
+				player.Type("loc downtown");
+				Assert.Equal("EventPopIn", Shown());
+
+				Assert.Equal("Removing the item", player.Type("ntr EventProgress"));
+				player.RunFrames(30);
+				Assert.Equal(string.Empty, Shown());
+			}
+		}
+
+		/// <summary>True when sound plays and every audio source is muted.</summary>
+		static bool Silent()
+		{
+			AudioSource[] sources = GameManager.Instance.GetGtComponent<AudioManager>().GetComponentsInChildren<AudioSource>();
+			return sources.Length > 0 && Array.TrueForAll(sources, source => source.mute);
+		}
+
+		[Fact]
+		public void MuteKeepsTheGameSilentAfterARestart()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.False(Silent());
+				Assert.Equal("Usage: mute [true|false]", player.Type("mute maybe"));
+				Assert.Equal("Turning sound off", player.Type("mute"));
+				Assert.True(Silent());
+				player.Quit();
+			}
+
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.True(Silent());
+				Assert.Equal("Playing BGM: city", player.Type("playbgm city"));
+				Assert.True(Silent());
+				Assert.Equal("Turning sound on", player.Type("mute false"));
+				Assert.False(Silent());
+			}
+		}
 	}
 }

@@ -67,6 +67,24 @@ public static class torveLioConsole
 		textObject.transform.SetParent(windowObject.transform, false);
 		window.outputText = textObject.AddComponent<Text>();
 		window.outputText.text = string.Empty;
+
+		// The window's atlas viewer panel: it registers itself with the console when it wakes
+		// and starts hidden.
+		GameObject viewerObject = new GameObject("AtlasViewer", typeof(RectTransform));
+		viewerObject.SetActive(false);
+		viewerObject.transform.SetParent(windowObject.transform, false);
+		gtAtlasViewer viewer = viewerObject.AddComponent<gtAtlasViewer>();
+		viewer.ViewedTexture = AddPanelChild(viewerObject, "Texture").AddComponent<RawImage>();
+		viewer.InputField = AddPanelChild(viewerObject, "Input").AddComponent<InputField>();
+		viewer.CloseButton = AddPanelChild(viewerObject, "Close").AddComponent<gtButton>();
+		viewerObject.SetActive(true);
+	}
+
+	static GameObject AddPanelChild(GameObject panel, string name)
+	{
+		GameObject child = new GameObject(name, typeof(RectTransform));
+		child.transform.SetParent(panel.transform, false);
+		return child;
 	}
 
 	/// <summary>
