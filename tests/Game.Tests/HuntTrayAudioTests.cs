@@ -148,5 +148,50 @@ namespace Game.Tests
 				Assert.False(Silent());
 			}
 		}
+
+		[Fact]
+		public void TweensRunOverFramesAndFinishAtTheirEnd()
+		{
+			FrameDriver.Reset();
+			GameObject screen = new GameObject("screen");
+			TweenerAnimationCurve open = new GameObject("open").AddComponent<TweenerAnimationCurve>();
+			open.id = "list_open";
+			open.transform.SetParent(screen.transform);
+			Assert.Same(open, TweenerAnimationCurve.FindTweenerAnimationCurveById("list_open", screen));
+			Assert.Null(TweenerAnimationCurve.FindTweenerAnimationCurveById("list_close", screen));
+
+			int finished = 0;
+			open.onFinished = tween => finished++;
+			open.Play();
+			FrameDriver.Step();
+			Assert.Equal(0, finished);
+			for (int i = 0; i < 30; i++)
+			{
+				FrameDriver.Step();
+			}
+			Assert.Equal(1, finished);
+
+			// The test scene's tweener eases an object onto a rect over two seconds.
+			GameObject moved = new GameObject("moved");
+			GameObject target = new GameObject("target", typeof(RectTransform));
+			target.transform.position = new Vector3(200f, 100f, 0f);
+			TestTweener test = new GameObject("test").AddComponent<TestTweener>();
+			test.tweenObj = moved;
+			test.tweenToTrans = (RectTransform)target.transform;
+			test.cam = new GameObject("camera").AddComponent<Camera>();
+			Vector3 end = test.cam.ScreenToWorldPoint(new Vector3(200f, 100f, 0f));
+			for (int i = 0; i < 31; i++)
+			{
+				FrameDriver.Step();
+			}
+			float halfway = moved.transform.position.x / end.x;
+			Assert.True(halfway > 0.1f && halfway < 0.9f);
+			for (int i = 0; i < 31; i++)
+			{
+				FrameDriver.Step();
+			}
+			Assert.Equal(end.x, moved.transform.position.x, 3);
+			Assert.Equal(end.y, moved.transform.position.y, 3);
+		}
 	}
 }
