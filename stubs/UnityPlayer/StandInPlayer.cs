@@ -199,6 +199,10 @@ namespace UnityPlayer
 				GameObject prefab = new GameObject(types[i].Name);
 				prefab.SetActive(false);
 				gtComponent component = (gtComponent)prefab.AddComponent(types[i]);
+				if (component is NotificationTray)
+				{
+					MakeTrayCanvas((NotificationTray)component);
+				}
 				SceneObjects.FillSerializedFields(component);
 				AssignDataFiles(component);
 
@@ -225,15 +229,13 @@ namespace UnityPlayer
 				if (tray != null)
 				{
 					SceneObjects.SetField(tray, "trayItems", MakeTrayItems());
-					// The tray's canvas concedes: it is hidden while a screen or popup is shown.
-					((gtCanvas)SceneObjects.GetField(tray, "canvas")).priority = gtUIManager.Priority.ConcedePriority;
 				}
 
 				gtHuntPeckManager hunts = component as gtHuntPeckManager;
 				if (hunts != null)
 				{
-					// The hunt prefab carries the game's HuntPeck.
-					GameObject huntPrefab = new GameObject("HuntPeck");
+					// The hunt prefab, a world-space canvas in the scene, carries the game's HuntPeck.
+					GameObject huntPrefab = new GameObject("HuntPeck", typeof(RectTransform), typeof(Canvas));
 					huntPrefab.SetActive(false);
 					Resources.Register("Prefabs/HuntPeck", huntPrefab);
 					SceneObjects.SetField(hunts, "huntPeckPrefab", huntPrefab.AddComponent<HuntPeck>());
@@ -272,6 +274,24 @@ namespace UnityPlayer
 			SceneObjects.FillSerializedFields(transition);
 			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// The notification tray's canvas, a child of the tray that shows while the tray is open,
+		/// holding the items' container; it concedes (hides while a screen or popup is shown).
+		/// </summary>
+		static void MakeTrayCanvas(NotificationTray tray)
+		{
+			GameObject canvasObject = new GameObject("NotificationTray", typeof(RectTransform), typeof(Canvas));
+			canvasObject.SetActive(false);
+			canvasObject.transform.SetParent(tray.transform, false);
+			gtCanvas canvas = canvasObject.AddComponent<gtCanvas>();
+			SceneObjects.FillSerializedFields(canvas);
+			canvas.priority = gtUIManager.Priority.ConcedePriority;
+			GameObject container = new GameObject("items", typeof(RectTransform));
+			container.transform.SetParent(canvasObject.transform, false);
+			SceneObjects.SetField(tray, "canvas", canvas);
+			SceneObjects.SetField(tray, "itemContainer", container);
 		}
 
 		/// <summary>

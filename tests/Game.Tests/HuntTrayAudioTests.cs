@@ -24,17 +24,9 @@ namespace Game.Tests
 			}
 		}
 
-		static int Cash()
+		static int Gems()
 		{
-			return GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash");
-		}
-
-		static void TapAll(HuntPeck hunt)
-		{
-			foreach (gtButton item in hunt.GetComponentsInChildren<gtButton>())
-			{
-				item.onClick.Invoke();
-			}
+			return GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems");
 		}
 
 		[Fact]
@@ -43,24 +35,27 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				HuntPeck hunt = UnityEngine.Object.FindObjectOfType<HuntPeck>();
-				Assert.Equal("search_closet_hunt", hunt.name);
+				Assert.Equal("search_closet_hunt", UnityEngine.Object.FindObjectOfType<HuntPeck>().name);
 
-				// A task named by the hunt's target gets the hunt, which its option starts.
-				GameObject taskObject = new GameObject("task", typeof(RectTransform));
+				// A task named by a hunt's target gets that hunt when its scene fades in.
+				GameObject taskObject = new GameObject("task");
+				UnityEngine.Object.DontDestroyOnLoad(taskObject);
 				gtTask task = taskObject.AddComponent<gtTask>();
-				task.Definition = new TaskDefinition { TaskId = "search_closet" };
-				GameManager.Instance.GetGtComponent<HuntPeckManager>().OnPostFadeIn(gtLocation.CurrentLocation.Data);
-				Assert.NotNull(task.HuntPeckObj);
+				task.Definition = new TaskDefinition { TaskId = "search_street" };
+				player.Type("loc downtown");
+				HuntPeck hunt = (HuntPeck)task.HuntPeckObj;
+				Assert.Equal("search_street_hunt", hunt.name);
 
-				int cash = Cash();
+				int gems = Gems();
 				bool finished = false;
-				hunt.ActivateHunt(() => finished = true);
-				Assert.Equal(3, hunt.GetComponentsInChildren<gtButton>().Length);
-				TapAll(hunt);
-				player.RunFrames(2);
+				task.HuntPeckObj.ActivateHunt(() => finished = true);
+				Assert.Contains("taps: HuntPeck, gtButton@wallet, gtButton@keys", player.Type("look"));
+				player.Type("tap wallet");
+				Assert.False(finished);
+				Assert.Equal(gems, Gems());
+				player.Type("tap keys");
 				Assert.True(finished);
-				Assert.Equal(cash + 50, Cash());
+				Assert.Equal(gems + 2, Gems());
 				Assert.Empty(hunt.GetComponentsInChildren<gtButton>());
 
 				hunt.ActivateHunt(null);
@@ -69,12 +64,16 @@ namespace Game.Tests
 				player.Quit();
 			}
 
+			// Its next available time is saved; once it has passed the hunt can be played again.
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
 				HuntPeck hunt = UnityEngine.Object.FindObjectOfType<HuntPeck>();
 				hunt.ActivateHunt(null);
 				Assert.Empty(hunt.GetComponentsInChildren<gtButton>());
+				player.Type("timeskiph 3");
+				hunt.ActivateHunt(null);
+				Assert.Equal(2, hunt.GetComponentsInChildren<gtButton>().Length);
 			}
 		}
 
