@@ -13,8 +13,8 @@ public class TweenerAnimationCurve : MonoBehaviour
     /// <summary>Called with this animation when it has played to its end.</summary>
     public Action<TweenerAnimationCurve> onFinished;
 
-    /// <summary>Seconds the animation lasts.</summary>
-    [SerializeField] private float duration = 0.3f;
+    /// <summary>Seconds the animation lasts (the editor sets it; a blank one ends in the next frame).</summary>
+    public float duration;
 
     private float elapsed = -1f;
 

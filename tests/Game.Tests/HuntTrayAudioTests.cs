@@ -160,6 +160,7 @@ namespace Game.Tests
 			Assert.Null(TweenerAnimationCurve.FindTweenerAnimationCurveById("list_close", screen));
 
 			int finished = 0;
+			open.duration = 0.5f;
 			open.onFinished = tween => finished++;
 			open.Play();
 			FrameDriver.Step();
@@ -191,6 +192,29 @@ namespace Game.Tests
 			}
 			Assert.Equal(end.x, moved.transform.position.x, 3);
 			Assert.Equal(end.y, moved.transform.position.y, 3);
+		}
+
+		[Fact]
+		public void FourQuickTapsShowTheDeviceId()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				DebugDeviceIdButton button = new GameObject("deviceId").AddComponent<DebugDeviceIdButton>();
+				for (int i = 0; i < 3; i++)
+				{
+					button.HandleShowDeviceIdTapped();
+				}
+				player.RunFrames(40);
+				button.HandleShowDeviceIdTapped();
+				Assert.Contains("popups: none", player.Type("look"));
+
+				for (int i = 0; i < 3; i++)
+				{
+					button.HandleShowDeviceIdTapped();
+				}
+				Assert.Contains("Device ID: " + gtDevice.DeviceGUID, player.Type("look"));
+			}
 		}
 	}
 }
