@@ -216,5 +216,19 @@ namespace Game.Tests
 				Assert.Contains("Device ID: " + gtDevice.DeviceGUID, player.Type("look"));
 			}
 		}
+
+		[Fact]
+		public void TappingAWaitingGoalOpensTheQuestScreen()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				ActiveGoal goal = new ActiveGoal { linkedGoal = new QuestGoalData { goalName = "waiting_for_new_random_project" } };
+				Assert.True(NotificationTray.Instance.QueueItem("goal").GetComponent<GoalNotification>().Initialize(new ActiveQuest(), goal));
+				player.RunFrames(10);
+				Assert.Equal("tapped GoalNotification@GoalNotification(Clone).OnClicked", player.Type("tap GoalNotification"));
+				Assert.Contains("screen: Quest", player.Type("look"));
+			}
+		}
 	}
 }
