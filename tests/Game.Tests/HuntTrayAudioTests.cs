@@ -60,7 +60,6 @@ namespace Game.Tests
 
 				hunt.ActivateHunt(null);
 				Assert.Empty(hunt.GetComponentsInChildren<gtButton>());
-				player.Type("save");
 				player.Quit();
 			}
 
