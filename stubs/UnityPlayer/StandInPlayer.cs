@@ -1,8 +1,9 @@
 // Stand-in for the engine's player (the program a Unity build starts with). It does the player's part
 // and no more: it builds the boot scene's objects (the GameManager object with its component prefab
 // lists and TextAsset fields, and the loading screen), as the editor would have saved them; it builds a
-// loaded scene's root from the small table in SceneTable; it starts the game server stand-in and points
-// the game's server setting at it; then it runs frames. Everything past that is the game's own code.
+// loaded scene's root from the small table in SceneTable; it starts the game server stand-in (unless
+// given the address of one that runs by itself) and points the game's server setting at it; then it
+// runs frames. Everything past that is the game's own code.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -82,6 +83,7 @@ namespace UnityPlayer
 			{ "PromoManager", "freeOffersCsv", "free_offers" },
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
 			{ "gtGameManager", "linksCSV", "links" },
+			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
 		};
 
 		/// <summary>
@@ -101,20 +103,25 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// Starts the game as the engine's player does: a fresh engine, saves and PlayerPrefs under
-		/// persistentDataPath, the server stand-in, the boot scene; then runs frames until loading is
-		/// done and the first scene is in (throws when it does not get there).
+		/// persistentDataPath, the server stand-in (its own, or the one at serverUrl that other
+		/// players share), the boot scene; then runs frames until loading is done and the first
+		/// scene is in (throws when it does not get there).
 		/// </summary>
-		public static StandInPlayer Boot(string persistentDataPath)
+		public static StandInPlayer Boot(string persistentDataPath, string serverUrl = null)
 		{
 			FrameDriver.Reset();
 			Application.persistentDataPath = persistentDataPath;
 			Application.SceneLoader = SceneTable.Build;
 
 			StandInPlayer player = new StandInPlayer();
-			player.server = LocalServer.Start();
+			if (serverUrl == null)
+			{
+				player.server = LocalServer.Start();
+				serverUrl = player.server.BaseUrl;
+			}
 			try
 			{
-				BuildBootScene(player.server.BaseUrl);
+				BuildBootScene(serverUrl);
 				player.RunUntil(IsFirstSceneIn, BootTimeoutSeconds);
 			}
 			catch
@@ -200,6 +207,10 @@ namespace UnityPlayer
 				GameObject prefab = new GameObject(types[i].Name);
 				prefab.SetActive(false);
 				gtComponent component = (gtComponent)prefab.AddComponent(types[i]);
+				if (component is NotificationTray)
+				{
+					MakeTrayCanvas((NotificationTray)component);
+				}
 				SceneObjects.FillSerializedFields(component);
 				AssignDataFiles(component);
 
@@ -220,6 +231,22 @@ namespace UnityPlayer
 				if (popups != null)
 				{
 					UIPrefabs.AssignPopups(popups);
+				}
+
+				NotificationTray tray = component as NotificationTray;
+				if (tray != null)
+				{
+					SceneObjects.SetField(tray, "trayItems", MakeTrayItems());
+				}
+
+				gtHuntPeckManager hunts = component as gtHuntPeckManager;
+				if (hunts != null)
+				{
+					// The hunt prefab, a world-space canvas in the scene, carries the game's HuntPeck.
+					GameObject huntPrefab = new GameObject("HuntPeck", typeof(RectTransform), typeof(Canvas));
+					huntPrefab.SetActive(false);
+					Resources.Register("Prefabs/HuntPeck", huntPrefab);
+					SceneObjects.SetField(hunts, "huntPeckPrefab", huntPrefab.AddComponent<HuntPeck>());
 				}
 
 				gtSceneManager scenes = component as gtSceneManager;
@@ -257,6 +284,53 @@ namespace UnityPlayer
 			SceneObjects.FillSerializedFields(transition);
 			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// The notification tray's canvas, a child of the tray that shows while the tray is open,
+		/// holding the items' container; it concedes (hides while a screen or popup is shown).
+		/// </summary>
+		static void MakeTrayCanvas(NotificationTray tray)
+		{
+			GameObject canvasObject = new GameObject("NotificationTray", typeof(RectTransform), typeof(Canvas));
+			canvasObject.SetActive(false);
+			canvasObject.transform.SetParent(tray.transform, false);
+			gtCanvas canvas = canvasObject.AddComponent<gtCanvas>();
+			SceneObjects.FillSerializedFields(canvas);
+			canvas.priority = gtUIManager.Priority.ConcedePriority;
+			GameObject container = new GameObject("items", typeof(RectTransform));
+			container.transform.SetParent(canvasObject.transform, false);
+			SceneObjects.SetField(tray, "canvas", canvas);
+			SceneObjects.SetField(tray, "itemContainer", container);
+		}
+
+		/// <summary>
+		/// The notification tray's items as its inspector lists them: the name the game queues, a
+		/// blank prefab carrying the item's script, seconds shown, queue and priority (lower first).
+		/// </summary>
+		static List<NotificationTray.TrayItem> MakeTrayItems()
+		{
+			object[,] items =
+			{
+				{ "LocationNotif", typeof(LocationUI), NotificationTray.QueueType.Notification, 0f },
+				{ "goal_complete", typeof(GoalNotification), NotificationTray.QueueType.Notification, 1f },
+				{ "goal", typeof(GoalNotification), NotificationTray.QueueType.Notification, 2f },
+				{ "MasteryProgress", typeof(MasteryNotification), NotificationTray.QueueType.Notification, 3f },
+				{ "EventProgress", typeof(EventPopIn), NotificationTray.QueueType.Notification, 4f },
+				{ "project_5star", typeof(ProjectProgressUI), NotificationTray.QueueType.Hud, 5f },
+			};
+			List<NotificationTray.TrayItem> trayItems = new List<NotificationTray.TrayItem>();
+			for (int i = 0; i < items.GetLength(0); i++)
+			{
+				Type type = (Type)items[i, 1];
+				GameObject prefab = new GameObject(type.Name, typeof(RectTransform));
+				prefab.SetActive(false);
+				SceneObjects.FillSerializedFields((MonoBehaviour)prefab.AddComponent(type));
+				Resources.Register("Prefabs/Tray/" + items[i, 0], prefab);
+				trayItems.Add(new NotificationTray.TrayItem { Name = (string)items[i, 0], Prefab = prefab,
+					QueueType = (NotificationTray.QueueType)items[i, 2], Priority = (float)items[i, 3] });
+			}
+			return trayItems;
 		}
 
 		/// <summary>
