@@ -256,6 +256,8 @@ public class FurnitureClickable : MonoBehaviour {
         }
 
         GameManager.Instance.SpendCost("gems", selectedFurnitureDef.HardCost);	
+		// The alert is answered: previews are hidden again when the options close, as after a cancel.
+		hideFurniture = true;
 		furnitureManager.PurchaseFurniture(selectedFurnitureDef.Id);
 		furnitureManager.PlaceFurniture(selectedFurnitureDef);
 		optionsHandler.CloseOptions();

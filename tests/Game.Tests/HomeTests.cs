@@ -98,6 +98,12 @@ namespace Game.Tests
 				Assert.Equal(gems - 5, Data.GetValue("gems"));
 				Assert.True(Furniture.IsFurniturePurchased("couch_velvet"));
 				Assert.Contains("[couch_velvet]", player.Type("look"));
+
+				// Previewing another piece and cancelling brings the placed one back.
+				Buy(player, "furniture_couch", 1, 2);
+				string look = player.Type("look");
+				Assert.Contains("[couch_velvet]", look);
+				Assert.DoesNotContain("[couch_basic]", look);
 			}
 		}
 
