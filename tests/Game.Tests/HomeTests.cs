@@ -116,6 +116,7 @@ namespace Game.Tests
 				Buy(player, "furniture_pet", 1);
 				Assert.Contains("FoodBowl@FoodBowl(Clone)", player.Type("look"));
 				Assert.Equal("key: pet_dog_01_fed, value: 1", player.Type("vars pet_dog_01_fed"));
+				Assert.Equal("key: first_dog_purchase, value: 1", player.Type("vars first_dog_purchase"));
 
 				// A happy pet is offered play and cuddle, not food; play then cools down.
 				player.Type("tap FoodBowl");
