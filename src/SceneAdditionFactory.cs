@@ -45,6 +45,7 @@ public class SceneAdditionFactory : gtComponent
 		// event; no SceneManager means nothing attaches.
 		if (sceneManager != null && !sceneManager.IsFlashScenesFinishedLoading)
 		{
+			sceneManager.OnFlashScenesFinishedLoading -= AttachSceneAnims;
 			sceneManager.OnFlashScenesFinishedLoading += AttachSceneAnims;
 		}
 		else if (sceneManager != null)

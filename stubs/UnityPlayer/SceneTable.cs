@@ -1,7 +1,8 @@
 // Stand-in for the game's Unity scenes, which are not written: when the game loads a scene, the engine's
 // player (Application.SceneLoader) builds only what the scene's root would hold, as a blank placeholder
 // carrying the game's component for it. A location gets a Location with a blank gtFlashScene as its main
-// scene; a screen scene also gets its screen. What the root then finds or creates is the game's code.
+// scene (its scene file, Resources/Scenes/<scene>, set as the editor sets it) and the scene's camera; a
+// screen scene also gets its screen. What the root then finds or creates is the game's code.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -47,6 +48,8 @@ namespace UnityPlayer
 					mainScene.transform.SetParent(locationObject.transform, false);
 					location.mainScene = mainScene.AddComponent<gtFlashScene>();
 					SceneObjects.FillSerializedFields(location.mainScene);
+					location.mainScene.sceneFile = Resources.Load<TextAsset>("Scenes/" + sceneName);
+					roots.Add(new GameObject("Main Camera", typeof(Camera), typeof(SceneCamera)) { tag = "MainCamera" });
 				}
 				roots.Add(locationObject);
 			}

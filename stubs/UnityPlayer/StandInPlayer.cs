@@ -9,7 +9,9 @@ using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
 using pellaNo.Manager;
+using pellaNo.GameSystems;
 using pellaNo.Objects;
+using pellaNo.Rendering;
 using pellaNo.UI;
 using pellaNo.Utilities;
 using GameServer;
@@ -87,6 +89,9 @@ namespace UnityPlayer
 		/// the community event counts droplets.
 		/// </summary>
 		static readonly string[] PlayerValues = { "energy", "xp", "cash", "gems", "droplets" };
+
+		/// <summary>The scene addition prefabs (Prefabs/SceneAdditions), each a flash scene.</summary>
+		static readonly string[] SceneAdditions = { "fountain_anim", "pigeons_anim" };
 
 		/// <summary>The location the game starts in (the scene manager's inspector value).</summary>
 		const string DefaultLocation = "home_apartment";
@@ -218,6 +223,14 @@ namespace UnityPlayer
 				{
 					scenes.scenesInBuild = ReadLocations();
 					SceneObjects.SetField(scenes, "defaultSceneName", DefaultLocation);
+					SceneObjects.SetField(scenes, "navigationButtonPrefab", MakeNavigationButtonPrefab());
+					foreach (string addition in SceneAdditions)
+					{
+						GameObject additionPrefab = new GameObject(addition);
+						additionPrefab.SetActive(false);
+						additionPrefab.AddComponent<gtFlashScene>().sceneFile = LoadData("Scenes/" + addition);
+						Resources.Register("Prefabs/SceneAdditions/" + addition, additionPrefab);
+					}
 				}
 
 				Resources.Register("Prefabs/Components/" + types[i].Name, prefab);
@@ -244,6 +257,47 @@ namespace UnityPlayer
 			SceneObjects.FillSerializedFields(transition);
 			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// The map button the scene manager places on a location's markers: a NavigationButton on a
+		/// canvas, with a look for each entrance type and its entrance option (a backing image, with
+		/// cost badges that each hold an icon and an amount), blank otherwise.
+		/// </summary>
+		static gtNavigationButton MakeNavigationButtonPrefab()
+		{
+			GameObject prefab = new GameObject("NavigationButton", typeof(RectTransform), typeof(Canvas));
+			prefab.SetActive(false);
+			NavigationButton button = prefab.AddComponent<NavigationButton>();
+			Array types = Enum.GetValues(typeof(gtEntranceData.EntranceButtonTypes));
+			button.buttonTypesList = new gtNavigationButton.gtNavigationButtonTypeDefinition[types.Length];
+			for (int i = 0; i < types.Length; i++)
+			{
+				button.buttonTypesList[i] = new gtNavigationButton.gtNavigationButtonTypeDefinition { ButtonType = (gtEntranceData.EntranceButtonTypes)types.GetValue(i), theColor = Color.white };
+			}
+
+			GameObject option = new GameObject("EntranceUIObject", typeof(RectTransform), typeof(gtImage));
+			option.SetActive(false);
+			EntranceUIObject entrance = option.AddComponent<EntranceUIObject>();
+			entrance.cashCost = MakeCostBadge(option, "cashCost");
+			entrance.energyCost = MakeCostBadge(option, "energyCost");
+			entrance.starsCost = MakeCostBadge(option, "starsCost");
+			SceneObjects.FillSerializedFields(entrance);
+			Resources.Register("Prefabs/UI/EntranceUIObject", option);
+			SceneObjects.SetField(button, "entrancePrefab", entrance);
+
+			SceneObjects.FillSerializedFields(button);
+			Resources.Register("Prefabs/UI/NavigationButton", prefab);
+			return button;
+		}
+
+		static RectTransform MakeCostBadge(GameObject option, string name)
+		{
+			GameObject badge = new GameObject(name, typeof(RectTransform), typeof(gtImage));
+			badge.transform.SetParent(option.transform, false);
+			new GameObject("icon", typeof(RectTransform), typeof(gtImage)).transform.SetParent(badge.transform, false);
+			new GameObject("amount", typeof(RectTransform), typeof(gtUIText)).transform.SetParent(badge.transform, false);
+			return badge.GetComponent<RectTransform>();
 		}
 
 		/// <summary>
@@ -283,7 +337,8 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// The scene manager's location list, read from locations.csv (id, scene, name, ui_screen,
-		/// adjacent ids separated by ';', sound category, task category; row 0 is the header).
+		/// adjacent ids separated by ';', sound category, task category, label on entrances; row 0 is
+		/// the header), with the entrances on their markers from entrances.csv.
 		/// </summary>
 		static gtLocationData[] ReadLocations()
 		{
@@ -300,9 +355,46 @@ namespace UnityPlayer
 				location.Adjacent.AddRange(row[4].Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
 				location.soundCatagory = row[5];
 				location.taskCatagory = row[6];
+				location.label = row.Count > 7 ? row[7] : string.Empty;
 				locations.Add(location);
 			}
+			ReadEntrances(locations);
 			return locations.ToArray();
+		}
+
+		/// <summary>
+		/// Each location's entrances by marker, from entrances.csv (location, marker, entrance id,
+		/// target, button text, appearance, cash, gems, energy, minimum level, unlock variable, link;
+		/// row 0 is the header).
+		/// </summary>
+		static void ReadEntrances(List<gtLocationData> locations)
+		{
+			List<List<string>> rows = gtCSV.GetCSVDataFromTextAsset(LoadData("entrances"));
+			for (int i = 1; i < rows.Count; i++)
+			{
+				List<string> row = rows[i];
+				gtLocationData location = locations.Find(l => l.UniqueId == row[0]);
+				if (row.Count < 12 || location == null)
+				{
+					continue;
+				}
+				gtEntranceData entrance = new gtEntranceData();
+				entrance.locationId = row[2];
+				entrance.targetLocation = row[3];
+				entrance.buttonText = row[4];
+				entrance.buttonAppearance = (gtEntranceData.EntranceButtonTypes)Enum.Parse(typeof(gtEntranceData.EntranceButtonTypes), row[5]);
+				entrance.softCost = int.Parse(row[6]);
+				entrance.hardCost = int.Parse(row[7]);
+				entrance.engeryCost = int.Parse(row[8]);
+				entrance.minLevel = int.Parse(row[9]);
+				entrance.unlockVariable = row[10];
+				entrance.androidLink = row[11];
+				if (!location.LocationMarkersList.ContainsKey(row[1]))
+				{
+					location.LocationMarkersList[row[1]] = new List<gtEntranceData>();
+				}
+				location.LocationMarkersList[row[1]].Add(entrance);
+			}
 		}
 
 		#endregion

@@ -44,6 +44,10 @@ namespace pellaNo.Manager
 		[SerializeField]
 		protected string loadSceneName = "Loading";
 
+		/// <summary>The map button placed on each marker of a location that has entrances.</summary>
+		[SerializeField]
+		protected gtNavigationButton navigationButtonPrefab;
+
 		/// <summary>Seconds of each fade of a transition.</summary>
 		[SerializeField]
 		protected float transitionDuration = 0.5f;
@@ -320,6 +324,36 @@ namespace pellaNo.Manager
 			if (location.mainScene != null && !location.mainScene.Initialized)
 			{
 				location.mainScene.InitFlashScene(null);
+			}
+
+			PlaceNavigationButtons(location, sceneData);
+		}
+
+		/// <summary>
+		/// Puts a navigation button on each marker of the location's main scene that the location
+		/// lists entrances for (the button reads them from its marker).
+		/// </summary>
+		void PlaceNavigationButtons(gtLocation location, gtLocationData sceneData)
+		{
+			if (location.mainScene == null || navigationButtonPrefab == null)
+			{
+				return;
+			}
+
+			foreach (string markerName in sceneData.LocationMarkersList.Keys)
+			{
+				gtMarker marker = location.mainScene.FindMarkerByName(markerName);
+				if (marker == null)
+				{
+					gtLogger.LogWarning("scenes", "Location {0} has entrances on marker {1}, which its scene lacks.", sceneData.UniqueId, markerName);
+					continue;
+				}
+
+				if (marker.GetComponentInChildren<gtNavigationButton>() == null)
+				{
+					gtNavigationButton button = Instantiate(navigationButtonPrefab);
+					button.transform.SetParent(marker.transform, false);
+				}
 			}
 		}
 

@@ -43,6 +43,9 @@ namespace pellaNo.Objects
 		/// <summary>What a "Wardrobe" entrance opens the customization screen with.</summary>
 		public string wardrobeLink = string.Empty;
 
+		/// <summary>Variable that must be 1 for the entrance to open (empty: no such lock).</summary>
+		public string unlockVariable = string.Empty;
+
 		public bool isAvailable = true;
 
 		public bool isLocked;

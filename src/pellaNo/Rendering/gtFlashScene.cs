@@ -85,7 +85,7 @@ namespace pellaNo.Rendering
 				serializedCustomizations = customizations;
 			}
 
-			GetSceneData();
+			CreateMarkers(GetSceneData());
 
 			Initialized = true;
 			doneLoadingSprites = true;
@@ -237,6 +237,36 @@ namespace pellaNo.Rendering
 		#endregion
 
 		#region Markers
+
+		/// <summary>
+		/// Gives the scene a child object for each marker of its data that it lacks: tagged
+		/// "Marker", carrying a gtMarker with the marker's scale and sorting, at its place.
+		/// </summary>
+		void CreateMarkers(gtFlashSceneData data)
+		{
+			if (data == null)
+			{
+				return;
+			}
+
+			for (int i = 0; i < data.markers.Count; ++i)
+			{
+				gtFlashSceneData.MarkerData markerData = data.markers[i];
+				if (FindMarkerByName(markerData.name) != null)
+				{
+					continue;
+				}
+
+				GameObject markerObject = new GameObject(markerData.name);
+				markerObject.tag = "Marker";
+				markerObject.transform.SetParent(transform, false);
+				markerObject.transform.localPosition = markerData.position;
+				gtMarker marker = markerObject.AddComponent<gtMarker>();
+				marker.markerScale = markerData.scale;
+				marker.sortingLayer = markerData.sortingLayer;
+				marker.sortOrder = markerData.sortOrder;
+			}
+		}
 
 		/// <summary>
 		/// The scene's marker of that name (searched through its children), or null.
