@@ -75,6 +75,7 @@ namespace UnityPlayer
 			{ "HomeManager", "npcHomeCSV", "npc_home" },
 			{ "FurnitureManager", "petsCsv", "pets" },
 			{ "SceneAdditionFactory", "sceneAnimsCSV", "scene_anims" },
+			{ "gtSceneManager", "entrancesCSV", "entrances" },
 			{ "SelfieCustDataSource", "generalCustomizationsCsv", "general_customizations" },
 			{ "SelfieCustDataSource", "krewVipEmotionsCsv", "krew_vip_emotions" },
 			{ "PromoManager", "eventTimingCsv", "event_timing" },
@@ -338,7 +339,7 @@ namespace UnityPlayer
 		/// <summary>
 		/// The scene manager's location list, read from locations.csv (id, scene, name, ui_screen,
 		/// adjacent ids separated by ';', sound category, task category, label on entrances; row 0 is
-		/// the header), with the entrances on their markers from entrances.csv.
+		/// the header).
 		/// </summary>
 		static gtLocationData[] ReadLocations()
 		{
@@ -358,43 +359,7 @@ namespace UnityPlayer
 				location.label = row.Count > 7 ? row[7] : string.Empty;
 				locations.Add(location);
 			}
-			ReadEntrances(locations);
 			return locations.ToArray();
-		}
-
-		/// <summary>
-		/// Each location's entrances by marker, from entrances.csv (location, marker, entrance id,
-		/// target, button text, appearance, cash, gems, energy, minimum level, unlock variable, link;
-		/// row 0 is the header).
-		/// </summary>
-		static void ReadEntrances(List<gtLocationData> locations)
-		{
-			List<List<string>> rows = gtCSV.GetCSVDataFromTextAsset(LoadData("entrances"));
-			for (int i = 1; i < rows.Count; i++)
-			{
-				List<string> row = rows[i];
-				gtLocationData location = locations.Find(l => l.UniqueId == row[0]);
-				if (row.Count < 12 || location == null)
-				{
-					continue;
-				}
-				gtEntranceData entrance = new gtEntranceData();
-				entrance.locationId = row[2];
-				entrance.targetLocation = row[3];
-				entrance.buttonText = row[4];
-				entrance.buttonAppearance = (gtEntranceData.EntranceButtonTypes)Enum.Parse(typeof(gtEntranceData.EntranceButtonTypes), row[5]);
-				entrance.softCost = int.Parse(row[6]);
-				entrance.hardCost = int.Parse(row[7]);
-				entrance.engeryCost = int.Parse(row[8]);
-				entrance.minLevel = int.Parse(row[9]);
-				entrance.unlockVariable = row[10];
-				entrance.androidLink = row[11];
-				if (!location.LocationMarkersList.ContainsKey(row[1]))
-				{
-					location.LocationMarkersList[row[1]] = new List<gtEntranceData>();
-				}
-				location.LocationMarkersList[row[1]].Add(entrance);
-			}
 		}
 
 		#endregion

@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using pellaNo.GameSystems;
 using pellaNo.Objects;
 using pellaNo.Rendering;
+using pellaNo.Utilities;
 
 namespace pellaNo.Manager
 {
@@ -43,6 +45,14 @@ namespace pellaNo.Manager
 		/// <summary>Unity scene shown while the game loads (and after a restart).</summary>
 		[SerializeField]
 		protected string loadSceneName = "Loading";
+
+		/// <summary>
+		/// The locations' entrances, a row each: location, marker, entrance id, target, button
+		/// text, appearance, cash, gems, energy, minimum level, unlock variable, link; row 0 is the
+		/// header.
+		/// </summary>
+		[SerializeField]
+		protected TextAsset entrancesCSV;
 
 		/// <summary>The map button placed on each marker of a location that has entrances.</summary>
 		[SerializeField]
@@ -96,6 +106,62 @@ namespace pellaNo.Manager
 		#endregion
 
 		#region Locations
+
+		protected override void OnAwake()
+		{
+			base.OnAwake();
+			ParseEntrancesCSV();
+		}
+
+		/// <summary>
+		/// Puts each entrance of the entrances file in its location's list, under its marker.
+		/// </summary>
+		void ParseEntrancesCSV()
+		{
+			if (!entrancesCSV)
+			{
+				gtLogger.LogError("scenes", "No entrances file attached to the scene manager.");
+				return;
+			}
+
+			// An asset bundle copy of the file wins over the one set in the inspector.
+			TextAsset csv = gtAssetBundleManager.LoadFile<TextAsset>(entrancesCSV.name);
+			if (!csv)
+			{
+				csv = entrancesCSV;
+			}
+
+			List<List<string>> rows = gtCSV.GetCSVDataFromTextAsset(csv);
+			for (int i = 1; i < rows.Count; ++i)
+			{
+				List<string> row = rows[i];
+				gtLocationData location = GetLocationDataFromLocationId(row[0]);
+				if (location == null || row.Count < 12)
+				{
+					gtLogger.LogWarning("scenes", "Entrances row {0} is short or names no known location.", i + 1);
+					continue;
+				}
+
+				gtEntranceData entrance = new gtEntranceData();
+				entrance.locationId = row[2];
+				entrance.targetLocation = row[3];
+				entrance.buttonText = row[4];
+				entrance.buttonAppearance = (gtEntranceData.EntranceButtonTypes)Enum.Parse(typeof(gtEntranceData.EntranceButtonTypes), row[5]);
+				entrance.softCost = int.Parse(row[6]);
+				entrance.hardCost = int.Parse(row[7]);
+				entrance.engeryCost = int.Parse(row[8]);
+				entrance.minLevel = int.Parse(row[9]);
+				entrance.unlockVariable = row[10];
+				entrance.androidLink = row[11];
+				entrance.wardrobeLink = row[11];
+
+				if (!location.LocationMarkersList.ContainsKey(row[1]))
+				{
+					location.LocationMarkersList[row[1]] = new List<gtEntranceData>();
+				}
+				location.LocationMarkersList[row[1]].Add(entrance);
+			}
+		}
 
 		public gtLocationData[] GetScenesInBuild()
 		{
@@ -261,17 +327,15 @@ namespace pellaNo.Manager
 			}
 
 			// The level loads at the end of this frame; OnLevelWasLoaded initialises its location
-			// before the scene's objects start.
+			// and lets the components react before the scene's objects start.
 			loadingSceneData = sceneData;
 			Application.LoadLevel(sceneData.SceneName);
 			yield return null;
 
 			if (loadingSceneData != null)
 			{
-				InitLocation(loadingSceneData);
+				FinishLoadingScene();
 			}
-
-			PostSceneChange(sceneData);
 
 			while (!AreFlashScenesLoaded())
 			{
@@ -302,8 +366,18 @@ namespace pellaNo.Manager
 		{
 			if (loadingSceneData != null)
 			{
-				InitLocation(loadingSceneData);
+				FinishLoadingScene();
 			}
+		}
+
+		/// <summary>
+		/// Initialises the loaded scene's location, then runs PostSceneChange.
+		/// </summary>
+		void FinishLoadingScene()
+		{
+			gtLocationData sceneData = loadingSceneData;
+			InitLocation(sceneData);
+			PostSceneChange(sceneData);
 		}
 
 		/// <summary>
