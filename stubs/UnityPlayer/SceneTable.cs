@@ -51,6 +51,9 @@ namespace UnityPlayer
 					location.mainScene.sceneFile = Resources.Load<TextAsset>("Scenes/" + sceneName);
 					roots.Add(new GameObject("Main Camera", typeof(Camera), typeof(SceneCamera)) { tag = "MainCamera" });
 				}
+				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
+				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);
+				new GameObject(UIPrefabs.ScreenNode).transform.SetParent(locationObject.transform, false);
 				roots.Add(locationObject);
 			}
 
