@@ -129,6 +129,7 @@ public class NavigationButton : gtNavigationButton
                     if (npc.HomeLocationId == entrance.targetLocation)
                     {
                         EntranceUIObject homeOption = CreateOption(entrance);
+                        homeOption.name = entrance.locationId + "_" + npc.UniqueId;
                         homeOption.Init(npc);
                         options.Add(homeOption);
                     }
@@ -176,6 +177,7 @@ public class NavigationButton : gtNavigationButton
     EntranceUIObject CreateOption(gtEntranceData entrance)
     {
         EntranceUIObject option = Instantiate(entrancePrefab);
+        option.name = entrance.locationId;
         option.transform.SetParent(optionsList, false);
         option.Init(entrance);
         return option;

@@ -292,11 +292,11 @@ namespace UnityPlayer
 			entrance.cashCost = MakeCostBadge(option, "cashCost");
 			entrance.energyCost = MakeCostBadge(option, "energyCost");
 			entrance.starsCost = MakeCostBadge(option, "starsCost");
-			SceneObjects.FillSerializedFields(entrance);
+			SceneObjects.FillUIFields(entrance);
 			Resources.Register("Prefabs/UI/EntranceUIObject", option);
 			SceneObjects.SetField(button, "entrancePrefab", entrance);
 
-			SceneObjects.FillSerializedFields(button);
+			SceneObjects.FillUIFields(button);
 			Resources.Register("Prefabs/UI/NavigationButton", prefab);
 			return button;
 		}

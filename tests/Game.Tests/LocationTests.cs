@@ -11,7 +11,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Locations (jobs.md J5, J6): the navigation buttons the scene manager places on a location's
-	/// markers, their entrances (costs, locks, air travel) and the saved location.
+	/// markers, their entrances (costs, locks, NPC homes, air travel), tapped as the player taps
+	/// them, and the saved location.
 	/// </summary>
 	public class LocationTests : IDisposable
 	{
@@ -28,19 +29,13 @@ namespace Game.Tests
 
 		static gtPlayerData Data { get { return GameManager.Instance.GetGtComponent<Player>().Data; } }
 
-		/// <summary>Taps the navigation button on the marker, then its entrance to the location.</summary>
-		static void TapEntrance(StandInPlayer player, string markerName, string targetLocation)
+		/// <summary>Taps the navigation button on the marker (opening its list), then the entrance.</summary>
+		static string TapEntrance(StandInPlayer player, string markerName, string entranceId)
 		{
-			NavigationButton button = UnityEngine.Object.FindObjectsOfType<NavigationButton>().Single(b => b.markerName == markerName);
-			if (!button.IsShowingOptions)
-			{
-				button.OnNavButtonClicked();
-			}
-			player.RunFrames(2);
-			EntranceUIObject entrance = UnityEngine.Object.FindObjectsOfType<EntranceUIObject>()
-				.Single(e => e.LocationData != null ? e.LocationData.UniqueId == targetLocation : e.optionText.text == targetLocation);
-			entrance.ClickOption();
-			player.Type("");
+			Assert.StartsWith("tapped", player.Type("tap NavigationButton@" + markerName + ".OnNavButtonClicked"));
+			string shown = player.Type("look");
+			Assert.StartsWith("tapped", player.Type("tap EntranceUIObject@" + entranceId + ".ClickOption"));
+			return shown;
 		}
 
 		[Fact]
@@ -50,7 +45,12 @@ namespace Game.Tests
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
 				Assert.Contains("resort_town", player.Type("loclist"));
-				TapEntrance(player, "nav_door_marker", "downtown");
+				// The path tree from the current location: the other city is two hops away.
+				gtLocationData resort = GameManager.Instance.GetGtComponent<SceneManager>().GetLocationDataFromLocationId("resort_town");
+				Assert.Equal(2, resort.distance);
+				Assert.Equal("downtown", resort.parent);
+
+				Assert.Contains("optionText: Downtown", TapEntrance(player, "nav_door_marker", "home_to_downtown"));
 				Assert.Equal("downtown", Application.loadedLevelName);
 
 				// Each marker with entrances got its button; the scene's other markers are there too.
@@ -62,7 +62,9 @@ namespace Game.Tests
 
 				int cash = Data.GetValue("cash");
 				int energy = Data.GetValue("energy");
-				TapEntrance(player, "nav_street_marker", "npc_office");
+				string shown = TapEntrance(player, "nav_street_marker", "downtown_to_office");
+				Assert.Contains("downtown_to_office/cashCost/amount: 50", shown);
+				Assert.Contains("downtown_to_office/energyCost/amount: 2", shown);
 				Assert.Equal("npc_office", Application.loadedLevelName);
 				Assert.Equal(cash - 50, Data.GetValue("cash"));
 				Assert.Equal(energy - 2, Data.GetValue("energy"));
@@ -84,17 +86,46 @@ namespace Game.Tests
 				player.Type("loc downtown");
 				int gems = Data.GetValue("gems");
 
-				TapEntrance(player, "nav_home_marker", "loft_small");
+				// Locked by its variable, then by the player's level: both show "Locked!".
+				Assert.Contains("downtown_to_loft_large/levelText: LVL3", TapEntrance(player, "nav_home_marker", "downtown_to_loft_small"));
+				Assert.Contains("title: Locked!", player.Type("look"));
+				player.Type("tap EntranceUIObject@downtown_to_loft_large.ClickOption");
+				Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<SimplePopup>().Length);
 				Assert.Equal("downtown", Application.loadedLevelName);
-				TapEntrance(player, "nav_home_marker", "loft_large");
-				Assert.Equal("downtown", Application.loadedLevelName);
-				TapEntrance(player, "nav_street_marker", "beach_house");
+
+				TapEntrance(player, "nav_street_marker", "downtown_to_beach");
+				Assert.Contains("NotEnoughPopup", player.Type("look"));
 				Assert.Equal("downtown", Application.loadedLevelName);
 				Assert.Equal(gems, Data.GetValue("gems"));
 
 				Assert.Equal("Locks have been disabled.", player.Type("locktoggle"));
-				TapEntrance(player, "nav_home_marker", "loft_small");
+				player.Type("tap EntranceUIObject@downtown_to_loft_small.ClickOption");
 				Assert.Equal("loft_small", Application.loadedLevelName);
+			}
+		}
+
+		[Fact]
+		public void AContactsHomeIsAnEntranceAndLongListsArePaged()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				player.Type("loc downtown");
+				GameManager.Instance.GetGtComponent<NPCManager>().AddNPCtoContacts(new NPC { UniqueId = "ana", FirstName = "Ana", HomeLocationId = "npc_apartment" });
+
+				player.Type("tap NavigationButton@nav_street_marker.OnNavButtonClicked");
+				string shown = player.Type("look");
+				Assert.Contains("optionText: Ana's place", shown);
+				Assert.DoesNotContain("optionText: Store", shown);
+				player.Type("tap EntranceMoreOption.MoreButtonClicked");
+				shown = player.Type("look");
+				Assert.Contains("optionText: Store", shown);
+				Assert.DoesNotContain("optionText: Office", shown);
+				player.Type("tap EntranceMoreOption.BackButtonClicked");
+
+				player.Type("tap EntranceUIObject@downtown_to_npc_home_ana.ClickOption");
+				Assert.Equal("npc_apartment", Application.loadedLevelName);
+				Assert.Equal("ana", GameManager.Instance.GetGtComponent<VariableTable>().GetString("npc_home"));
 			}
 		}
 
@@ -107,13 +138,15 @@ namespace Game.Tests
 				player.Type("loc downtown");
 				int cash = Data.GetValue("cash");
 
-				TapEntrance(player, "nav_airport_marker", "resort_town");
-				Assert.Equal("AirTravel", Application.loadedLevelName);
+				TapEntrance(player, "nav_airport_marker", "downtown_flight");
+				string shown = player.Type("look");
+				Assert.Contains("destinationText: Resort Town", shown);
+				Assert.Contains("originText: Downtown", shown);
 				Assert.False(pellaNo.Manager.gtUIManager.AllowTouches);
 				Assert.Equal(cash, Data.GetValue("cash"));
 
-				UnityEngine.Object.FindObjectOfType<AirTravel>().FinishedAnimation();
-				player.Type("");
+				// The flight animation's end.
+				player.Type("tap AirTravel.FinishedAnimation");
 				Assert.Equal("resort_town", Application.loadedLevelName);
 				Assert.True(pellaNo.Manager.gtUIManager.AllowTouches);
 				Assert.Equal(cash - 200, Data.GetValue("cash"));

@@ -426,6 +426,7 @@ namespace pellaNo.Manager
 				if (marker.GetComponentInChildren<gtNavigationButton>() == null)
 				{
 					gtNavigationButton button = Instantiate(navigationButtonPrefab);
+					button.name = markerName;
 					button.transform.SetParent(marker.transform, false);
 				}
 			}
