@@ -60,6 +60,15 @@ namespace Game.Tests
 				Assert.NotNull(gtLocation.CurrentLocation.mainScene.FindMarkerByName("task_0_marker"));
 				Assert.Equal("fountain_marker", GameObject.Find("fountain_anim_1").transform.parent.name); // scene_anims.csv
 
+				// The scene's camera pans to a marker (as to a goal's navigation button), then calls back.
+				SceneCamera camera = Camera.main.GetComponent<SceneCamera>();
+				gtMarker airport = gtLocation.CurrentLocation.mainScene.FindMarkerByName("nav_airport_marker");
+				bool panned = false;
+				camera.PanCameraTo(camera.GetParallaxedMarkerPosition(airport, gtLocation.CurrentLocation.mainScene, airport.transform), 0.5f, () => panned = true);
+				player.RunFrames(60);
+				Assert.True(panned);
+				Assert.Equal(600f, camera.transform.position.x);
+
 				int cash = Data.GetValue("cash");
 				int energy = Data.GetValue("energy");
 				string shown = TapEntrance(player, "nav_street_marker", "downtown_to_office");
