@@ -10,9 +10,11 @@ using pellaNo.Utilities;
 namespace pellaNo.Manager
 {
 	/// <summary>
-	/// Knows the game's locations and moves the player between them. A transition fades out
-	/// (components get OnPreSceneChange), loads the location's Unity scene, initialises the scene's
-	/// gtLocation and main flash scene, lets every component react (OnPostSceneChange), waits for the
+	/// Knows the game's locations (with their entrances, from the entrances file) and moves the
+	/// player between them. A transition fades out (components get OnPreSceneChange), loads the
+	/// location's Unity scene, initialises the scene's gtLocation and main flash scene, puts a
+	/// navigation button on each marker with entrances, lets every component react
+	/// (OnPostSceneChange, before the scene's objects start), waits for the
 	/// flash scenes' sprites, then fades in (OnPreFadeIn, OnPostFadeIn) and reports the change done.
 	/// </summary>
 	public class gtSceneManager : gtStaticComponent<gtSceneManager>
