@@ -102,7 +102,7 @@ namespace UnityEngine
 					Debug.LogException(e);
 				}
 			}
-			Engine.SendToAll("OnLevelWasLoaded", levelNames.IndexOf(name));
+			Engine.SendToActive("OnLevelWasLoaded", levelNames.IndexOf(name));
 		}
 
 		public static void OpenURL(string url)

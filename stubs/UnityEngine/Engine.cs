@@ -82,6 +82,18 @@ namespace UnityEngine
 					Send(b, message, args);
 			}
 		}
+
+		/// <summary>
+		/// As SendToAll, to the scripts of active objects only (OnLevelWasLoaded, as Unity sends it).
+		/// </summary>
+		internal static void SendToActive(string message, params object[] args)
+		{
+			foreach (MonoBehaviour b in behaviours.ToArray())
+			{
+				if (!b.destroyed && b.awoken && IsInScene(b.owner) && b.owner.activeInHierarchy)
+					Send(b, message, args);
+			}
+		}
 		#endregion
 
 		#region scene
