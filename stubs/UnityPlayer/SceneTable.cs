@@ -1,7 +1,7 @@
 // Stand-in for the game's Unity scenes, which are not written: when the game loads a scene, the engine's
 // player (Application.SceneLoader) builds only what the scene's root would hold, as a blank placeholder
 // carrying the game's component for it. A location gets a Location with a blank gtFlashScene as its main
-// scene (its scene file, Resources/Scenes/<scene>, set as the editor sets it) and the scene's camera; a
+// scene (its scene file, Resources/Scenes/<scene>, set as the editor sets it) and the scene's cameras; a
 // screen scene also gets its screen. What the root then finds or creates is the game's code.
 using System;
 using System.Collections.Generic;
@@ -49,7 +49,7 @@ namespace UnityPlayer
 					location.mainScene = mainScene.AddComponent<gtFlashScene>();
 					SceneObjects.FillSerializedFields(location.mainScene);
 					location.mainScene.sceneFile = Resources.Load<TextAsset>("Scenes/" + sceneName);
-					roots.Add(new GameObject("Main Camera", typeof(Camera), typeof(SceneCamera)) { tag = "MainCamera" });
+					roots.AddRange(new[] { new GameObject("Main Camera", typeof(Camera), typeof(SceneCamera)) { tag = "MainCamera" }, new GameObject("HUD Camera", typeof(Camera), typeof(HUDCamera)) });
 				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
 				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);
