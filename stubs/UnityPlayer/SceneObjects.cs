@@ -43,6 +43,10 @@ namespace UnityPlayer
 			uiRoot = null;
 		}
 
+		/// <summary>The class the editor put on a part, where it is a subclass of the field's type
+		/// (the owner's type and the field's name give it; null: the field's type).</summary>
+		public static Func<Type, string, Type> ChildClass;
+
 		/// <summary>The script a UI tree is filled for: its parts' references to it point back at it.</summary>
 		static MonoBehaviour uiRoot;
 
@@ -56,7 +60,8 @@ namespace UnityPlayer
 					{
 						continue;
 					}
-					object value = BlankValue(field.FieldType, field.Name, owner, depth, scriptsAsChildren);
+					Type fieldType = ChildClass != null ? ChildClass(target.GetType(), field.Name) ?? field.FieldType : field.FieldType;
+					object value = BlankValue(fieldType, field.Name, owner, depth, scriptsAsChildren);
 					if (value != null)
 					{
 						field.SetValue(target, value);
@@ -102,6 +107,17 @@ namespace UnityPlayer
 				if (IsEngineObject(type))
 				{
 					return BlankChild(owner, name).gameObject.AddComponent(type);
+				}
+				if (type == typeof(pellaNo.UI.gtCanvas))
+				{
+					// The canvas an object shows itself on (the notification tray's, a chat
+					// window's) is its own child; it gives way to the screens and popups queued in
+					// its layer.
+					GameObject canvasObject = BlankChild(owner, name).gameObject;
+					canvasObject.AddComponent<Canvas>();
+					pellaNo.UI.gtCanvas canvas = canvasObject.AddComponent<pellaNo.UI.gtCanvas>();
+					canvas.priority = pellaNo.Manager.gtUIManager.Priority.ConcedePriority;
+					return canvas;
 				}
 				if (scriptsAsChildren && uiRoot != null && type.IsInstanceOfType(uiRoot))
 				{
@@ -155,13 +171,7 @@ namespace UnityPlayer
 			prefab.SetActive(false);
 			Component component = prefab.AddComponent(type);
 			Fill(component, prefab, depth + 1, false);
-			// A canvas of a scene's object (the notification tray, a chat window) gives way to
-			// the screens and popups queued in its layer.
-			pellaNo.UI.gtCanvas canvas = component as pellaNo.UI.gtCanvas;
-			if (canvas != null)
-			{
-				canvas.priority = pellaNo.Manager.gtUIManager.Priority.ConcedePriority;
-			}
+
 			Resources.Register("Blank/" + path + "/" + prefab.GetInstanceID(), prefab);
 			return component;
 		}
