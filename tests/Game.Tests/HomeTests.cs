@@ -158,6 +158,16 @@ namespace Game.Tests
 				Assert.Equal("key: pet_dog_01_fed, value: 1", player.Type("vars pet_dog_01_fed"));
 				player.Type("queste log_home_purchased loft_small 5000 cash");
 				Assert.Equal("key: first_home_purchase, value: 1", player.Type("vars first_home_purchase"));
+
+				// An NPC's home (an entrance's target) is picked by fame, and the visit names the NPC.
+				HomeManager homes = GameManager.Instance.GetGtComponent<HomeManager>();
+				string homeId = homes.GetHomeLocationId(true, 10);
+				Assert.True(homes.SceneIsNPCHome(homeId));
+				pellaNo.Manager.gtSceneManager scenes = GameManager.Instance.GetGtComponent<pellaNo.Manager.gtSceneManager>();
+				homes.GoToNpcHomeScene(new NPC { UniqueId = "rival", FirstName = "Riley" }, scenes.GetLocationDataFromLocationId(homeId));
+				player.Type("home");
+				Assert.Equal(homeId, Application.loadedLevelName);
+				Assert.Equal("rival", GameManager.Instance.GetGtComponent<VariableTable>().GetString("npc_home"));
 			}
 		}
 	}
