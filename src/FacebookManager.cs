@@ -22,7 +22,28 @@ public class FacebookManager : gtFacebook
 	/// </summary>
 	public void OnFacebookLoginFromPopup()
 	{
-		throw new NotImplementedException();
+		OnFacebookLogin -= OnFacebookLoginFromPopup;
+		if (ASocial_Wrapper.Instance != null)
+		{
+			ASocial_Wrapper.Instance.OnFacebookLoginFail -= OnFacebookFailLoginFromPopup;
+		}
+
+		// The reward is given once, for the first login (the quest event checks the same variable).
+		VariableTable variables = GameManager.Instance.GetGtComponent<VariableTable>();
+		if (variables.GetValue("FacebookLoggedIn") != 0)
+		{
+			gtLogger.Log("social", "Facebook login from the popup: the reward was already given.");
+			return;
+		}
+		variables.SetValue("FacebookLoggedIn", 1);
+
+		RewardManager rewardManager = GameManager.Instance.GetGtComponent<RewardManager>();
+		UnityEngine.Vector3 position = UnityEngine.Camera.main != null ? UnityEngine.Camera.main.transform.position : UnityEngine.Vector3.zero;
+		foreach (TaskCurrency reward in FacebookLoginRewards ?? new List<TaskCurrency>())
+		{
+			rewardManager.GenerateReward(position, reward.Name, reward.Amount, string.Empty, true);
+		}
+		gtLogger.Log("social", "Facebook login from the popup rewarded.");
 	}
 
 	/// <summary>

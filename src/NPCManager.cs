@@ -88,7 +88,30 @@ public class NPCManager : gtComponent
 	/// </summary>
 	public void AddOrUpdateSocialFriend(Friend friend)
 	{
-		throw new NotImplementedException();
+		if (friend == null || string.IsNullOrEmpty(friend.Id))
+		{
+			return;
+		}
+
+		NPC npc = GetNPCByUniqueId(friend.Id);
+		if (npc == null)
+		{
+			npc = new NPC();
+			npc.UniqueId = friend.Id;
+			npc.isRealFriend = true;
+			npc.isKnowable = true;
+			npcsById[friend.Id] = npc;
+		}
+
+		npc.FirstName = friend.Name;
+		npc.Name = friend.Name;
+		npc.Sex = friend.Sex;
+		npc.Fame = friend.Fame;
+		npc.GroupName = friend.GroupName;
+		if (!friends.Contains(npc))
+		{
+			friends.Add(npc);
+		}
 	}
 
 	/// <summary>
@@ -96,7 +119,26 @@ public class NPCManager : gtComponent
 	/// </summary>
 	public void UpdateSocialFriends()
 	{
-		throw new NotImplementedException();
+		SocialManager socialManager = GameManager.Instance.GetGtComponent<SocialManager>();
+		if (socialManager == null)
+		{
+			return;
+		}
+
+		List<string> friendIds = new List<string>();
+		foreach (Friend friend in socialManager.Friends)
+		{
+			AddOrUpdateSocialFriend(friend);
+			friendIds.Add(friend.Id);
+		}
+
+		foreach (NPC npc in friends.ToArray())
+		{
+			if (!friendIds.Contains(npc.UniqueId))
+			{
+				RemoveNPCFriend(npc.UniqueId);
+			}
+		}
 	}
 
 	/// <summary>
@@ -104,7 +146,17 @@ public class NPCManager : gtComponent
 	/// </summary>
 	public bool RemoveNPCFriend(string friendId)
 	{
-		throw new NotImplementedException();
+		NPC npc = GetNPCByUniqueId(friendId);
+		if (npc == null || !npc.isRealFriend)
+		{
+			gtLogger.LogWarning("npc", "No friend NPC with id {0} to remove.", friendId);
+			return false;
+		}
+
+		friends.Remove(npc);
+		contacts.Remove(npc);
+		npcsById.Remove(friendId);
+		return true;
 	}
 
 	/// <summary>

@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using pellaNo;
+using pellaNo.Manager;
 using pellaNo.Objects;
 
 /// <summary>
@@ -23,7 +26,27 @@ public class SocialNetwork : gtComponent
 	/// <summary>Raised with the posts a server request brought.</summary>
 	public event Action<List<SocialPostData>> OnGetPosts = delegate { };
 
+	private const string SaveDataId = "SocialNetwork";
+	private const int currentSaveVersion = 1;
+	private const string PostsSaveKey = "player_posts";
+	private const string LikesAwardedSaveKey = "likes_awarded";
+
+	/// <summary>Posts asked for per page of the feed.</summary>
+	private const int FeedPageSize = 10;
+
 	readonly List<LocalPostData> playerPosts = new List<LocalPostData>();
+	/// <summary>The global feed as the server last gave it, newest first, with the game's own posts.</summary>
+	readonly List<SocialPostData> globalPosts = new List<SocialPostData>();
+	/// <summary>Posts made on this device in an NPC's name (or a video's), which the server does not keep.</summary>
+	readonly List<SocialPostData> gamePosts = new List<SocialPostData>();
+	/// <summary>Selfie loads under way: the post, its callback and the coroutine loading it.</summary>
+	readonly List<KeyValuePair<KeyValuePair<SocialPostData, Action<Texture2D>>, Coroutine>> selfieLoads = new List<KeyValuePair<KeyValuePair<SocialPostData, Action<Texture2D>>, Coroutine>>();
+
+	SaveFile saveData;
+	SocialNetworkLayer networkLayer;
+	/// <summary>The feed the request under way is for, and whether it asked for older posts.</summary>
+	FeedFilter requestedFilter;
+	bool requestedOlder;
 	readonly List<SocialPostData> newsItems = new List<SocialPostData>();
 
 	/// <summary>The player's own posts.</summary>
@@ -49,12 +72,49 @@ public class SocialNetwork : gtComponent
 
 	#region Feeds
 
+	public override void OnPostLoadInit()
+	{
+		base.OnPostLoadInit();
+
+		// The player's posts are kept on the device, with the likes already counted.
+		SaveGameManager sgManager = GameManager.Instance.GetGtComponent<SaveGameManager>();
+		Dictionary<string, object> loadedData = sgManager.GetSaveData(SaveDataId) as Dictionary<string, object>;
+		List<object> savedPosts = loadedData != null && loadedData.ContainsKey(PostsSaveKey) ? loadedData[PostsSaveKey] as List<object> : null;
+		if (savedPosts != null)
+		{
+			foreach (object savedPost in savedPosts)
+			{
+				Dictionary<string, object> data = (Dictionary<string, object>)savedPost;
+				LocalPostData post = new LocalPostData();
+				post.Deserialize(data);
+				post.LikesAwarded = Convert.ToDouble(data[LikesAwardedSaveKey]);
+				playerPosts.Add(post);
+			}
+		}
+		saveData = new SaveFile(new SaveMetaData(SaveDataId, currentSaveVersion));
+		saveData.AddToSave(PostsSaveKey, new List<object>());
+		sgManager.OnGameSaveHighestTriggered += OnSaveTriggered;
+
+		networkLayer = SocialNetworkLayer.GetNetworkLayerGameObject();
+		networkLayer.transform.SetParent(transform);
+		networkLayer.OnGetGlobalFeed = HandleGlobalFeed;
+		networkLayer.OnLikePost = HandleLikedPost;
+	}
+
 	/// <summary>
 	/// The posts of a feed known now.
 	/// </summary>
 	public List<SocialPostData> GetCurrentFeedPosts(FeedFilter filter)
 	{
-		throw new NotImplementedException();
+		switch (filter)
+		{
+			case FeedFilter.Me:
+				return playerPosts.ConvertAll(post => (SocialPostData)post);
+			case FeedFilter.News:
+				return new List<SocialPostData>(newsItems);
+			default:
+				return new List<SocialPostData>(globalPosts);
+		}
 	}
 
 	/// <summary>
@@ -63,7 +123,12 @@ public class SocialNetwork : gtComponent
 	/// </summary>
 	public void GetLatestPosts(FeedFilter filter, bool filterNotClean)
 	{
-		throw new NotImplementedException();
+		if (filter == FeedFilter.News)
+		{
+			OnGetPosts(GetCurrentFeedPosts(filter));
+			return;
+		}
+		RequestFeed(filter, false);
 	}
 
 	/// <summary>
@@ -71,12 +136,20 @@ public class SocialNetwork : gtComponent
 	/// </summary>
 	public void GetOlderPosts(FeedFilter filter)
 	{
-		throw new NotImplementedException();
+		if (filter == FeedFilter.News)
+		{
+			OnGetPosts(GetCurrentFeedPosts(filter));
+			return;
+		}
+		RequestFeed(filter, true);
 	}
 
+	/// <summary>
+	/// Fetches the newest global posts (after the friends list changed), counting the new ones.
+	/// </summary>
 	public void RefreshGlobalFeed()
 	{
-		throw new NotImplementedException();
+		RequestFeed(FeedFilter.Global, false);
 	}
 
 	/// <summary>
@@ -84,17 +157,166 @@ public class SocialNetwork : gtComponent
 	/// </summary>
 	public SocialPostData GetPostData(string postId)
 	{
-		throw new NotImplementedException();
+		SocialPostData post = playerPosts.Find(p => p.Id == postId);
+		if (post == null)
+		{
+			post = globalPosts.Find(p => p.Id == postId) ?? newsItems.Find(p => p.Id == postId);
+		}
+		return post;
 	}
 
+	/// <summary>
+	/// The video post with this id, or null: the game has no videos to post.
+	/// </summary>
 	public VideoPostData GetVideoPost(string videoId)
 	{
-		throw new NotImplementedException();
+		return null;
 	}
 
+	/// <summary>
+	/// Likes the post at the server, in the player's name and with the player's fame.
+	/// </summary>
 	public void LikePost(SocialPostData post)
 	{
-		throw new NotImplementedException();
+		if (post.IsLiked)
+		{
+			gtLogger.LogWarning("socnet", "Post {0} is already liked.", post.Id);
+			return;
+		}
+		Player player = GameManager.Instance.GetGtComponent<Player>();
+		FameManager fameManager = GameManager.Instance.GetGtComponent<FameManager>();
+		networkLayer.LikePost(post, fameManager.PlayerFame, player.FriendRecord.Name ?? string.Empty);
+	}
+
+	/// <summary>
+	/// The global feed (or the posts before the oldest known) is asked of the server; the player's
+	/// feed comes from it too, as the server gives the player's posts with their likes.
+	/// </summary>
+	void RequestFeed(FeedFilter filter, bool older)
+	{
+		requestedFilter = filter;
+		requestedOlder = older && globalPosts.Count > 0;
+		if (requestedOlder)
+		{
+			networkLayer.GetGlobalFeedBefore(FeedPageSize, globalPosts[globalPosts.Count - 1].PostTime);
+		}
+		else
+		{
+			networkLayer.GetGlobalFeedAfter(FeedPageSize);
+		}
+	}
+
+	/// <summary>
+	/// The server's posts: the player's own ones bring the likes friends gave since (fame through
+	/// FameManager), the others count as new friend posts when not seen before. On a failure the
+	/// feed stays as it was.
+	/// </summary>
+	void HandleGlobalFeed(List<SocialPostData> posts)
+	{
+		if (posts != null)
+		{
+			Player player = GameManager.Instance.GetGtComponent<Player>();
+			FameManager fameManager = GameManager.Instance.GetGtComponent<FameManager>();
+			List<SocialPostData> received = new List<SocialPostData>();
+			foreach (SocialPostData post in posts)
+			{
+				if (post.AuthorId == player.PlayerId)
+				{
+					received.Add(UpdatePlayerPost(post, fameManager));
+				}
+				else
+				{
+					if (globalPosts.Find(p => p.Id == post.Id) == null)
+					{
+						NumNewFriendPosts++;
+					}
+					received.Add(post);
+				}
+			}
+
+			if (!requestedOlder)
+			{
+				globalPosts.Clear();
+				globalPosts.AddRange(gamePosts);
+			}
+			foreach (SocialPostData post in received)
+			{
+				globalPosts.RemoveAll(p => p.Id == post.Id);
+				globalPosts.Add(post);
+			}
+			globalPosts.Sort((a, b) => b.PostTime.CompareTo(a.PostTime));
+		}
+
+		OnGetPosts(GetCurrentFeedPosts(requestedFilter));
+	}
+
+	/// <summary>
+	/// The player's post as kept on the device, with the likes the server counted since: each new
+	/// friend like gives fame, with the fame of the likers (the server's likes are their sum).
+	/// </summary>
+	LocalPostData UpdatePlayerPost(SocialPostData post, FameManager fameManager)
+	{
+		LocalPostData local = playerPosts.Find(p => p.Id == post.Id);
+		if (local == null)
+		{
+			// A post made without SocialNetwork (the socpost command): its likes are all new.
+			local = new LocalPostData();
+			local.Deserialize(post.Serialize());
+			local.FriendLikes = 0;
+			local.IsLiked = post.IsLiked;
+			playerPosts.Add(local);
+			playerPosts.Sort((a, b) => b.PostTime.CompareTo(a.PostTime));
+		}
+
+		int newLikes = post.FriendLikes - local.FriendLikes;
+		if (newLikes > 0)
+		{
+			double likerFame = Math.Max(0, post.LikesAwarded - local.LikesAwarded) / newLikes;
+			for (int i = 0; i < newLikes; i++)
+			{
+				fameManager.FriendLikedPost(local, likerFame);
+			}
+		}
+		return local;
+	}
+
+	/// <summary>
+	/// The server's answer to a like: the post as it is now (liked, its like count).
+	/// </summary>
+	void HandleLikedPost(SocialPostData liked)
+	{
+		SocialPostData known = GetPostData(liked.Id);
+		if (known == null)
+		{
+			return;
+		}
+		known.IsLiked = liked.IsLiked;
+		known.FriendLikes = liked.FriendLikes;
+		known.LikesAwarded = liked.LikesAwarded;
+		gtLogger.Log("socnet", "Post {0} liked, {1} likes.", liked.Id, liked.FriendLikes);
+	}
+
+	bool OnSaveTriggered(string bucket)
+	{
+		if (saveData != null)
+		{
+			List<object> posts = new List<object>();
+			foreach (LocalPostData post in playerPosts)
+			{
+				Dictionary<string, object> data = post.Serialize();
+				data[LikesAwardedSaveKey] = post.LikesAwarded;
+				posts.Add(data);
+			}
+			saveData.UpdateInSave(PostsSaveKey, posts);
+			bool dirty = saveData.Dirty;
+			if (saveData.DoFinalize())
+			{
+				GameManager.Instance.GetGtComponent<SaveGameManager>().RegisterSaveData(saveData, bucket, dirty);
+				return true;
+			}
+		}
+		gtLogger.LogWarning(SaveDataId, "Failed to finalize save data!");
+		return false;
 	}
 
 	#endregion
@@ -107,15 +329,52 @@ public class SocialNetwork : gtComponent
 	/// </summary>
 	public void MakePlayerPost(string text, double fame, uint ttl, string selfiePath, bool selfieOnly, string projectName, int performanceLevel = 0)
 	{
-		throw new NotImplementedException();
+		LocalPostData post = new LocalPostData();
+		post.PostType = SocialPostData.PostTypes.PlayerPost;
+		post.PostText = text;
+		post.LifeTime = (int)ttl;
+		post.IsProjectItem = !string.IsNullOrEmpty(projectName);
+		post.ProjectStars = performanceLevel;
+		string playerId = GameManager.Instance.GetGtComponent<Player>().PlayerId;
+
+		Action<SocialPostData> onPosted = posted => AddPlayerPost(post, posted, fame);
+		if (!string.IsNullOrEmpty(selfiePath) && !KillSwitchManager.IsKilled("social_post_upload"))
+		{
+			networkLayer.MakePost_AWSUpload(playerId, post, selfiePath, onPosted);
+		}
+		else
+		{
+			networkLayer.MakePost(playerId, post, null, onPosted);
+		}
 	}
 
 	/// <summary>
-	/// Posts in an NPC's name (quest outcomes "feed", "follow", "feed_link").
+	/// Posts in an NPC's name (quest outcomes "feed", "follow", "feed_link"): the post goes to the
+	/// player's feed on this device, with amount likes, and the player earns its fame.
 	/// </summary>
 	public void MakeNPCPost(string npcId, string text, int amount, double fame, bool isFollow, bool photoNeeded, string imageURL, string link)
 	{
-		throw new NotImplementedException();
+		SocialPostData post = new SocialPostData();
+		post.Id = string.Format("npc_{0}_{1}", npcId, gtTime.SecondsSince1970());
+		post.AuthorId = npcId;
+		post.PostType = SocialPostData.PostTypes.GamePost;
+		post.PostText = text;
+		post.PostTime = gtTime.SecondsSince1970();
+		post.LifeTime = (int)SocialNetworkLayer.ServerPostTTL;
+		post.LikesAwarded = amount;
+		post.PostImageURL = photoNeeded && !string.IsNullOrEmpty(imageURL) ? imageURL : null;
+		post.ExternalLink = link;
+		post.DisplayLink = link;
+		AddGamePost(post);
+
+		if (fame != 0)
+		{
+			FameManager fameManager = GameManager.Instance.GetGtComponent<FameManager>();
+			double followersBefore = fameManager.GetPlayerFollowers();
+			fameManager.IncrementFame(fame);
+			post.FollowersAwarded = fameManager.GetPlayerFollowers() - followersBefore;
+		}
+		gtLogger.Log("socnet", "{0} {1}: {2}", npcId, isFollow ? "follows the player" : "posted", text);
 	}
 
 	/// <summary>
@@ -123,12 +382,56 @@ public class SocialNetwork : gtComponent
 	/// </summary>
 	public void MakeGigPost(string gigId, int ttl, byte[] png)
 	{
-		throw new NotImplementedException();
+		LocalPostData post = new LocalPostData();
+		post.PostType = SocialPostData.PostTypes.GigPost;
+		post.GigId = gigId;
+		post.LifeTime = ttl;
+		string playerId = GameManager.Instance.GetGtComponent<Player>().PlayerId;
+		networkLayer.MakePost(playerId, post, png, posted => AddPlayerPost(post, posted, 0));
 	}
 
+	/// <summary>
+	/// Puts the video in the player's feed, in its NPC's name, for its post life.
+	/// </summary>
 	public void MakeVideoPost(VideoPostData video)
 	{
-		throw new NotImplementedException();
+		SocialPostData post = new SocialPostData();
+		post.Id = "video_" + video.VideoId;
+		post.AuthorId = video.NpcId;
+		post.PostType = SocialPostData.PostTypes.GamePost;
+		post.PostText = video.BodyText;
+		post.PostTime = gtTime.SecondsSince1970();
+		post.LifeTime = video.PostLife;
+		post.VideoData = video;
+		AddGamePost(post);
+	}
+
+	/// <summary>
+	/// The server took the player's post (posted is its answer, null on a failure): the post is
+	/// kept with the server's id and image, and earns its fame.
+	/// </summary>
+	void AddPlayerPost(LocalPostData post, SocialPostData posted, double fame)
+	{
+		if (posted == null)
+		{
+			gtLogger.LogError("socnet", "The post was not made.");
+			return;
+		}
+
+		post.Id = posted.Id;
+		post.AuthorId = posted.AuthorId;
+		post.PostTime = posted.PostTime;
+		post.PostImageURL = posted.PostImageURL;
+		playerPosts.Insert(0, post);
+		globalPosts.Insert(0, post);
+		GameManager.Instance.GetGtComponent<FameManager>().CreatePlayerPostFameInfo(fame, post.PostTime, post.PostTime + (uint)post.LifeTime, post.IsProjectItem);
+	}
+
+	void AddGamePost(SocialPostData post)
+	{
+		gamePosts.Insert(0, post);
+		globalPosts.Insert(0, post);
+		NumNewFriendPosts++;
 	}
 
 	#endregion
@@ -140,7 +443,8 @@ public class SocialNetwork : gtComponent
 	/// </summary>
 	public void LoadSelfie(SocialPostData post, Action<Texture2D> onLoaded)
 	{
-		throw new NotImplementedException();
+		KeyValuePair<SocialPostData, Action<Texture2D>> load = new KeyValuePair<SocialPostData, Action<Texture2D>>(post, onLoaded);
+		selfieLoads.Add(new KeyValuePair<KeyValuePair<SocialPostData, Action<Texture2D>>, Coroutine>(load, StartCoroutine(LoadSelfieImage(load))));
 	}
 
 	/// <summary>
@@ -148,12 +452,20 @@ public class SocialNetwork : gtComponent
 	/// </summary>
 	public void CancelLoad(SocialPostData post, Action<Texture2D> onLoaded)
 	{
-		throw new NotImplementedException();
+		foreach (var load in selfieLoads.FindAll(l => l.Key.Key == post && l.Key.Value == onLoaded))
+		{
+			StopCoroutine(load.Value);
+			selfieLoads.Remove(load);
+		}
 	}
 
 	public void CancelPendingSelfieLoads()
 	{
-		throw new NotImplementedException();
+		foreach (var load in selfieLoads)
+		{
+			StopCoroutine(load.Value);
+		}
+		selfieLoads.Clear();
 	}
 
 	/// <summary>
@@ -161,7 +473,24 @@ public class SocialNetwork : gtComponent
 	/// </summary>
 	public void UnloadSelfie(Texture2D selfie)
 	{
-		throw new NotImplementedException();
+		Destroy(selfie);
+	}
+
+	IEnumerator LoadSelfieImage(KeyValuePair<SocialPostData, Action<Texture2D>> load)
+	{
+		WWW www = new WWW(load.Key.PostImageURL);
+		yield return www;
+
+		selfieLoads.RemoveAll(l => l.Key.Key == load.Key && l.Key.Value == load.Value);
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			gtLogger.LogWarning("socnet", "Selfie of post {0} not loaded: {1}", load.Key.Id, www.error);
+			yield break;
+		}
+
+		Texture2D selfie = new Texture2D(2, 2);
+		selfie.LoadImage(www.bytes);
+		load.Value(selfie);
 	}
 
 	#endregion

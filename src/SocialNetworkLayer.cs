@@ -107,7 +107,8 @@ public class SocialNetworkLayer : MonoBehaviour {
         request.Method = gtRequest.RequestMethod.Post;
         request.ByteData = imageData;
         request.CallOnComplete += (response) => { OnMakePostComplete(response, makePostComplete); };
-        request.SendBinaryFile( SaltPost );
+        // SendBinaryFile refuses a request without bytes, so a post without an image is sent plain.
+        if (hasImageData) request.SendBinaryFile( SaltPost ); else request.Send( SaltPost );
     }
 
     public void MakePost_AWSUpload(string recipientId, SocialPostData postData, string imagePath, System.Action<SocialPostData> makePostComplete)

@@ -76,7 +76,11 @@ public class SocialPost : MonoBehaviour
     /// </summary>
     public void Initialize(SocialPostData post, FameManager fameManager, FeedUI feed)
     {
-        throw new NotImplementedException();
+        PostData = post;
+        bodyText.text = post.PostText;
+        secondaryText.text = post.SecondaryText;
+        secondaryText.gameObject.SetActive(!string.IsNullOrEmpty(post.SecondaryText));
+        projectStars.SetActive(post.IsProjectItem);
     }
 
     /// <summary>
@@ -84,7 +88,7 @@ public class SocialPost : MonoBehaviour
     /// </summary>
     public void ResetPostImage(bool showImage)
     {
-        throw new NotImplementedException();
+        PostImage = null;
     }
 
     /// <summary>
@@ -92,12 +96,12 @@ public class SocialPost : MonoBehaviour
     /// </summary>
     public void SetSelfieImage(Texture2D selfie)
     {
-        throw new NotImplementedException();
+        PostImage = selfie;
     }
 
     public void SetNewsImage(Texture2D image)
     {
-        throw new NotImplementedException();
+        PostImage = image;
     }
 
     /// <summary>
@@ -105,6 +109,7 @@ public class SocialPost : MonoBehaviour
     /// </summary>
     public bool ShouldShowFollowersText(SocialPostData post)
     {
-        throw new NotImplementedException();
+        // Only the player's own posts bring followers.
+        return post.PostType == SocialPostData.PostTypes.PlayerPost && post.FollowersAwarded > 0;
     }
 }

@@ -59,6 +59,21 @@ namespace GameServer
 			public JsonElement Data;
 		}
 
+		/// <summary>A feed post: who made it, for whom, when, its data and who liked it with what fame.</summary>
+		sealed class Post
+		{
+			public string Id;
+			public string PosterId;
+			public string RecipientId;
+			public int Type;
+			public long Time;
+			public long Ttl;
+			public bool IsProject;
+			public int ProjectStars;
+			public Dictionary<string, object> Data = new Dictionary<string, object>();
+			public Dictionary<string, double> Likers = new Dictionary<string, double>();
+		}
+
 		readonly HttpListener listener;
 		readonly Thread thread;
 		readonly List<Route> routes = new List<Route>();
@@ -68,6 +83,14 @@ namespace GameServer
 		readonly Dictionary<string, object> constants = new Dictionary<string, object>();
 		readonly Dictionary<string, List<Message>> messageBoxes = new Dictionary<string, List<Message>>();
 		int lastMessageId;
+		/// <summary>Each player's public record (char_summary's "summary"), by player id.</summary>
+		readonly Dictionary<string, JsonElement> summaries = new Dictionary<string, JsonElement>();
+		/// <summary>The players each player follows (following is mutual: friends).</summary>
+		readonly Dictionary<string, HashSet<string>> follows = new Dictionary<string, HashSet<string>>();
+		readonly List<Post> posts = new List<Post>();
+		int lastPostId;
+		/// <summary>Uploaded files (post images) by "bucket/key".</summary>
+		readonly Dictionary<string, string> uploads = new Dictionary<string, string>();
 
 		/// <summary>"http://127.0.0.1:&lt;port&gt;": the game's server setting (host, no path).</summary>
 		public string BaseUrl { get; }
@@ -130,6 +153,17 @@ namespace GameServer
 			AddRoute("GET", "/msg/{pid}", GetMessages);
 			AddRoute("POST", "/msg/{pid}", SendMessage);
 			AddRoute("POST", "/msg_delete/{pid}", DeleteMessages);
+			AddRoute("POST", "/char_summary/{pid}/{char}", SaveSummary);
+			AddRoute("GET", "/char_summary/{pid}/{char}", GetSummary);
+			AddRoute("GET", "/follow_summaries/{pid}", FollowSummaries);
+			AddRoute("POST", "/follow_labels/{pid}", FollowLabels);
+			AddRoute("POST", "/follow/{pid}", Follow);
+			AddRoute("GET", "/feed_global/{pid}", FeedGlobal);
+			AddRoute("POST", "/like/{author}/{post}", Like);
+			AddRoute("POST", "/feed_post_nb64/{recipient}/{*meta}", PostWithImage);
+			AddRoute("POST", "/feed_post_url/{recipient}", PostForUpload);
+			AddRoute("POST", "/upload/{bucket}/{*key}", Upload);
+			AddRoute("GET", "/upload/{bucket}/{*key}", Download);
 		}
 
 		/// <summary>
@@ -248,6 +282,229 @@ namespace GameServer
 				deleted = MessageBox(request.Args["pid"]).RemoveAll(message => ids.Contains(message.Id));
 			}
 			return new Dictionary<string, object> { { "deleted", deleted } };
+		}
+
+		/// <summary>Keeps the player's public record {"summary": {...}}.</summary>
+		object SaveSummary(Request request)
+		{
+			JsonElement summary = JsonSerializer.Deserialize<JsonElement>(request.Body).GetProperty("summary");
+			lock (state)
+				summaries[request.Args["pid"]] = summary;
+			return new Dictionary<string, object>();
+		}
+
+		/// <summary>The player's record: {"content": {"accts": {pid: {"chars": {"char_1": {...}}}}}} (no accts if unknown).</summary>
+		object GetSummary(Request request)
+		{
+			Dictionary<string, object> accts = new Dictionary<string, object>();
+			lock (state)
+			{
+				JsonElement summary;
+				if (summaries.TryGetValue(request.Args["pid"], out summary))
+					accts[request.Args["pid"]] = Chars(summary);
+			}
+			return new Dictionary<string, object> { { "content", new Dictionary<string, object> { { "accts", accts } } } };
+		}
+
+		/// <summary>The records of the players the player follows: {"summaries": {pid: {"chars": {"char_1": {...}}}}}.</summary>
+		object FollowSummaries(Request request)
+		{
+			Dictionary<string, object> listed = new Dictionary<string, object>();
+			lock (state)
+			{
+				foreach (string friend in Following(request.Args["pid"]))
+				{
+					JsonElement summary;
+					if (summaries.TryGetValue(friend, out summary))
+						listed[friend] = Chars(summary);
+				}
+			}
+			return new Dictionary<string, object> { { "summaries", listed } };
+		}
+
+		/// <summary>
+		/// Social account friends {"labels": [...]}: the stand-in keeps no accounts' friends, so
+		/// nobody is followed by label.
+		/// </summary>
+		object FollowLabels(Request request)
+		{
+			return new Dictionary<string, object>();
+		}
+
+		/// <summary>The player and each of {"targets": [...]} follow each other.</summary>
+		object Follow(Request request)
+		{
+			string playerId = request.Args["pid"];
+			lock (state)
+			{
+				foreach (JsonElement target in JsonSerializer.Deserialize<JsonElement>(request.Body).GetProperty("targets").EnumerateArray())
+				{
+					if (target.GetString() == playerId)
+						continue;
+					Following(playerId).Add(target.GetString());
+					Following(target.GetString()).Add(playerId);
+				}
+			}
+			return new Dictionary<string, object>();
+		}
+
+		/// <summary>
+		/// The live posts of the player and of those the player follows, newest first: ?count=N,
+		/// &amp;after=T (newer than T) or &amp;before=T (older than T). {"posts": [...]}.
+		/// </summary>
+		object FeedGlobal(Request request)
+		{
+			string playerId = request.Args["pid"];
+			int count = int.Parse(request.Query["count"] ?? "10");
+			long after = long.Parse(request.Query["after"] ?? "0");
+			long before = long.Parse(request.Query["before"] ?? long.MaxValue.ToString());
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			List<object> listed = new List<object>();
+			lock (state)
+			{
+				HashSet<string> friends = Following(playerId);
+				for (int i = posts.Count - 1; i >= 0 && listed.Count < count; i--)
+				{
+					Post post = posts[i];
+					bool mine = post.PosterId == playerId || post.RecipientId == playerId;
+					if ((mine || friends.Contains(post.PosterId)) && post.Time + post.Ttl > now && post.Time > after && post.Time < before)
+						listed.Add(PostJson(post, playerId));
+				}
+			}
+			return new Dictionary<string, object> { { "posts", listed } };
+		}
+
+		/// <summary>
+		/// ?liker=&lt;pid&gt;&amp;fame=&lt;fame&gt; likes the post (once a player); answers the post as
+		/// the liker sees it, {"posts": [...]}.
+		/// </summary>
+		object Like(Request request)
+		{
+			string liker = request.Query["liker"] ?? string.Empty;
+			lock (state)
+			{
+				Post post = posts.Find(p => p.Id == request.Args["post"] && p.PosterId == request.Args["author"]);
+				if (post == null)
+					throw new KeyNotFoundException("No post " + request.Args["post"] + " by " + request.Args["author"]);
+				if (!post.Likers.ContainsKey(liker))
+					post.Likers[liker] = double.Parse(request.Query["fame"] ?? "0", System.Globalization.CultureInfo.InvariantCulture);
+				return new Dictionary<string, object> { { "posts", new List<object> { PostJson(post, liker) } } };
+			}
+		}
+
+		/// <summary>
+		/// A post whose data is the path's base64 JSON {"post_type", "poster_id", "category", "ttl",
+		/// "feedData"} and whose image is the body (a selfie's). {"result": {"posts": [...]}}.
+		/// </summary>
+		object PostWithImage(Request request)
+		{
+			JsonElement meta = JsonSerializer.Deserialize<JsonElement>(Convert.FromBase64String(request.Args["meta"]));
+			lock (state)
+			{
+				Post post = AddPost(request.Args["recipient"], meta);
+				if (meta.GetProperty("category").GetString() == "selfie")
+				{
+					uploads["posts/" + post.Id + ".jpg"] = request.Body;
+					post.Data["post_image"] = BaseUrl + "/upload/posts/" + post.Id + ".jpg";
+				}
+				return new Dictionary<string, object> { { "result", new Dictionary<string, object> { { "posts", new List<object> { post.Data } } } } };
+			}
+		}
+
+		/// <summary>
+		/// A post of the body's JSON whose image is uploaded after: {"upload_info": {"bucket", "key"},
+		/// "result": {"posts": [...]}}.
+		/// </summary>
+		object PostForUpload(Request request)
+		{
+			JsonElement meta = JsonSerializer.Deserialize<JsonElement>(request.Body);
+			lock (state)
+			{
+				Post post = AddPost(request.Args["recipient"], meta);
+				string key = post.Id + ".jpg";
+				if (meta.GetProperty("category").GetString() == "selfie")
+					post.Data["post_image"] = BaseUrl + "/upload/posts/" + key;
+				return new Dictionary<string, object>
+				{
+					{ "upload_info", new Dictionary<string, object> { { "bucket", "posts" }, { "key", key } } },
+					{ "result", new Dictionary<string, object> { { "posts", new List<object> { post.Data } } } }
+				};
+			}
+		}
+
+		/// <summary>Keeps an uploaded file (the body) under its bucket and key.</summary>
+		object Upload(Request request)
+		{
+			lock (state)
+				uploads[request.Args["bucket"] + "/" + request.Args["key"]] = request.Body;
+			return new Dictionary<string, object>();
+		}
+
+		/// <summary>An uploaded file.</summary>
+		object Download(Request request)
+		{
+			lock (state)
+				return uploads[request.Args["bucket"] + "/" + request.Args["key"]];
+		}
+
+		Post AddPost(string recipientId, JsonElement meta)
+		{
+			JsonElement feedData = meta.GetProperty("feedData");
+			Post post = new Post
+			{
+				Id = "post_" + (++lastPostId),
+				PosterId = meta.GetProperty("poster_id").GetString(),
+				RecipientId = recipientId,
+				Type = meta.GetProperty("post_type").GetInt32(),
+				Time = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+				Ttl = meta.GetProperty("ttl").GetInt64()
+			};
+			post.Data["post_id"] = post.Id;
+			foreach (JsonProperty field in feedData.EnumerateObject())
+			{
+				if (field.Name == "is_project")
+					post.IsProject = field.Value.GetBoolean();
+				else if (field.Name == "project_stars")
+					post.ProjectStars = field.Value.GetInt32();
+				else
+					post.Data[field.Name] = field.Value;
+			}
+			posts.Add(post);
+			return post;
+		}
+
+		/// <summary>
+		/// The post as a player sees it: its likes are the players' likes (like_count, whether this
+		/// player liked it) and their reach, the sum of the likers' fame.
+		/// </summary>
+		static object PostJson(Post post, string playerId)
+		{
+			double reach = 0;
+			foreach (double fame in post.Likers.Values)
+				reach += fame;
+			return new Dictionary<string, object>
+			{
+				{ "post_id", post.Id }, { "poster_id", post.PosterId }, { "raw_ts", post.Time }, { "post_type", post.Type },
+				{ "data", post.Data }, { "is_project", post.IsProject }, { "project_stars", post.ProjectStars },
+				{ "friend_like_data", new Dictionary<string, object> { { "like_count", post.Likers.Count }, { "liked", post.Likers.ContainsKey(playerId) } } },
+				{ "likes", reach }
+			};
+		}
+
+		static Dictionary<string, object> Chars(JsonElement summary)
+		{
+			return new Dictionary<string, object> { { "chars", new Dictionary<string, object> { { "char_1", summary } } } };
+		}
+
+		HashSet<string> Following(string playerId)
+		{
+			HashSet<string> following;
+			if (!follows.TryGetValue(playerId, out following))
+			{
+				following = new HashSet<string>();
+				follows[playerId] = following;
+			}
+			return following;
 		}
 
 		List<Message> MessageBox(string playerId)

@@ -27,6 +27,12 @@ namespace UnityEngine
 		/// A valid JPEG of one grey pixel (the stand-in holds no pixels).
 		/// </summary>
 		public byte[] EncodeToJPG(int quality) { return ImageBytes.BlankJpeg(); }
+
+		/// <summary>
+		/// Takes PNG or JPEG bytes as the texture's image; false when there are none (the stand-in
+		/// keeps no pixels).
+		/// </summary>
+		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 	}
 
 	public sealed class Sprite : Object

@@ -191,6 +191,11 @@ namespace UnityPlayer
 			FindField(target, name).SetValue(target, value);
 		}
 
+		public static Type FieldType(object target, string name)
+		{
+			return FindField(target, name).FieldType;
+		}
+
 		public static object GetField(object target, string name)
 		{
 			return FindField(target, name).GetValue(target);

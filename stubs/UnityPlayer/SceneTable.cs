@@ -65,6 +65,7 @@ namespace UnityPlayer
 				pellaNo.UI.gtCanvas canvas = screenObject.AddComponent<pellaNo.UI.gtCanvas>();
 				MonoBehaviour script = (MonoBehaviour)screenObject.AddComponent(screen);
 				UIPrefabs.UseOwnCanvas(script, canvas);
+				UIPrefabs.MakeLayoutRows(script);
 				SceneObjects.FillUIFields(script);
 				UIPrefabs.WireLists(script);
 				StandInPlayer.AssignDataFiles(script);

@@ -46,6 +46,43 @@ namespace UnityPlayer
 			return null;
 		}
 
+		/// <summary>
+		/// List rows whose height the screen measures on the row prefab's layout: screen, its row
+		/// prefab fields, the row's parts that a vertical layout group lays out (the row is one too).
+		/// </summary>
+		static readonly (Type Screen, string[] Fields, string[] LayoutParts)[] LayoutRows =
+		{
+			(typeof(FeedUI), new string[] { "postPrefab", "imagePostPrefab", "videoPostPrefab" }, new string[] { "postLayout" }),
+		};
+
+		/// <summary>
+		/// The screen's layout row prefabs: blank UI objects carrying the row's class and a vertical
+		/// layout group, as are their layout parts.
+		/// </summary>
+		public static void MakeLayoutRows(MonoBehaviour screen)
+		{
+			foreach (var rows in LayoutRows)
+			{
+				if (rows.Screen != screen.GetType())
+				{
+					continue;
+				}
+				foreach (string field in rows.Fields)
+				{
+					Type rowClass = SceneObjects.FieldType(screen, field);
+					GameObject prefab = new GameObject(rowClass.Name, typeof(RectTransform), typeof(UnityEngine.UI.VerticalLayoutGroup));
+					prefab.SetActive(false);
+					MonoBehaviour row = (MonoBehaviour)prefab.AddComponent(rowClass);
+					SceneObjects.FillUIFields(row);
+					foreach (string part in rows.LayoutParts)
+					{
+						((GameObject)SceneObjects.GetField(row, part)).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
+					}
+					SceneObjects.SetField(screen, field, row);
+				}
+			}
+		}
+
 		/// <summary>The animations a screen's code finds by id: screen, field of the container, ids.</summary>
 		static readonly (Type Screen, string Container, string[] Ids)[] Animations =
 		{
