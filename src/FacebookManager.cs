@@ -37,11 +37,17 @@ public class FacebookManager : gtFacebook
 		}
 		variables.SetValue("FacebookLoggedIn", 1);
 
-		RewardManager rewardManager = GameManager.Instance.GetGtComponent<RewardManager>();
-		UnityEngine.Vector3 position = UnityEngine.Camera.main != null ? UnityEngine.Camera.main.transform.position : UnityEngine.Vector3.zero;
+		PlayerData data = GameManager.Instance.GetGtComponent<Player>().Data;
 		foreach (TaskCurrency reward in FacebookLoginRewards ?? new List<TaskCurrency>())
 		{
-			rewardManager.GenerateReward(position, reward.Name, reward.Amount, string.Empty, true);
+			if (reward.Name == "energy")
+			{
+				data.GainEnergy(reward.Amount, true);
+			}
+			else
+			{
+				data.IncrementValue(reward.Name, reward.Amount);
+			}
 		}
 		gtLogger.Log("social", "Facebook login from the popup rewarded.");
 	}

@@ -107,7 +107,7 @@ public class FameLeaderboard
 	}
 
 	/// <summary>
-	/// Collects the reward of the rank threshold, once: its energy, cash and gems.
+	/// Collects the reward of the rank threshold, once: its energy, cash and gems go to the player.
 	/// </summary>
 	public void RankCollected(int rank)
 	{
@@ -120,21 +120,20 @@ public class FameLeaderboard
 		}
 
 		rankCollectedStatus.Add(rank);
-		RewardManager rewardManager = GameManager.Instance.GetGtComponent<RewardManager>();
+		PlayerData data = GameManager.Instance.GetGtComponent<Player>().Data;
 		AnalyticsManager analytics = GameManager.Instance.GetGtComponent<AnalyticsManager>();
-		UnityEngine.Vector3 position = UnityEngine.Camera.main != null ? UnityEngine.Camera.main.transform.position : UnityEngine.Vector3.zero;
 		if (threshold.energyReward > 0)
 		{
-			rewardManager.GenerateReward(position, "energy", threshold.energyReward, string.Empty, true);
+			data.GainEnergy(threshold.energyReward, true);
 		}
 		if (threshold.gemsReward > 0)
 		{
-			rewardManager.GenerateReward(position, "gems", threshold.gemsReward, string.Empty, true);
+			data.IncrementValue("gems", threshold.gemsReward);
 			analytics.LogCurrencySource(threshold.gemsReward, Zenmetor.ZenmetorAnalytic.CurrencySourceType.HC_SOURCE, "Game", "rank_threshold");
 		}
 		if (threshold.cashReward > 0)
 		{
-			rewardManager.GenerateReward(position, "cash", threshold.cashReward, string.Empty, true);
+			data.IncrementValue("cash", threshold.cashReward);
 			analytics.LogCurrencySource(threshold.cashReward, Zenmetor.ZenmetorAnalytic.CurrencySourceType.SC_SOURCE, "Game", "rank_threshold");
 		}
 		gtLogger.Log("fame", "Rank {0} reward collected.", rank + 1);

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using GameServer;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The feed, likes, fame, the most-followed leaderboard, clubs and the Facebook popup: two
+	/// players on one server stand-in, each with its own data folder.
+	/// </summary>
+	public class SocialTests : IDisposable
+	{
+		readonly string root = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
+		LocalServer server;
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			// The Facebook stand-in stays signed in for the process; the next test's player starts signed out.
+			ASocial_Wrapper.Instance.LogoutFB();
+			if (server != null)
+			{
+				server.Dispose();
+			}
+			if (Directory.Exists(root))
+			{
+				Directory.Delete(root, true);
+			}
+		}
+
+		/// <summary>
+		/// A device whose player was already created (its id in PlayerPrefs, as character creation
+		/// leaves it), booted against the shared server.
+		/// </summary>
+		StandInPlayer BootAs(string playerId)
+		{
+			string folder = Path.Combine(root, playerId);
+			FrameDriver.Reset();
+			Directory.CreateDirectory(folder);
+			Application.persistentDataPath = folder;
+			PlayerPrefs.SetString("player_id", playerId);
+			PlayerPrefs.Save();
+			StandInPlayer player = StandInPlayer.Boot(folder, server.BaseUrl);
+			player.RunFrames(30);
+			return player;
+		}
+
+		static FameManager Fame { get { return GameManager.Instance.GetGtComponent<FameManager>(); } }
+
+		[Fact]
+		public void APostIsSeenLikedAndRanksItsAuthor()
+		{
+			server = LocalServer.Start();
+			string postId;
+			using (StandInPlayer alice = BootAs("alice"))
+			{
+				alice.Type("famei 2");
+				Assert.Equal("MakePost sent!", alice.Type("socpost"));
+				alice.RunFrames(30);
+				Assert.Equal("GetFeed sent!", alice.Type("socfeed"));
+				alice.RunFrames(30);
+				postId = GameManager.Instance.GetGtComponent<SocialNetwork>().PlayerPosts[0].Id;
+				alice.Quit();
+			}
+
+			using (StandInPlayer bob = BootAs("bob"))
+			{
+				// Bob's public record (character creation sends it) and his friendship with Alice.
+				bob.Type("sfr");
+				bob.Type("friends alice");
+				bob.RunFrames(30);
+				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("Feed");
+				bob.RunFrames(120);
+				string screen = bob.Type("look");
+				Assert.True(screen.Contains("here is my post, it is awesome"), screen);
+
+				Assert.Equal("Liking post.", bob.Type("likepost " + postId));
+				bob.RunFrames(30);
+				Assert.True(GameManager.Instance.GetGtComponent<SocialNetwork>().GetPostData(postId).IsLiked);
+				Assert.StartsWith("Unable to find post", bob.Type("likepost nope"));
+				bob.Quit();
+			}
+
+			using (StandInPlayer alice = BootAs("alice"))
+			{
+				// Bob (no fame yet) liked: the feed fetched at start brings at least 1 fame, and its
+				// followers; a later fetch counts the like no more.
+				Assert.Equal(3d, Fame.PlayerFame);
+				Assert.Equal(30d, Fame.GetPlayerFollowers());
+				alice.Type("socfeed");
+				alice.RunFrames(30);
+				Assert.Equal(3d, Fame.PlayerFame);
+
+				// The most-followed screen ranks the players by followers: Alice above her friend Bob.
+				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("MostFollowed");
+				alice.RunFrames(30);
+				List<FameLeaderboard.LeaderboardItemData> board = Fame.FameLeaderboard.Leaderboard;
+				Assert.Equal(new[] { "alice", "bob" }, board.ConvertAll(item => item.npcId));
+			}
+		}
+
+		[Fact]
+		public void AClubIsCollectedOnceAndARankRewardOnce()
+		{
+			server = LocalServer.Start();
+			using (StandInPlayer player = BootAs("dana"))
+			{
+				PopupManager popups = GameManager.Instance.GetGtComponent<PopupManager>();
+				player.Type("famei 10");
+				player.RunFrames(10);
+				Assert.Equal("Rising Star Club", Fame.GetClub(Fame.PlayerFame).ClubName);
+				Assert.Contains("The Rising Star Club", player.Type("look"));
+				player.Type("tap ClubPopup.HandleButtonPressed false");
+				player.RunFrames(10);
+				player.Type("back");
+				player.Type("famei 1");
+				player.RunFrames(10);
+				Assert.DoesNotContain("The Rising Star Club", player.Type("look"));
+
+				// The top rank's reward: gems, once.
+				int gems = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems");
+				Fame.FameLeaderboard.RankCollected(0);
+				Fame.FameLeaderboard.RankCollected(0);
+				player.RunFrames(30);
+				Assert.Equal(gems + 10, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"));
+			}
+		}
+
+		[Fact]
+		public void SigningInFromTheFacebookPopupPaysOnce()
+		{
+			server = LocalServer.Start();
+			Directory.CreateDirectory(root);
+			using (StandInPlayer player = StandInPlayer.Boot(root, server.BaseUrl))
+			{
+				Player me = GameManager.Instance.GetGtComponent<Player>();
+				int gems = me.Data.GetValue("gems");
+				Assert.Equal("Facebook popup displayed", player.Type("fbpop"));
+				player.Type("tap FacebookLoginPopup.HandleLoginPressed");
+				player.RunFrames(30);
+				Assert.Equal(gems + 10, me.Data.GetValue("gems"));
+
+				player.Type("fbpop");
+				player.Type("tap FacebookLoginPopup.HandleLoginPressed");
+				player.RunFrames(30);
+				Assert.Equal(gems + 10, me.Data.GetValue("gems"));
+			}
+		}
+	}
+}
