@@ -113,7 +113,8 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = MakeBottomHud() },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("bottom_options_canvas", typeof(OptionsHandler), gtUIManager.Priority.AlwaysOn) },
 			};
-			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn) };
+			// The followers HUD's counter and sticker animations play on its own Animator.
+			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn, "", hud => hud.gameObject.AddComponent<Animator>()) };
 		}
 
 		/// <summary>
