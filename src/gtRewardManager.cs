@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using pellaNo.Objects;
 using pellaNo.Rendering;
+using pellaNo.GameSystems;
+using pellaNo.Manager;
 
 /// <summary>
 /// The framework's reward component: rewards are handed out as pickups placed in the scene
@@ -16,6 +18,17 @@ public class gtRewardManager : gtStaticComponent<gtRewardManager>
     /// <summary>How many pickups may be on screen at once.</summary>
     public float maximumRewardsOnScreen = 20f;
 
+    /// <summary>The pickup prefab of each reward type.</summary>
+    public List<RewardPrefab> rewardPrefabs = new List<RewardPrefab>();
+
+    /// <summary>A reward type ("cash", "gems"...) and the pickup that shows it.</summary>
+    [Serializable]
+    public class RewardPrefab
+    {
+        public string rewardName;
+        public gtRewardObject prefab;
+    }
+
     #endregion
 
     #region Fields
@@ -25,6 +38,8 @@ public class gtRewardManager : gtStaticComponent<gtRewardManager>
 
     /// <summary>Rewards waiting to be placed.</summary>
     protected List<DelayedRewardData> delayedRewards = new List<DelayedRewardData>();
+
+    int pickupsPlaced;
 
     #endregion
 
@@ -37,7 +52,43 @@ public class gtRewardManager : gtStaticComponent<gtRewardManager>
     /// </summary>
     public virtual void GenerateReward(Vector2 position, int rewardType, int amount, string extraData = "", bool cleanup = true)
     {
-        throw new NotImplementedException();
+        RewardPrefab reward = rewardPrefabs.Find(candidate => gtHelpers.Hash(candidate.rewardName) == rewardType);
+        if (reward == null || reward.prefab == null)
+        {
+            gtLogger.LogError("rewards", gtErrorCode.BadData, "No reward pickup for reward type {0}.", rewardType);
+            return;
+        }
+
+        // While the scene changes the pickup waits, to be placed in the next scene.
+        gtSceneManager sceneManager = gtGameManager.Instance.GetGtComponent<gtSceneManager>();
+        if (sceneManager != null && sceneManager.IsChangingScenes)
+        {
+            AddDelayedReward(position, reward.rewardName, amount, extraData);
+            return;
+        }
+
+        // The oldest pickup is collected to make room.
+        if (displayedRewards.Count >= maximumRewardsOnScreen && displayedRewards[0] != null)
+        {
+            displayedRewards[0].Trigger();
+        }
+
+        gtRewardObject rewardObject = Instantiate(reward.prefab);
+        rewardObject.name = reward.rewardName + "_" + (++pickupsPlaced);
+        gtLocation location = gtLocation.CurrentLocation;
+        if (cleanup && location != null)
+        {
+            // It goes with the scene.
+            rewardObject.transform.SetParent(location.transform, false);
+        }
+        else
+        {
+            DontDestroyOnLoad(rewardObject.gameObject);
+        }
+        rewardObject.gameObject.SetActive(true);
+
+        SetUpRewardObject(rewardObject, position, amount, reward.rewardName, extraData);
+        gtLogger.Log("rewards", "{0} {1} dropped.", amount, reward.rewardName);
     }
 
     /// <summary>
@@ -76,6 +127,45 @@ public class gtRewardManager : gtStaticComponent<gtRewardManager>
         }
 
         displayedRewards.RemoveAll(reward => reward == null);
+    }
+
+    #endregion
+
+    #region Component
+
+    /// <summary>
+    /// Before the scene changes, the pickups that go with it are collected, so that nothing
+    /// dropped is lost.
+    /// </summary>
+    public override void OnPreSceneChange(gtLocationData sceneData)
+    {
+        base.OnPreSceneChange(sceneData);
+
+        gtRewardObject[] shown = displayedRewards.ToArray();
+        for (int i = 0; i < shown.Length; ++i)
+        {
+            if (shown[i] != null && shown[i].transform.parent != null)
+            {
+                shown[i].Trigger();
+            }
+        }
+
+        displayedRewards.RemoveAll(reward => reward == null);
+    }
+
+    /// <summary>
+    /// The rewards that waited for the scene are placed once it has faded in.
+    /// </summary>
+    public override void OnPostFadeIn(gtLocationData sceneData)
+    {
+        base.OnPostFadeIn(sceneData);
+
+        DelayedRewardData[] waiting = delayedRewards.ToArray();
+        delayedRewards.Clear();
+        for (int i = 0; i < waiting.Length; ++i)
+        {
+            GenerateReward(waiting[i].toSpawnPosition, waiting[i].toSpawnName, waiting[i].toSpawnAmount, waiting[i].extraData, true);
+        }
     }
 
     #endregion

@@ -271,6 +271,7 @@ namespace UnityPlayer
 				}
 
 				HomePrefabs.Assign(component);
+				TaskPrefabs.Assign(component);
 
 				Resources.Register("Prefabs/Components/" + types[i].Name, prefab);
 				prefabs[i] = component;

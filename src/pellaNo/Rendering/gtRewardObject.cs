@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using pellaNo.UI;
 
 namespace pellaNo.Rendering
@@ -7,9 +8,10 @@ namespace pellaNo.Rendering
 	/// A reward pickup shown in the scene (cash, gems, energy, a giftbox...): what it gives, how
 	/// much, and the icon showing it. Triggering it (the player collects it, or the reward manager
 	/// collects the oldest when too many are on screen) runs OnTriggered, tells the reward manager
-	/// through the callback given to Initialize, and removes the pickup.
+	/// through the callback given to Initialize, and removes the pickup. The player collects it by
+	/// tapping it.
 	/// </summary>
-	public class gtRewardObject : MonoBehaviour
+	public class gtRewardObject : MonoBehaviour, IPointerClickHandler
 	{
 		/// <summary>The image showing the reward.</summary>
 		public gtImage iconImage;
@@ -66,5 +68,10 @@ namespace pellaNo.Rendering
 		}
 
 		protected virtual void OnTriggered() { }
+
+		public void OnPointerClick(PointerEventData eventData)
+		{
+			Trigger();
+		}
 	}
 }
