@@ -2,8 +2,8 @@
 // service - Play Games sign-in and leaderboards - reached through one native wrapper). It lives in
 // src/ because its invite call takes the game's Zenmetor.Plugins.ASocial.Facebook.AppRequestType.
 // There are no real accounts here: signing in to the store service or to Facebook signs in a
-// local player (a Facebook "me" with a local id and no friends), and invites and leaderboard
-// scores only write their line.
+// local player (a Facebook "me" with the id FacebookAccountId and no friends), and invites and
+// leaderboard scores only write their line.
 using System;
 using System.Collections.Generic;
 using Prime31;
@@ -15,6 +15,12 @@ public class ASocial_Wrapper
 	private const string NotLoggedInError = "Not logged in to Facebook.";
 
 	private static readonly ASocial_Wrapper instance = new ASocial_Wrapper();
+
+	/// <summary>
+	/// The Facebook account the local player signs in to (the player's --facebook setting): two
+	/// devices signed in to one account find each other's saves.
+	/// </summary>
+	public static string FacebookAccountId = LocalFacebookId;
 
 	private bool signedIn;
 	private bool facebookLoggedIn;
@@ -77,7 +83,7 @@ public class ASocial_Wrapper
 	public void LoginFB()
 	{
 		facebookLoggedIn = true;
-		gtLogger.Log("social", "ASocial stand-in: Facebook login as the local player {0}.", LocalFacebookId);
+		gtLogger.Log("social", "ASocial stand-in: Facebook login as the local player {0}.", FacebookAccountId);
 		if (OnFacebookLogin != null)
 		{
 			OnFacebookLogin();
@@ -101,7 +107,7 @@ public class ASocial_Wrapper
 			return;
 		}
 		FacebookMeResult me = new FacebookMeResult();
-		me.id = LocalFacebookId;
+		me.id = FacebookAccountId;
 		me.first_name = LocalPlayerName;
 		callback(null, me);
 	}

@@ -68,6 +68,10 @@ namespace GameServer
 		readonly Dictionary<string, object> constants = new Dictionary<string, object>();
 		readonly Dictionary<string, List<Message>> messageBoxes = new Dictionary<string, List<Message>>();
 		int lastMessageId;
+		/// <summary>Each player's last uploaded save, {"meta", "summary", "save"}, by player id.</summary>
+		readonly Dictionary<string, JsonElement> saves = new Dictionary<string, JsonElement>();
+		/// <summary>The social account labels attached to each player ("fb_&lt;id&gt;").</summary>
+		readonly Dictionary<string, HashSet<string>> labels = new Dictionary<string, HashSet<string>>();
 
 		/// <summary>"http://127.0.0.1:&lt;port&gt;": the game's server setting (host, no path).</summary>
 		public string BaseUrl { get; }
@@ -130,6 +134,11 @@ namespace GameServer
 			AddRoute("GET", "/msg/{pid}", GetMessages);
 			AddRoute("POST", "/msg/{pid}", SendMessage);
 			AddRoute("POST", "/msg_delete/{pid}", DeleteMessages);
+			AddRoute("POST", "/save/{pid}", UploadSave);
+			AddRoute("GET", "/save/{pid}", DownloadSave);
+			AddRoute("GET", "/save_info", SaveInfo);
+			AddRoute("POST", "/save_delete/{pid}", DeleteSave);
+			AddRoute("POST", "/labels_add/{pid}", AddLabels);
 		}
 
 		/// <summary>
@@ -248,6 +257,86 @@ namespace GameServer
 				deleted = MessageBox(request.Args["pid"]).RemoveAll(message => ids.Contains(message.Id));
 			}
 			return new Dictionary<string, object> { { "deleted", deleted } };
+		}
+
+		/// <summary>
+		/// Keeps the player's uploaded save {"meta", "summary", "save"} in place of the last one.
+		/// </summary>
+		object UploadSave(Request request)
+		{
+			JsonElement upload = JsonSerializer.Deserialize<JsonElement>(request.Body);
+			lock (state)
+				saves[request.Args["pid"]] = upload;
+			return new Dictionary<string, object>();
+		}
+
+		/// <summary>
+		/// The player's save: {"meta", "save"}; {} when the server holds none.
+		/// </summary>
+		object DownloadSave(Request request)
+		{
+			JsonElement upload;
+			lock (state)
+			{
+				if (!saves.TryGetValue(request.Args["pid"], out upload))
+					return new Dictionary<string, object>();
+			}
+			return new Dictionary<string, object> { { "meta", upload.GetProperty("meta") }, { "save", upload.GetProperty("save") } };
+		}
+
+		/// <summary>
+		/// The saves found for ?ids= (comma separated): a player id finds that player's save, a social
+		/// account label the saves of every player it is attached to. {"saves": [{"meta", "summary"}]}.
+		/// </summary>
+		object SaveInfo(Request request)
+		{
+			List<string> found = new List<string>();
+			lock (state)
+			{
+				foreach (string id in (request.Query["ids"] ?? string.Empty).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					if (saves.ContainsKey(id) && !found.Contains(id))
+						found.Add(id);
+					foreach (KeyValuePair<string, HashSet<string>> player in labels)
+					{
+						if (player.Value.Contains(id) && saves.ContainsKey(player.Key) && !found.Contains(player.Key))
+							found.Add(player.Key);
+					}
+				}
+
+				List<object> listed = new List<object>();
+				foreach (string playerId in found)
+					listed.Add(new Dictionary<string, object> { { "meta", saves[playerId].GetProperty("meta") }, { "summary", saves[playerId].GetProperty("summary") } });
+				return new Dictionary<string, object> { { "saves", listed } };
+			}
+		}
+
+		/// <summary>
+		/// Deletes the player's save; answers {"deleted"}: whether there was one.
+		/// </summary>
+		object DeleteSave(Request request)
+		{
+			lock (state)
+				return new Dictionary<string, object> { { "deleted", saves.Remove(request.Args["pid"]) } };
+		}
+
+		/// <summary>
+		/// Attaches the social account labels {"labels": [...]} to the player.
+		/// </summary>
+		object AddLabels(Request request)
+		{
+			lock (state)
+			{
+				HashSet<string> attached;
+				if (!labels.TryGetValue(request.Args["pid"], out attached))
+				{
+					attached = new HashSet<string>();
+					labels[request.Args["pid"]] = attached;
+				}
+				foreach (JsonElement label in JsonSerializer.Deserialize<JsonElement>(request.Body).GetProperty("labels").EnumerateArray())
+					attached.Add(label.GetString());
+			}
+			return new Dictionary<string, object>();
 		}
 
 		List<Message> MessageBox(string playerId)

@@ -3,7 +3,8 @@
 // when input ends. Saves and PlayerPrefs go to the folder given as `--data <folder>`, else to the
 // UNITY_PLAYER_DATA environment variable, else to a folder under the user's local application data.
 // With `--server http://127.0.0.1:N` the game uses that server (stubs/GameServer run by itself, shared by
-// several players) instead of starting its own.
+// several players) instead of starting its own. `--facebook <id>` is the Facebook account the player
+// signs in to (ASocial_Wrapper.FacebookAccountId); players given the same id share the account.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -20,6 +21,11 @@ namespace UnityPlayer
 		{
 			string dataPath = DataPath(args);
 			Console.Out.WriteLine("[player] data folder: " + dataPath);
+
+			if (Option(args, "--facebook") != null)
+			{
+				ASocial_Wrapper.FacebookAccountId = Option(args, "--facebook");
+			}
 
 			StandInPlayer player;
 			try

@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using MiniJSON;
 using pellaNo.Objects;
+using pellaNo.Web;
 
 namespace pellaNo.Manager
 {
@@ -13,8 +14,11 @@ namespace pellaNo.Manager
 	/// components start; each component then reads its bucket with GetSaveData. TriggerSave asks every
 	/// component (OnGameSaveHighestTriggered) to hand in its finalized save file through
 	/// RegisterSaveData, and writes the file when something changed (or the save is forced) and saving
-	/// is on. The cloud-save calls (save info, download, delete on the server) belong to the server
-	/// part of the save job.
+	/// is on. Each written save is also uploaded to the server under the player's id while network
+	/// saving is on (the kill switch "saving" off), with its meta (player_id, auth_code, save_time)
+	/// and the character's summary; the server finds saves by player id or by a social account
+	/// label attached to the player, hands one back to take the place of this device's save, and
+	/// deletes one (on wipe, or when the player keeps the current game over a found one).
 	/// </summary>
 	public class gtSaveGameManager : gtComponent
 	{
@@ -32,6 +36,17 @@ namespace pellaNo.Manager
 		const string SaveFileName = "save.json";
 		const string MetaKey = "META";
 		const string SaveTimePlayerPrefs = "save_time";
+
+		/// <summary>POST uploads the player's save, GET downloads it: {"meta", "summary", "save"}.</summary>
+		const string SaveEndpoint = "/save/{0}";
+		/// <summary>GET: the saves of players with these ids or social account labels (comma separated).</summary>
+		const string SaveInfoEndpoint = "/save_info?ids={0}";
+		/// <summary>POST: deletes the player's save on the server.</summary>
+		const string DeleteEndpoint = "/save_delete/{0}";
+
+		const string PlayerIdKey = "player_id";
+		const string AuthCodeKey = "auth_code";
+		const string SaveTimeKey = "save_time";
 
 		#endregion
 
@@ -132,7 +147,7 @@ namespace pellaNo.Manager
 
 		/// <summary>
 		/// Asks for a save: on the next update, or at once when immediate. A forced save is written
-		/// even when no component has changes. Saves to the server are not made here.
+		/// even when no component has changes. Every save written is uploaded too (UploadSave).
 		/// </summary>
 		public void TriggerSave(bool force = false, bool immediate = false, bool toServer = false)
 		{
@@ -215,6 +230,16 @@ namespace pellaNo.Manager
 			}
 
 			saveData = new Dictionary<string, object>();
+			// Nothing of the wiped game is saved again before the restart that follows a wipe.
+			ToggleSaving(false);
+
+			// The server's copy goes with it.
+			gtPlayer player = gtGameManager.Instance.GetGtComponent<gtPlayer>();
+			if (player != null && !string.IsNullOrEmpty(player.PlayerId))
+			{
+				DeleteSaveDataFromServer(MakeSaveInfo(player.PlayerId, player.AuthCode, 0));
+			}
+
 			try
 			{
 				if (File.Exists(SaveFilePath))
@@ -269,7 +294,9 @@ namespace pellaNo.Manager
 				{
 					if (WriteSaveFile())
 					{
-						PlayerPrefs.SetInt(SaveTimePlayerPrefs, (int)gtTime.SecondsSince1970());
+						uint saveTime = gtTime.SecondsSince1970();
+						PlayerPrefs.SetInt(SaveTimePlayerPrefs, (int)saveTime);
+						UploadSave(saveTime);
 					}
 				}
 			}
@@ -322,24 +349,263 @@ namespace pellaNo.Manager
 		#region Server saves
 
 		/// <summary>
-		/// Fetches the server's save summaries for the given save or social account ids.
+		/// Fetches the server's saves for the given player ids or social account labels (a label
+		/// finds the saves of every player it is attached to). onLoaded gets their summaries, or
+		/// null when the server could not be asked.
 		/// </summary>
 		public void LoadSaveInfoFromServer(Action<gtSaveGameInfo[]> onLoaded, params string[] ids)
 		{
-			throw new NotImplementedException();
+			List<string> escaped = new List<string>();
+			foreach (string id in ids)
+			{
+				escaped.Add(gtNetworkManager.EscapeURL(id));
+			}
+
+			gtRequest request = gtRequest.GetRequestGameObject("SaveInfoRequest");
+			request.Init();
+			request.Method = gtRequest.RequestMethod.Get;
+			gtErrorCode err = request.SetEndpoint(string.Format(SaveInfoEndpoint, string.Join(",", escaped.ToArray())));
+			if (err == gtErrorCode.Success)
+			{
+				request.CallOnComplete = delegate(gtResponse response)
+				{
+					gtSaveGameInfo[] infos = ReadSaveInfos(response);
+					gtLogger.Log("save", "Save info for {0}: {1}", string.Join(",", ids), infos == null ? response.GetStatusString() : infos.Length + " saves");
+					if (onLoaded != null)
+					{
+						onLoaded(infos);
+					}
+				};
+				err = request.Send(GetSalt);
+			}
+
+			if (err != gtErrorCode.Success)
+			{
+				gtLogger.LogError("save", err, "Save info for {0} could not be asked for", string.Join(",", ids));
+				Destroy(request.gameObject);
+				if (onLoaded != null)
+				{
+					onLoaded(null);
+				}
+			}
 		}
 
 		/// <summary>
-		/// Downloads the chosen server save and makes it the game's save.
+		/// Downloads the chosen server save and makes it the game's save: it is written in place of
+		/// this device's save, the player takes the save's player id and auth code, this device's
+		/// previous player's server copy is deleted, and the game restarts on it. onLoaded (may be
+		/// null) tells whether the save came.
 		/// </summary>
 		public void LoadSaveDataFromServer(gtSaveGameInfo saveInfo, Action<bool> onLoaded, gtSaveGameInfo[] allSaveInfos)
 		{
-			throw new NotImplementedException();
+			string playerId = Convert.ToString(saveInfo.meta[PlayerIdKey]);
+			gtRequest request = gtRequest.GetRequestGameObject("LoadSaveRequest");
+			request.Init();
+			request.Method = gtRequest.RequestMethod.Get;
+			gtErrorCode err = request.SetEndpoint(string.Format(SaveEndpoint, gtNetworkManager.EscapeURL(playerId)));
+			if (err == gtErrorCode.Success)
+			{
+				request.CallOnComplete = delegate(gtResponse response)
+				{
+					bool loaded = TakeServerSave(response);
+					if (onLoaded != null)
+					{
+						onLoaded(loaded);
+					}
+					if (loaded)
+					{
+						gtGameManager.Instance.Restart(true);
+					}
+				};
+				err = request.Send(GetSalt);
+			}
+
+			if (err != gtErrorCode.Success)
+			{
+				gtLogger.LogError("save", err, "The save of {0} could not be asked for", playerId);
+				Destroy(request.gameObject);
+				if (onLoaded != null)
+				{
+					onLoaded(false);
+				}
+			}
 		}
 
+		/// <summary>
+		/// Deletes the save of the info's player from the server.
+		/// </summary>
 		public void DeleteSaveDataFromServer(gtSaveGameInfo saveInfo)
 		{
-			throw new NotImplementedException();
+			string playerId = Convert.ToString(saveInfo.meta[PlayerIdKey]);
+			gtRequest request = gtRequest.GetRequestGameObject("DeleteSaveRequest");
+			request.Init();
+			request.Method = gtRequest.RequestMethod.Post;
+			request.BodyData = Json.Serialize(saveInfo.meta);
+			gtErrorCode err = request.SetEndpoint(string.Format(DeleteEndpoint, gtNetworkManager.EscapeURL(playerId)));
+			if (err == gtErrorCode.Success)
+			{
+				request.CallOnComplete = delegate(gtResponse response)
+				{
+					gtLogger.Log("save", "Deleting the server save of {0}: {1}", playerId, response.GetStatusString());
+				};
+				err = request.Send(DeleteSalt);
+			}
+
+			if (err != gtErrorCode.Success)
+			{
+				gtLogger.LogError("save", err, "The server save of {0} could not be deleted", playerId);
+				Destroy(request.gameObject);
+			}
+		}
+
+		/// <summary>
+		/// Uploads the save just written, while network saving is on and the player has an id.
+		/// </summary>
+		void UploadSave(uint saveTime)
+		{
+			gtGameManager manager = gtGameManager.Instance;
+			gtPlayer player = manager != null ? manager.GetGtComponent<gtPlayer>() : null;
+			if (player == null || string.IsNullOrEmpty(player.PlayerId) || manager.savingServerDisabled)
+			{
+				return;
+			}
+
+			Dictionary<string, object> upload = new Dictionary<string, object>();
+			upload["meta"] = MakeSaveInfo(player.PlayerId, player.AuthCode, saveTime).meta;
+			upload["summary"] = CharacterSummary(player);
+			upload["save"] = saveData;
+
+			gtRequest request = gtRequest.GetRequestGameObject("SaveToServerRequest");
+			request.Init();
+			request.Method = gtRequest.RequestMethod.Post;
+			request.BodyData = Json.Serialize(upload);
+			gtErrorCode err = request.SetEndpoint(string.Format(SaveEndpoint, gtNetworkManager.EscapeURL(player.PlayerId)));
+			if (err == gtErrorCode.Success)
+			{
+				request.CallOnComplete = delegate(gtResponse response)
+				{
+					if (response.StatusCode != 200)
+					{
+						gtLogger.LogWarning("save", "Uploading the save failed: {0}", response.GetStatusString());
+					}
+				};
+				err = request.Send(SaveSalt);
+			}
+
+			if (err != gtErrorCode.Success)
+			{
+				gtLogger.LogError("save", err, "The save could not be uploaded");
+				Destroy(request.gameObject);
+			}
+		}
+
+		/// <summary>
+		/// The character as the save-found popup shows it: the player's public record with its
+		/// level, gems, cash and sex.
+		/// </summary>
+		static Dictionary<string, object> CharacterSummary(gtPlayer player)
+		{
+			Friend summary = new Friend();
+			Player gamePlayer = player as Player;
+			if (gamePlayer != null)
+			{
+				summary.LoadDataFromDictionary(gamePlayer.FriendRecord.GetDataAsDictionary());
+				summary.Sex = gamePlayer.Sex;
+			}
+			summary.Id = player.PlayerId;
+			summary.Level = player.Data.CurrentLevel;
+			summary.HardCurrency = player.Data.GetValue("gems");
+			summary.SoftCurrency = player.Data.GetValue("cash");
+			return summary.GetDataAsDictionary();
+		}
+
+		static gtSaveGameInfo MakeSaveInfo(string playerId, string authCode, uint saveTime)
+		{
+			gtSaveGameInfo info = new gtSaveGameInfo();
+			info.meta[PlayerIdKey] = playerId;
+			info.meta[AuthCodeKey] = authCode;
+			info.meta[SaveTimeKey] = saveTime;
+			return info;
+		}
+
+		/// <summary>
+		/// The saves of a save info answer, {"saves": [{"meta", "summary"}]}, or null when the
+		/// request failed.
+		/// </summary>
+		static gtSaveGameInfo[] ReadSaveInfos(gtResponse response)
+		{
+			Dictionary<string, object> answer = response.StatusCode == 200 ? Json.Deserialize(response.ResponseString) as Dictionary<string, object> : null;
+			List<object> saves = answer != null && answer.ContainsKey("saves") ? answer["saves"] as List<object> : null;
+			if (saves == null)
+			{
+				return null;
+			}
+
+			List<gtSaveGameInfo> infos = new List<gtSaveGameInfo>();
+			foreach (object entry in saves)
+			{
+				Dictionary<string, object> fields = entry as Dictionary<string, object>;
+				Dictionary<string, object> meta = fields != null && fields.ContainsKey("meta") ? fields["meta"] as Dictionary<string, object> : null;
+				if (meta == null || !meta.ContainsKey(PlayerIdKey))
+				{
+					gtLogger.LogWarning("save", "Skipping a save info without its meta.");
+					continue;
+				}
+
+				gtSaveGameInfo info = new gtSaveGameInfo();
+				info.meta = meta;
+				info.charSummary = new Friend();
+				info.charSummary.LoadDataFromDictionary(fields.ContainsKey("summary") ? fields["summary"] as Dictionary<string, object> : null);
+				info.levelString = info.charSummary.Level.ToString();
+				info.hardCurrencyString = info.charSummary.HardCurrency.ToString();
+				info.softCurrencyString = info.charSummary.SoftCurrency.ToString();
+				infos.Add(info);
+			}
+			return infos.ToArray();
+		}
+
+		/// <summary>
+		/// Makes a downloaded save ({"meta", "save"}) this device's save. Saving stays off until the
+		/// restart, so the game being replaced does not write over it.
+		/// </summary>
+		bool TakeServerSave(gtResponse response)
+		{
+			Dictionary<string, object> answer = response.StatusCode == 200 ? Json.Deserialize(response.ResponseString) as Dictionary<string, object> : null;
+			Dictionary<string, object> meta = answer != null && answer.ContainsKey("meta") ? answer["meta"] as Dictionary<string, object> : null;
+			Dictionary<string, object> save = answer != null && answer.ContainsKey("save") ? answer["save"] as Dictionary<string, object> : null;
+			if (meta == null || save == null || isSaving)
+			{
+				gtLogger.LogError("save", "The server save could not be taken: {0}", response.GetStatusString());
+				return false;
+			}
+
+			CancelSave(true);
+			Dictionary<string, object> previous = saveData;
+			saveData = save;
+			if (!WriteSaveFile())
+			{
+				saveData = previous;
+				return false;
+			}
+			ToggleSaving(false);
+
+			gtPlayer player = gtGameManager.Instance.GetGtComponent<gtPlayer>();
+			string newPlayerId = Convert.ToString(meta[PlayerIdKey]);
+			if (player != null)
+			{
+				// This device's own game is given up: its copy on the server goes.
+				if (!string.IsNullOrEmpty(player.PlayerId) && player.PlayerId != newPlayerId)
+				{
+					DeleteSaveDataFromServer(MakeSaveInfo(player.PlayerId, player.AuthCode, 0));
+				}
+				player.PlayerId = newPlayerId;
+				player.AuthCode = Convert.ToString(meta[AuthCodeKey]);
+			}
+			PlayerPrefs.SetInt(SaveTimePlayerPrefs, Convert.ToInt32(meta[SaveTimeKey]));
+			PlayerPrefs.Save();
+
+			gtLogger.Log("save", "Took the server save of {0} with {1} buckets.", newPlayerId, saveData.Count);
+			return true;
 		}
 
 		#endregion
