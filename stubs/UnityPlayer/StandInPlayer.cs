@@ -10,7 +10,9 @@ using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
 using pellaNo.Manager;
+using pellaNo.GameSystems;
 using pellaNo.Objects;
+using pellaNo.Rendering;
 using pellaNo.UI;
 using pellaNo.Utilities;
 using GameServer;
@@ -73,7 +75,10 @@ namespace UnityPlayer
 			{ "HomeManager", "playerHomeCSV", "player_home" },
 			{ "HomeManager", "npcHomeCSV", "npc_home" },
 			{ "FurnitureManager", "petsCsv", "pets" },
+			{ "FurnitureManager", "furnitureCsv", "furniture" },
+			{ "TaskManager", "tasksJson", "tasks" },
 			{ "SceneAdditionFactory", "sceneAnimsCSV", "scene_anims" },
+			{ "gtSceneManager", "entrancesCSV", "entrances" },
 			{ "SelfieCustDataSource", "generalCustomizationsCsv", "general_customizations" },
 			{ "SelfieCustDataSource", "krewVipEmotionsCsv", "krew_vip_emotions" },
 			{ "PromoManager", "eventTimingCsv", "event_timing" },
@@ -81,6 +86,7 @@ namespace UnityPlayer
 			{ "PromoManager", "freeOffersCsv", "free_offers" },
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
 			{ "gtGameManager", "linksCSV", "links" },
+			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
 		};
 
 		/// <summary>
@@ -88,6 +94,9 @@ namespace UnityPlayer
 		/// the community event counts droplets.
 		/// </summary>
 		static readonly string[] PlayerValues = { "energy", "xp", "cash", "gems", "droplets" };
+
+		/// <summary>The scene addition prefabs (Prefabs/SceneAdditions), each a flash scene.</summary>
+		static readonly string[] SceneAdditions = { "fountain_anim", "pigeons_anim" };
 
 		/// <summary>The location the game starts in (the scene manager's inspector value).</summary>
 		const string DefaultLocation = "home_apartment";
@@ -204,6 +213,10 @@ namespace UnityPlayer
 				GameObject prefab = new GameObject(types[i].Name);
 				prefab.SetActive(false);
 				gtComponent component = (gtComponent)prefab.AddComponent(types[i]);
+				if (component is NotificationTray)
+				{
+					MakeTrayCanvas((NotificationTray)component);
+				}
 				SceneObjects.FillSerializedFields(component);
 				AssignDataFiles(component);
 
@@ -226,12 +239,38 @@ namespace UnityPlayer
 					UIPrefabs.AssignPopups(popups);
 				}
 
+				NotificationTray tray = component as NotificationTray;
+				if (tray != null)
+				{
+					SceneObjects.SetField(tray, "trayItems", MakeTrayItems());
+				}
+
+				gtHuntPeckManager hunts = component as gtHuntPeckManager;
+				if (hunts != null)
+				{
+					// The hunt prefab, a world-space canvas in the scene, carries the game's HuntPeck.
+					GameObject huntPrefab = new GameObject("HuntPeck", typeof(RectTransform), typeof(Canvas));
+					huntPrefab.SetActive(false);
+					Resources.Register("Prefabs/HuntPeck", huntPrefab);
+					SceneObjects.SetField(hunts, "huntPeckPrefab", huntPrefab.AddComponent<HuntPeck>());
+				}
+
 				gtSceneManager scenes = component as gtSceneManager;
 				if (scenes != null)
 				{
 					scenes.scenesInBuild = ReadLocations();
 					SceneObjects.SetField(scenes, "defaultSceneName", DefaultLocation);
+					SceneObjects.SetField(scenes, "navigationButtonPrefab", MakeNavigationButtonPrefab());
+					foreach (string addition in SceneAdditions)
+					{
+						GameObject additionPrefab = new GameObject(addition);
+						additionPrefab.SetActive(false);
+						additionPrefab.AddComponent<gtFlashScene>().sceneFile = LoadData("Scenes/" + addition);
+						Resources.Register("Prefabs/SceneAdditions/" + addition, additionPrefab);
+					}
 				}
+
+				HomePrefabs.Assign(component);
 
 				Resources.Register("Prefabs/Components/" + types[i].Name, prefab);
 				prefabs[i] = component;
@@ -259,6 +298,94 @@ namespace UnityPlayer
 			SceneObjects.FillSerializedFields(transition);
 			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// The map button the scene manager places on a location's markers: a NavigationButton on a
+		/// canvas, with a look for each entrance type and its entrance option (a backing image, with
+		/// cost badges that each hold an icon and an amount), blank otherwise.
+		/// </summary>
+		static gtNavigationButton MakeNavigationButtonPrefab()
+		{
+			GameObject prefab = new GameObject("NavigationButton", typeof(RectTransform), typeof(Canvas));
+			prefab.SetActive(false);
+			NavigationButton button = prefab.AddComponent<NavigationButton>();
+			Array types = Enum.GetValues(typeof(gtEntranceData.EntranceButtonTypes));
+			button.buttonTypesList = new gtNavigationButton.gtNavigationButtonTypeDefinition[types.Length];
+			for (int i = 0; i < types.Length; i++)
+			{
+				button.buttonTypesList[i] = new gtNavigationButton.gtNavigationButtonTypeDefinition { ButtonType = (gtEntranceData.EntranceButtonTypes)types.GetValue(i), theColor = Color.white };
+			}
+
+			GameObject option = new GameObject("EntranceUIObject", typeof(RectTransform), typeof(gtImage));
+			option.SetActive(false);
+			EntranceUIObject entrance = option.AddComponent<EntranceUIObject>();
+			entrance.cashCost = MakeCostBadge(option, "cashCost");
+			entrance.energyCost = MakeCostBadge(option, "energyCost");
+			entrance.starsCost = MakeCostBadge(option, "starsCost");
+			SceneObjects.FillUIFields(entrance);
+			Resources.Register("Prefabs/UI/EntranceUIObject", option);
+			SceneObjects.SetField(button, "entrancePrefab", entrance);
+
+			SceneObjects.FillUIFields(button);
+			Resources.Register("Prefabs/UI/NavigationButton", prefab);
+			return button;
+		}
+
+		static RectTransform MakeCostBadge(GameObject option, string name)
+		{
+			GameObject badge = new GameObject(name, typeof(RectTransform), typeof(gtImage));
+			badge.transform.SetParent(option.transform, false);
+			new GameObject("icon", typeof(RectTransform), typeof(gtImage)).transform.SetParent(badge.transform, false);
+			new GameObject("amount", typeof(RectTransform), typeof(gtUIText)).transform.SetParent(badge.transform, false);
+			return badge.GetComponent<RectTransform>();
+		}
+
+		/// <summary>
+		/// The notification tray's canvas, a child of the tray that shows while the tray is open,
+		/// holding the items' container; it concedes (hides while a screen or popup is shown).
+		/// </summary>
+		static void MakeTrayCanvas(NotificationTray tray)
+		{
+			GameObject canvasObject = new GameObject("NotificationTray", typeof(RectTransform), typeof(Canvas));
+			canvasObject.SetActive(false);
+			canvasObject.transform.SetParent(tray.transform, false);
+			gtCanvas canvas = canvasObject.AddComponent<gtCanvas>();
+			SceneObjects.FillSerializedFields(canvas);
+			canvas.priority = gtUIManager.Priority.ConcedePriority;
+			GameObject container = new GameObject("items", typeof(RectTransform));
+			container.transform.SetParent(canvasObject.transform, false);
+			SceneObjects.SetField(tray, "canvas", canvas);
+			SceneObjects.SetField(tray, "itemContainer", container);
+		}
+
+		/// <summary>
+		/// The notification tray's items as its inspector lists them: the name the game queues, a
+		/// blank prefab carrying the item's script, seconds shown, queue and priority (lower first).
+		/// </summary>
+		static List<NotificationTray.TrayItem> MakeTrayItems()
+		{
+			object[,] items =
+			{
+				{ "LocationNotif", typeof(LocationUI), NotificationTray.QueueType.Notification, 0f },
+				{ "goal_complete", typeof(GoalNotification), NotificationTray.QueueType.Notification, 1f },
+				{ "goal", typeof(GoalNotification), NotificationTray.QueueType.Notification, 2f },
+				{ "MasteryProgress", typeof(MasteryNotification), NotificationTray.QueueType.Notification, 3f },
+				{ "EventProgress", typeof(EventPopIn), NotificationTray.QueueType.Notification, 4f },
+				{ "project_5star", typeof(ProjectProgressUI), NotificationTray.QueueType.Hud, 5f },
+			};
+			List<NotificationTray.TrayItem> trayItems = new List<NotificationTray.TrayItem>();
+			for (int i = 0; i < items.GetLength(0); i++)
+			{
+				Type type = (Type)items[i, 1];
+				GameObject prefab = new GameObject(type.Name, typeof(RectTransform));
+				prefab.SetActive(false);
+				SceneObjects.FillSerializedFields((MonoBehaviour)prefab.AddComponent(type));
+				Resources.Register("Prefabs/Tray/" + items[i, 0], prefab);
+				trayItems.Add(new NotificationTray.TrayItem { Name = (string)items[i, 0], Prefab = prefab,
+					QueueType = (NotificationTray.QueueType)items[i, 2], Priority = (float)items[i, 3] });
+			}
+			return trayItems;
 		}
 
 		/// <summary>
@@ -298,7 +425,8 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// The scene manager's location list, read from locations.csv (id, scene, name, ui_screen,
-		/// adjacent ids separated by ';', sound category, task category; row 0 is the header).
+		/// adjacent ids separated by ';', sound category, task category, label on entrances; row 0 is
+		/// the header).
 		/// </summary>
 		static gtLocationData[] ReadLocations()
 		{
@@ -315,6 +443,7 @@ namespace UnityPlayer
 				location.Adjacent.AddRange(row[4].Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
 				location.soundCatagory = row[5];
 				location.taskCatagory = row[6];
+				location.label = row.Count > 7 ? row[7] : string.Empty;
 				locations.Add(location);
 			}
 			return locations.ToArray();
