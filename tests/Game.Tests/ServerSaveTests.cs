@@ -73,6 +73,34 @@ namespace Game.Tests
 			return client.GetStringAsync(server.BaseUrl + "/save_info?ids=" + id).Result;
 		}
 
+		/// <summary>Runs frames until done holds, or for a while (the server's answers take a moment).</summary>
+		static void Until(StandInPlayer player, Func<bool> done)
+		{
+			for (int i = 0; i < 200 && !done(); i++)
+			{
+				player.RunFrames(5);
+			}
+		}
+
+		string WaitForSaveInfo(StandInPlayer player, string id, string text)
+		{
+			Until(player, () => SaveInfo(id).Contains(text));
+			return SaveInfo(id);
+		}
+
+		/// <summary>Runs frames while the game fades out, restarts and loads again.</summary>
+		static void WaitForRestart(StandInPlayer player)
+		{
+			Until(player, () => GameManager.Instance.IsLoading);
+			Until(player, () => !GameManager.Instance.IsLoading);
+		}
+
+		static string WaitForPopup(StandInPlayer player, string text)
+		{
+			Until(player, () => player.Type("look").Contains(text));
+			return player.Type("look");
+		}
+
 		/// <summary>The first device: signs in and saves with more cash and gems than it started with.</summary>
 		void SaveOnFirstDevice(out int cash, out int gems)
 		{
@@ -82,11 +110,10 @@ namespace Game.Tests
 				first.Type("addgems 40");
 				SignInToFacebook(first);
 				first.Type("save");
-				first.RunFrames(20);
 				cash = Value("cash");
 				gems = Value("gems");
+				Assert.Contains("\"SoftCurrency\":" + cash, WaitForSaveInfo(first, "fb_shared_account", "\"SoftCurrency\":" + cash));
 			}
-			Assert.Contains("\"player_id\":\"ann\"", SaveInfo("fb_shared_account"));
 		}
 
 		[Fact]
@@ -99,7 +126,7 @@ namespace Game.Tests
 			{
 				Assert.NotEqual(cash, Value("cash"));
 				SignInToFacebook(second);
-				string look = second.Type("look");
+				string look = WaitForPopup(second, "popups: SaveFoundPopup");
 				Assert.Contains("popups: SaveFoundPopup", look);
 				Assert.Contains("levelText: 1", look);
 				Assert.Contains("gemsText: " + gems, look);
@@ -108,7 +135,7 @@ namespace Game.Tests
 				second.Type("tap SaveFoundPopup.Button1Clicked");
 				Assert.Contains("button1Text: use my saved game", second.Type("look"));
 				second.Type("tap SaveFoundPopup.Button1Clicked");
-				second.RunFrames(300);
+				WaitForRestart(second);
 
 				Assert.False(GameManager.Instance.IsLoading);
 				Assert.Equal(cash, Value("cash"));
@@ -130,6 +157,7 @@ namespace Game.Tests
 			{
 				int ownCash = Value("cash");
 				SignInToFacebook(second);
+				WaitForPopup(second, "popups: SaveFoundPopup");
 				second.Type("tap SaveFoundPopup.Button2Clicked");
 				// "Go Back" returns to the offer; keeping the current game is asked once more.
 				second.Type("tap SaveFoundPopup.Button2Clicked");
@@ -143,7 +171,7 @@ namespace Game.Tests
 				Assert.Equal("Your PlayerId is: ben", second.Type("playerid"));
 				// The found save is gone; the account now finds this device's game.
 				Assert.DoesNotContain("\"ann\"", SaveInfo("fb_shared_account"));
-				Assert.Contains("\"player_id\":\"ben\"", SaveInfo("fb_shared_account"));
+				Assert.Contains("\"player_id\":\"ben\"", WaitForSaveInfo(second, "fb_shared_account", "\"player_id\":\"ben\""));
 			}
 		}
 
@@ -155,8 +183,7 @@ namespace Game.Tests
 				Assert.Equal("{\"saves\":[]}", SaveInfo("cat"));
 				player.Type("addcash 1");
 				player.Type("save");
-				player.RunFrames(20);
-				Assert.Contains("\"SoftCurrency\":" + Value("cash"), SaveInfo("cat"));
+				Assert.Contains("\"SoftCurrency\":" + Value("cash"), WaitForSaveInfo(player, "cat", "\"SoftCurrency\":" + Value("cash")));
 
 				// Kill switch "saving": the save is written here but not uploaded.
 				player.Type("kill saving 1");
@@ -173,17 +200,16 @@ namespace Game.Tests
 				Assert.DoesNotContain("\"SoftCurrency\":" + Value("cash"), SaveInfo("cat"));
 				Assert.Equal("Saving is turned on.", player.Type("togglesave true"));
 				player.Type("save");
-				player.RunFrames(20);
-				Assert.Contains("\"SoftCurrency\":" + Value("cash"), SaveInfo("cat"));
+				Assert.Contains("\"SoftCurrency\":" + Value("cash"), WaitForSaveInfo(player, "cat", "\"SoftCurrency\":" + Value("cash")));
 
 				player.Type("setv pet_count 3");
 				Assert.Equal("key: pet_count, value: 3", player.Type("vars pet_count"));
 				Assert.Equal("Key: player_name, value: ", player.Type("svars player_name"));
 
 				Assert.Equal("Save wiped. Now restarting...", player.Type("wipesave"));
-				player.RunFrames(20);
+				Until(player, () => SaveInfo("cat") == "{\"saves\":[]}");
 				Assert.Equal("{\"saves\":[]}", SaveInfo("cat"));
-				player.RunFrames(300);
+				WaitForRestart(player);
 				Assert.False(GameManager.Instance.IsLoading);
 				Assert.Equal("key: pet_count, value: 0", player.Type("vars pet_count"));
 			}
@@ -203,16 +229,14 @@ namespace Game.Tests
 				Assert.Contains("popups: none", player.Type("look"));
 
 				Assert.Equal("Set save to ann", player.Type("setsave ann"));
-				player.RunFrames(20);
-				Assert.Contains("cashText: " + cash, player.Type("look"));
+				Assert.Contains("cashText: " + cash, WaitForPopup(player, "cashText: " + cash));
 
 				// The save goes from the server before it is taken.
 				client.PostAsync(server.BaseUrl + "/save_delete/ann", new StringContent("{}")).Result.EnsureSuccessStatusCode();
 				player.Type("tap SaveFoundPopup.Button1Clicked");
 				player.Type("tap SaveFoundPopup.Button1Clicked");
-				player.RunFrames(20);
 
-				Assert.Contains("Load Failed", player.Type("look"));
+				Assert.Contains("Load Failed", WaitForPopup(player, "Load Failed"));
 				Assert.Equal("Your PlayerId is: dan", player.Type("playerid"));
 				Assert.NotEqual(cash, Value("cash"));
 			}
