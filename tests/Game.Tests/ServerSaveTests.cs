@@ -73,6 +73,11 @@ namespace Game.Tests
 			return client.GetStringAsync(server.BaseUrl + "/save_info?ids=" + id).Result;
 		}
 
+		void Post(string path, string body)
+		{
+			client.PostAsync(server.BaseUrl + path, new StringContent(body)).Result.EnsureSuccessStatusCode();
+		}
+
 		/// <summary>Runs frames until done holds, or for a while (the server's answers take a moment).</summary>
 		static void Until(StandInPlayer player, Func<bool> done)
 		{
@@ -148,30 +153,43 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void KeepingTheCurrentGameLeavesItAndDeletesTheFoundSave()
+		public void KeepingTheCurrentGameLeavesItAndDeletesTheFoundSaves()
 		{
 			int cash, gems;
 			SaveOnFirstDevice(out cash, out gems);
+			// A third device of the account saved too (its game told to the server as the game tells it).
+			Post("/labels_add/eve", "{\"labels\":[\"fb_shared_account\"]}");
+			Post("/save/eve", "{\"meta\":{\"player_id\":\"eve\",\"auth_code\":\"e\",\"save_time\":1},\"summary\":{\"Level\":9,\"HardCurrency\":77,\"SoftCurrency\":4321},\"save\":{}}");
 
 			using (StandInPlayer second = Boot("ben"))
 			{
 				int ownCash = Value("cash");
 				SignInToFacebook(second);
-				WaitForPopup(second, "popups: SaveFoundPopup");
+				Assert.Contains("cashText: " + cash, WaitForPopup(second, "popups: SaveFoundPopup"));
+				// Two saves found: the cancel button shows the next one, and after the last the first.
+				second.Type("tap SaveFoundPopup.OnClickCancel");
+				string look = second.Type("look");
+				Assert.Contains("levelText: 9", look);
+				Assert.Contains("cashText: 4321", look);
+				second.Type("tap SaveFoundPopup.OnClickCancel");
+				Assert.Contains("cashText: " + cash, second.Type("look"));
+
 				second.Type("tap SaveFoundPopup.Button2Clicked");
 				// "Go Back" returns to the offer; keeping the current game is asked once more.
 				second.Type("tap SaveFoundPopup.Button2Clicked");
 				Assert.Contains("cashText: " + cash, second.Type("look"));
 				second.Type("tap SaveFoundPopup.Button2Clicked");
 				second.Type("tap SaveFoundPopup.Button1Clicked");
-				second.RunFrames(30);
 
 				Assert.Contains("popups: none", second.Type("look"));
 				Assert.Equal(ownCash, Value("cash"));
 				Assert.Equal("Your PlayerId is: ben", second.Type("playerid"));
-				// The found save is gone; the account now finds this device's game.
-				Assert.DoesNotContain("\"ann\"", SaveInfo("fb_shared_account"));
-				Assert.Contains("\"player_id\":\"ben\"", WaitForSaveInfo(second, "fb_shared_account", "\"player_id\":\"ben\""));
+				// The found saves are gone; the account now finds this device's game.
+				Until(second, () => SaveInfo("fb_shared_account").StartsWith("{\"saves\":[{\"meta\":{\"player_id\":\"ben\"") && SaveInfo("fb_shared_account").EndsWith("}}]}"));
+				string found = SaveInfo("fb_shared_account");
+				Assert.Contains("\"player_id\":\"ben\"", found);
+				Assert.DoesNotContain("\"ann\"", found);
+				Assert.DoesNotContain("\"eve\"", found);
 			}
 		}
 
@@ -199,6 +217,16 @@ namespace Game.Tests
 				player.RunFrames(20);
 				Assert.DoesNotContain("\"SoftCurrency\":" + Value("cash"), SaveInfo("cat"));
 				Assert.Equal("Saving is turned on.", player.Type("togglesave true"));
+				player.Type("save");
+				Assert.Contains("\"SoftCurrency\":" + Value("cash"), WaitForSaveInfo(player, "cat", "\"SoftCurrency\":" + Value("cash")));
+
+				// Saving is off while the clock is not synced (as on a resume) until the next scene change.
+				GameManager.Instance.GetGtComponent<gtSaveGameManager>().ToggleSaving(false);
+				player.Type("addcash 1");
+				player.Type("save");
+				player.RunFrames(20);
+				Assert.DoesNotContain("\"SoftCurrency\":" + Value("cash"), SaveInfo("cat"));
+				player.Type("loc downtown");
 				player.Type("save");
 				Assert.Contains("\"SoftCurrency\":" + Value("cash"), WaitForSaveInfo(player, "cat", "\"SoftCurrency\":" + Value("cash")));
 
@@ -232,7 +260,7 @@ namespace Game.Tests
 				Assert.Contains("cashText: " + cash, WaitForPopup(player, "cashText: " + cash));
 
 				// The save goes from the server before it is taken.
-				client.PostAsync(server.BaseUrl + "/save_delete/ann", new StringContent("{}")).Result.EnsureSuccessStatusCode();
+				Post("/save_delete/ann", "{}");
 				player.Type("tap SaveFoundPopup.Button1Clicked");
 				player.Type("tap SaveFoundPopup.Button1Clicked");
 
