@@ -37,17 +37,11 @@ public class FacebookManager : gtFacebook
 		}
 		variables.SetValue("FacebookLoggedIn", 1);
 
-		PlayerData data = GameManager.Instance.GetGtComponent<Player>().Data;
+		RewardManager rewardManager = GameManager.Instance.GetGtComponent<RewardManager>();
+		UnityEngine.Vector3 position = UnityEngine.Camera.main != null ? UnityEngine.Camera.main.transform.position : UnityEngine.Vector3.zero;
 		foreach (TaskCurrency reward in FacebookLoginRewards ?? new List<TaskCurrency>())
 		{
-			if (reward.Name == "energy")
-			{
-				data.GainEnergy(reward.Amount, true);
-			}
-			else
-			{
-				data.IncrementValue(reward.Name, reward.Amount);
-			}
+			rewardManager.GenerateReward(position, reward.Name, reward.Amount, string.Empty, true);
 		}
 		gtLogger.Log("social", "Facebook login from the popup rewarded.");
 	}

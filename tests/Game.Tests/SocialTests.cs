@@ -51,6 +51,17 @@ namespace Game.Tests
 
 		static FameManager Fame { get { return GameManager.Instance.GetGtComponent<FameManager>(); } }
 
+		static int Gems { get { return GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"); } }
+
+		/// <summary>Taps every reward pickup on screen.</summary>
+		static void CollectPickups(StandInPlayer player)
+		{
+			while (UnityEngine.Object.FindObjectsOfType<RewardObject>().Length > 0)
+			{
+				player.Type("tap RewardObject#1");
+			}
+		}
+
 		[Fact]
 		public void APostIsSeenLikedAndRanksItsAuthor()
 		{
@@ -109,24 +120,26 @@ namespace Game.Tests
 			server = LocalServer.Start();
 			using (StandInPlayer player = BootAs("dana"))
 			{
-				PopupManager popups = GameManager.Instance.GetGtComponent<PopupManager>();
+				int gems = Gems;
 				player.Type("famei 10");
-				player.RunFrames(10);
 				Assert.Equal("Rising Star Club", Fame.GetClub(Fame.PlayerFame).ClubName);
 				Assert.Contains("The Rising Star Club", player.Type("look"));
 				player.Type("tap ClubPopup.HandleButtonPressed false");
-				player.RunFrames(10);
-				player.Type("back");
+				// The share offer that follows is declined.
+				Assert.Contains("Tell Your Friends?", player.Type("look"));
+				player.Type("tap Alert.HandleNegativeButtonPressed");
+				CollectPickups(player);
+				Assert.Equal(gems + 5, Gems);
+
+				// Still in the club: no popup again.
 				player.Type("famei 1");
-				player.RunFrames(10);
-				Assert.DoesNotContain("The Rising Star Club", player.Type("look"));
+				Assert.DoesNotContain("Rising Star Club", player.Type("look"));
 
 				// The top rank's reward: gems, once.
-				int gems = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems");
 				Fame.FameLeaderboard.RankCollected(0);
 				Fame.FameLeaderboard.RankCollected(0);
-				player.RunFrames(30);
-				Assert.Equal(gems + 10, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"));
+				CollectPickups(player);
+				Assert.Equal(gems + 15, Gems);
 			}
 		}
 
@@ -134,20 +147,20 @@ namespace Game.Tests
 		public void SigningInFromTheFacebookPopupPaysOnce()
 		{
 			server = LocalServer.Start();
-			Directory.CreateDirectory(root);
-			using (StandInPlayer player = StandInPlayer.Boot(root, server.BaseUrl))
+			using (StandInPlayer player = BootAs("finn"))
 			{
-				Player me = GameManager.Instance.GetGtComponent<Player>();
-				int gems = me.Data.GetValue("gems");
+				int gems = Gems;
 				Assert.Equal("Facebook popup displayed", player.Type("fbpop"));
 				player.Type("tap FacebookLoginPopup.HandleLoginPressed");
 				player.RunFrames(30);
-				Assert.Equal(gems + 10, me.Data.GetValue("gems"));
+				CollectPickups(player);
+				Assert.Equal(gems + 10, Gems);
 
 				player.Type("fbpop");
 				player.Type("tap FacebookLoginPopup.HandleLoginPressed");
 				player.RunFrames(30);
-				Assert.Equal(gems + 10, me.Data.GetValue("gems"));
+				CollectPickups(player);
+				Assert.Equal(gems + 10, Gems);
 			}
 		}
 	}
