@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using pellaNo;
 using pellaNo.Manager;
+using pellaNo.Utilities;
 using pellaNo.Objects;
 
 /// <summary>
@@ -41,6 +42,13 @@ public class SocialNetwork : gtComponent
 	readonly List<SocialPostData> gamePosts = new List<SocialPostData>();
 	/// <summary>Selfie loads under way: the post, its callback and the coroutine loading it.</summary>
 	readonly List<KeyValuePair<KeyValuePair<SocialPostData, Action<Texture2D>>, Coroutine>> selfieLoads = new List<KeyValuePair<KeyValuePair<SocialPostData, Action<Texture2D>>, Coroutine>>();
+
+	/// <summary>
+	/// The video posts the game can put in the feed, a header row then one a row: id, skippable,
+	/// trigger, post life (seconds), force top, NPC id, body text, notification text, check platform.
+	/// </summary>
+	[SerializeField] TextAsset videoPostsCsv = null;
+	readonly Dictionary<string, VideoPostData> videoPosts = new Dictionary<string, VideoPostData>();
 
 	SaveFile saveData;
 	SocialNetworkLayer networkLayer;
@@ -94,6 +102,17 @@ public class SocialNetwork : gtComponent
 		saveData = new SaveFile(new SaveMetaData(SaveDataId, currentSaveVersion));
 		saveData.AddToSave(PostsSaveKey, new List<object>());
 		sgManager.OnGameSaveHighestTriggered += OnSaveTriggered;
+
+		List<List<string>> rows = videoPostsCsv != null ? gtCSV.GetCSVDataFromTextAsset(videoPostsCsv) : null;
+		for (int i = 1; rows != null && i < rows.Count; i++)
+		{
+			List<string> row = rows[i];
+			if (row.Count < 9 || string.IsNullOrEmpty(row[0]))
+			{
+				continue;
+			}
+			videoPosts[row[0]] = new VideoPostData(row[0], row[1] == "1", row[2], int.Parse(row[3]), row[4] == "1", row[5], row[6], row[7], row[8] == "1");
+		}
 
 		networkLayer = SocialNetworkLayer.GetNetworkLayerGameObject();
 		networkLayer.transform.SetParent(transform);
@@ -166,11 +185,13 @@ public class SocialNetwork : gtComponent
 	}
 
 	/// <summary>
-	/// The video post with this id, or null: the game has no videos to post.
+	/// The video post with this id (video_posts.csv), or null.
 	/// </summary>
 	public VideoPostData GetVideoPost(string videoId)
 	{
-		return null;
+		VideoPostData video;
+		videoPosts.TryGetValue(videoId ?? string.Empty, out video);
+		return video;
 	}
 
 	/// <summary>

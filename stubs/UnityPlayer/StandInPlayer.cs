@@ -87,6 +87,7 @@ namespace UnityPlayer
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
 			{ "gtGameManager", "linksCSV", "links" },
 			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
+			{ "SocialNetwork", "videoPostsCsv", "video_posts" },
 		};
 
 		/// <summary>

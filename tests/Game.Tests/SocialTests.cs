@@ -115,6 +115,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void QuestPostsInAnNpcsNameStayInTheFeedAndEarnFame()
+		{
+			server = LocalServer.Start();
+			using (StandInPlayer player = BootAs("gail"))
+			{
+				SocialNetwork social = GameManager.Instance.GetGtComponent<SocialNetwork>();
+				// What the quest outcomes "follow" and "feed_video" do.
+				social.MakeNPCPost("rival", "Rival follows you!", 40, 4, true, false, string.Empty, string.Empty);
+				Assert.Null(social.GetVideoPost("no_such_video"));
+				social.MakeVideoPost(social.GetVideoPost("intro_video"));
+				Assert.Equal(4d, Fame.PlayerFame);
+
+				player.Type("socpost");
+				player.RunFrames(20);
+				player.Type("socfeed");
+				player.RunFrames(20);
+				List<SocialPostData> feed = social.GetCurrentFeedPosts(SocialNetwork.FeedFilter.Global);
+				Assert.Equal(3, feed.Count);
+				Assert.Equal("Check out my new music video!", feed.Find(post => post.VideoData != null).PostText);
+				Assert.Equal(40d, feed.Find(post => post.AuthorId == "rival" && post.VideoData == null).LikesAwarded);
+				Assert.Single(social.GetCurrentFeedPosts(SocialNetwork.FeedFilter.Me));
+			}
+		}
+
+		[Fact]
 		public void AClubIsCollectedOnceAndARankRewardOnce()
 		{
 			server = LocalServer.Start();
