@@ -560,7 +560,8 @@ namespace GameServer
 				PosterId = meta.GetProperty("poster_id").GetString(),
 				RecipientId = recipientId,
 				Type = meta.GetProperty("post_type").GetInt32(),
-				Time = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+				// Stamped in seconds, each after the last, so that "before" and "after" tell any two apart.
+				Time = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeSeconds(), posts.Count > 0 ? posts[posts.Count - 1].Time + 1 : 0),
 				Ttl = meta.GetProperty("ttl").GetInt64()
 			};
 			post.Data["post_id"] = post.Id;

@@ -140,6 +140,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheFeedComesInPagesAndOlderPostsFollow()
+		{
+			server = LocalServer.Start();
+			using (StandInPlayer player = BootAs("hal"))
+			{
+				for (int i = 0; i < 12; i++)
+				{
+					player.Type("socpost");
+				}
+				player.RunFrames(20);
+				SocialNetwork social = GameManager.Instance.GetGtComponent<SocialNetwork>();
+				List<SocialPostData> received = null;
+				social.OnGetPosts += posts => received = posts;
+
+				social.GetLatestPosts(SocialNetwork.FeedFilter.Global, false);
+				player.RunFrames(20);
+				Assert.Equal(10, received.Count);
+				Assert.Equal("post_12", received[0].Id);
+
+				social.GetOlderPosts(SocialNetwork.FeedFilter.Global);
+				player.RunFrames(20);
+				Assert.Equal(12, received.Count);
+				Assert.Equal("post_1", received[11].Id);
+				Assert.Equal(12, social.GetCurrentFeedPosts(SocialNetwork.FeedFilter.Me).Count);
+			}
+		}
+
+		[Fact]
 		public void AClubIsCollectedOnceAndARankRewardOnce()
 		{
 			server = LocalServer.Start();
