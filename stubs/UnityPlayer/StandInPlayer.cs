@@ -79,6 +79,7 @@ namespace UnityPlayer
 			{ "PromoManager", "offersCsv", "offers" },
 			{ "PromoManager", "freeOffersCsv", "free_offers" },
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
+			{ "MasteryManager", "masteryCSV", "masteries" },
 			{ "gtGameManager", "linksCSV", "links" },
 		};
 
