@@ -568,6 +568,35 @@ public class gtQuestDataManager
     }
 
     /// <summary>
+    /// Ends each running timed quest whose time is up before its goals were all done: it fails
+    /// and pays nothing.
+    /// </summary>
+    public void FailExpiredQuests()
+    {
+        for (int i = activeQuests.Count - 1; i >= 0 && i < activeQuests.Count; --i)
+        {
+            ActiveQuest quest = activeQuests[i];
+            if (quest.goalsComplete || quest.linkedQuest == null || quest.linkedQuest.failTime == 0 || GetQuestTimeRemaining(quest) > 0)
+            {
+                continue;
+            }
+
+            gtLogger.Log("quests", "Quest failed: {0}", quest.linkedQuest.questName);
+            // The quest is still in the running list while the manager picks the next current quest.
+            if (OnQuestFailed != null)
+            {
+                OnQuestFailed(quest);
+            }
+
+            activeQuests.Remove(quest);
+            if (OnRemoveQuestFromSave != null)
+            {
+                OnRemoveQuestFromSave(quest);
+            }
+        }
+    }
+
+    /// <summary>
     /// Completes every goal of the oldest running quest whose goals are not all done (debug
     /// command "completegoal").
     /// </summary>

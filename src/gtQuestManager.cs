@@ -38,6 +38,15 @@ public class gtQuestManager : gtStaticComponent<gtQuestManager>
     }
 
     /// <summary>
+    /// Timed quests whose time is up fail.
+    /// </summary>
+    protected override void OnUpdate()
+    {
+        base.OnUpdate();
+        data.FailExpiredQuests();
+    }
+
+    /// <summary>
     /// Arriving at a location (not a UI screen) starts the quests the variables have unlocked
     /// there.
     /// </summary>

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using UnityPlayer;
+using pellaNo.Manager;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Quests, goals, chat-script events, chats and mastery, through the game booted as the player
+	/// boots it.
+	/// </summary>
+	public class QuestTests : IDisposable
+	{
+		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "quest-tests-" + Guid.NewGuid().ToString("N"));
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+		}
+
+		/// <summary>
+		/// Boots a new player who has turned the goal previews off (a setting).
+		/// </summary>
+		StandInPlayer Boot()
+		{
+			FrameDriver.Reset();
+			Application.persistentDataPath = dataFolder;
+			PlayerPrefs.SetInt("goal_previews_are_off", 1);
+			PlayerPrefs.Save();
+			return StandInPlayer.Boot(dataFolder);
+		}
+
+		static QuestManager Quests
+		{
+			get { return GameManager.Instance.GetGtComponent<QuestManager>(); }
+		}
+
+		static ActiveQuest FindActive(string questName)
+		{
+			return Quests.Data.GetActiveQuests().Find(q => q.linkedQuest != null && q.linkedQuest.questName == questName);
+		}
+
+		[Fact]
+		public void ANewPlayersFirstQuestSendsThemToPlayerSelectAndArrivingHomeCompletesItsGoal()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				Assert.Equal("PlayerSelect", Application.loadedLevelName);
+				ActiveQuest quest = FindActive("Create Your Star");
+				Assert.NotNull(quest);
+				Assert.Same(quest, Quests.CurrentQuest);
+				Assert.Contains("Create Your Star", player.Type("listquests location"));
+				Assert.Equal("No quests contain a goal of type nosuchgoal", player.Type("listquests nosuchgoal"));
+
+				player.Type("loc downtown");
+				Assert.Equal(GoalStatus.Incomplete, quest.activeGoals[0].currentStatus);
+
+				player.Type("loc home_apartment");
+				Assert.Equal(GoalStatus.Complete, quest.activeGoals[0].currentStatus);
+				Assert.True(quest.goalsComplete);
+				player.Quit();
+			}
+
+			// The running quest, its goal state and its link to the quest data survive a restart.
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				ActiveQuest quest = FindActive("Create Your Star");
+				Assert.NotNull(quest);
+				Assert.True(quest.goalsComplete);
+				Assert.Equal(GoalStatus.Complete, quest.activeGoals[0].currentStatus);
+				Assert.Equal("location", quest.activeGoals[0].linkedGoal.goalCategory);
+			}
+		}
+
+		[Fact]
+		public void UlqUnlocksAQuestWhichStartsAtItsLocationAndCompletegoalCompletesIt()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				Assert.StartsWith("File with name \"nosuch\" does not exist", player.Type("ulq nosuch"));
+
+				string answer = player.Type("ulq tutorial_shop");
+				Assert.Contains("Setting \"tutorial_step\" to 2", answer);
+				Assert.Equal("downtown", Application.loadedLevelName);
+				ActiveQuest shop = FindActive("Dress to Impress");
+				Assert.NotNull(shop);
+
+				// The oldest quest not yet done is the first one; the next call completes the shop quest.
+				player.Type("completegoal");
+				Assert.True(FindActive("Create Your Star").goalsComplete);
+				Assert.False(shop.goalsComplete);
+				player.Type("completegoal");
+				Assert.True(shop.goalsComplete);
+				Assert.Equal(GoalStatus.Complete, shop.activeGoals[0].currentStatus);
+			}
+		}
+
+		[Fact]
+		public void QuesteRunsAChatScriptEventAndChecksItsParameters()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				Assert.Equal("Usage: queste <event name> <event parameters...>", player.Type("queste"));
+
+				// load_scene without its location is refused; with it, the scene changes.
+				player.Type("queste load_scene");
+				Assert.Equal("PlayerSelect", Application.loadedLevelName);
+				Assert.Equal("Attempted to trigger quest event load_scene", player.Type("queste load_scene downtown"));
+				Assert.Equal("downtown", Application.loadedLevelName);
+				Assert.Equal("downtown", GameManager.Instance.GetGtComponent<VariableTable>().GetString("load_scene_dest"));
+			}
+		}
+
+		[Fact]
+		public void AChatAtItsLocationSpendsItsOptionCostsAndChangesTheVariables()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				gtChatDataManager chats = gtChatDataManager.Instance;
+				Assert.Null(chats.GetChatNodeForEntity("downtown", string.Empty, "_chat0_marker", 0));
+
+				player.Type("setv tutorial_step 2");
+				ChatNodeData start = chats.GetChatNodeForEntity("downtown", string.Empty, "_chat0_marker", 0);
+				Assert.Equal("perry_young", start.entityName);
+				Assert.Equal(2, start.options.Count);
+
+				// The chat handed out is a copy: changing it leaves the chat data as it was.
+				start.text[0] = "changed";
+				Assert.NotEqual("changed", chats.GetChatTree("tutorial_shop").nodes[0].text[0]);
+
+				ChatNodeData next;
+				Assert.True(chats.ChatOptionSelected(start.options[1], out next));
+				ChatOptionData coffee = next.options[1];
+				Assert.Equal("cash", coffee.costs[0].costName);
+
+				Player playerComponent = GameManager.Instance.GetGtComponent<Player>();
+				player.Type("makepoor");
+				Assert.False(chats.ChatOptionSelected(coffee, out next));
+				Assert.Equal("key: met_perry, value: 0", player.Type("vars met_perry"));
+
+				player.Type("addcash 25");
+				int cash = playerComponent.Data.GetValue("cash");
+				Assert.True(chats.ChatOptionSelected(coffee, out next));
+				Assert.Null(next);
+				Assert.Equal(cash - 10, playerComponent.Data.GetValue("cash"));
+				Assert.Equal("key: met_perry, value: 1", player.Type("vars met_perry"));
+				Assert.Equal("key: perry_coffee, value: 1", player.Type("vars perry_coffee"));
+				Assert.Null(chats.GetChatNodeForEntity("downtown", string.Empty, "_chat0_marker", 0));
+			}
+		}
+
+		[Fact]
+		public void MasteryPointsCountTowardTheirLevels()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				MasteryManager mastery = GameManager.Instance.GetGtComponent<MasteryManager>();
+				Assert.Equal("Usage: mastery <masteryId> <amount>", player.Type("mastery glam"));
+
+				Assert.Equal("1 added to mastery with id hair", player.Type("addmastery hair 1"));
+				Assert.Equal(0, mastery.GetMasteryLevel("hair"));
+				Assert.Equal(0.5f, mastery.GetLevelPercent("hair"));
+				Assert.False(mastery.MaxLevel("hair", 1));
+				Assert.Equal("Buy 2 hairstyles", mastery.GetMasteryLevelInfo("hair", 1).description);
+
+				player.Type("mastery nosuch 5");
+				Assert.Equal(0, mastery.GetMasterPoints("nosuch"));
+			}
+		}
+	}
+}
