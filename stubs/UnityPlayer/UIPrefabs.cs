@@ -50,6 +50,9 @@ namespace UnityPlayer
 			{
 				ui.ScreenPrefabs[i] = new gtUIManager.ScreenPrefab { ScreenName = Screens[i].Name, canvasPrefab = Make(Screens[i].Name, Screens[i].Screen, gtUIManager.Priority.Medium) };
 			}
+			// The quest screen's rows show their selection on an Animator of their own.
+			QuestItemUI questItem = (QuestItemUI)SceneObjects.GetField(((GameObject)Resources.Load("Prefabs/UI/Quest")).GetComponent<QuestScreenUI>(), "QuestItemPrefab");
+			questItem.gameObject.AddComponent<Animator>();
 
 			ui.HudPrefabs = new gtUIManager.HudPrefab[]
 			{
