@@ -504,7 +504,7 @@ public class DebugCommandManager
             string returnVal = "Quests with a " + args[0] + " goal:\n";
             for (int i = 0; i < quests.Count; i++)
             {
-                returnVal += (quests[i].questName = quests[i].questName + '\n');
+                returnVal += quests[i].questName + '\n';
             }
 
             return returnVal;

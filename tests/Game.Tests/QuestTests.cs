@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using UnityPlayer;
@@ -34,6 +35,9 @@ namespace Game.Tests
 			Application.persistentDataPath = dataFolder;
 			PlayerPrefs.SetInt("goal_previews_are_off", 1);
 			PlayerPrefs.Save();
+			// A popup left open when an earlier game in this process ended leaves the popups' static
+			// "a popup is open" flag set; a device starts each game in a new process.
+			typeof(Popup).GetField("popupIsActive", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			return StandInPlayer.Boot(dataFolder);
 		}
 
@@ -65,10 +69,14 @@ namespace Game.Tests
 				player.Type("loc home_apartment");
 				Assert.Equal(GoalStatus.Complete, quest.activeGoals[0].currentStatus);
 				Assert.True(quest.goalsComplete);
+				string screen = player.Type("look");
+				Assert.Contains("You've completed Create Your Star. Collect your reward!", screen);
+				Assert.Contains("cash/amount: +100", screen);
 				player.Quit();
 			}
 
-			// The running quest, its goal state and its link to the quest data survive a restart.
+			// The running quest, its goal state and its link to the quest data survive a restart, and
+			// its popup shows again as it was not collected.
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
 				ActiveQuest quest = FindActive("Create Your Star");
@@ -76,6 +84,7 @@ namespace Game.Tests
 				Assert.True(quest.goalsComplete);
 				Assert.Equal(GoalStatus.Complete, quest.activeGoals[0].currentStatus);
 				Assert.Equal("location", quest.activeGoals[0].linkedGoal.goalCategory);
+				Assert.Contains("You've completed Create Your Star.", player.Type("look"));
 			}
 		}
 
@@ -103,6 +112,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheQuestScreenListsTheActiveQuestsAndTheirGoals()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				player.Type("setv show_bot_hud 1");
+				player.Type("setv quest_menu 1");
+				player.Type("ulq tutorial_shop");
+				player.Type("tap goalsButton");
+				string screen = player.Type("look");
+				Assert.Contains("screen: Quest", screen);
+				Assert.Contains("QuestName: Create Your Star", screen);
+				Assert.Contains("GoalName: Choose your look and head home", screen);
+				Assert.Contains("QuestName: Dress to Impress", screen);
+				Assert.Contains("GoalName: Buy something new to wear", screen);
+				Assert.Contains("ProgressText: 0/1", screen);
+
+				player.Type("tap QuestScreenUI.OnAchievementsButton");
+				string achievements = player.Type("look");
+				Assert.Contains("AchievementName: Modeling", achievements);
+				Assert.Contains("AchievementDescription: Finish 2 modeling jobs", achievements);
+			}
+		}
+
+		[Fact]
 		public void QuesteRunsAChatScriptEventAndChecksItsParameters()
 		{
 			using (StandInPlayer player = Boot())
@@ -115,6 +148,12 @@ namespace Game.Tests
 				Assert.Equal("Attempted to trigger quest event load_scene", player.Type("queste load_scene downtown"));
 				Assert.Equal("downtown", Application.loadedLevelName);
 				Assert.Equal("downtown", GameManager.Instance.GetGtComponent<VariableTable>().GetString("load_scene_dest"));
+
+				// The swipe hint shows until the player touches it.
+				player.Type("queste swipe_prompt_left");
+				Assert.Contains("[SwipeGuide(Clone)]", player.Type("look"));
+				player.Type("tap SwipeGuide");
+				Assert.DoesNotContain("SwipeGuide", player.Type("look"));
 			}
 		}
 
@@ -157,7 +196,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MasteryPointsCountTowardTheirLevels()
+		public void MasteryPointsReachALevelAndShowItsPopup()
 		{
 			using (StandInPlayer player = Boot())
 			{
@@ -172,6 +211,16 @@ namespace Game.Tests
 
 				player.Type("mastery nosuch 5");
 				Assert.Equal(0, mastery.GetMasterPoints("nosuch"));
+
+				// Points that complete a level show its popup with the level's rewards.
+				player.Type("loc downtown");
+				player.Type("mastery hair 1");
+				Assert.Equal(1, mastery.GetMasteryLevel("hair"));
+				string screen = player.Type("look");
+				Assert.Contains("title: Hair Level 2!", screen);
+				Assert.Contains("message: Buy 2 hairstyles", screen);
+				Assert.Contains("cash/amount: +50", screen);
+				Assert.True(GameManager.Instance.GetGtComponent<UIManager>().IsCalloutVisible("mastery"));
 			}
 		}
 	}
