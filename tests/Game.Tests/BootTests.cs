@@ -31,7 +31,8 @@ namespace Game.Tests
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
 				Assert.False(GameManager.Instance.IsLoading);
-				Assert.Equal("home_apartment", Application.loadedLevelName);
+				// A new player's first quest sends them from the first location to PlayerSelect.
+				Assert.Equal("PlayerSelect", Application.loadedLevelName);
 
 				string help = player.Type("help");
 				Assert.Contains("appinfo (debug)", help);    // torveLioCommands
@@ -85,7 +86,7 @@ namespace Game.Tests
 				player.RunFrames(300);
 
 				Assert.False(GameManager.Instance.IsLoading);
-				Assert.Equal("home_apartment", Application.loadedLevelName);
+				Assert.Equal("PlayerSelect", Application.loadedLevelName);
 				Assert.Equal(startingCash, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"));
 			}
 		}

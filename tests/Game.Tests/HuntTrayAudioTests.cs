@@ -35,6 +35,8 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
+				// A new player's first quest has sent them to PlayerSelect.
+				player.Type("loc home_apartment");
 				Assert.Equal("search_closet_hunt", UnityEngine.Object.FindObjectOfType<HuntPeck>().name);
 
 				// A task named by a hunt's target gets that hunt when its scene fades in.
@@ -95,6 +97,9 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
+				// The first quest's goal preview stays out of the tray.
+				PlayerPrefs.SetInt("goal_previews_are_off", 1);
+				player.Type("ntr goal");
 				Assert.Equal("Item queued", player.Type("ntq LocationNotif"));
 				player.Type("ntq goal");
 				player.Type("ntq EventProgress");
@@ -222,6 +227,11 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
+				// A new player's first quest has sent them to PlayerSelect; its goal preview stays out
+				// of the tray.
+				PlayerPrefs.SetInt("goal_previews_are_off", 1);
+				player.Type("loc downtown");
+				player.Type("ntr goal");
 				ActiveGoal goal = new ActiveGoal { linkedGoal = new QuestGoalData { goalName = "waiting_for_new_random_project" } };
 				Assert.True(NotificationTray.Instance.QueueItem("goal").GetComponent<GoalNotification>().Initialize(new ActiveQuest(), goal));
 				player.RunFrames(10);

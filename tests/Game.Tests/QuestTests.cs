@@ -27,14 +27,12 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Boots a new player who has turned the goal previews off (a setting).
+		/// Boots a new player.
 		/// </summary>
 		StandInPlayer Boot()
 		{
 			FrameDriver.Reset();
 			Application.persistentDataPath = dataFolder;
-			PlayerPrefs.SetInt("goal_previews_are_off", 1);
-			PlayerPrefs.Save();
 			// A popup left open when an earlier game in this process ended leaves the popups' static
 			// "a popup is open" flag set; a device starts each game in a new process.
 			typeof(Popup).GetField("popupIsActive", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
@@ -60,6 +58,7 @@ namespace Game.Tests
 				ActiveQuest quest = FindActive("Create Your Star");
 				Assert.NotNull(quest);
 				Assert.Same(quest, Quests.CurrentQuest);
+				Assert.Contains("GoalNotification(Clone)/goalText: Choose your look and head home", player.Type("look"));
 				Assert.Contains("Create Your Star", player.Type("listquests location"));
 				Assert.Equal("No quests contain a goal of type nosuchgoal", player.Type("listquests nosuchgoal"));
 

@@ -31,6 +31,10 @@ namespace Game.Tests
 		{
 			StandInPlayer player = StandInPlayer.Boot(folder);
 			player.Type("skiptut");
+			// Skipping lands at home, which completes the first quest: its popup is closed.
+			player.RunFrames(30);
+			player.Type("back");
+			player.RunFrames(30);
 			CloseScreens(player);
 			return player;
 		}
