@@ -44,6 +44,8 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
+				// A new player's first quest has sent them to PlayerSelect.
+				player.Type("loc home_apartment");
 				Assert.Contains("resort_town", player.Type("loclist"));
 				// The path tree from the current location: the other city is two hops away.
 				gtLocationData resort = GameManager.Instance.GetGtComponent<SceneManager>().GetLocationDataFromLocationId("resort_town");
