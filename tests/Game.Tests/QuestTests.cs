@@ -64,6 +64,9 @@ namespace Game.Tests
 
 				player.Type("loc downtown");
 				Assert.Equal(GoalStatus.Incomplete, quest.activeGoals[0].currentStatus);
+				// The way to the goal's location is marked on the navigation button that leads there.
+				NavigationButton hint = Array.Find(UnityEngine.Object.FindObjectsOfType<NavigationButton>(), b => b.ClosestNode);
+				Assert.Equal("nav_home_marker", hint.markerName);
 
 				player.Type("loc home_apartment");
 				Assert.Equal(GoalStatus.Complete, quest.activeGoals[0].currentStatus);
