@@ -114,6 +114,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATimedQuestFailsWhenItsTimeIsUp()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				QuestData timed = new QuestData { questName = "Beat the Clock", failTime = 600 };
+				timed.questGoals.Add(new QuestGoalData { goalName = "Go to the office", goalCategory = "location", goalLocation = "npc_office" });
+				Quests.Data.AddQuest(timed);
+				Quests.Data.StartQuest("Beat the Clock", string.Empty);
+				Quests.Data.StartQuest("No Such Quest", string.Empty);
+				Assert.Equal(2, Quests.Data.GetActiveQuests().Count);
+				Assert.Equal("Beat the Clock", Quests.CurrentQuest.linkedQuest.questName);
+
+				player.Type("timeskips 300");
+				Assert.NotNull(FindActive("Beat the Clock"));
+				player.Type("timeskips 301");
+				Assert.Null(FindActive("Beat the Clock"));
+				Assert.Equal("Create Your Star", Quests.CurrentQuest.linkedQuest.questName);
+			}
+		}
+
+		[Fact]
 		public void TheQuestScreenListsTheActiveQuestsAndTheirGoals()
 		{
 			using (StandInPlayer player = Boot())
