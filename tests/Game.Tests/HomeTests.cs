@@ -28,6 +28,19 @@ namespace Game.Tests
 
 		static FurnitureManager Furniture { get { return GameManager.Instance.GetGtComponent<FurnitureManager>(); } }
 
+		/// <summary>
+		/// A new player, at home: the first quest sends them to PlayerSelect; arriving home completes
+		/// it, and its popup is collected.
+		/// </summary>
+		static StandInPlayer BootAtHome(string folder)
+		{
+			StandInPlayer player = StandInPlayer.Boot(folder);
+			player.Type("loc home_apartment");
+			player.RunFrames(30);
+			player.Type("back");
+			return player;
+		}
+
 		/// <summary>Taps a furniture spot, then the options (the n-th in the bar) in turn.</summary>
 		static void Buy(StandInPlayer player, string node, params int[] options)
 		{
@@ -48,7 +61,7 @@ namespace Game.Tests
 		[Fact]
 		public void FurnitureBoughtForItsPriceStaysPlacedAfterARestartAndTooLittleCashIsRefused()
 		{
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			using (StandInPlayer player = BootAtHome(dataFolder))
 			{
 				int cash = Data.GetValue("cash");
 				player.Type("tap FurnitureClickable@furniture_couch_spot");
@@ -84,7 +97,7 @@ namespace Game.Tests
 		[Fact]
 		public void GemPiecesAreBoughtOnlyAfterTheAlertIsConfirmed()
 		{
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			using (StandInPlayer player = BootAtHome(dataFolder))
 			{
 				int gems = Data.GetValue("gems");
 				Buy(player, "furniture_couch", 2, 1);
@@ -110,7 +123,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFedPetIsHappyAndCantBeFedAgainUntilItsCooldownPasses()
 		{
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			using (StandInPlayer player = BootAtHome(dataFolder))
 			{
 				player.Type("addcash 1000");
 				Buy(player, "furniture_pet", 1);

@@ -71,9 +71,7 @@ namespace Game.Tests
 				player.Type("loc home_apartment");
 				Assert.Equal(GoalStatus.Complete, quest.activeGoals[0].currentStatus);
 				Assert.True(quest.goalsComplete);
-				string screen = player.Type("look");
-				Assert.Contains("You've completed Create Your Star. Collect your reward!", screen);
-				Assert.Contains("cash/amount: +100", screen);
+				Assert.Contains("message: You've completed Create Your Star.\n", player.Type("look"));
 				player.Quit();
 			}
 
@@ -87,6 +85,23 @@ namespace Game.Tests
 				Assert.Equal(GoalStatus.Complete, quest.activeGoals[0].currentStatus);
 				Assert.Equal("location", quest.activeGoals[0].linkedGoal.goalCategory);
 				Assert.Contains("You've completed Create Your Star.", player.Type("look"));
+
+				// Collected, it ends; its variable changes and events start the next quest and show
+				// the HUDs, whose goals button is unlocked.
+				player.RunFrames(30);
+				player.Type("tap GoalCompletePopup.HandleButtonPressed");
+				Assert.Null(FindActive("Create Your Star"));
+				Assert.Equal("key: tutorial_step, value: 1", player.Type("vars tutorial_step"));
+				ActiveQuest next = FindActive("Explore the City");
+				Assert.Same(next, Quests.CurrentQuest);
+				string screen = player.Type("look");
+				Assert.Contains("popups: none", screen);
+				Assert.Contains("goalText: Go Downtown", screen);
+				Assert.Contains("[SwipeGuide(Clone)]", screen);
+				Assert.Contains("[TopHUD]", screen);
+				player.Type("tap goalsButton");
+				Assert.Contains("QuestName: Explore the City", player.Type("look"));
+				Assert.Single(Quests.Data.GetActiveQuests());
 			}
 		}
 
