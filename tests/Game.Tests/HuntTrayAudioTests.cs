@@ -232,6 +232,12 @@ namespace Game.Tests
 				PlayerPrefs.SetInt("goal_previews_are_off", 1);
 				player.Type("loc downtown");
 				player.Type("ntr goal");
+				// A running event opens its promo screen by itself on arrival: closed first.
+				player.RunFrames(30);
+				for (int i = 0; i < 5 && GameManager.Instance.GetGtComponent<UIManager>().CurrentUIScreen != null; i++)
+				{
+					player.Type("back");
+				}
 				ActiveGoal goal = new ActiveGoal { linkedGoal = new QuestGoalData { goalName = "waiting_for_new_random_project" } };
 				Assert.True(NotificationTray.Instance.QueueItem("goal").GetComponent<GoalNotification>().Initialize(new ActiveQuest(), goal));
 				player.RunFrames(10);

@@ -29,6 +29,21 @@ namespace Game.Tests
 
 		static gtPlayerData Data { get { return GameManager.Instance.GetGtComponent<Player>().Data; } }
 
+		/// <summary>
+		/// Goes to the location (a new player's first quest has sent them to PlayerSelect), then
+		/// presses the back key until no screen is open (a running event opens its promo screen by
+		/// itself on arrival).
+		/// </summary>
+		static void GoTo(StandInPlayer player, string location)
+		{
+			player.Type("loc " + location);
+			player.RunFrames(30);
+			for (int i = 0; i < 5 && GameManager.Instance.GetGtComponent<UIManager>().CurrentUIScreen != null; i++)
+			{
+				player.Type("back");
+			}
+		}
+
 		/// <summary>Taps the navigation button on the marker (opening its list), then the entrance.</summary>
 		static string TapEntrance(StandInPlayer player, string markerName, string entranceId)
 		{
@@ -44,8 +59,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				// A new player's first quest has sent them to PlayerSelect.
-				player.Type("loc home_apartment");
+				GoTo(player, "home_apartment");
 				Assert.Contains("resort_town", player.Type("loclist"));
 				// The path tree from the current location: the other city is two hops away.
 				gtLocationData resort = GameManager.Instance.GetGtComponent<SceneManager>().GetLocationDataFromLocationId("resort_town");
@@ -94,7 +108,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				player.Type("loc downtown");
+				GoTo(player, "downtown");
 				int gems = Data.GetValue("gems");
 
 				// Locked by its variable, then by the player's level: both show "Locked!".
@@ -121,7 +135,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				player.Type("loc downtown");
+				GoTo(player, "downtown");
 				GameManager.Instance.GetGtComponent<NPCManager>().AddNPCtoContacts(new NPC { UniqueId = "ana", FirstName = "Ana", HomeLocationId = "npc_apartment" });
 
 				player.Type("tap NavigationButton@nav_street_marker.OnNavButtonClicked");
@@ -146,7 +160,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				player.Type("loc downtown");
+				GoTo(player, "downtown");
 				int cash = Data.GetValue("cash");
 
 				TapEntrance(player, "nav_airport_marker", "downtown_flight");

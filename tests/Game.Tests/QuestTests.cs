@@ -44,6 +44,19 @@ namespace Game.Tests
 			get { return GameManager.Instance.GetGtComponent<QuestManager>(); }
 		}
 
+		/// <summary>
+		/// The back key until no screen is open (a running event opens its promo screen by itself
+		/// once the player arrives).
+		/// </summary>
+		static void CloseScreens(StandInPlayer player)
+		{
+			player.RunFrames(30);
+			for (int i = 0; i < 5 && GameManager.Instance.GetGtComponent<UIManager>().CurrentUIScreen != null; i++)
+			{
+				player.Type("back");
+			}
+		}
+
 		static ActiveQuest FindActive(string questName)
 		{
 			return Quests.Data.GetActiveQuests().Find(q => q.linkedQuest != null && q.linkedQuest.questName == questName);
@@ -99,6 +112,7 @@ namespace Game.Tests
 				Assert.Contains("goalText: Go Downtown", screen);
 				Assert.Contains("[SwipeGuide(Clone)]", screen);
 				Assert.Contains("[TopHUD]", screen);
+				CloseScreens(player);
 				player.Type("tap goalsButton");
 				Assert.Contains("QuestName: Explore the City", player.Type("look"));
 				Assert.Single(Quests.Data.GetActiveQuests());
@@ -157,6 +171,7 @@ namespace Game.Tests
 				player.Type("setv show_bot_hud 1");
 				player.Type("setv quest_menu 1");
 				player.Type("ulq tutorial_shop");
+				CloseScreens(player);
 				player.Type("tap goalsButton");
 				string screen = player.Type("look");
 				Assert.Contains("screen: Quest", screen);
