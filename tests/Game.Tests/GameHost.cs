@@ -33,5 +33,22 @@ namespace Game.Tests
 
 			return manager;
 		}
+
+		/// <summary>
+		/// Takes a new player, whom the first quest sent to PlayerSelect, home: arriving completes the
+		/// first quest, whose popup is collected; then the back key until no screen is open (a running
+		/// event opens its promo screen by itself).
+		/// </summary>
+		public static void GoHome(UnityPlayer.StandInPlayer player)
+		{
+			player.Type("loc home_apartment");
+			player.RunFrames(30);
+			player.Type("back");
+			player.RunFrames(30);
+			for (int i = 0; i < 5 && GameManager.Instance.GetGtComponent<UIManager>().CurrentUIScreen != null; i++)
+			{
+				player.Type("back");
+			}
+		}
 	}
 }

@@ -28,16 +28,11 @@ namespace Game.Tests
 
 		static FurnitureManager Furniture { get { return GameManager.Instance.GetGtComponent<FurnitureManager>(); } }
 
-		/// <summary>
-		/// A new player, at home: the first quest sends them to PlayerSelect; arriving home completes
-		/// it, and its popup is collected.
-		/// </summary>
+		/// <summary>A new player, taken home.</summary>
 		static StandInPlayer BootAtHome(string folder)
 		{
 			StandInPlayer player = StandInPlayer.Boot(folder);
-			player.Type("loc home_apartment");
-			player.RunFrames(30);
-			player.Type("back");
+			GameHost.GoHome(player);
 			return player;
 		}
 

@@ -111,6 +111,7 @@ namespace Game.Tests
 		{
 			using (StandInPlayer first = Boot("ann"))
 			{
+				GameHost.GoHome(first);
 				first.Type("addcash 700");
 				first.Type("addgems 40");
 				SignInToFacebook(first);

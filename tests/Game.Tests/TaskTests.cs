@@ -54,6 +54,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
+				GameHost.GoHome(player);
 				Assert.Contains("TaskUIObject@search_closet", player.Type("look"));
 				player.Type("tap TaskUIObject@search_closet.OpenTaskOptions");
 				string look = player.Type("look");
@@ -117,6 +118,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
+				GameHost.GoHome(player);
 				player.Type("tap TaskUIObject@read_script.OpenTaskOptions");
 				TapOption(player, "Read a script");
 				player.Type("tap TaskUIObject@rehearse_scene.OpenTaskOptions");
