@@ -116,6 +116,37 @@ namespace Game.Tests
 				player.Type("tap goalsButton");
 				Assert.Contains("QuestName: Explore the City", player.Type("look"));
 				Assert.Single(Quests.Data.GetActiveQuests());
+				CloseScreens(player);
+
+				// The next one, done by play, pays its rewards once when collected and starts the next.
+				player.Type("loc downtown");
+				player.RunFrames(30);
+				Assert.Contains("cash/amount: +50", player.Type("look"));
+				int cash = Value("cash"), xp = Value("xp");
+				player.Type("tap GoalCompletePopup.HandleButtonPressed");
+				RewardObject cashDrop = Array.Find(UnityEngine.Object.FindObjectsOfType<RewardObject>(), r => r.name.StartsWith("cash"));
+				player.Type("tap RewardObject@" + cashDrop.name);
+				Assert.Equal(cash + 50, Value("cash"));
+				CollectDrops(player);
+				Assert.Equal(xp + 10, Value("xp"));
+				Quests.Data.CollectQuest(next.questIdentifier);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<RewardObject>());
+				Assert.Null(FindActive("Explore the City"));
+				Assert.Equal("Dress to Impress", Quests.CurrentQuest.linkedQuest.questName);
+			}
+		}
+
+		static int Value(string name)
+		{
+			return GameManager.Instance.GetGtComponent<Player>().Data.GetValue(name);
+		}
+
+		/// <summary>Taps every reward pickup on screen.</summary>
+		static void CollectDrops(StandInPlayer player)
+		{
+			while (UnityEngine.Object.FindObjectsOfType<RewardObject>().Length > 0)
+			{
+				player.Type("tap RewardObject#1");
 			}
 		}
 
@@ -274,6 +305,13 @@ namespace Game.Tests
 				Assert.Contains("message: Buy 2 hairstyles", screen);
 				Assert.Contains("cash/amount: +50", screen);
 				Assert.True(GameManager.Instance.GetGtComponent<UIManager>().IsCalloutVisible("mastery"));
+
+				// Collected, the level's rewards drop.
+				int cash = Value("cash");
+				player.RunFrames(30);
+				player.Type("tap MasteryPopup.HandleButtonPressed");
+				CollectDrops(player);
+				Assert.Equal(cash + 50, Value("cash"));
 			}
 		}
 	}
