@@ -174,6 +174,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FinishingATaskCompletesTheLastTutorialQuestWhichEndsTheTutorial()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				player.Type("setv tutorial_step 3");
+				player.Type("loc downtown");
+				CloseScreens(player);
+				ActiveQuest work = FindActive("Get to Work");
+				Assert.Equal("task", work.activeGoals[0].linkedGoal.goalCategory);
+
+				player.Type("tap TaskUIObject@search_street.OpenTaskOptions");
+				player.Type("tap TaskOptionUIObject#1.ClickOption");
+				Assert.True(work.goalsComplete);
+				Assert.False(GameManager.Instance.IsTutorialDone);
+				player.RunFrames(30);
+				player.Type("tap GoalCompletePopup.HandleButtonPressed");
+				Assert.True(GameManager.Instance.IsTutorialDone);
+			}
+		}
+
+		[Fact]
 		public void ATimedQuestFailsWhenItsTimeIsUp()
 		{
 			using (StandInPlayer player = Boot())
