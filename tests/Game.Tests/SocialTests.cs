@@ -173,6 +173,8 @@ namespace Game.Tests
 			server = LocalServer.Start();
 			using (StandInPlayer player = BootAs("dana"))
 			{
+				// The club popup shows in a location, not in the first quest's PlayerSelect.
+				GameHost.GoHome(player);
 				int gems = Gems;
 				player.Type("famei 10");
 				Assert.Equal("Rising Star Club", Fame.GetClub(Fame.PlayerFame).ClubName);
