@@ -1,8 +1,9 @@
 /// <summary>
 /// A project prefix's multiplier for the reward of the same name.
 /// </summary>
+[System.Serializable]
 public class ProjectRewardScale
 {
-	public string Name { get; set; }
-	public double Scale { get; set; }
+	public string Name;
+	public double Scale;
 }

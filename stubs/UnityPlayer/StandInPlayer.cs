@@ -274,6 +274,7 @@ namespace UnityPlayer
 
 				HomePrefabs.Assign(component);
 				TaskPrefabs.Assign(component);
+				ProjectPrefabs.Assign(component);
 
 				Resources.Register("Prefabs/Components/" + types[i].Name, prefab);
 				prefabs[i] = component;

@@ -54,6 +54,7 @@ namespace pellaNo.Manager
 		}
 
 		/// <summary>A role the player can hold in a project: the performance it asks for, its time and its rewards.</summary>
+		[Serializable]
 		public class ProjectRole
 		{
 			public string Id = string.Empty;
@@ -63,6 +64,7 @@ namespace pellaNo.Manager
 		}
 
 		/// <summary>A project name prefix and the factors it puts on the project's rewards.</summary>
+		[Serializable]
 		public class ProjectPrefix
 		{
 			public string Id = string.Empty;
@@ -71,6 +73,7 @@ namespace pellaNo.Manager
 		}
 
 		/// <summary>The settings of a date for a range of relationship mastery.</summary>
+		[Serializable]
 		public class ProjectDateData
 		{
 			public int MinMastery;
@@ -595,7 +598,69 @@ namespace pellaNo.Manager
 		/// </summary>
 		protected virtual gtProjectDefinition ParseProjectFile<T>(string filename, Dictionary<string, object> json) where T : gtProjectDefinition, new()
 		{
-			throw new NotImplementedException();
+			T definition = new T();
+			definition.Name = GetString(json, "name", filename);
+			definition.ProjectName = GetString(json, "project_name", definition.Name);
+			definition.ProjectId = GetString(json, "project_id", definition.Name);
+			definition.QuestLineId = GetString(json, "quest_line_id", string.Empty);
+			definition.Type = GetString(json, "type", string.Empty);
+			definition.Platform = GetString(json, "platform", string.Empty);
+			definition.Genre = GetString(json, "genre", string.Empty);
+			definition.RoleName = GetString(json, "role_name", string.Empty);
+			definition.MusicFile = GetString(json, "music_file", string.Empty);
+			definition.IsRandomlyAssigned = json.ContainsKey("is_randomly_assigned") && Convert.ToBoolean(json["is_randomly_assigned"]);
+
+			List<object> prefixes = json.ContainsKey("prefix_names") ? json["prefix_names"] as List<object> : null;
+			if (prefixes != null)
+			{
+				for (int i = 0; i < prefixes.Count; ++i)
+				{
+					definition.PrefixNames.Add(Convert.ToString(prefixes[i]));
+				}
+			}
+
+			List<object> scenes = json.ContainsKey("project_scenes") ? json["project_scenes"] as List<object> : null;
+			if (scenes != null)
+			{
+				for (int i = 0; i < scenes.Count; ++i)
+				{
+					Dictionary<string, object> sceneJson = scenes[i] as Dictionary<string, object>;
+					if (sceneJson != null)
+					{
+						definition.ProjectScenes.Add(ParseProjectScene<ProjectScene>(sceneJson));
+					}
+				}
+			}
+
+			Dictionary<string, object> variables = json.ContainsKey("variables") ? json["variables"] as Dictionary<string, object> : null;
+			if (variables != null)
+			{
+				foreach (KeyValuePair<string, object> pair in variables)
+				{
+					definition.Variables.Add(new ProjectVar { Name = pair.Key, Value = Convert.ToString(pair.Value) });
+				}
+			}
+
+			Dictionary<string, object> selfieCusts = json.ContainsKey("selfie_custs") ? json["selfie_custs"] as Dictionary<string, object> : null;
+			if (selfieCusts != null)
+			{
+				definition.SelfieCusts = new Dictionary<string, List<string>>();
+				foreach (KeyValuePair<string, object> pair in selfieCusts)
+				{
+					List<string> custs = new List<string>();
+					List<object> list = pair.Value as List<object>;
+					if (list != null)
+					{
+						for (int i = 0; i < list.Count; ++i)
+						{
+							custs.Add(Convert.ToString(list[i]));
+						}
+					}
+					definition.SelfieCusts[pair.Key] = custs;
+				}
+			}
+
+			return definition;
 		}
 
 		/// <summary>
@@ -603,7 +668,29 @@ namespace pellaNo.Manager
 		/// </summary>
 		protected virtual ProjectScene ParseProjectScene<T>(Dictionary<string, object> projectSceneJson) where T : ProjectScene, new()
 		{
-			throw new NotImplementedException();
+			T scene = new T();
+			scene.SceneName = GetString(projectSceneJson, "scene_name", string.Empty);
+
+			Dictionary<string, object> categoryJson = projectSceneJson.ContainsKey("task_category") ? projectSceneJson["task_category"] as Dictionary<string, object> : null;
+			if (categoryJson != null)
+			{
+				scene.TaskCategory.CategoryId = GetString(categoryJson, "category_id", string.Empty);
+				scene.TaskCategory.DisplayAmt = categoryJson.ContainsKey("display_amt") ? Convert.ToInt32(categoryJson["display_amt"]) : 0;
+				scene.TaskCategory.DisplayType = GetString(categoryJson, "display_type", "all") == "random" ? TaskDisplayType.Random : TaskDisplayType.All;
+			}
+
+			Dictionary<string, object> helperJson = projectSceneJson.ContainsKey("working_helper") ? projectSceneJson["working_helper"] as Dictionary<string, object> : null;
+			if (helperJson != null)
+			{
+				scene.WorkingHelper = new WorkingHelper { NpcAnchorNode = GetString(helperJson, "npc_anchor_node", string.Empty) };
+			}
+
+			return scene;
+		}
+
+		static string GetString(Dictionary<string, object> json, string key, string fallback)
+		{
+			return json.ContainsKey(key) && json[key] != null ? Convert.ToString(json[key]) : fallback;
 		}
 
 		#endregion

@@ -1,0 +1,59 @@
+// Stand-in for the project manager's inspector values: its project files (Resources/Projects/*.json),
+// the roles they name (the performance asked for, the time, the rewards), a prefix and the date
+// settings by relationship mastery, as the editor would have saved them.
+using System.Collections.Generic;
+using UnityEngine;
+using pellaNo.Manager;
+
+namespace UnityPlayer
+{
+	internal static class ProjectPrefabs
+	{
+		/// <summary>The project files under Resources/Projects.</summary>
+		static readonly string[] ProjectFiles = { "office_shoot", "beach_date", "loft_video" };
+
+		public static void Assign(Component component)
+		{
+			ProjectManager projects = component as ProjectManager;
+			if (projects == null)
+			{
+				return;
+			}
+
+			List<TextAsset> files = new List<TextAsset>();
+			foreach (string name in ProjectFiles)
+			{
+				files.Add(Resources.Load<TextAsset>("Projects/" + name));
+			}
+			SceneObjects.SetField(projects, "projectFiles", files.ToArray());
+
+			SceneObjects.SetField(projects, "projectRoles", new List<gtProjectManager.ProjectRole>
+			{
+				Role("model", 10, 3600, Reward("cash", 100, 200), Reward("xp", 20, 20), Reward("fame", 50, 100)),
+				Role("dancer", 10, 3600, Reward("cash", 80, 80), Reward("fame", 20, 40)),
+			});
+
+			gtProjectManager.ProjectPrefix indie = new gtProjectManager.ProjectPrefix { Id = "indie", Name = "Indie" };
+			indie.ProjectRewardScales.Add(new ProjectRewardScale { Name = "fame", Scale = 1.5 });
+			SceneObjects.SetField(projects, "projectPrefixes", new List<gtProjectManager.ProjectPrefix> { indie });
+
+			SceneObjects.SetField(projects, "dateDatas", new List<gtProjectManager.ProjectDateData>
+			{
+				new gtProjectManager.ProjectDateData { MinMastery = 0, MaxMastery = 100000, MinFame = 10, MaxFame = 30, Duration = 1800,
+					TargetPerformance = 10, CashReward = 50, XpReward = 10, GiftboxId = "box_daily", NumGiftboxes = 1 },
+			});
+		}
+
+		static gtProjectManager.ProjectRole Role(string id, float target, int seconds, params ProjectReward[] rewards)
+		{
+			gtProjectManager.ProjectRole role = new gtProjectManager.ProjectRole { Id = id, TargetPerformance = target, TimeSeconds = seconds };
+			role.ProjectRewards.AddRange(rewards);
+			return role;
+		}
+
+		static ProjectReward Reward(string name, double min, double max)
+		{
+			return new ProjectReward { Name = name, Min = min, Max = max, Chance = 1 };
+		}
+	}
+}
