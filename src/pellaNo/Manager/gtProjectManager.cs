@@ -549,7 +549,7 @@ namespace pellaNo.Manager
 		}
 
 		/// <summary>
-		/// Ends a running project: it stops running, its project variable is cleared and
+		/// Ends a running project: it stops running, its task categories end, its project variable is cleared and
 		/// ProjectEnded handles its results.
 		/// </summary>
 		public virtual void EndProject(ProjectInstance projectInstance)
@@ -561,6 +561,16 @@ namespace pellaNo.Manager
 
 			if (projectInstance.ProjectDefinition != null)
 			{
+				// The project's task categories run as long as the project.
+				for (int i = 0; i < projectInstance.ProjectDefinition.ProjectScenes.Count; ++i)
+				{
+					ProjectScene scene = projectInstance.ProjectDefinition.ProjectScenes[i];
+					if (scene.TaskCategory != null && !string.IsNullOrEmpty(scene.TaskCategory.CategoryId))
+					{
+						gtTaskManager.Instance.EndCategory(scene.SceneName, scene.TaskCategory.CategoryId);
+					}
+				}
+
 				gtVariableTable variables = gtGameManager.Instance.GetGtComponent<gtVariableTable>();
 				if (variables != null)
 				{
