@@ -101,5 +101,38 @@ namespace Game.Tests
 				Assert.Equal(xp, Value("xp"));
 			}
 		}
+			[Fact]
+		public void AProjectWithNoPostPaysItsRewardsOnceWhenItsPopupIsClosed()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				player.Type("proj loft_video");
+				player.Type("loc loft_small");
+				player.RunFrames(30);
+				TapTask(player, "dance_take");
+				PassTime(player, 3601);
+				string look = player.Type("look");
+				Assert.Contains("ProjectNoPostPopup", look);
+				Assert.Contains("rewardContainer/cash/amount: +80", look);
+
+				int cash = Value("cash");
+				player.Type("tap ProjectNoPostPopup.HandleButtonPressed");
+				player.RunFrames(60);
+				while (UnityEngine.Object.FindObjectsOfType<RewardObject>().Length > 0)
+				{
+					player.Type("tap RewardObject#1");
+				}
+				Assert.Equal(cash + 80, Value("cash"));
+				Assert.DoesNotContain("ProjectNoPostPopup", player.Type("look"));
+				player.Type("loc downtown");
+				player.RunFrames(30);
+				player.Type("loc loft_small");
+				player.RunFrames(30);
+				Assert.Equal(cash + 80, Value("cash"));
+				Assert.DoesNotContain("ProjectNoPostPopup", player.Type("look"));
+			}
+		}
 	}
 }
