@@ -134,5 +134,22 @@ namespace Game.Tests
 				Assert.DoesNotContain("ProjectNoPostPopup", player.Type("look"));
 			}
 		}
+			[Fact]
+		public void ADateAuditionNotTakenUpIsCanceledAfterHalfAnHour()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				player.Type("queste start_project_audition project_date_santa_monica_beach");
+				Assert.True(ProjectManager.Instance.ProjectInScene("beach_house"));
+				Assert.True(ProjectManager.Instance.DatetInScene("beach_house"));
+				PassTime(player, 1740);
+				Assert.NotNull(ProjectManager.Instance.GetAuditionProjectForScene("beach_house"));
+				PassTime(player, 120);
+				Assert.Null(ProjectManager.Instance.GetAuditionProjectForScene("beach_house"));
+				Assert.False(ProjectManager.Instance.ProjectInScene("beach_house"));
+			}
+		}
 	}
 }
