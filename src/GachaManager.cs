@@ -94,7 +94,20 @@ public class GachaManager : gtComponent
 	/// <summary>The box item of a store item, or null when no box holds it.</summary>
 	public GachaDataManager.GiftboxItem GetGiftboxItem(string itemId)
 	{
-		throw new NotImplementedException();
+		if (Data == null || Data.Giftboxes == null)
+		{
+			return null;
+		}
+
+		foreach (GachaDataManager.Giftbox giftbox in Data.Giftboxes.Values)
+		{
+			GachaDataManager.GiftboxItem item;
+			if (giftbox.GiftboxItems != null && giftbox.GiftboxItems.TryGetValue(itemId, out item))
+			{
+				return item;
+			}
+		}
+		return null;
 	}
 
 	/// <summary>The item the box's progress leads to next.</summary>

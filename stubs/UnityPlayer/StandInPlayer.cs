@@ -10,6 +10,7 @@ using System.Threading;
 using UnityEngine;
 using pellaNo.Manager;
 using pellaNo.Objects;
+using pellaNo.Rendering;
 using pellaNo.UI;
 using pellaNo.Utilities;
 using GameServer;
@@ -80,7 +81,15 @@ namespace UnityPlayer
 			{ "PromoManager", "freeOffersCsv", "free_offers" },
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
 			{ "gtGameManager", "linksCSV", "links" },
+			{ "CustomizationEngine", "storeItemsCsv", "store_items" },
+			{ "CustomizationEngine", "storeColoursCsv", "store_colours" },
+			{ "CustomizationEngine", "featuredItemsCsv", "featured_items" },
 		};
+
+		/// <summary>
+		/// The character prefabs under Resources/Characters, each built from its flash scene file there.
+		/// </summary>
+		static readonly string[] Characters = { "girl", "boy" };
 
 		/// <summary>
 		/// The player's values (currencies and counters): the level table pays cash, energy and gems,
@@ -180,6 +189,7 @@ namespace UnityPlayer
 			manager.playerValues = new List<string>(PlayerValues);
 			SceneObjects.SetField(manager, "loadSceneName", SceneTable.LoadingScene);
 
+			RegisterCharacterPrefabs();
 			managerObject.SetActive(true);
 
 			SceneTable.Build(SceneTable.LoadingScene);
@@ -244,6 +254,32 @@ namespace UnityPlayer
 			SceneObjects.FillSerializedFields(transition);
 			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// The character prefabs ("Characters/girl"...): a blank object carrying a gtFlashScene with the
+		/// character's scene file and the slot selections the editor saved on it, which the file's slot
+		/// rows give (slot, name, colour category, pieces, mandatory 1/0, selected piece number).
+		/// </summary>
+		static void RegisterCharacterPrefabs()
+		{
+			foreach (string name in Characters)
+			{
+				TextAsset sceneFile = LoadData("Characters/" + name);
+				GameObject prefab = new GameObject(name);
+				prefab.SetActive(false);
+				gtFlashScene scene = prefab.AddComponent<gtFlashScene>();
+				SceneObjects.FillSerializedFields(scene);
+				scene.sceneFile = sceneFile;
+				foreach (List<string> row in gtCSV.GetCSVDataFromTextAsset(sceneFile))
+				{
+					if (row[0] == "slot" && row.Count >= 6)
+					{
+						scene.serializedCustomizations.Add(new SerializedCust { SlotName = row[1], Manditory = row[4] == "1", SelectedCust = int.Parse(row[5]) });
+					}
+				}
+				Resources.Register("Characters/" + name, prefab);
+			}
 		}
 
 		/// <summary>
