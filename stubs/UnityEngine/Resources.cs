@@ -35,6 +35,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly string[] TextExtensions = { ".txt", ".csv", ".json", ".bytes", ".xml" };
+		static readonly string[] ArtExtensions = { ".png", ".jpg" };
 		static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
@@ -69,7 +70,7 @@ namespace UnityEngine
 		/// <summary>
 		/// A registered object; else a text file (path + .txt/.csv/.json/.bytes/.xml) as TextAsset;
 		/// else, when a Sprite, texture, AudioClip or Font is asked for, a blank one named after the
-		/// file; else null.
+		/// file, unless its folder lists its art and that name is not there; else null.
 		/// </summary>
 		static Object Load(string path, Type type)
 		{
@@ -86,7 +87,7 @@ namespace UnityEngine
 				if (file != null)
 					found = new TextAsset(File.ReadAllBytes(file), Path.GetFileName(path));
 			}
-			else
+			else if (!IsMissingArt(path))
 			{
 				found = Placeholder(type, Path.GetFileName(path));
 			}
@@ -112,7 +113,41 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>
+		/// True when the path's folder holds art files (.png, .jpg) but none of that name: such a folder
+		/// lists the art there is (its files are blank, as the stand-in draws nothing), so any other
+		/// name is missing, as in Unity. A folder without art files answers every name.
+		/// </summary>
+		static bool IsMissingArt(string path)
+		{
+			string file = FindFile(path, ArtExtensions);
+			if (file != null)
+				return false;
+			int slash = path.Replace('\\', '/').LastIndexOf('/');
+			string folder = Folder;
+			if (slash > 0)
+			{
+				foreach (string part in path.Substring(0, slash).Split('/'))
+				{
+					folder = folder == null ? null : FindEntry(folder, part, true);
+				}
+			}
+			if (folder == null)
+				return false;
+			foreach (string extension in ArtExtensions)
+			{
+				if (Directory.EnumerateFiles(folder, "*" + extension).GetEnumerator().MoveNext())
+					return true;
+			}
+			return false;
+		}
+
 		static string FindFile(string path)
+		{
+			return FindFile(path, TextExtensions);
+		}
+
+		static string FindFile(string path, string[] extensions)
 		{
 			string folder = Folder;
 			string[] parts = path.Replace('\\', '/').Split('/');
@@ -122,7 +157,7 @@ namespace UnityEngine
 				if (folder == null)
 					return null;
 			}
-			foreach (string extension in TextExtensions)
+			foreach (string extension in extensions)
 			{
 				string file = FindEntry(folder, parts[parts.Length - 1] + extension, false);
 				if (file != null)

@@ -60,6 +60,10 @@ namespace UnityPlayer
 				GameObject screenObject = new GameObject(screen.Name, typeof(RectTransform), typeof(Canvas));
 				screenObject.SetActive(false);
 				MonoBehaviour script = (MonoBehaviour)screenObject.AddComponent(screen);
+				if (script is CustScreen)
+				{
+					CustomizationScene.Build((CustScreen)script);
+				}
 				SceneObjects.FillSerializedFields(script);
 				StandInPlayer.AssignDataFiles(script);
 				roots.Add(screenObject);

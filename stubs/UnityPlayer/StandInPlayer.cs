@@ -97,6 +97,9 @@ namespace UnityPlayer
 		/// </summary>
 		static readonly string[] PlayerValues = { "energy", "xp", "cash", "gems", "droplets" };
 
+		/// <summary>The icon cache's folder under Resources (its blank art lists the icons there are).</summary>
+		const string IconDirectory = "Icons";
+
 		/// <summary>The location the game starts in (the scene manager's inspector value).</summary>
 		const string DefaultLocation = "home_apartment";
 
@@ -228,6 +231,12 @@ namespace UnityPlayer
 				if (popups != null)
 				{
 					UIPrefabs.AssignPopups(popups);
+				}
+
+				CustIconCache icons = component as CustIconCache;
+				if (icons != null)
+				{
+					SceneObjects.SetField(icons, "iconDirectory", IconDirectory);
 				}
 
 				gtSceneManager scenes = component as gtSceneManager;

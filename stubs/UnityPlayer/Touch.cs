@@ -17,7 +17,7 @@ namespace UnityPlayer
 {
 	internal static class Touch
 	{
-		public const string Usage = "tap <Component|object>[.Method] [args]: several objects carrying the component are told apart as Component@object";
+		public const string Usage = "tap <Component|object>[.Method] [args]: several objects carrying the component are told apart as Component@object, and several of one name as Component@object#n";
 
 		/// <summary>
 		/// The answer to a player line, or null when the line is for the game's console.
@@ -78,6 +78,14 @@ namespace UnityPlayer
 		/// </summary>
 		static List<MonoBehaviour> Find(string target)
 		{
+			// "#n" picks the n-th of several objects of one name (the rows of a list).
+			int nth = 0;
+			int hash = target.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(target.Substring(hash + 1), out nth))
+			{
+				target = target.Substring(0, hash);
+			}
+
 			string objectName = null;
 			int at = target.IndexOf('@');
 			if (at > 0)
@@ -97,7 +105,7 @@ namespace UnityPlayer
 				}
 				found = found.Take(1).ToList();
 			}
-			return found;
+			return nth > 0 ? found.Skip(nth - 1).Take(1).ToList() : found;
 		}
 
 		static bool IsNamed(Type type, string name)
