@@ -1,6 +1,6 @@
 // Stand-in for what the editor saved in the Customization scene beside its CustScreen: the category tabs
-// (each a toggle wired to its CustType), the item list (a scroll rect the screen fills, with cell prefabs
-// of two items each), the colour picker and its swatch prefab, and the marker the character stands on.
+// (each a toggle wired to its CustType), the item list (a scroll rect the screen fills, UIPrefabs wires it,
+// with cell prefabs of two items each), the colour picker and its swatch prefab, and the marker the character stands on.
 // Everything else the screen refers to is blank, as SceneObjects fills it.
 using System;
 using UnityEngine;
@@ -52,8 +52,6 @@ namespace UnityPlayer
 			GameObject list = Child(root, "ScrollRect");
 			((RectTransform)list.transform).sizeDelta = new Vector2(0f, ListHeight);
 			screen.ScrollRect = list.AddComponent<gtScrollRect>();
-			screen.ScrollRect.content = (RectTransform)Child(list, "content").transform;
-			screen.ScrollRect.ItemCreator = root;
 
 			GameObject picker = Child(root, "CustColourPicker");
 			screen.CustColourPicker = picker.AddComponent<CustColourPicker>();
