@@ -14,6 +14,9 @@ namespace UnityPlayer
 		/// <summary>The boot scene's loading screen, also loaded again by a restart.</summary>
 		public const string LoadingScene = "Loading";
 
+		/// <summary>The marker of a location where the player's character (AvatarController) stands.</summary>
+		const string AvatarMarker = "_character_marker";
+
 		/// <summary>Scene name to the screen its root carries; any other scene is a location.</summary>
 		static readonly Dictionary<string, Type> Screens = new Dictionary<string, Type>
 		{
@@ -47,6 +50,11 @@ namespace UnityPlayer
 					mainScene.transform.SetParent(locationObject.transform, false);
 					location.mainScene = mainScene.AddComponent<gtFlashScene>();
 					SceneObjects.FillSerializedFields(location.mainScene);
+					// The player's own character stands on the scene's character marker.
+					GameObject avatarMarker = new GameObject(AvatarMarker);
+					avatarMarker.transform.SetParent(mainScene.transform, false);
+					avatarMarker.AddComponent<pellaNo.Objects.gtMarker>();
+					SceneObjects.FillSerializedFields(avatarMarker.AddComponent<AvatarController>());
 				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
 				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);

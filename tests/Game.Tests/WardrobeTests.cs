@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -8,8 +7,8 @@ using UnityPlayer;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The wardrobe (jobs.md J11, J12): the store items and colours, trying on, buying, checkout, the
-	/// character's look kept in the save, and the headshots.
+	/// The wardrobe (jobs.md J11, J12): the Customization screen, buying items, the look kept in the
+	/// save, the store rules, and the headshots.
 	/// </summary>
 	public class WardrobeTests : IDisposable
 	{
@@ -24,89 +23,84 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A new player: chosen in PlayerSelect and committed, as the player-select UI does.</summary>
-		static Player NewPlayer(StandInPlayer player)
-		{
-			player.Type("loc PlayerSelect");
-			Player p = GameManager.Instance.GetGtComponent<Player>();
-			try
-			{
-				p.CommitPlayerSelected();
-			}
-			catch (NotImplementedException)
-			{
-				// The commit's last step, the fame leaderboard's refresh, is another issue's; the
-				// handler, the save and the store lists are done before it.
-			}
-			player.RunFrames(5);
-			return p;
-		}
-
 		/// <summary>The wardrobe's item showing the store item (what the user taps on the screen).</summary>
 		static CustItem Item(string name)
 		{
 			return Array.Find(UnityEngine.Object.FindObjectsOfType<CustItem>(), item => item.CustInfo != null && item.CustInfo.Name == name);
 		}
 
+		static void Tap(StandInPlayer player, string line)
+		{
+			player.RunFrames(30);
+			string answer = player.Type(line);
+			Assert.True(answer.StartsWith("tapped"), answer);
+		}
+
 		[Fact]
-		public void TheWardrobeTriesOnSellsForCashAndGemsRefusesLockedItemsAndChecksOutOnLeaving()
+		public void TheWardrobeSellsForCashAndGemsRefusesLockedOrUnaffordableItemsAndChecksOutOnLeaving()
 		{
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				Player p = NewPlayer(player);
+				Player p = GameManager.Instance.GetGtComponent<Player>();
 				player.Type("skiptut");
-				Assert.StartsWith("tapped", player.Type("tap BottomHUDButton@customizationButton"));
+				Tap(player, "tap BottomHUDButton@customizationButton");
 				Assert.Contains("screen: Customization", player.Type("look"));
 				int cash = p.Data.GetValue("cash");
 				int gems = p.Data.GetValue("gems");
 
-				// Cash: tried on, then bought after the confirmation.
+				// Tried on, then bought for cash after the confirmation.
 				Item("top_girl_blouse").OnClicked();
 				Assert.Equal("top_girl_blouse", p.CustomizationHandler.EquippedCustomizations["tops"]);
 				Item("top_girl_blouse").OnBuyButtonClicked();
-				player.RunFrames(5);
-				Assert.Contains("ClothesBuyConfirmPopup", player.Type("look"));
-				string tap = player.Type("tap ClothesBuyConfirmPopup.HandleBuyButtonPressed");
-				Assert.True(tap.StartsWith("tapped"), tap);
+				Tap(player, "tap ClothesBuyConfirmPopup.HandleBuyButtonPressed");
 				Assert.Equal(cash - 200, p.Data.GetValue("cash"));
 
-				// Gems: the featured sequin top, after the confirmation.
+				// The featured sequin top, for gems after the confirmation.
 				Item("top_girl_sequin").OnBuyButtonClicked();
-				player.RunFrames(30);
-				tap = player.Type("tap ClothesBuyConfirmPopup.HandleBuyButtonPressed");
-				Assert.True(tap.StartsWith("tapped"), tap);
+				Tap(player, "tap ClothesBuyConfirmPopup.HandleBuyButtonPressed");
 				Assert.Equal(gems - 5, p.Data.GetValue("gems"));
 				Assert.True(p.CustomizationHandler.IsItemUnlocked("top_girl_sequin"));
 
-				// A level-5 item is refused with the lock popup.
+				// A level-5 item is refused with the lock popup, and is not worn.
 				Item("top_girl_gown").OnClicked();
-				player.RunFrames(5);
+				player.RunFrames(30);
 				Assert.Contains("You must be level 5 to access this item.", player.Type("look"));
-				player.Type("tap SimplePopup.HandleButtonPressed");
+				Assert.Equal("top_girl_sequin", p.CustomizationHandler.EquippedCustomizations["tops"]);
+				Tap(player, "tap SimplePopup.HandleButtonPressed");
 
 				// Leaving with an unpaid item offers the checkout; buying it closes the wardrobe.
-				player.Type("tap Toggle@pants");
+				Tap(player, "tap Toggle@pants");
 				Item("pants_girl_skirt").OnClicked();
-				player.Type("tap BottomHUD.HandleOkButtonPressed");
-				player.RunFrames(5);
+				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
+				player.RunFrames(30);
 				Assert.Contains("Checkout?", player.Type("look"));
-				player.Type("tap LevelupPopup.HandleButtonPressed");
+				Tap(player, "tap LevelupPopup.HandleButtonPressed");
 				player.RunFrames(30);
 				Assert.Equal(cash - 200 - 120, p.Data.GetValue("cash"));
 				Assert.Equal("home_apartment", Application.loadedLevelName);
 				Assert.Equal("pants_girl_skirt", p.CustomizationHandler.EquippedCustomizations["pants"]);
-				Assert.True(p.CustomizationHandler.IsItemUnlocked("pants_girl_skirt"));
+
+				// With no money, an item is refused with the not-enough popup.
+				player.Type("makepoor");
+				Tap(player, "tap BottomHUDButton@customizationButton");
+				Tap(player, "tap Toggle@accessory");
+				Item("acc_girl_tiara").OnClicked();
+				Item("acc_girl_tiara").OnBuyButtonClicked();
+				player.RunFrames(30);
+				Assert.Contains("NotEnoughPopup", player.Type("look"));
+				Assert.False(p.CustomizationHandler.IsItemUnlocked("acc_girl_tiara"));
 			}
 		}
 
 		[Fact]
-		public void ItemsTriedOnAndBoughtWithCashOrGemsStayOnAfterARestart()
+		public void ABoughtLookStaysOnTheAvatarAfterARestart()
 		{
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				Player p = NewPlayer(player);
+				// The avatar of the first location gives a new player the look of the prefab.
+				Player p = GameManager.Instance.GetGtComponent<Player>();
 				CustomizationEngine engine = GameManager.Instance.GetGtComponent<CustomizationEngine>();
 				CustomizationHandler handler = p.CustomizationHandler;
 				Assert.Equal("top_girl_tee", handler.EquippedCustomizations["tops"]);
@@ -117,13 +111,16 @@ namespace Game.Tests
 				handler.StartEditing();
 				engine.EquipCustomization(handler, handler.FlashSceneData.GetCustomization(blouse.Name), blouse);
 				engine.EquipCustomization(handler, handler.FlashSceneData.GetCustomization(flats.Name), flats);
+				engine.EquipColour(handler, engine.GetStoreColourItem("hair_colour", "blonde"));
 				Assert.Equal(new[] { "top_girl_blouse", "shoes_girl_ballet_flat" }, engine.GetUnpurchasedStoreItems(handler).ConvertAll(item => item.Name));
+				Assert.Single(engine.GetUnpurchasedStoreColourItems(handler));
 
 				int cash = p.Data.GetValue("cash");
 				int gems = p.Data.GetValue("gems");
 				Assert.True(p.PurchaseItem(blouse));
 				Assert.True(p.PurchaseItem(flats));
-				Assert.Equal(cash - 200, p.Data.GetValue("cash"));
+				Assert.True(p.PurchaseItem(engine.GetStoreColourItem("hair_colour", "blonde")));
+				Assert.Equal(cash - 200 - 50, p.Data.GetValue("cash"));
 				Assert.Equal(gems - 3, p.Data.GetValue("gems"));
 				Assert.Empty(engine.GetUnpurchasedStoreItems(handler));
 				Assert.True(handler.EndEditing(false));
@@ -133,40 +130,26 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				CustomizationHandler handler = GameManager.Instance.GetGtComponent<Player>().CustomizationHandler;
-				Assert.Equal("top_girl_blouse", handler.EquippedCustomizations["tops"]);
-				Assert.Equal("shoes_girl_ballet_flat", handler.EquippedCustomizations["shoes"]);
-				Assert.True(handler.IsItemUnlocked("top_girl_blouse"));
-			}
-		}
-
-		[Fact]
-		public void AnItemThePlayerCannotAffordIsRefused()
-		{
-			FrameDriver.Reset();
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
-			{
-				Player p = NewPlayer(player);
-				player.Type("makepoor");
-				StoreItem tiara = GameManager.Instance.GetGtComponent<CustomizationEngine>().GetStoreItem(Player.SexType.girl, "acc_girl_tiara");
-				int gems = p.Data.GetValue("gems");
-
-				Assert.False(p.CanPurchaseItem(tiara));
-				Assert.False(p.PurchaseItem(tiara));
-				Assert.Equal(gems, p.Data.GetValue("gems"));
-				Assert.False(p.CustomizationHandler.IsItemUnlocked("acc_girl_tiara"));
-			}
-		}
-
-		[Fact]
-		public void TightsFollowFlatShoesFeaturedItemsAndMandatorySlotsStay()
-		{
-			FrameDriver.Reset();
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
-			{
-				Player p = NewPlayer(player);
-				CustomizationEngine engine = GameManager.Instance.GetGtComponent<CustomizationEngine>();
+				Player p = GameManager.Instance.GetGtComponent<Player>();
 				CustomizationHandler handler = p.CustomizationHandler;
+				Assert.Equal("top_girl_blouse", handler.EquippedCustomizations["tops"]);
+				Assert.Equal("blonde", handler.EquippedColours["hair_colour"]);
+				Assert.True(handler.IsItemUnlocked("shoes_girl_ballet_flat"));
+
+				// The avatar wears it: its tops slot shows the blouse.
+				Assert.Equal(handler.FlashSceneData.GetSlot("tops").customizations.FindIndex(c => c.name == "top_girl_blouse") + 1,
+					p.GetAvatarFlashScene().GetSlot("tops").SelectedCust);
+			}
+		}
+
+		[Fact]
+		public void TightsFollowFlatShoesFeaturedItemsAreListedAndMandatorySlotsStay()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				CustomizationEngine engine = GameManager.Instance.GetGtComponent<CustomizationEngine>();
+				CustomizationHandler handler = GameManager.Instance.GetGtComponent<Player>().CustomizationHandler;
 				gtFlashSceneData scene = handler.FlashSceneData;
 				pellaNo.Rendering.Customization lace = scene.GetCustomization("tights_girl_lace");
 
@@ -174,6 +157,7 @@ namespace Game.Tests
 				engine.EquipCustomization(handler, scene.GetCustomization("shoes_girl_ballet_flat"), null);
 				string fix = engine.TightsFix(lace, null, handler, Player.SexType.girl);
 				Assert.Equal("tights_girl_lace_flat", fix);
+				Assert.Null(engine.TightsFix(lace, null, handler, Player.SexType.boy));
 				engine.ApplyTightsFix(fix, handler, Player.SexType.girl);
 				Assert.Equal("tights_girl_lace_flat", handler.EquippedCustomizations["tights"]);
 
@@ -191,16 +175,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HeadshotsAreMadeAndLoadedAndTheSexSwaps()
+		public void HeadshotsAreMadeAndLoadedAllItemsUnlockAndTheSexSwaps()
 		{
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				Player p = NewPlayer(player);
+				// A committed player (the player-select screen's button) has an id for headshots.
+				player.Type("loc PlayerSelect");
+				player.Type("tap Player.CommitPlayerSelected");
+				player.Type("loc home_apartment");
+				Player p = GameManager.Instance.GetGtComponent<Player>();
 				HeadshotStudio studio = GameManager.Instance.GetGtComponent<HeadshotStudio>();
+
 				Assert.Equal("Generating lots of headshots...", player.Type("boomheadshot"));
 				Assert.True(studio.HeadshotExists(p.PlayerId));
-
 				Assert.Equal("Getting Headshot", player.Type("getheadshot"));
 				Assert.True(File.Exists(Path.Combine(dataFolder, "GetHeadshots", "get_headshot.png")));
 
@@ -211,8 +199,13 @@ namespace Game.Tests
 				player.RunFrames(3);
 				Assert.Null(loaded);
 
+				Assert.Equal("All customization items have been unlocked", player.Type("allitems"));
+				Assert.True(p.CustomizationHandler.IsItemUnlocked("top_girl_gown"));
+				Assert.Equal(0, GameManager.Instance.GetGtComponent<CustomizationEngine>().GetStoreItem(Player.SexType.girl, "top_girl_gown").SoftCost);
+
 				Assert.Equal("Changed the character's gender to male.", player.Type("boymeetsworld"));
 				Assert.Equal(Player.SexType.boy, p.Sex);
+				Assert.Equal("boy", p.GetAvatarFlashScene().gameObject.name.Replace("(Clone)", string.Empty));
 			}
 		}
 	}
