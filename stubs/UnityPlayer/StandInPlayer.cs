@@ -85,6 +85,7 @@ namespace UnityPlayer
 			{ "CustomizationEngine", "storeItemsCsv", "store_items" },
 			{ "CustomizationEngine", "storeColoursCsv", "store_colours" },
 			{ "CustomizationEngine", "featuredItemsCsv", "featured_items" },
+			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
 		};
 
 		/// <summary>
@@ -217,6 +218,10 @@ namespace UnityPlayer
 				GameObject prefab = new GameObject(types[i].Name);
 				prefab.SetActive(false);
 				gtComponent component = (gtComponent)prefab.AddComponent(types[i]);
+				if (component is NotificationTray)
+				{
+					MakeTrayCanvas((NotificationTray)component);
+				}
 				SceneObjects.FillSerializedFields(component);
 				AssignDataFiles(component);
 
@@ -243,6 +248,22 @@ namespace UnityPlayer
 				if (icons != null)
 				{
 					SceneObjects.SetField(icons, "iconDirectory", IconDirectory);
+				}
+
+				NotificationTray tray = component as NotificationTray;
+				if (tray != null)
+				{
+					SceneObjects.SetField(tray, "trayItems", MakeTrayItems());
+				}
+
+				gtHuntPeckManager hunts = component as gtHuntPeckManager;
+				if (hunts != null)
+				{
+					// The hunt prefab, a world-space canvas in the scene, carries the game's HuntPeck.
+					GameObject huntPrefab = new GameObject("HuntPeck", typeof(RectTransform), typeof(Canvas));
+					huntPrefab.SetActive(false);
+					Resources.Register("Prefabs/HuntPeck", huntPrefab);
+					SceneObjects.SetField(hunts, "huntPeckPrefab", huntPrefab.AddComponent<HuntPeck>());
 				}
 
 				gtSceneManager scenes = component as gtSceneManager;
@@ -304,6 +325,53 @@ namespace UnityPlayer
 				}
 				Resources.Register("Characters/" + name, prefab);
 			}
+		}
+
+		/// <summary>
+		/// The notification tray's canvas, a child of the tray that shows while the tray is open,
+		/// holding the items' container; it concedes (hides while a screen or popup is shown).
+		/// </summary>
+		static void MakeTrayCanvas(NotificationTray tray)
+		{
+			GameObject canvasObject = new GameObject("NotificationTray", typeof(RectTransform), typeof(Canvas));
+			canvasObject.SetActive(false);
+			canvasObject.transform.SetParent(tray.transform, false);
+			gtCanvas canvas = canvasObject.AddComponent<gtCanvas>();
+			SceneObjects.FillSerializedFields(canvas);
+			canvas.priority = gtUIManager.Priority.ConcedePriority;
+			GameObject container = new GameObject("items", typeof(RectTransform));
+			container.transform.SetParent(canvasObject.transform, false);
+			SceneObjects.SetField(tray, "canvas", canvas);
+			SceneObjects.SetField(tray, "itemContainer", container);
+		}
+
+		/// <summary>
+		/// The notification tray's items as its inspector lists them: the name the game queues, a
+		/// blank prefab carrying the item's script, seconds shown, queue and priority (lower first).
+		/// </summary>
+		static List<NotificationTray.TrayItem> MakeTrayItems()
+		{
+			object[,] items =
+			{
+				{ "LocationNotif", typeof(LocationUI), NotificationTray.QueueType.Notification, 0f },
+				{ "goal_complete", typeof(GoalNotification), NotificationTray.QueueType.Notification, 1f },
+				{ "goal", typeof(GoalNotification), NotificationTray.QueueType.Notification, 2f },
+				{ "MasteryProgress", typeof(MasteryNotification), NotificationTray.QueueType.Notification, 3f },
+				{ "EventProgress", typeof(EventPopIn), NotificationTray.QueueType.Notification, 4f },
+				{ "project_5star", typeof(ProjectProgressUI), NotificationTray.QueueType.Hud, 5f },
+			};
+			List<NotificationTray.TrayItem> trayItems = new List<NotificationTray.TrayItem>();
+			for (int i = 0; i < items.GetLength(0); i++)
+			{
+				Type type = (Type)items[i, 1];
+				GameObject prefab = new GameObject(type.Name, typeof(RectTransform));
+				prefab.SetActive(false);
+				SceneObjects.FillSerializedFields((MonoBehaviour)prefab.AddComponent(type));
+				Resources.Register("Prefabs/Tray/" + items[i, 0], prefab);
+				trayItems.Add(new NotificationTray.TrayItem { Name = (string)items[i, 0], Prefab = prefab,
+					QueueType = (NotificationTray.QueueType)items[i, 2], Priority = (float)items[i, 3] });
+			}
+			return trayItems;
 		}
 
 		/// <summary>
