@@ -99,7 +99,9 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				// The avatar of the first location gives a new player the look of the prefab.
+				// The avatar of a location gives a new player the look of the prefab (or keeps the one
+				// chosen in PlayerSelect) and saves it.
+				player.Type("loc home_apartment");
 				Player p = GameManager.Instance.GetGtComponent<Player>();
 				CustomizationEngine engine = GameManager.Instance.GetGtComponent<CustomizationEngine>();
 				CustomizationHandler handler = p.CustomizationHandler;
