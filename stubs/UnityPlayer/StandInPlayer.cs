@@ -359,6 +359,7 @@ namespace UnityPlayer
 				{ "MasteryProgress", typeof(MasteryNotification), NotificationTray.QueueType.Notification, 3f },
 				{ "EventProgress", typeof(EventPopIn), NotificationTray.QueueType.Notification, 4f },
 				{ "project_5star", typeof(ProjectProgressUI), NotificationTray.QueueType.Hud, 5f },
+				{ "new_customization", typeof(CustomizationPopIn), NotificationTray.QueueType.Hud, 6f },
 			};
 			List<NotificationTray.TrayItem> trayItems = new List<NotificationTray.TrayItem>();
 			for (int i = 0; i < items.GetLength(0); i++)
