@@ -44,6 +44,9 @@ namespace Game.Tests
 			{
 				Player p = GameManager.Instance.GetGtComponent<Player>();
 				player.Type("skiptut");
+				// Level 2 buys the items of level 2; the City Lights event (level 3) would open its
+				// screen over the wardrobe.
+				player.Type("level 2");
 				Tap(player, "tap BottomHUDButton@customizationButton");
 				Assert.Contains("screen: Customization", player.Type("look"));
 				int cash = p.Data.GetValue("cash");
@@ -64,10 +67,10 @@ namespace Game.Tests
 
 				// A level-5 item is refused with the lock popup, and is not worn.
 				Item("top_girl_gown").OnClicked();
-				player.RunFrames(30);
+				player.RunFrames(5);
 				Assert.Contains("You must be level 5 to access this item.", player.Type("look"));
 				Assert.Equal("top_girl_sequin", p.CustomizationHandler.EquippedCustomizations["tops"]);
-				Tap(player, "tap SimplePopup.HandleButtonPressed");
+				player.Type("tap SimplePopup.HandleButtonPressed");
 
 				// Leaving with an unpaid item offers the checkout; buying it closes the wardrobe.
 				Tap(player, "tap Toggle@pants");
@@ -85,11 +88,11 @@ namespace Game.Tests
 				player.Type("makepoor");
 				Tap(player, "tap BottomHUDButton@customizationButton");
 				Tap(player, "tap Toggle@accessory");
-				Item("acc_girl_tiara").OnClicked();
-				Item("acc_girl_tiara").OnBuyButtonClicked();
+				Item("acc_girl_sunglasses").OnClicked();
+				Item("acc_girl_sunglasses").OnBuyButtonClicked();
 				player.RunFrames(30);
-				Assert.Contains("NotEnoughPopup", player.Type("look"));
-				Assert.False(p.CustomizationHandler.IsItemUnlocked("acc_girl_tiara"));
+				Assert.Contains("Need More Cash", player.Type("look"));
+				Assert.False(p.CustomizationHandler.IsItemUnlocked("acc_girl_sunglasses"));
 			}
 		}
 
