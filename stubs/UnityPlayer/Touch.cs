@@ -17,7 +17,7 @@ namespace UnityPlayer
 {
 	internal static class Touch
 	{
-		public const string Usage = "tap <Component|object>[.Method] [args]: several objects carrying the component are told apart as Component@object, and several of one name as Component@object#n";
+		public const string Usage = "tap <Component|object>[.Method] [args]: several objects carrying the component are told apart as Component@object";
 
 		/// <summary>
 		/// The answer to a player line, or null when the line is for the game's console.
@@ -60,7 +60,7 @@ namespace UnityPlayer
 			}
 			if (found.Count > 1)
 			{
-				return "Several objects carry " + target + ", name one: " + string.Join(", ", found.Select(b => b.GetType().Name + "@" + b.gameObject.name));
+				return "Several objects carry " + target + ", name one (or the n-th: " + target + "#n): " + string.Join(", ", found.Select(b => b.GetType().Name + "@" + b.gameObject.name));
 			}
 
 			MonoBehaviour behaviour = found[0];
@@ -80,10 +80,10 @@ namespace UnityPlayer
 		/// </summary>
 		static List<MonoBehaviour> Find(string target)
 		{
-			// "#n" picks the n-th of several objects of one name (the rows of a list).
-			int nth = 0;
+			// "Class#n" (or "Class@object#n") picks the n-th of several alike objects, in look's order.
+			int index = 0;
 			int hash = target.LastIndexOf('#');
-			if (hash > 0 && int.TryParse(target.Substring(hash + 1), out nth))
+			if (hash > 0 && int.TryParse(target.Substring(hash + 1), out index))
 			{
 				target = target.Substring(0, hash);
 			}
@@ -107,7 +107,11 @@ namespace UnityPlayer
 				}
 				found = found.Take(1).ToList();
 			}
-			return nth > 0 ? found.Skip(nth - 1).Take(1).ToList() : found;
+			if (index > 0)
+			{
+				found = found.Skip(index - 1).Take(1).ToList();
+			}
+			return found;
 		}
 
 		static bool IsNamed(Type type, string name)
