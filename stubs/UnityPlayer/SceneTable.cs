@@ -53,10 +53,20 @@ namespace UnityPlayer
 					SceneObjects.FillSerializedFields(location.mainScene);
 					location.mainScene.sceneFile = Resources.Load<TextAsset>("Scenes/" + sceneName);
 					roots.AddRange(new[] { new GameObject("Main Camera", typeof(Camera), typeof(SceneCamera)) { tag = "MainCamera" }, new GameObject("HUD Camera", typeof(Camera), typeof(HUDCamera)) });
-					// The player's own character stands on the scene's character marker.
+					// The player's own character stands on the scene's character marker (where the
+					// scene file puts it).
 					GameObject avatarMarker = new GameObject(AvatarMarker);
 					avatarMarker.transform.SetParent(mainScene.transform, false);
-					avatarMarker.AddComponent<pellaNo.Objects.gtMarker>();
+					pellaNo.Objects.gtMarker marker = avatarMarker.AddComponent<pellaNo.Objects.gtMarker>();
+					gtFlashSceneData.MarkerData place = location.mainScene.sceneFile != null
+						? new gtFlashSceneData(location.mainScene.sceneFile).markers.Find(m => m.name == AvatarMarker) : null;
+					if (place != null)
+					{
+						avatarMarker.transform.localPosition = place.position;
+						marker.markerScale = place.scale;
+						marker.sortingLayer = place.sortingLayer;
+						marker.sortOrder = place.sortOrder;
+					}
 					SceneObjects.FillSerializedFields(avatarMarker.AddComponent<AvatarController>());
 				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
