@@ -67,7 +67,21 @@ public class GachaManager : gtComponent
 	/// </summary>
 	public static void SetGiftboxIcon(CustItemIcon icon, string itemId, string itemIcon = null, Player.SexType? sex = null)
 	{
-		throw new NotImplementedException();
+		// A store item (of the given sex, else the player's) shows its look from the player's
+		// character; anything else shows the item's own icon.
+		Player player = GameManager.Instance.GetGtComponent<Player>();
+		Player.SexType itemSex = sex.HasValue ? sex.Value : player.Sex;
+		StoreItem storeItem = GameManager.Instance.GetGtComponent<CustomizationEngine>().GetStoreItem(itemSex, itemId);
+		gtFlashSceneData sceneData = storeItem != null && itemSex == player.Sex ? player.GetAvatarFlashSceneData() : null;
+		pellaNo.Rendering.Customization customization = sceneData != null ? sceneData.GetCustomization(itemId) : null;
+		if (customization != null)
+		{
+			icon.SetUpStoreIcon(storeItem, customization);
+		}
+		else
+		{
+			icon.SetUpDefaultIcon(string.IsNullOrEmpty(itemIcon) ? itemId : itemIcon);
+		}
 	}
 
 	public bool GiftboxIsActive(string giftboxId)

@@ -52,6 +52,11 @@ namespace Game.Tests
 				int cash = p.Data.GetValue("cash");
 				int gems = p.Data.GetValue("gems");
 
+				// A gift box item that is no store item shows its own icon on a clothing icon.
+				CustItemIcon icon = Item("top_girl_tee").GetComponent<CustItemIcon>();
+				GachaManager.SetGiftboxIcon(icon, "sticker_heart", "k_icon");
+				Assert.Contains(icon.GetComponentsInChildren<pellaNo.UI.gtImage>(), image => image.sprite != null && image.sprite.name == "k_icon");
+
 				// Tried on, then bought for cash after the confirmation.
 				Item("top_girl_blouse").OnClicked();
 				Assert.Equal("top_girl_blouse", p.CustomizationHandler.EquippedCustomizations["tops"]);
