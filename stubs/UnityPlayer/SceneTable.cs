@@ -87,6 +87,7 @@ namespace UnityPlayer
 					CustomizationScene.Build((CustScreen)script);
 				}
 				UIPrefabs.UseOwnCanvas(script, canvas);
+				UIPrefabs.MakeLayoutRows(script);
 				SceneObjects.FillUIFields(script);
 				UIPrefabs.WireLists(script);
 				StandInPlayer.AssignDataFiles(script);

@@ -85,11 +85,13 @@ namespace UnityPlayer
 			{ "PromoManager", "offersCsv", "offers" },
 			{ "PromoManager", "freeOffersCsv", "free_offers" },
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
+			{ "MasteryManager", "masteryCSV", "masteries" },
 			{ "gtGameManager", "linksCSV", "links" },
 			{ "CustomizationEngine", "storeItemsCsv", "store_items" },
 			{ "CustomizationEngine", "storeColoursCsv", "store_colours" },
 			{ "CustomizationEngine", "featuredItemsCsv", "featured_items" },
 			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
+			{ "SocialNetwork", "videoPostsCsv", "video_posts" },
 		};
 
 		/// <summary>
