@@ -82,7 +82,8 @@ namespace Game.Tests
 				Item("pants_girl_skirt").OnClicked();
 				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
 				player.RunFrames(30);
-				Assert.Contains("Checkout?", player.Type("look"));
+				string checkout = player.Type("look");
+				Assert.True(checkout.Contains("Checkout?"), checkout);
 				Tap(player, "tap LevelupPopup.HandleButtonPressed");
 				player.RunFrames(30);
 				Assert.Equal(cash - 200 - 120, p.Data.GetValue("cash"));
