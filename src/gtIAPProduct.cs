@@ -1,8 +1,8 @@
 /// <summary>
 /// A product of the in-app store, as the store modules (gtIAPModule) know it: its store id. The
-/// game's IAPProduct adds what the product gives and costs.
+/// game's IAPProduct gives the id and adds what the product gives and costs.
 /// </summary>
-public class gtIAPProduct
+public interface gtIAPProduct
 {
-    public string ProductId { get; protected set; }
+	string ProductId { get; }
 }

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using UnityPlayer;
+using pellaNo.GameSystems;
+using pellaNo.IAP;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The in-app store as a user drives it in the player: the "IAP" screen's lists, purchases through
+	/// the billing stand-in (unpaid unless a test pays), energy bought with gems, restore; and the
+	/// console's listproducts, purchaseproduct and restorepurchases.
+	/// </summary>
+	public class StoreTests : IDisposable
+	{
+		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "store-tests-" + Guid.NewGuid().ToString("N"));
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+		}
+
+		static UIManager UI { get { return GameManager.Instance.GetGtComponent<UIManager>(); } }
+		static gtPlayerData Data { get { return GameManager.Instance.GetGtComponent<Player>().Data; } }
+		static VariableTable Vars { get { return GameManager.Instance.GetGtComponent<VariableTable>(); } }
+
+		static StandInPlayer BootPastTutorial(string folder)
+		{
+			StandInPlayer player = StandInPlayer.Boot(folder);
+			player.Type("skiptut");
+			for (int i = 0; i < 5 && UI.CurrentUIScreen != null; i++)
+			{
+				player.Type("back");
+			}
+			return player;
+		}
+
+		/// <summary>A tap on the store's row of that product.</summary>
+		static void TapRow(StandInPlayer player, string productId)
+		{
+			UnityEngine.Object.FindObjectsOfType<IAPItem>().Single(item => item.Product.ProductId == productId).OnIAPItemClicked();
+			player.RunFrames(StandInPlayer.FramesPerLine);
+		}
+
+		[Fact]
+		public void TheStoreListsItsFilterAndAnUnpaidPurchaseGivesNothing()
+		{
+			using (StandInPlayer player = BootPastTutorial(dataFolder))
+			{
+				string products = player.Type("listproducts");
+				Assert.Contains("com.example.gems_small", products);
+				Assert.Contains("energy_refill_small", products);
+
+				player.Type("tap TopHUD.OpenCashIAPScreen");
+				Assert.Equal("IAP", UI.CurrentUIScreenName);
+				string look = player.Type("look");
+				Assert.Contains("AmountText: 1000", look);
+				Assert.Contains("AmountText: 6000", look);
+				Assert.DoesNotContain("AmountText: 50\n", look);
+
+				int gems = Data.GetValue("gems"), cash = Data.GetValue("cash");
+				TapRow(player, "com.example.cash_small");
+				Assert.Contains("Unable to complete your transaction", player.Type("look"));
+				Assert.Equal(cash, Data.GetValue("cash"));
+				player.Type("tap SimplePopup.HandleButtonPressed");
+				player.RunFrames(30);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<SimplePopup>());
+
+				Assert.Equal("Purchasing...", player.Type("purchaseproduct com.example.gems_small"));
+				Assert.Equal(gems, Data.GetValue("gems"));
+				Assert.Equal(0, Vars.GetValue("has_purchased_iap"));
+				Assert.StartsWith("Cannot find product", player.Type("purchaseproduct com.example.nothing"));
+
+				player.Type("tap IAPScreen.OnRestorePurchasesButton");
+				Assert.Contains("Your purchases were successfully restored.", player.Type("look"));
+				Assert.Equal("Restoring purchases...", player.Type("restorepurchases"));
+			}
+		}
+
+		[Fact]
+		public void EnergyPacksAreBoughtWithGemsAfterTheConfirmationAndRefusedWithTooFew()
+		{
+			using (StandInPlayer player = BootPastTutorial(dataFolder))
+			{
+				player.Type("tap TopHUD.OpenEnergyIAPScreen");
+				Assert.Contains("AmountText: 25", player.Type("look"));
+				player.Type("addgems " + (12 - Data.GetValue("gems")));
+				int energy = Data.GetValue("energy");
+
+				TapRow(player, "energy_refill_large");
+				Assert.Contains("Would you like to spend 10 K-Gems for 25 Energy?", player.Type("look"));
+				Assert.Equal(12, Data.GetValue("gems"));
+				player.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Equal(2, Data.GetValue("gems"));
+				Assert.Equal(energy + 25, Data.GetValue("energy"));
+				player.RunFrames(30);
+
+				TapRow(player, "energy_refill_large");
+				Assert.Contains("NotEnoughPopup", player.Type("look"));
+				Assert.Equal(2, Data.GetValue("gems"));
+				player.Type("tap NotEnoughPopup.OnGetClicked");
+				player.RunFrames(30);
+				Assert.Contains("AmountText: 300", player.Type("look"));
+			}
+		}
+
+		[Fact]
+		public void APaidPurchaseGivesItsProductOnceAndAReceiptUsedBeforeGivesNothing()
+		{
+			using (StandInPlayer player = BootPastTutorial(dataFolder))
+			{
+				int gems = Data.GetValue("gems"), cash = Data.GetValue("cash");
+				AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("receipt-gems-1");
+				player.Type("purchaseproduct com.example.gems_small");
+				Assert.Equal(gems + 50, Data.GetValue("gems"));
+				Assert.Equal(50, Vars.GetValue("GemsToRestore"));
+				Assert.Equal(1, Vars.GetValue("has_purchased_iap"));
+				Assert.Equal(1, Vars.GetValue(IAPManager.NumIapPurchasedVarKey));
+				Assert.True(Vars.GetValue("next_show_ad_time") > (int)pellaNo.gtTime.SecondsSince1970() + 29 * 86400);
+				Assert.Equal(0, Vars.GetValue("is_cheater"));
+
+				AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("receipt-gems-1");
+				player.Type("purchaseproduct com.example.gems_small");
+				Assert.Equal(gems + 50, Data.GetValue("gems"));
+				Assert.Equal(1, Vars.GetValue(IAPManager.NumIapPurchasedVarKey));
+				Assert.Equal(1, Vars.GetValue("is_cheater"));
+			}
+		}
+	}
+}
