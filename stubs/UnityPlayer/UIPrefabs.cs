@@ -3,6 +3,7 @@
 // gtCanvas on the same object, its buttons and texts blank children), with the few inspector values the
 // player knows (layers, priorities, the bottom bar's buttons and their lock variables).
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using pellaNo.Manager;
@@ -69,6 +70,7 @@ namespace UnityPlayer
 			{
 				ui.ScreenPrefabs[i] = new gtUIManager.ScreenPrefab { ScreenName = Screens[i].Name, canvasPrefab = Make(Screens[i].Name, Screens[i].Screen, gtUIManager.Priority.Medium) };
 			}
+			AddSpecialFilter(Array.Find(ui.ScreenPrefabs, p => p.ScreenName == "IAP").canvasPrefab.GetComponent<IAPScreen>(), "starter_tab");
 
 			ui.HudPrefabs = new gtUIManager.HudPrefab[]
 			{
@@ -77,6 +79,29 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("bottom_options_canvas", typeof(OptionsHandler), gtUIManager.Priority.AlwaysOn) },
 			};
 			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn) };
+		}
+
+		/// <summary>
+		/// The store screen's special tab, named as the special IAP tab of iap_products.csv: a blank
+		/// tab object with its normal, selected and pressed images and its text.
+		/// </summary>
+		static void AddSpecialFilter(IAPScreen store, string name)
+		{
+			GameObject tab = new GameObject(name, typeof(RectTransform));
+			tab.transform.SetParent(store.transform, false);
+			List<IAPScreen.SpecialFilter> filters = (List<IAPScreen.SpecialFilter>)SceneObjects.GetField(store, "specialFilters");
+			filters.Add(new IAPScreen.SpecialFilter
+			{
+				FilterName = name, FilterObject = tab, FilterNormal = Part<gtImage>(tab, "normal"), FilterSelected = Part<gtImage>(tab, "selected"),
+				FilterPressed = Part<gtImage>(tab, "pressed"), FilterText = Part<gtUIText>(tab, "text"),
+			});
+		}
+
+		static T Part<T>(GameObject owner, string name) where T : Component
+		{
+			GameObject part = new GameObject(name, typeof(RectTransform));
+			part.transform.SetParent(owner.transform, false);
+			return part.AddComponent<T>();
 		}
 
 		/// <summary>

@@ -64,6 +64,7 @@ namespace Game.Tests
 				Assert.Contains("AmountText: 1000", look);
 				Assert.Contains("AmountText: 6000", look);
 				Assert.DoesNotContain("AmountText: 50\n", look);
+				Assert.Contains("starter_tab/text: Starter", look);
 
 				int gems = Data.GetValue("gems"), cash = Data.GetValue("cash");
 				TapRow(player, "com.example.cash_small");
@@ -117,18 +118,20 @@ namespace Game.Tests
 			using (StandInPlayer player = BootPastTutorial(dataFolder))
 			{
 				int gems = Data.GetValue("gems"), cash = Data.GetValue("cash");
-				AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("receipt-gems-1");
-				player.Type("purchaseproduct com.example.gems_small");
-				Assert.Equal(gems + 50, Data.GetValue("gems"));
-				Assert.Equal(50, Vars.GetValue("GemsToRestore"));
+				player.Type("tap TopHUD.OpenCashIAPScreen");
+				AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("receipt-1");
+				TapRow(player, "com.example.cash_small");
+				Assert.Equal(cash + 1000, Data.GetValue("cash"));
+				Assert.Equal(1000, Vars.GetValue("CashToRestore"));
 				Assert.Equal(1, Vars.GetValue("has_purchased_iap"));
 				Assert.Equal(1, Vars.GetValue(IAPManager.NumIapPurchasedVarKey));
 				Assert.True(Vars.GetValue("next_show_ad_time") > (int)pellaNo.gtTime.SecondsSince1970() + 29 * 86400);
 				Assert.Equal(0, Vars.GetValue("is_cheater"));
+				Assert.DoesNotContain("popups: SimplePopup", player.Type("look"));
 
-				AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("receipt-gems-1");
+				AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("receipt-1");
 				player.Type("purchaseproduct com.example.gems_small");
-				Assert.Equal(gems + 50, Data.GetValue("gems"));
+				Assert.Equal(gems, Data.GetValue("gems"));
 				Assert.Equal(1, Vars.GetValue(IAPManager.NumIapPurchasedVarKey));
 				Assert.Equal(1, Vars.GetValue("is_cheater"));
 			}
