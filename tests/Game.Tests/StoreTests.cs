@@ -63,7 +63,7 @@ namespace Game.Tests
 				string look = player.Type("look");
 				Assert.Contains("AmountText: 1000", look);
 				Assert.Contains("AmountText: 6000", look);
-				Assert.DoesNotContain("AmountText: 50\n", look);
+				Assert.DoesNotContain("AmountText: 300", look);
 				Assert.Contains("starter_tab/text: Starter", look);
 
 				int gems = Data.GetValue("gems"), cash = Data.GetValue("cash");
@@ -127,6 +127,8 @@ namespace Game.Tests
 				Assert.Equal(1, Vars.GetValue(IAPManager.NumIapPurchasedVarKey));
 				Assert.True(Vars.GetValue("next_show_ad_time") > (int)pellaNo.gtTime.SecondsSince1970() + 29 * 86400);
 				Assert.Equal(0, Vars.GetValue("is_cheater"));
+				int spent = Vars.GetValue("moneyspent");
+				Assert.True(spent > 0);
 				Assert.DoesNotContain("popups: SimplePopup", player.Type("look"));
 
 				AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("receipt-1");
@@ -134,6 +136,7 @@ namespace Game.Tests
 				Assert.Equal(gems, Data.GetValue("gems"));
 				Assert.Equal(1, Vars.GetValue(IAPManager.NumIapPurchasedVarKey));
 				Assert.Equal(1, Vars.GetValue("is_cheater"));
+				Assert.Equal(spent, Vars.GetValue("moneyspent"));
 			}
 		}
 	}
