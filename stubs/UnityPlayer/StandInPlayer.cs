@@ -75,6 +75,8 @@ namespace UnityPlayer
 			{ "HomeManager", "playerHomeCSV", "player_home" },
 			{ "HomeManager", "npcHomeCSV", "npc_home" },
 			{ "FurnitureManager", "petsCsv", "pets" },
+			{ "FurnitureManager", "furnitureCsv", "furniture" },
+			{ "TaskManager", "tasksJson", "tasks" },
 			{ "SceneAdditionFactory", "sceneAnimsCSV", "scene_anims" },
 			{ "gtSceneManager", "entrancesCSV", "entrances" },
 			{ "SelfieCustDataSource", "generalCustomizationsCsv", "general_customizations" },
@@ -267,6 +269,8 @@ namespace UnityPlayer
 						Resources.Register("Prefabs/SceneAdditions/" + addition, additionPrefab);
 					}
 				}
+
+				HomePrefabs.Assign(component);
 
 				Resources.Register("Prefabs/Components/" + types[i].Name, prefab);
 				prefabs[i] = component;
