@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 using UnityPlayer;
@@ -42,13 +41,6 @@ namespace Game.Tests
 			return player;
 		}
 
-		/// <summary>A tap on the store's row of that product.</summary>
-		static void TapRow(StandInPlayer player, string productId)
-		{
-			UnityEngine.Object.FindObjectsOfType<IAPItem>().Single(item => item.Product.ProductId == productId).OnIAPItemClicked();
-			player.RunFrames(StandInPlayer.FramesPerLine);
-		}
-
 		[Fact]
 		public void TheStoreListsItsFilterAndAnUnpaidPurchaseGivesNothing()
 		{
@@ -67,7 +59,7 @@ namespace Game.Tests
 				Assert.Contains("starter_tab/text: Starter", look);
 
 				int gems = Data.GetValue("gems"), cash = Data.GetValue("cash");
-				TapRow(player, "com.example.cash_small");
+				player.Type("tap IAPItem#1.OnIAPItemClicked");
 				Assert.Contains("Unable to complete your transaction", player.Type("look"));
 				Assert.Equal(cash, Data.GetValue("cash"));
 				player.Type("tap SimplePopup.HandleButtonPressed");
@@ -95,7 +87,7 @@ namespace Game.Tests
 				player.Type("addgems " + (12 - Data.GetValue("gems")));
 				int energy = Data.GetValue("energy");
 
-				TapRow(player, "energy_refill_large");
+				player.Type("tap IAPItem#2.OnIAPItemClicked");
 				Assert.Contains("Would you like to spend 10 K-Gems for 25 Energy?", player.Type("look"));
 				Assert.Equal(12, Data.GetValue("gems"));
 				player.Type("tap Alert.HandlePositiveButtonPressed");
@@ -103,7 +95,7 @@ namespace Game.Tests
 				Assert.Equal(energy + 25, Data.GetValue("energy"));
 				player.RunFrames(30);
 
-				TapRow(player, "energy_refill_large");
+				player.Type("tap IAPItem#2.OnIAPItemClicked");
 				Assert.Contains("NotEnoughPopup", player.Type("look"));
 				Assert.Equal(2, Data.GetValue("gems"));
 				player.Type("tap NotEnoughPopup.OnGetClicked");
@@ -120,7 +112,7 @@ namespace Game.Tests
 				int gems = Data.GetValue("gems"), cash = Data.GetValue("cash");
 				player.Type("tap TopHUD.OpenCashIAPScreen");
 				AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("receipt-1");
-				TapRow(player, "com.example.cash_small");
+				player.Type("tap IAPItem#1.OnIAPItemClicked");
 				Assert.Equal(cash + 1000, Data.GetValue("cash"));
 				Assert.Equal(1000, Vars.GetValue("CashToRestore"));
 				Assert.Equal(1, Vars.GetValue("has_purchased_iap"));
