@@ -34,6 +34,12 @@ namespace Game.Tests
 		{
 			StandInPlayer player = StandInPlayer.Boot(folder);
 			player.Type("skiptut");
+			// The running event's promo screen opens once the clock is synced with the server.
+			for (int i = 0; i < 1000 && GameManager.Instance.SyncingTimeWithServer; i++)
+			{
+				player.RunFrames(1);
+			}
+			player.RunFrames(StandInPlayer.FramesPerLine);
 			for (int i = 0; i < 5 && UI.CurrentUIScreen != null; i++)
 			{
 				player.Type("back");
