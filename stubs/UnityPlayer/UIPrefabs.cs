@@ -47,6 +47,43 @@ namespace UnityPlayer
 			return null;
 		}
 
+		/// <summary>
+		/// List rows whose height the screen measures on the row prefab's layout: screen, its row
+		/// prefab fields, the row's parts that a vertical layout group lays out (the row is one too).
+		/// </summary>
+		static readonly (Type Screen, string[] Fields, string[] LayoutParts)[] LayoutRows =
+		{
+			(typeof(FeedUI), new string[] { "postPrefab", "imagePostPrefab", "videoPostPrefab" }, new string[] { "postLayout" }),
+		};
+
+		/// <summary>
+		/// The screen's layout row prefabs: blank UI objects carrying the row's class and a vertical
+		/// layout group, as are their layout parts.
+		/// </summary>
+		public static void MakeLayoutRows(MonoBehaviour screen)
+		{
+			foreach (var rows in LayoutRows)
+			{
+				if (rows.Screen != screen.GetType())
+				{
+					continue;
+				}
+				foreach (string field in rows.Fields)
+				{
+					Type rowClass = SceneObjects.FieldType(screen, field);
+					GameObject prefab = new GameObject(rowClass.Name, typeof(RectTransform), typeof(UnityEngine.UI.VerticalLayoutGroup));
+					prefab.SetActive(false);
+					MonoBehaviour row = (MonoBehaviour)prefab.AddComponent(rowClass);
+					SceneObjects.FillUIFields(row);
+					foreach (string part in rows.LayoutParts)
+					{
+						((GameObject)SceneObjects.GetField(row, part)).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
+					}
+					SceneObjects.SetField(screen, field, row);
+				}
+			}
+		}
+
 		/// <summary>The animations a screen's code finds by id: screen, field of the container, ids.</summary>
 		static readonly (Type Screen, string Container, string[] Ids)[] Animations =
 		{
@@ -71,6 +108,9 @@ namespace UnityPlayer
 				ui.ScreenPrefabs[i] = new gtUIManager.ScreenPrefab { ScreenName = Screens[i].Name, canvasPrefab = Make(Screens[i].Name, Screens[i].Screen, gtUIManager.Priority.Medium) };
 			}
 			AddSpecialFilter(Array.Find(ui.ScreenPrefabs, p => p.ScreenName == "IAP").canvasPrefab.GetComponent<IAPScreen>(), "starter_tab");
+			// The quest screen's rows show their selection on an Animator of their own.
+			QuestItemUI questItem = (QuestItemUI)SceneObjects.GetField(((GameObject)Resources.Load("Prefabs/UI/Quest")).GetComponent<QuestScreenUI>(), "QuestItemPrefab");
+			questItem.gameObject.AddComponent<Animator>();
 
 			ui.HudPrefabs = new gtUIManager.HudPrefab[]
 			{
@@ -78,7 +118,8 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = MakeBottomHud() },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("bottom_options_canvas", typeof(OptionsHandler), gtUIManager.Priority.AlwaysOn) },
 			};
-			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn) };
+			// The followers HUD's counter and sticker animations play on its own Animator.
+			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn, "", hud => hud.gameObject.AddComponent<Animator>()) };
 		}
 
 		/// <summary>

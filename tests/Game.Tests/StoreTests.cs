@@ -34,6 +34,10 @@ namespace Game.Tests
 		{
 			StandInPlayer player = StandInPlayer.Boot(folder);
 			player.Type("skiptut");
+			// Skipping lands at home, which completes the first quest: its popup is closed.
+			player.RunFrames(30);
+			player.Type("back");
+			player.RunFrames(30);
 			// The running event's promo screen opens once the clock is synced with the server.
 			for (int i = 0; i < 1000 && GameManager.Instance.SyncingTimeWithServer; i++)
 			{
