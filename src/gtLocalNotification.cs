@@ -1,4 +1,3 @@
-using System;
 using pellaNo.Objects;
 
 /// <summary>
@@ -7,11 +6,12 @@ using pellaNo.Objects;
 public class gtLocalNotification : gtComponent
 {
     /// <summary>
-    /// Schedules the notification called name to show message after delaySeconds.
+    /// Schedules the notification called name to show message after delaySeconds; one already
+    /// scheduled under that name is replaced.
     /// </summary>
     public virtual void ScheduleNotification(string name, int delaySeconds, string message)
     {
-        throw new NotImplementedException();
+        ANotification_Wrapper.Instance.ScheduleNotification(name, delaySeconds, message);
     }
 
     /// <summary>
@@ -19,6 +19,6 @@ public class gtLocalNotification : gtComponent
     /// </summary>
     public virtual void RemoveNotification(string name)
     {
-        throw new NotImplementedException();
+        ANotification_Wrapper.Instance.CancelNotification(name);
     }
 }

@@ -215,6 +215,10 @@ namespace UnityPlayer
 			text.AppendLine("scene: " + Application.loadedLevelName + "; screen: " + (ui != null && ui.CurrentUIScreenName != null ? ui.CurrentUIScreenName : "none"));
 			Popup[] popups = UnityEngine.Object.FindObjectsOfType<Popup>();
 			text.AppendLine("popups: " + (popups.Length == 0 ? "none" : string.Join(", ", popups.Select(p => p.GetType().Name))));
+			// The device's scheduled local notifications (none is ever shown).
+			List<ANotification_Wrapper.Scheduled> notifications = ANotification_Wrapper.Instance.Pending;
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			text.AppendLine("notifications: " + (notifications.Count == 0 ? "none" : string.Join("; ", notifications.Select(n => n.Name + " in " + Math.Max(0, n.FireTime - now) + " s: " + n.Message))));
 
 			foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>())
 			{
