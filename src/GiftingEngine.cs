@@ -32,6 +32,18 @@ public class GiftingEngine : gtComponent
 	/// <summary>The NPC being dressed, when CustCharType is an NPC.</summary>
 	public NPC CustNPC { get; private set; }
 
+	GiftingNetworkLayer networkLayer;
+
+	/// <summary>
+	/// Gifts arrive as server messages from here on.
+	/// </summary>
+	public override void OnPostLoadInit()
+	{
+		base.OnPostLoadInit();
+		networkLayer = new GiftingNetworkLayer();
+		networkLayer.Init(this, delegate { OnGiftSent(); }, null);
+	}
+
 	/// <summary>Starts dressing the friend (or NPC contact) with this id.</summary>
 	public void StartGifting(string friendId)
 	{
@@ -44,9 +56,15 @@ public class GiftingEngine : gtComponent
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Gives the currency (cash, gems, energy_max past the cap, promoEvent progress) as a reward of
+	/// that type and shows the sender's message.
+	/// </summary>
 	public void OnCurrencyGiftReceived(string currencyType, int amount, string title, string message)
 	{
-		throw new NotImplementedException();
+		gtLogger.Log("GiftingEngine", "Received {0} {1}", amount, currencyType);
+		GameManager.Instance.GetGtComponent<RewardManager>().OnTriggered(currencyType, amount, null);
+		GameManager.Instance.GetGtComponent<PopupManager>().PopupSimple(title, message, "ok");
 	}
 
 	public void OnItemGiftReceived(string[] items, string friendId, string message)

@@ -130,6 +130,7 @@ namespace GameServer
 			AddRoute("GET", "/msg/{pid}", GetMessages);
 			AddRoute("POST", "/msg/{pid}", SendMessage);
 			AddRoute("POST", "/msg_delete/{pid}", DeleteMessages);
+			AddRoute("GET", "/video_reward/{network}", VideoReward);
 		}
 
 		/// <summary>
@@ -248,6 +249,40 @@ namespace GameServer
 				deleted = MessageBox(request.Args["pid"]).RemoveAll(message => ids.Contains(message.Id));
 			}
 			return new Dictionary<string, object> { { "deleted", deleted } };
+		}
+
+		/// <summary>
+		/// What a rewarded video of each reward type pays: the currency message's type code ("0" cash,
+		/// "1" gems, "2" energy past the cap), the amount and the text shown.
+		/// </summary>
+		static readonly Dictionary<string, (string Code, int Amount, string Text)> VideoRewards = new Dictionary<string, (string, int, string)>
+		{
+			{ "cash", ("0", 50, "You earned $50 for watching a video.") },
+			{ "gems", ("1", 2, "You earned 2 K-Gems for watching a video.") },
+			{ "energy", ("2", 5, "You earned 5 energy for watching a video.") },
+		};
+
+		/// <summary>
+		/// An ad network's server-to-server callback for a video watched to the end,
+		/// ?sid=&lt;player id&gt;_&lt;reward type&gt;: puts the reward, a currency message (type 1) from the
+		/// network, into the player's box. Answers {"id"} of the message.
+		/// </summary>
+		object VideoReward(Request request)
+		{
+			string sid = request.Query["sid"] ?? string.Empty;
+			int split = sid.LastIndexOf('_');
+			var reward = VideoRewards[sid.Substring(split + 1)];
+			Dictionary<string, object> data = new Dictionary<string, object>
+			{
+				{ "msg_data", new Dictionary<string, object> { { "type", reward.Code }, { "val", reward.Amount }, { "msg", reward.Text } } }
+			};
+			Message message = new Message { Type = 1, From = request.Args["network"], Data = JsonSerializer.SerializeToElement(data) };
+			lock (state)
+			{
+				message.Id = (++lastMessageId).ToString();
+				MessageBox(sid.Substring(0, Math.Max(0, split))).Add(message);
+			}
+			return new Dictionary<string, object> { { "id", message.Id } };
 		}
 
 		List<Message> MessageBox(string playerId)

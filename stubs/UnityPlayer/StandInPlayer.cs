@@ -178,6 +178,8 @@ namespace UnityPlayer
 
 		static void BuildBootScene(string serverUrl)
 		{
+			// The ad networks' reward callback goes to the game's server.
+			Plugins.AdNetworks.RewardCallbackUrl = serverUrl + "/video_reward";
 			GameObject managerObject = new GameObject("GameManager");
 			managerObject.SetActive(false);
 			GameManager manager = managerObject.AddComponent<GameManager>();
@@ -351,6 +353,12 @@ namespace UnityPlayer
 			{
 				object moPub = SceneObjects.GetField(ads, "moPubManager");
 				SceneObjects.SetField(moPub, "settings", LoadData("ad_settings"));
+				// A rewarded video zone of each network for each currency a video can pay.
+				string[] videoTypes = { "cash", "gems", "energy" };
+				SceneObjects.SetField(SceneObjects.GetField(ads, "adColonyManager"), "zones",
+					Array.ConvertAll(videoTypes, t => new AdManager.AdColonyManager.AdZone { type = t, zoneId = "vz_" + t }));
+				SceneObjects.SetField(SceneObjects.GetField(ads, "unityAdsManager"), "zones",
+					Array.ConvertAll(videoTypes, t => new AdManager.UnityAdsManager.AdZone { type = t, zoneId = "rewardedVideo" }));
 			}
 		}
 

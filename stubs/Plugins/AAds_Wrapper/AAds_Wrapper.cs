@@ -1,7 +1,9 @@
 // Stand-in for the AAds ad plugin wrapper (rewarded video, interstitials and the offer wall of the
 // ad SDKs, reached through one native wrapper). There are no ad networks here: every video counts
 // as preloaded and is watched to the end at once, an interstitial requested for a placement is
-// loaded at once, and the offer wall only writes its line.
+// loaded at once, and the offer wall only writes its line. A watched video is reported to the game
+// server as the video network (AdColony) does, for the player whose id the native side reads from
+// the app's preferences (PlayerPrefs "player_id"); the server then sends the reward.
 using System;
 using Plugins;
 
@@ -39,6 +41,11 @@ public class AAds_Wrapper
 		if (OnVideoStarted != null)
 		{
 			OnVideoStarted();
+		}
+		string playerId = UnityEngine.PlayerPrefs.GetString("player_id");
+		if (!string.IsNullOrEmpty(playerId))
+		{
+			AdNetworks.VideoWatched("adcolony", playerId + "_" + zone);
 		}
 		if (OnVideoFinished != null)
 		{
