@@ -5,8 +5,8 @@ using pellaNo.Manager;
 using pellaNo.Objects;
 
 /// <summary>
-/// The game's language: the supported languages (English, the primary one, unless the asset lists
-/// more), the current one (the player's last choice, kept in PlayerPrefs, else the device's
+/// The game's language: the supported languages (from the meta data file
+/// Resources/Supported_Languages/supported_languages; English alone without it), the current one (the player's last choice, kept in PlayerPrefs, else the device's
 /// language if supported, else the primary), the font of each font type, and the listeners told
 /// when the language changes. A change while playing restarts the game, so every text is loaded
 /// again in the new language.
@@ -29,8 +29,18 @@ public class gtLocalizationManager : gtScriptableObject<gtLocalizationManager>
 
     #endregion
 
+    /// <summary>The languages' meta data file under Resources (see ReadSupportedLanguages).</summary>
+    const string supportedLanguagesAsset = "Supported_Languages/supported_languages";
+
     gtLocalizationManager()
     {
+        TextAsset asset = Resources.Load<TextAsset>(supportedLanguagesAsset);
+        if (asset != null)
+        {
+            ReadSupportedLanguages(asset.text);
+            return;
+        }
+
         supportedLanguages.PrimaryLanguage = "en";
         LanguageInfo english = new LanguageInfo();
         english.LanguageCode = "en";
@@ -38,6 +48,29 @@ public class gtLocalizationManager : gtScriptableObject<gtLocalizationManager>
         english.NativeName = "English";
         english.IsPrimaryLanguage = true;
         supportedLanguages.languages.Add(english);
+    }
+
+    /// <summary>
+    /// The languages' meta data, as SupportedLanguages is serialized: {"PrimaryLanguage": "en",
+    /// "languages": [{"LanguageCode", "AltLanguageCode", "Name", "NativeName", "IsPrimaryLanguage",
+    /// "IsRightLeft"}]}.
+    /// </summary>
+    void ReadSupportedLanguages(string json)
+    {
+        Dictionary<string, object> data = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
+        supportedLanguages.PrimaryLanguage = data["PrimaryLanguage"] as string;
+        foreach (object entry in (List<object>)data["languages"])
+        {
+            Dictionary<string, object> fields = (Dictionary<string, object>)entry;
+            LanguageInfo language = new LanguageInfo();
+            language.LanguageCode = fields["LanguageCode"] as string;
+            language.AltLanguageCode = fields.ContainsKey("AltLanguageCode") ? fields["AltLanguageCode"] as string : string.Empty;
+            language.Name = fields["Name"] as string;
+            language.NativeName = fields["NativeName"] as string;
+            language.IsPrimaryLanguage = fields.ContainsKey("IsPrimaryLanguage") && (bool)fields["IsPrimaryLanguage"];
+            language.IsRightLeft = fields.ContainsKey("IsRightLeft") && (bool)fields["IsRightLeft"];
+            supportedLanguages.languages.Add(language);
+        }
     }
 
     #region Current language

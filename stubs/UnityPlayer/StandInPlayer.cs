@@ -415,7 +415,9 @@ namespace UnityPlayer
 		{
 			GameManager manager = GameManager.Instance;
 			gtSceneManager scenes = manager != null ? manager.GetGtComponent<gtSceneManager>() : null;
-			return manager != null && (manager.IsLoading || (scenes != null && scenes.IsChangingScenes));
+			// A restart (a language change, a wiped save) first fades to black on the real clock.
+			bool restarting = Array.Exists(UnityEngine.Object.FindObjectsOfType<gtTransitionObject>(), fade => pellaNo.gtTweener.HasTween(fade));
+			return manager != null && (manager.IsLoading || (scenes != null && scenes.IsChangingScenes) || restarting);
 		}
 
 		void RunUntil(Func<bool> done, int timeoutSeconds)

@@ -9,7 +9,8 @@ namespace pellaNo.Manager
 	/// <summary>
 	/// The game's string table (loading texts such as "gt_loading_text", the texts of localized UI
 	/// labels) and its profanity check for text the player types. Its asset is a text file under
-	/// Resources named after the asset ("Strings"): CSV rows "key,value" ('#' rows are comments),
+	/// Resources named after the asset ("Strings", and "Strings_&lt;code&gt;" for each other language):
+	/// CSV rows "key,value" ('#' rows are comments),
 	/// and a row "profanity,word,word,..." listing the words the check rejects. Without the file the
 	/// table is empty: lookups fall back as described on each.
 	/// </summary>
@@ -102,15 +103,29 @@ namespace pellaNo.Manager
 			strings = new Dictionary<string, string>();
 			profanity = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-			TextAsset asset = gtAssetBundleManager.LoadFile<TextAsset>(StringsAssetName);
+			ReadTable(StringsAssetName);
+
+			// Another language's table ("Strings_fr") lies over the primary one: a key it lacks
+			// keeps the primary language's text.
+			gtLocalizationManager localization = gtLocalizationManager.Instance;
+			string languageCode = gtLocalizationManager.GetCurrentLanguageCode();
+			if (localization != null && languageCode != localization.GetBaseLanguageCode())
+			{
+				ReadTable(StringsAssetName + "_" + languageCode);
+			}
+		}
+
+		void ReadTable(string assetName)
+		{
+			TextAsset asset = gtAssetBundleManager.LoadFile<TextAsset>(assetName);
 			if (asset == null)
 			{
-				asset = Resources.Load<TextAsset>(StringsAssetName);
+				asset = Resources.Load<TextAsset>(assetName);
 			}
 
 			if (asset == null)
 			{
-				gtLogger.LogWarning("strings", "No string table \"{0}\" found; strings fall back to their keys.", StringsAssetName);
+				gtLogger.LogWarning("strings", "No string table \"{0}\" found; strings fall back to their keys.", assetName);
 				return;
 			}
 
