@@ -415,9 +415,7 @@ namespace UnityPlayer
 		{
 			GameManager manager = GameManager.Instance;
 			gtSceneManager scenes = manager != null ? manager.GetGtComponent<gtSceneManager>() : null;
-			// A restart (a language change, a wiped save) first fades to black on the real clock.
-			bool restarting = Array.Exists(UnityEngine.Object.FindObjectsOfType<gtTransitionObject>(), fade => pellaNo.gtTweener.HasTween(fade));
-			return manager != null && (manager.IsLoading || (scenes != null && scenes.IsChangingScenes) || restarting);
+			return manager != null && (manager.IsLoading || (scenes != null && scenes.IsChangingScenes));
 		}
 
 		void RunUntil(Func<bool> done, int timeoutSeconds)
