@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using GameServer;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Ads (rewarded videos paid by the server's currency message, interstitials around scene
+	/// changes), analytics written out, local notifications, crash, and the language change, in
+	/// the player as a user drives it. Ads and analytics start only for a player that has an id.
+	/// </summary>
+	public class AdsAnalyticsLocalizationTests : IDisposable
+	{
+		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "ads-tests-" + Guid.NewGuid().ToString("N"));
+		readonly TextWriter console = Console.Out;
+		readonly StringWriter output = new StringWriter();
+
+		public AdsAnalyticsLocalizationTests()
+		{
+			Console.SetOut(output);
+		}
+
+		public void Dispose()
+		{
+			Console.SetOut(console);
+			FrameDriver.Reset();
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+		}
+
+		static VariableTable Variables { get { return GameManager.Instance.GetGtComponent<VariableTable>(); } }
+
+		static int Gems { get { return GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"); } }
+
+		/// <summary>A device whose player was already created (its id is in PlayerPrefs), at level 5 (the not-enough popups offer videos from there).</summary>
+		StandInPlayer BootPlayerWithId(LocalServer server = null)
+		{
+			FrameDriver.Reset();
+			Directory.CreateDirectory(dataFolder);
+			Application.persistentDataPath = dataFolder;
+			PlayerPrefs.SetString("player_id", "p23");
+			PlayerPrefs.Save();
+			StandInPlayer player = StandInPlayer.Boot(dataFolder, server != null ? server.BaseUrl : null);
+			player.Type("level 5");
+			return player;
+		}
+
+		[Fact]
+		public void AWatchedVideoPaysItsCurrencyOnceAtTheNextMessageCheck()
+		{
+			using (StandInPlayer player = BootPlayerWithId())
+			{
+				int gems = Gems;
+				GameManager.Instance.GetGtComponent<PopupManager>().PopupNotEnoughCurrency("gems", 500);
+				Assert.Contains("watch video", player.Type("look"));
+				player.Type("tap NotEnoughPopup.OnWatchVideoClicked");
+				Assert.Equal(gems, Gems);
+				Assert.Equal(1, Variables.GetValue("gems_viewTimes"));
+				Assert.True(Variables.GetValue("gems_resetTime") > pellaNo.gtTime.SecondsSince1970());
+
+				player.Type("msgchk");
+				player.RunFrames(20);
+				Assert.Equal(gems + 2, Gems);
+				Assert.Contains("You earned 2 K-Gems for watching a video.", player.Type("look"));
+				Assert.Contains("currency source cost=2 type=HC_SOURCE third= source=adcolony sourceType=Ad", output.ToString());
+				Assert.Contains("event n=kgems_v st1=ECO st2=ADS", output.ToString());
+
+				player.Type("msgchk");
+				player.RunFrames(20);
+				Assert.Equal(gems + 2, Gems);
+			}
+		}
+
+		[Fact]
+		public void EachVideoNetworkHasItsKillSwitch()
+		{
+			using (StandInPlayer player = BootPlayerWithId())
+			{
+				AdManager ads = GameManager.Instance.GetGtComponent<AdManager>();
+				int cash = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash");
+				player.Type("kill sdk_adcolony 1");
+				ads.ShowRewardedAd("cash");
+				player.Type("msgchk");
+				player.RunFrames(20);
+				Assert.Equal(cash + 50, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"));
+				Assert.Contains("third= source=unity_ads sourceType=Ad", output.ToString());
+
+				player.Type("back");
+				player.Type("kill sdk_unity_ads 1");
+				ads.ShowRewardedAd("cash");
+				Assert.Contains("There are no videos to show right now.", player.Type("look"));
+				Assert.Equal(1, Variables.GetValue("cash_viewTimes"));
+			}
+		}
+
+		[Fact]
+		public void InterstitialsAreFetchedAndShownAroundSceneChanges()
+		{
+			using (StandInPlayer player = BootPlayerWithId())
+			{
+				player.Type("loc downtown");
+				Assert.DoesNotContain("AAds.ShowInterstitialAd()", output.ToString());
+
+				player.Type("setv ad_start 1");
+				player.Type("level 5");
+				player.Type("loc home_apartment");
+				Assert.Contains("AAds.SetInterstitialPlacementId(\"scene\")", output.ToString());
+				Assert.Contains("AAds.ShowInterstitialAd()", output.ToString());
+
+				// After a purchase no ad is fetched until next_show_ad_time.
+				output.GetStringBuilder().Clear();
+				player.Type("setv next_show_ad_time " + (pellaNo.gtTime.SecondsSince1970() + 3600));
+				player.Type("loc downtown");
+				Assert.DoesNotContain("AAds.ShowInterstitialAd()", output.ToString());
+				Assert.Equal("Fetching mopub ad from manager", player.Type("mopub"));
+				Assert.Contains("AAds.SetInterstitialPlacementId(\"test\")", output.ToString());
+			}
+		}
+
+		[Fact]
+		public void AnalyticsConsoleEventsAreWrittenOutAndEnumsChecked()
+		{
+			using (StandInPlayer player = BootPlayerWithId())
+			{
+				Assert.Contains("event n=AB_TEST st1=APP st2=AB_TEST", output.ToString());
+				Assert.Equal("Fired generic analytics event.", player.Type("logevent tap_event 5 UI"));
+				Assert.Equal("Fired currency sink analytics event.", player.Type("logcurrencysink 10 HC_SINK none sofa Furniture m1 Project 5 6"));
+				Assert.Equal("Fired mission resolution analytics event.", player.Type("logmission MISSION_FAILED timeout m1 Project 1 2"));
+				Assert.Equal("Fired tutorial step analytics event.", player.Type("logtutorialstep intro 1"));
+				Assert.Equal("Fired iap analytics event.", player.Type("logiap 99 gems_small m1 Project 5 6"));
+				Assert.StartsWith("Unable to parse currency.", player.Type("logcurrencysource 10 GEMS none quest Quest m1 Project 5 6"));
+				string written = output.ToString();
+				Assert.Contains("event n=tap_event st1=UI", written);
+				Assert.Contains("currency sink cost=10 type=HC_SINK third=none item=sofa category=Furniture", written);
+				Assert.Contains("mission resolution=MISSION_FAILED failure=timeout", written);
+				Assert.Contains("tutorial step name=intro step=1", written);
+				Assert.Contains("iap price=99 product=gems_small", written);
+				Assert.DoesNotContain("currency source", written);
+			}
+		}
+
+		[Fact]
+		public void TestNotificationIsListedUntilDeletedAndCrashQuits()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.Equal("Submitted test notification. Notification body: hello, Notification delay: 30", player.Type("tnf hello 30"));
+				Assert.Contains("test in 30 s: hello", player.Type("look"));
+				Assert.Equal("Deleted test notification.", player.Type("dnf"));
+				Assert.DoesNotContain("test in", player.Type("look"));
+
+				Assert.Equal("Is it that time again...?", player.Type("crash"));
+				Assert.True(Application.HasQuit);
+			}
+		}
+
+		[Fact]
+		public void ALanguageChangeRestartsTheGameWithThatLanguagesStrings()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.Equal("Usage \"language <language code>\"", player.Type("lang"));
+				Assert.Equal("Language \"de\" is not supported.", player.Type("lang de"));
+				Assert.Equal("Language set to French (fr).", player.Type("lang fr"));
+				for (int i = 0; i < 100 && player.Type("getstr gt_loading_text") != "Chargement..."; i++)
+				{
+				}
+				Assert.Equal("Chargement...", player.Type("getstr gt_loading_text"));
+				Assert.False(GameManager.Instance.IsLoading);
+				// A key the language's table lacks keeps the primary language's text.
+				Assert.Equal("Fetching web build...", player.Type("getstr gt_fetch_web_build"));
+				Assert.Equal("fr", PlayerPrefs.GetString("language"));
+
+				System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+				Assert.Equal("Language set to English (en).", player.Type("langdef"));
+				for (int i = 0; i < 100 && player.Type("getstr gt_loading_text") != "Loading..."; i++)
+				{
+				}
+				Assert.Equal("Loading...", player.Type("getstr gt_loading_text"));
+			}
+		}
+	}
+}
