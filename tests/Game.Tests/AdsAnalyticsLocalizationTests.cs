@@ -160,6 +160,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SupportMetaDataTagsTheSpendTierPlatformAndFirstDay()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				player.Type("setv moneyspent 12345");
+				player.Type("setv ttig 100");
+				// Helpshift's native side asks for the meta data by a message to the object named so.
+				GameObject.Find("HelpshiftManager").SendMessage("updateMetaData", "");
+				Assert.Contains("HelpshiftSdk.updateMetaData({lifetimeValue=\"$123.45\", hs-tags=[\"tier3\", \"google\", \"isFirstDayOfPlaying\"]})", output.ToString());
+
+				GameObject.Find("HelpshiftManager").SendMessage("didReceiveNotificationCount", "2");
+				Assert.Equal(1, Variables.GetValue("HelpshiftNotification"));
+			}
+		}
+
+		[Fact]
 		public void ALanguageChangeRestartsTheGameWithThatLanguagesStrings()
 		{
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
