@@ -36,10 +36,16 @@ public class CrossoverManager : gtCrossoverManager
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// The companion game's index among the games whose variables are shared (GetCrossoverVar's
+	/// gameIndex); it is the only one.
+	/// </summary>
+	const int KKHGameIndex = 0;
+
 	/// <summary>The companion game's id, reported with analytics.</summary>
 	public int GetKKHGameId()
 	{
-		throw new NotImplementedException();
+		return KKHGameIndex;
 	}
 
 	public void LaunchKKH()

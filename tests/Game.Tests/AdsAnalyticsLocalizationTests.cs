@@ -35,7 +35,7 @@ namespace Game.Tests
 
 		static VariableTable Variables { get { return GameManager.Instance.GetGtComponent<VariableTable>(); } }
 
-		static int Gems { get { return GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"); } }
+		static int Cash { get { return GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"); } }
 
 		/// <summary>A device whose player was already created (its id is in PlayerPrefs), at level 5 (the not-enough popups offer videos from there).</summary>
 		StandInPlayer BootPlayerWithId(LocalServer server = null)
@@ -51,28 +51,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AWatchedVideoPaysItsCurrencyOnceAtTheNextMessageCheck()
+		public void SpendingAndAVideoWatchedOnTheNotEnoughPopupWriteAnalyticsAndPayOnceAtTheNextMessageCheck()
 		{
 			using (StandInPlayer player = BootPlayerWithId())
 			{
-				int gems = Gems;
-				GameManager.Instance.GetGtComponent<PopupManager>().PopupNotEnoughCurrency("gems", 500);
-				Assert.Contains("watch video", player.Type("look"));
+				Assert.Contains("event n=DaySession st1=APP st2=DAY_SESSION", output.ToString());
+				player.Type("tap FurnitureClickable@furniture_couch_spot");
+				player.Type("tap FurnitureOption#1");
+				player.Type("tap FurnitureOption#1");
+				Assert.Contains("currency sink cost=200 type=SC_SINK third= item=couch_basic category=Furniture", output.ToString());
+
+				player.Type("makepoor");
+				player.Type("tap FurnitureClickable@furniture_pet_spot");
+				player.Type("tap FurnitureOption#1");
+				player.Type("tap FurnitureOption#1");
+				Assert.Contains("getMoreFreeOnText: watch video", player.Type("look"));
 				player.Type("tap NotEnoughPopup.OnWatchVideoClicked");
-				Assert.Equal(gems, Gems);
-				Assert.Equal(1, Variables.GetValue("gems_viewTimes"));
-				Assert.True(Variables.GetValue("gems_resetTime") > pellaNo.gtTime.SecondsSince1970());
+				Assert.Equal(0, Cash);
+				Assert.Equal(1, Variables.GetValue("cash_viewTimes"));
+				Assert.True(Variables.GetValue("cash_resetTime") > pellaNo.gtTime.SecondsSince1970());
 
 				player.Type("msgchk");
 				player.RunFrames(20);
-				Assert.Equal(gems + 2, Gems);
-				Assert.Contains("You earned 2 K-Gems for watching a video.", player.Type("look"));
-				Assert.Contains("currency source cost=2 type=HC_SOURCE third= source=adcolony sourceType=Ad", output.ToString());
-				Assert.Contains("event n=kgems_v st1=ECO st2=ADS", output.ToString());
+				Assert.Equal(50, Cash);
+				Assert.Contains("You earned $50 for watching a video.", player.Type("look"));
+				Assert.Contains("currency source cost=50 type=SC_SOURCE third= source=adcolony sourceType=Ad", output.ToString());
+				Assert.Contains("event n=cash_v st1=ECO st2=ADS", output.ToString());
 
 				player.Type("msgchk");
 				player.RunFrames(20);
-				Assert.Equal(gems + 2, Gems);
+				Assert.Equal(50, Cash);
 			}
 		}
 
@@ -82,12 +90,12 @@ namespace Game.Tests
 			using (StandInPlayer player = BootPlayerWithId())
 			{
 				AdManager ads = GameManager.Instance.GetGtComponent<AdManager>();
-				int cash = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash");
+				int cash = Cash;
 				player.Type("kill sdk_adcolony 1");
 				ads.ShowRewardedAd("cash");
 				player.Type("msgchk");
 				player.RunFrames(20);
-				Assert.Equal(cash + 50, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"));
+				Assert.Equal(cash + 50, Cash);
 				Assert.Contains("third= source=unity_ads sourceType=Ad", output.ToString());
 
 				player.Type("back");
