@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
-using GameServer;
 using UnityPlayer;
 
 namespace Game.Tests
@@ -37,23 +36,29 @@ namespace Game.Tests
 
 		static int Cash { get { return GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"); } }
 
-		/// <summary>A device whose player was already created (its id is in PlayerPrefs), at level 5 (the not-enough popups offer videos from there).</summary>
-		StandInPlayer BootPlayerWithId(LocalServer server = null)
+		/// <summary>
+		/// A device whose player was already created (its id is in PlayerPrefs), at level 5 (the
+		/// not-enough popups offer videos from there) unless told otherwise.
+		/// </summary>
+		StandInPlayer BootPlayerWithId(bool level5 = true)
 		{
 			FrameDriver.Reset();
 			Directory.CreateDirectory(dataFolder);
 			Application.persistentDataPath = dataFolder;
 			PlayerPrefs.SetString("player_id", "p23");
 			PlayerPrefs.Save();
-			StandInPlayer player = StandInPlayer.Boot(dataFolder, server != null ? server.BaseUrl : null);
-			player.Type("level 5");
+			StandInPlayer player = StandInPlayer.Boot(dataFolder);
+			if (level5)
+			{
+				player.Type("level 5");
+			}
 			return player;
 		}
 
 		[Fact]
-		public void SpendingAndAVideoWatchedOnTheNotEnoughPopupWriteAnalyticsAndPayOnceAtTheNextMessageCheck()
+		public void ABuyWritesItsSinkAndAVideoWatchedOnTheNotEnoughPopupWriteAnalyticsAndPayOnceAtTheNextMessageCheck()
 		{
-			using (StandInPlayer player = BootPlayerWithId())
+			using (StandInPlayer player = BootPlayerWithId(false))
 			{
 				Assert.Contains("event n=DaySession st1=APP st2=DAY_SESSION", output.ToString());
 				player.Type("tap FurnitureClickable@furniture_couch_spot");
@@ -61,10 +66,10 @@ namespace Game.Tests
 				player.Type("tap FurnitureOption#1");
 				Assert.Contains("currency sink cost=200 type=SC_SINK third= item=couch_basic category=Furniture", output.ToString());
 
+				// From level 5 the not-enough popups offer a video (a promo screen opens meanwhile).
+				player.Type("level 5");
 				player.Type("makepoor");
-				player.Type("tap FurnitureClickable@furniture_pet_spot");
-				player.Type("tap FurnitureOption#1");
-				player.Type("tap FurnitureOption#1");
+				GameManager.Instance.GetGtComponent<PopupManager>().PopupNotEnoughCurrency("cash", 300);
 				Assert.Contains("getMoreFreeOnText: watch video", player.Type("look"));
 				player.Type("tap NotEnoughPopup.OnWatchVideoClicked");
 				Assert.Equal(0, Cash);
@@ -85,24 +90,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EachVideoNetworkHasItsKillSwitch()
+		public void FreeOffersPlayAVideoOfTheNetworkNotKilledOrOpenTheOfferWall()
 		{
 			using (StandInPlayer player = BootPlayerWithId())
 			{
-				AdManager ads = GameManager.Instance.GetGtComponent<AdManager>();
-				int cash = Cash;
+				PopupManager popups = GameManager.Instance.GetGtComponent<PopupManager>();
+				int energy = GameManager.Instance.GetGtComponent<Player>().Data.Energy;
 				player.Type("kill sdk_adcolony 1");
-				ads.ShowRewardedAd("cash");
+				popups.PopupFreeOffers("energy");
+				Assert.Contains("GET FREE ENERGY!", player.Type("look"));
+				player.Type("tap FreeOffersPopup.OnVideoOfferClicked");
 				player.Type("msgchk");
 				player.RunFrames(20);
-				Assert.Equal(cash + 50, Cash);
-				Assert.Contains("third= source=unity_ads sourceType=Ad", output.ToString());
-
+				Assert.Equal(energy + 5, GameManager.Instance.GetGtComponent<Player>().Data.Energy);
+				Assert.Contains("Advertisement.Show(\"rewardedVideo\", \"p23_energy\")", output.ToString());
+				Assert.Contains("event n=energy_v st1=ECO st2=ADS", output.ToString());
 				player.Type("back");
+
+				popups.PopupFreeOffers("cash");
+				player.Type("tap FreeOffersPopup.OnOtherOffersClicked");
+				Assert.Contains("AAds.LaunchFreeCredits(\"cash\")", output.ToString());
+
 				player.Type("kill sdk_unity_ads 1");
-				ads.ShowRewardedAd("cash");
+				GameManager.Instance.GetGtComponent<AdManager>().ShowRewardedAd("cash");
 				Assert.Contains("There are no videos to show right now.", player.Type("look"));
-				Assert.Equal(1, Variables.GetValue("cash_viewTimes"));
+				Assert.Equal(0, Variables.GetValue("cash_viewTimes"));
 			}
 		}
 
