@@ -1,6 +1,6 @@
 // Stand-in for the ASocial plugin wrapper (Facebook login/graph/invites and the store's social
-// service - Play Games sign-in and leaderboards - reached through one native wrapper). It lives in
-// src/ because its invite call takes the game's Zenmetor.Plugins.ASocial.Facebook.AppRequestType.
+// service - Play Games sign-in and leaderboards - reached through one native wrapper). It is
+// compiled into the game (stubs/GameWrappers) because its invite call takes the game's Zenmetor.Plugins.ASocial.Facebook.AppRequestType.
 // There are no real accounts here: signing in to the store service or to Facebook signs in a
 // local player (a Facebook "me" with a local id and no friends), and invites and leaderboard
 // scores only write their line.

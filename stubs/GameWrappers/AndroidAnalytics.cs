@@ -1,6 +1,7 @@
 // Stand-in for the Android native analytics client (a vendor plugin bridged through Java): there is
 // no such service here, so every call writes one line to standard output and nothing is sent.
-// It lives in src/ because it implements the game's own IZenmetorAnalytic interface.
+// It is compiled into the game (stubs/GameWrappers) because it implements the game's own
+// IZenmetorAnalytic interface.
 using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ZenmetorAnalytic;
