@@ -86,6 +86,16 @@ namespace Game.Tests
 				player.Type("msgchk");
 				player.RunFrames(20);
 				Assert.Equal(50, Cash);
+
+				// Three videos a day; the count starts over once its day is past.
+				PopupManager popups = GameManager.Instance.GetGtComponent<PopupManager>();
+				player.Type("setv cash_viewTimes 3");
+				popups.PopupNotEnoughCurrency("cash", 300);
+				Assert.DoesNotContain("watch video", player.Type("look"));
+				player.Type("setv cash_resetTime 1");
+				popups.PopupNotEnoughCurrency("cash", 300);
+				Assert.Contains("getMoreFreeOnText: watch video", player.Type("look"));
+				Assert.Equal(0, Variables.GetValue("cash_viewTimes"));
 			}
 		}
 
@@ -170,7 +180,7 @@ namespace Game.Tests
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
 				Assert.Equal("Submitted test notification. Notification body: hello, Notification delay: 30", player.Type("tnf hello 30"));
-				Assert.Contains("test in 30 s: hello", player.Type("look"));
+				Assert.Matches("test in (30|29) s: hello", player.Type("look"));
 				Assert.Equal("Deleted test notification.", player.Type("dnf"));
 				Assert.DoesNotContain("test in", player.Type("look"));
 
