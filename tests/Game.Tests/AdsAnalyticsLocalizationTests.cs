@@ -96,6 +96,17 @@ namespace Game.Tests
 				popups.PopupNotEnoughCurrency("cash", 300);
 				Assert.Contains("getMoreFreeOnText: watch video", player.Type("look"));
 				Assert.Equal(0, Variables.GetValue("cash_viewTimes"));
+				CloseShown(player);
+			}
+		}
+
+		/// <summary>The back key until no popup is open (which popup shows is kept in a static).</summary>
+		static void CloseShown(StandInPlayer player)
+		{
+			for (int i = 0; i < 8 && UnityEngine.Object.FindObjectsOfType<Popup>().Length > 0; i++)
+			{
+				player.Type("back");
+				player.RunFrames(30);
 			}
 		}
 
