@@ -136,6 +136,7 @@ namespace Game.Tests
 				GameManager.Instance.GetGtComponent<AdManager>().ShowRewardedAd("cash");
 				Assert.Contains("There are no videos to show right now.", player.Type("look"));
 				Assert.Equal(0, Variables.GetValue("cash_viewTimes"));
+				CloseShown(player);
 			}
 		}
 
@@ -166,7 +167,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnalyticsConsoleEventsAreWrittenOutAndEnumsChecked()
 		{
-			using (StandInPlayer player = BootPlayerWithId())
+			using (StandInPlayer player = BootPlayerWithId(false))
 			{
 				Assert.Contains("event n=AB_TEST st1=APP st2=AB_TEST", output.ToString());
 				Assert.Equal("Fired generic analytics event.", player.Type("logevent tap_event 5 UI"));

@@ -38,8 +38,6 @@ namespace Game.Tests
 		/// <summary>The back key until no screen is open (a running event opens its promo screen by itself).</summary>
 		static void CloseScreens(StandInPlayer player)
 		{
-			// Promo screens may still be opening (the event's, a starter offer's).
-			player.RunFrames(30);
 			for (int i = 0; i < 5 && UI.CurrentUIScreen != null; i++)
 			{
 				player.Type("back");
