@@ -85,8 +85,10 @@ namespace UnityPlayer
 			{ "PromoManager", "offersCsv", "offers" },
 			{ "PromoManager", "freeOffersCsv", "free_offers" },
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
+			{ "MasteryManager", "masteryCSV", "masteries" },
 			{ "gtGameManager", "linksCSV", "links" },
 			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
+			{ "SocialNetwork", "videoPostsCsv", "video_posts" },
 		};
 
 		/// <summary>

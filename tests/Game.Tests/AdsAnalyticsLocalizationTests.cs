@@ -48,6 +48,7 @@ namespace Game.Tests
 			PlayerPrefs.SetString("player_id", "p23");
 			PlayerPrefs.Save();
 			StandInPlayer player = StandInPlayer.Boot(dataFolder);
+			GameHost.GoHome(player);
 			if (level5)
 			{
 				player.Type("level 5");
