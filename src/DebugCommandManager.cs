@@ -1181,9 +1181,9 @@ public class DebugCommandManager
 			return "Usage: makeup <npcid>";
 		}
 		NPC npc = GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(args[0]);
-		// A negative relationship level is what marks the NPC as broken up with, and the makeup
+		// A negative relationship status is what marks the NPC as broken up with, and the makeup
 		// popup is shown only then.
-		if(npc != null && npc.RelationshipLevel < 0)
+		if(npc != null && npc.RelationshipStatus < 0)
 		{
 			GameManager.Instance.GetGtComponent<NPCManager>().TriggerMakeupPopup(npc);
 			return "Triggered the makeup popup for the npc.";

@@ -1,4 +1,5 @@
 using System;
+using pellaNo;
 using pellaNo.Rendering;
 
 /// <summary>
@@ -16,6 +17,16 @@ public class NPC
 		/// <summary>Not seeing anyone (also after a confirmed breakup).</summary>
 		public const int SINGLE = 0;
 	}
+
+	/// <summary>The relationship types a chat outcome (set_relationship_type) or a command sets.</summary>
+	public const string PROFESSIONAL = "professional";
+	public const string NON_PROFESSIONAL = "non_professional";
+
+	/// <summary>A date pushes the next breakup call this far out (seconds; 36 hours).</summary>
+	const int BreakupDelay = 129600;
+
+	/// <summary>Relationship points a level needs: this many times the level reached next.</summary>
+	const int PointsPerLevel = 10;
 
 	#region Identity
 
@@ -50,8 +61,14 @@ public class NPC
 	public int RelationshipLevel { get; set; }
 	public float RelationshipPoints { get; set; }
 
-	/// <summary>The points the current relationship level needs.</summary>
-	public float RelationshipPointsTillLevel { get; set; }
+	/// <summary>The points the current relationship level needs to reach the next.</summary>
+	public float RelationshipPointsTillLevel
+	{
+		get { return PointsPerLevel * (RelationshipLevel + 1); }
+	}
+
+	/// <summary>PROFESSIONAL, NON_PROFESSIONAL (romantic), or empty while the NPC has no type.</summary>
+	public string RelationshipType { get; set; }
 
 	/// <summary>
 	/// For a romantic contact: -1 broken up, Relationship.SINGLE, NPCRelationType.Date dating, and
@@ -71,43 +88,71 @@ public class NPC
 	/// </summary>
 	public void SetRelationshipType(string relationshipType)
 	{
-		throw new NotImplementedException();
+		if (relationshipType != PROFESSIONAL && relationshipType != NON_PROFESSIONAL)
+		{
+			gtLogger.LogWarning("npc", "Unknown relationship type {0} for NPC {1}.", relationshipType, UniqueId);
+			return;
+		}
+
+		RelationshipType = relationshipType;
 	}
 
 	public bool isProfessionalContact()
 	{
-		throw new NotImplementedException();
+		return RelationshipType == PROFESSIONAL;
 	}
 
 	public bool isRomanticContact()
 	{
-		throw new NotImplementedException();
-	}
-
-	public bool isFriendContact()
-	{
-		throw new NotImplementedException();
-	}
-
-	public void IncrementRelationshipPoints(float points)
-	{
-		throw new NotImplementedException();
+		return RelationshipType == NON_PROFESSIONAL;
 	}
 
 	/// <summary>
-	/// Raises the relationship to the given level.
+	/// A contact the player has met without making them a costar or a date.
+	/// </summary>
+	public bool isFriendContact()
+	{
+		return !isProfessionalContact() && !isRomanticContact()
+			&& GameManager.Instance.GetGtComponent<NPCManager>().Contacts.Contains(this);
+	}
+
+	/// <summary>
+	/// Adds relationship points; each time they reach the level's need the relationship levels up,
+	/// keeping the points over.
+	/// </summary>
+	public void IncrementRelationshipPoints(float points)
+	{
+		RelationshipPoints += points;
+		while (RelationshipPoints >= RelationshipPointsTillLevel)
+		{
+			float over = RelationshipPoints - RelationshipPointsTillLevel;
+			RelationshipLevelUp(RelationshipLevel + 1);
+			RelationshipPoints = over;
+		}
+
+		gtLogger.Log("npc", "{0}: relationship level {1}, {2}/{3} points.", UniqueId, RelationshipLevel, RelationshipPoints, RelationshipPointsTillLevel);
+	}
+
+	/// <summary>
+	/// Raises the relationship to the given level, from no points.
 	/// </summary>
 	public void RelationshipLevelUp(int newLevel)
 	{
-		throw new NotImplementedException();
+		RelationshipLevel = newLevel;
+		RelationshipPoints = 0f;
+		gtLogger.Log("npc", "{0}: relationship level up to {1}.", UniqueId, newLevel);
 	}
 
 	/// <summary>
-	/// The player finished a project (a date) this NPC was waiting on.
+	/// The player finished a project (a date) this NPC was waiting on: a date partner calls to break
+	/// up some time after, unless a breakup call is already due.
 	/// </summary>
 	public void CompleteProjectWithPlayer(pellaNo.Manager.gtProjectManager.ProjectInstance projectInstance)
 	{
-		throw new NotImplementedException();
+		if (projectInstance != null && projectInstance.IsDate && isRomanticContact() && RelationshipStatus == NPCRelationType.Date && NextBreakup == 0)
+		{
+			NextBreakup = (int)gtTime.SecondsSince1970() + BreakupDelay;
+		}
 	}
 
 	#endregion
@@ -131,7 +176,17 @@ public class NPC
 	/// </summary>
 	public CustomizationHandler GetCustomizationHandler(gtFlashScene flashScene)
 	{
-		throw new NotImplementedException();
+		if (Customizations == null)
+		{
+			Customizations = new CustomizationHandler(flashScene, Sex, this);
+		}
+		else
+		{
+			Customizations.FlashScene = flashScene;
+			Customizations.SetCustomizations();
+		}
+
+		return Customizations;
 	}
 
 	/// <summary>

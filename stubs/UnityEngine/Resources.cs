@@ -76,6 +76,9 @@ namespace UnityEngine
 			Object found;
 			if (registered.TryGetValue(path, out found) && found != null && type.IsInstanceOfType(found))
 				return found;
+			// A component asked for on a registered prefab is the prefab's component, as in Unity.
+			if (found is GameObject && typeof(Component).IsAssignableFrom(type) && ((GameObject)found).GetComponent(type) != null)
+				return ((GameObject)found).GetComponent(type);
 			string key = type.Name + ":" + path;
 			if (loaded.TryGetValue(key, out found))
 				return found;

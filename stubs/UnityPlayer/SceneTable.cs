@@ -15,6 +15,9 @@ namespace UnityPlayer
 		/// <summary>The boot scene's loading screen, also loaded again by a restart.</summary>
 		public const string LoadingScene = "Loading";
 
+		/// <summary>The marker of a location where an NPC (CharacterFactory) stands.</summary>
+		const string NpcMarker = "npc_0_marker";
+
 		/// <summary>Scene name to the screen its root carries; any other scene is a location.</summary>
 		static readonly Dictionary<string, Type> Screens = new Dictionary<string, Type>
 		{
@@ -50,6 +53,11 @@ namespace UnityPlayer
 					SceneObjects.FillSerializedFields(location.mainScene);
 					location.mainScene.sceneFile = Resources.Load<TextAsset>("Scenes/" + sceneName);
 					roots.AddRange(new[] { new GameObject("Main Camera", typeof(Camera), typeof(SceneCamera)) { tag = "MainCamera" }, new GameObject("HUD Camera", typeof(Camera), typeof(HUDCamera)) });
+					// The scene's NPC stands on its NPC marker, where the editor put a character factory.
+					GameObject npcMarker = new GameObject(NpcMarker);
+					npcMarker.transform.SetParent(mainScene.transform, false);
+					npcMarker.AddComponent<pellaNo.Objects.gtMarker>();
+					SceneObjects.FillSerializedFields(npcMarker.AddComponent<CharacterFactory>());
 				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
 				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);

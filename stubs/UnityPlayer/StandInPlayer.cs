@@ -6,6 +6,7 @@
 // runs frames. Everything past that is the game's own code.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
@@ -87,6 +88,8 @@ namespace UnityPlayer
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
 			{ "gtGameManager", "linksCSV", "links" },
 			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
+			{ "NPCManager", "npcsCsv", "npcs" },
+			{ "NPCManager", "jobsCsv", "npc_jobs" },
 		};
 
 		/// <summary>
@@ -426,8 +429,8 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// The scene manager's location list, read from locations.csv (id, scene, name, ui_screen,
-		/// adjacent ids separated by ';', sound category, task category, label on entrances; row 0 is
-		/// the header).
+		/// adjacent ids separated by ';', sound category, task category, label on entrances, social
+		/// (random NPCs stand there: 1/0), the fame cap of those NPCs; row 0 is the header).
 		/// </summary>
 		static gtLocationData[] ReadLocations()
 		{
@@ -445,6 +448,8 @@ namespace UnityPlayer
 				location.soundCatagory = row[5];
 				location.taskCatagory = row[6];
 				location.label = row.Count > 7 ? row[7] : string.Empty;
+				location.isSocial = row.Count > 8 && row[8] == "1";
+				double.TryParse(row.Count > 9 ? row[9] : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out location.maxFame);
 				locations.Add(location);
 			}
 			return locations.ToArray();

@@ -75,8 +75,37 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("TopHUD", typeof(TopHUD), gtUIManager.Priority.AlwaysOn) },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = MakeBottomHud() },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("bottom_options_canvas", typeof(OptionsHandler), gtUIManager.Priority.AlwaysOn) },
+				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("CallChat", typeof(CallChat), gtUIManager.Priority.High, "", MakeCallChatOption) },
 			};
+			MakeChatBubble("chat_bubble_canvas-dev");
+			MakeChatBubble("chat_bubble_canvas_flipped-dev");
 			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn) };
+		}
+
+		/// <summary>
+		/// The phone call's option row: a button with its open animation and its row height.
+		/// </summary>
+		static void MakeCallChatOption(MonoBehaviour callChat)
+		{
+			GameObject option = new GameObject("CallChatOption", typeof(RectTransform), typeof(gtButton), typeof(Animator), typeof(UnityEngine.UI.LayoutElement));
+			option.SetActive(false);
+			SceneObjects.FillUIFields(option.AddComponent<CallChatOption>());
+			Resources.Register("Prefabs/UI/CallChatOption", option);
+			SceneObjects.SetField(callChat, "optionPrefab", option.GetComponent<CallChatOption>());
+		}
+
+		/// <summary>
+		/// A chat bubble over a character (the character factory loads it from Prefabs/UI): a
+		/// world-space canvas carrying ChatWindow, its option a ChatUIOption with its Animator.
+		/// </summary>
+		static void MakeChatBubble(string name)
+		{
+			GameObject option = new GameObject("ChatUIOption", typeof(RectTransform), typeof(Animator));
+			option.SetActive(false);
+			ChatUIOption chatOption = option.AddComponent<ChatUIOption>();
+			SceneObjects.FillUIFields(chatOption);
+			Resources.Register("Prefabs/UI/" + name + "/ChatUIOption", option);
+			Make(name, typeof(ChatWindow), gtUIManager.Priority.AlwaysOn, "", window => SceneObjects.SetField(window, "optionPrefab", chatOption));
 		}
 
 		/// <summary>
