@@ -77,9 +77,26 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("bottom_options_canvas", typeof(OptionsHandler), gtUIManager.Priority.AlwaysOn) },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("CallChat", typeof(CallChat), gtUIManager.Priority.High, "", MakeCallChatOption) },
 			};
+			MakeContactRow(((GameObject)Resources.Load("Prefabs/UI/Contacts")).GetComponent<ContactsScreen>());
 			MakeChatBubble("chat_bubble_canvas-dev");
 			MakeChatBubble("chat_bubble_canvas_flipped-dev");
 			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn) };
+		}
+
+		/// <summary>
+		/// The Contacts screen's row: one UI object carrying the contact's parts (ContactUI and the
+		/// group roles it switches off) on the row's rect.
+		/// </summary>
+		static void MakeContactRow(ContactsScreen contacts)
+		{
+			GameObject row = new GameObject("contact_item", typeof(RectTransform));
+			row.SetActive(false);
+			foreach (Type part in new Type[] { typeof(BaseContactUIItem), typeof(GroupInviteUI), typeof(GroupMemberUI), typeof(GroupJoinUI), typeof(GroupLeaderUI), typeof(ContactUI) })
+			{
+				SceneObjects.FillUIFields((MonoBehaviour)(row.GetComponent(part) ?? row.AddComponent(part)));
+			}
+			Resources.Register("Prefabs/UI/contact_item", row);
+			SceneObjects.SetField(contacts, "contactUIPrefab", row.GetComponent<BaseContactUIItem>());
 		}
 
 		/// <summary>

@@ -84,5 +84,27 @@ namespace Game.Tests
 				Assert.Equal(15f, sarah.RelationshipPoints);
 			}
 		}
+
+		[Fact]
+		public void TheContactsScreenListsTheContactsWithTheirLevelsAndTypes()
+		{
+			using (StandInPlayer player = BootPastTutorial())
+			{
+				player.Type("addrom Sarah");
+				player.Type("relpoints Sarah 5");
+				player.Type("addprof marco_bell");
+				player.Type("addcontact jake_rivera");
+				player.Type("setv contacts_menu 1");
+				player.Type("tap contactsButton");
+				Assert.Equal("Contacts", UI.CurrentUIScreenName);
+				string screen = player.Type("look");
+				Assert.Contains("Sarah Miles", screen);
+				Assert.Contains("Model", screen);
+				Assert.Contains("5/10", screen);
+				Assert.Contains("Marco Bell", screen);
+				Assert.Contains("Director", screen);
+				Assert.Contains("Jake Rivera", screen);
+			}
+		}
 	}
 }
