@@ -75,7 +75,7 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("TopHUD", typeof(TopHUD), gtUIManager.Priority.AlwaysOn) },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = MakeBottomHud() },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("bottom_options_canvas", typeof(OptionsHandler), gtUIManager.Priority.AlwaysOn) },
-				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("CallChat", typeof(CallChat), gtUIManager.Priority.High, "", MakeCallChatOption) },
+				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("CallChat", typeof(CallChat), gtUIManager.Priority.AlwaysOn, "", MakeCallChatOption) },
 			};
 			MakeContactRow(((GameObject)Resources.Load("Prefabs/UI/Contacts")).GetComponent<ContactsScreen>());
 			MakeChatBubble("chat_bubble_canvas-dev");
@@ -85,7 +85,7 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// The Contacts screen's row: one UI object carrying the contact's parts (ContactUI and the
-		/// group roles it switches off) on the row's rect.
+		/// group roles it switches off) on the row's rect; the list's and the row's sizes.
 		/// </summary>
 		static void MakeContactRow(ContactsScreen contacts)
 		{
@@ -95,15 +95,21 @@ namespace UnityPlayer
 			{
 				SceneObjects.FillUIFields((MonoBehaviour)(row.GetComponent(part) ?? row.AddComponent(part)));
 			}
+			// A row 100 high in a list 1000 high; the gift button shows its sprite on an image.
+			row.GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 100f);
+			((gtScrollRect)SceneObjects.GetField(contacts, "gtScrollRect")).GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 1000f);
+			((gtButton)SceneObjects.GetField(contacts, "sendGiftButton")).gameObject.AddComponent<gtImage>();
 			Resources.Register("Prefabs/UI/contact_item", row);
 			SceneObjects.SetField(contacts, "contactUIPrefab", row.GetComponent<BaseContactUIItem>());
 		}
 
 		/// <summary>
-		/// The phone call's option row: a button with its open animation and its row height.
+		/// The phone call's animations (its own Animator) and its option row: a button with its open
+		/// animation and its row height.
 		/// </summary>
 		static void MakeCallChatOption(MonoBehaviour callChat)
 		{
+			callChat.gameObject.AddComponent<Animator>();
 			GameObject option = new GameObject("CallChatOption", typeof(RectTransform), typeof(gtButton), typeof(Animator), typeof(UnityEngine.UI.LayoutElement));
 			option.SetActive(false);
 			SceneObjects.FillUIFields(option.AddComponent<CallChatOption>());

@@ -43,6 +43,15 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The goals completed on the way (popups queued before the one a test opens).</summary>
+		static void CloseGoalPopups(StandInPlayer player)
+		{
+			for (int i = 0; i < 5 && player.Type("look").Contains("GoalCompletePopup"); i++)
+			{
+				player.Type("tap GoalCompletePopup.HandleButtonPressed");
+			}
+		}
+
 		[Fact]
 		public void ConsoleCommandsMakeContactsAndLevelRelationshipsAndTheyAreKept()
 		{
@@ -104,6 +113,113 @@ namespace Game.Tests
 				Assert.Contains("Marco Bell", screen);
 				Assert.Contains("Director", screen);
 				Assert.Contains("Jake Rivera", screen);
+
+				// Broken up with Sarah: the selected contact's button offers to make up, for her fame
+				// / 10 in K-Gems (2), and she is dating the player again.
+				player.Type("queste breakup Sarah");
+				player.Type("addgems 5");
+				int gems = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems");
+				player.Type("tap BaseContactUIItem#2");
+				player.Type("tap BaseContactUIItem#1");
+				player.Type("tap ContactsScreen.GiftButtonClicked");
+				Assert.Contains("Make up with Sarah Miles for 2 K-Gems?", player.Type("look"));
+				CloseGoalPopups(player);
+				player.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Equal(NPCRelationType.Date, Npcs.GetNPCByUniqueId("Sarah").RelationshipStatus);
+				Assert.Equal(gems - 2, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"));
+				Assert.Equal("Npc not found or not broken up with.", player.Type("makeup Sarah"));
+			}
+		}
+
+		/// <summary>In a social location, with no popup or screen left open.</summary>
+		StandInPlayer BootInResortTown()
+		{
+			StandInPlayer player = StandInPlayer.Boot(dataFolder);
+			player.Type("loc resort_town");
+			for (int i = 0; i < 12; i++)
+			{
+				player.RunFrames(30);
+				if (!Popup.PopupIsActive && UI.CurrentUIScreen == null)
+				{
+					break;
+				}
+				player.Type(Popup.PopupIsActive ? "tap GoalCompletePopup.HandleButtonPressed" : "back");
+			}
+			return player;
+		}
+
+		[Fact]
+		public void ADueBreakupCallRingsAndCharmPaidInGemsDelaysIt()
+		{
+			using (StandInPlayer player = BootInResortTown())
+			{
+				player.Type("addgems 20");
+				player.Type("addcontact Sarah");
+				Assert.Equal("Succesfully dumped", player.Type("dumpme Sarah"));
+				player.RunFrames(150);
+				string call = player.Type("look");
+				Assert.Contains("nameText: Sarah Miles", call);
+				Assert.Contains("optionText: Don't go! Let me make it up to you.", call);
+				Assert.Contains("GemsCostTextOn: 2", call);
+
+				// Sarah's fame is 20: the charm costs 2 K-Gems and pushes her next breakup 36 hours out.
+				int gems = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems");
+				player.Type("tap gtButton@CallChatOption(Clone)#1");
+				Assert.Contains("That costs 2 k-gems.", player.Type("look"));
+				player.Type("tap Alert.HandlePositiveButtonPressed");
+				NPC sarah = Npcs.GetNPCByUniqueId("Sarah");
+				Assert.Equal(gems - 2, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"));
+				Assert.InRange(sarah.NextBreakup - (int)gtTime.SecondsSince1970(), 129500, 129600);
+				Assert.Equal(1, sarah.RelationshipStatus);
+
+				// The breakup call of another NPC, and breaking up.
+				player.Type("addcontact jake_rivera");
+				player.Type("dumpme jake_rivera");
+				player.RunFrames(150);
+				player.Type("tap gtButton@CallChatOption(Clone)#2");
+				Assert.Contains("Are you sure you want to break up with Jake Rivera?", player.Type("look"));
+				player.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Equal(NPC.Relationship.SINGLE, Npcs.GetNPCByUniqueId("jake_rivera").RelationshipStatus);
+			}
+		}
+
+		[Fact]
+		public void TappingAnNpcOpensItsChatAndTheChosenOptionRunsItsOutcome()
+		{
+			using (StandInPlayer player = BootInResortTown())
+			{
+				// A random NPC stands on the resort's NPC marker, met for the first time.
+				ChatWindow bubble = UnityEngine.Object.FindObjectOfType<ChatWindow>();
+				NPC npc = Npcs.GetNPCByUniqueId(bubble.ChatEntity);
+				Assert.True(npc.IsInAScene);
+				Assert.DoesNotContain(npc, Npcs.Contacts);
+				Assert.StartsWith("tapped", player.Type("tap ChatWindow"));
+				string chat = player.Type("look");
+				Assert.Contains("chatText: Hey there! I don't think we've met.", chat);
+				Assert.Contains("OptionText: Want to grab a coffee sometime?", chat);
+				player.Type("tap gtButton@OptionButton#1");
+				Assert.Contains(npc, Npcs.Contacts);
+				Assert.True(npc.isRomanticContact());
+				Assert.Equal(NPCRelationType.Date, npc.RelationshipStatus);
+				Assert.Null(GameManager.Instance.GetGtComponent<QuestManager>().ActiveChat);
+
+				// Every NPC a friend now: whoever stands there next greets the player as one, and
+				// hanging out (5 cash) levels the relationship up.
+				foreach (string id in new string[] { "Sarah", "jake_rivera", "lena_park", "marco_bell", "zoe_hart", "tyler_cross", "nina_star" })
+				{
+					player.Type("addcontact " + id);
+				}
+				player.Type("loc resort_town");
+				player.RunFrames(30);
+				bubble = UnityEngine.Object.FindObjectOfType<ChatWindow>();
+				npc = Npcs.GetNPCByUniqueId(bubble.ChatEntity);
+				int level = npc.RelationshipLevel;
+				int cash = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash");
+				player.Type("tap ChatWindow");
+				Assert.Contains(npc.isRomanticContact() ? "There you are! I missed you." : "Good to see you again!", player.Type("look"));
+				player.Type("tap gtButton@OptionButton#1");
+				Assert.Equal(level + 1, npc.RelationshipLevel);
+				Assert.Equal(npc.isRomanticContact() ? cash : cash - 5, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"));
 			}
 		}
 	}
