@@ -180,6 +180,15 @@ namespace Game.Tests
 				Assert.Contains("Are you sure you want to break up with Jake Rivera?", player.Type("look"));
 				player.Type("tap Alert.HandlePositiveButtonPressed");
 				Assert.Equal(NPC.Relationship.SINGLE, Npcs.GetNPCByUniqueId("jake_rivera").RelationshipStatus);
+
+				// Broken up (a quest event) and made up from the console: his fame 30 costs 3 K-Gems.
+				Assert.Equal("Npc not found or not broken up with.", player.Type("makeup jake_rivera"));
+				player.Type("queste breakup jake_rivera");
+				gems = GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems");
+				Assert.Equal("Triggered the makeup popup for the npc.", player.Type("makeup jake_rivera"));
+				player.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Equal(NPCRelationType.Date, Npcs.GetNPCByUniqueId("jake_rivera").RelationshipStatus);
+				Assert.Equal(gems - 3, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"));
 			}
 		}
 
