@@ -90,6 +90,7 @@ namespace UnityPlayer
 			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
 			{ "NPCManager", "npcsCsv", "npcs" },
 			{ "NPCManager", "jobsCsv", "npc_jobs" },
+			{ "SocialNetwork", "videoPostsCsv", "video_posts" },
 		};
 
 		/// <summary>
