@@ -87,13 +87,19 @@ namespace UnityEngine
 			}
 			// Components that require each other (a cycle) are each added once.
 			requiring.Add(componentType);
-			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			try
 			{
-				Type needed = req.m_Type0;
-				if (needed != null && !needed.IsAbstract && GetComponent(needed) == null && !requiring.Contains(needed))
-					AddComponent(needed);
+				foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				{
+					Type needed = req.m_Type0;
+					if (needed != null && !needed.IsAbstract && GetComponent(needed) == null && !requiring.Contains(needed))
+						AddComponent(needed);
+				}
 			}
-			requiring.Remove(componentType);
+			finally
+			{
+				requiring.Remove(componentType);
+			}
 			Component component = (Component)Activator.CreateInstance(componentType, true);
 			component.owner = this;
 			components.Add(component);
