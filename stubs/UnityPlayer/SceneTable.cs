@@ -15,6 +15,9 @@ namespace UnityPlayer
 		/// <summary>The boot scene's loading screen, also loaded again by a restart.</summary>
 		public const string LoadingScene = "Loading";
 
+		/// <summary>The marker of a location where the player's character (AvatarController) stands.</summary>
+		const string AvatarMarker = "_character_marker";
+
 		/// <summary>The marker of a location where an NPC (CharacterFactory) stands.</summary>
 		const string NpcMarker = "npc_0_marker";
 
@@ -53,6 +56,21 @@ namespace UnityPlayer
 					SceneObjects.FillSerializedFields(location.mainScene);
 					location.mainScene.sceneFile = Resources.Load<TextAsset>("Scenes/" + sceneName);
 					roots.AddRange(new[] { new GameObject("Main Camera", typeof(Camera), typeof(SceneCamera)) { tag = "MainCamera" }, new GameObject("HUD Camera", typeof(Camera), typeof(HUDCamera)) });
+					// The player's own character stands on the scene's character marker (where the
+					// scene file puts it).
+					GameObject avatarMarker = new GameObject(AvatarMarker);
+					avatarMarker.transform.SetParent(mainScene.transform, false);
+					pellaNo.Objects.gtMarker marker = avatarMarker.AddComponent<pellaNo.Objects.gtMarker>();
+					gtFlashSceneData.MarkerData place = location.mainScene.sceneFile != null
+						? new gtFlashSceneData(location.mainScene.sceneFile).markers.Find(m => m.name == AvatarMarker) : null;
+					if (place != null)
+					{
+						avatarMarker.transform.localPosition = place.position;
+						marker.markerScale = place.scale;
+						marker.sortingLayer = place.sortingLayer;
+						marker.sortOrder = place.sortOrder;
+					}
+					SceneObjects.FillSerializedFields(avatarMarker.AddComponent<AvatarController>());
 					// The scene's NPC stands on its NPC marker, where the editor put a character factory.
 					GameObject npcMarker = new GameObject(NpcMarker);
 					npcMarker.transform.SetParent(mainScene.transform, false);
@@ -72,6 +90,10 @@ namespace UnityPlayer
 				screenObject.SetActive(false);
 				pellaNo.UI.gtCanvas canvas = screenObject.AddComponent<pellaNo.UI.gtCanvas>();
 				MonoBehaviour script = (MonoBehaviour)screenObject.AddComponent(screen);
+				if (script is CustScreen)
+				{
+					CustomizationScene.Build((CustScreen)script);
+				}
 				UIPrefabs.UseOwnCanvas(script, canvas);
 				UIPrefabs.MakeLayoutRows(script);
 				SceneObjects.FillUIFields(script);
