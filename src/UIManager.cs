@@ -155,7 +155,10 @@ public class UIManager : gtUIManager
 			gtLocation location = gtLocation.CurrentLocation;
 			if (currentScreen == null && location != null && location.Data != null && location.Data.isUIScreen)
 			{
-				scenes.StartSceneTransition(gtLocation.PreviousGameLocationData ?? scenes.GetDefaultScene());
+				// A screen opened from player select (the new player's look) goes back there.
+				gtLocationData previous = gtLocation.PreviousLocationData;
+				bool fromPlayerSelect = previous != null && previous.SceneName == scenes.GetPlayerSelectScene().SceneName;
+				scenes.StartSceneTransition(fromPlayerSelect ? previous : (gtLocation.PreviousGameLocationData ?? scenes.GetDefaultScene()));
 			}
 		}
 	}

@@ -69,6 +69,11 @@ namespace UnityPlayer
 				SceneObjects.FillUIFields(script);
 				UIPrefabs.WireLists(script);
 				StandInPlayer.AssignDataFiles(script);
+				if (screen == typeof(AvatarSelecter))
+				{
+					// The player select scene's buttons stand beside its avatar selecter.
+					screenObject.AddComponent<PlayerSelectUI>();
+				}
 				roots.Add(screenObject);
 			}
 
