@@ -15,6 +15,9 @@ namespace UnityPlayer
 		/// <summary>The boot scene's loading screen, also loaded again by a restart.</summary>
 		public const string LoadingScene = "Loading";
 
+		/// <summary>The marker of a location where the player's character (AvatarController) stands.</summary>
+		const string AvatarMarker = "_character_marker";
+
 		/// <summary>Scene name to the screen its root carries; any other scene is a location.</summary>
 		static readonly Dictionary<string, Type> Screens = new Dictionary<string, Type>
 		{
@@ -50,6 +53,21 @@ namespace UnityPlayer
 					SceneObjects.FillSerializedFields(location.mainScene);
 					location.mainScene.sceneFile = Resources.Load<TextAsset>("Scenes/" + sceneName);
 					roots.AddRange(new[] { new GameObject("Main Camera", typeof(Camera), typeof(SceneCamera)) { tag = "MainCamera" }, new GameObject("HUD Camera", typeof(Camera), typeof(HUDCamera)) });
+					// The player's own character stands on the scene's character marker (where the
+					// scene file puts it).
+					GameObject avatarMarker = new GameObject(AvatarMarker);
+					avatarMarker.transform.SetParent(mainScene.transform, false);
+					pellaNo.Objects.gtMarker marker = avatarMarker.AddComponent<pellaNo.Objects.gtMarker>();
+					gtFlashSceneData.MarkerData place = location.mainScene.sceneFile != null
+						? new gtFlashSceneData(location.mainScene.sceneFile).markers.Find(m => m.name == AvatarMarker) : null;
+					if (place != null)
+					{
+						avatarMarker.transform.localPosition = place.position;
+						marker.markerScale = place.scale;
+						marker.sortingLayer = place.sortingLayer;
+						marker.sortOrder = place.sortOrder;
+					}
+					SceneObjects.FillSerializedFields(avatarMarker.AddComponent<AvatarController>());
 				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
 				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);
@@ -64,6 +82,10 @@ namespace UnityPlayer
 				screenObject.SetActive(false);
 				pellaNo.UI.gtCanvas canvas = screenObject.AddComponent<pellaNo.UI.gtCanvas>();
 				MonoBehaviour script = (MonoBehaviour)screenObject.AddComponent(screen);
+				if (script is CustScreen)
+				{
+					CustomizationScene.Build((CustScreen)script);
+				}
 				UIPrefabs.UseOwnCanvas(script, canvas);
 				UIPrefabs.MakeLayoutRows(script);
 				SceneObjects.FillUIFields(script);
