@@ -785,6 +785,9 @@ public class Player : gtPlayer
 		Dictionary<string, object> summary = new Dictionary<string, object>();
 
 		Dictionary<string, object> playerInfo = new Dictionary<string, object>();
+		// The record carries the name and username the variable table holds.
+		this.friendRecord.Name = this.VarTable.GetString("player_name");
+		this.friendRecord.Username = this.VarTable.GetString("player_username");
 		playerInfo.Add("name", this.friendRecord.Name);
 		playerInfo.Add("username", this.friendRecord.Username);
 		playerInfo.Add("level", this.Data.CurrentLevel);

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using UnityEngine;
+using Xunit;
+using UnityPlayer;
+using GameServer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// A new player's character creation in PlayerSelect, through the player's own taps.
+	/// </summary>
+	public class PlayerTests : IDisposable
+	{
+		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "player-tests-" + Guid.NewGuid().ToString("N"));
+		LocalServer server;
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			if (server != null)
+			{
+				server.Dispose();
+			}
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+		}
+
+		[Fact]
+		public void ANewPlayerChoosesALookAndDoneCommitsThemAndTakesThemHome()
+		{
+			server = LocalServer.Start();
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				Player me = GameManager.Instance.GetGtComponent<Player>();
+				VariableTable vars = GameManager.Instance.GetGtComponent<VariableTable>();
+				Assert.Equal("PlayerSelect", Application.loadedLevelName);
+				Assert.True(string.IsNullOrEmpty(me.PlayerId));
+
+				player.Type("tap AvatarSelecter.SetSex boy");
+				player.Type("tap PlayerSelectUI.OnCustomizeClicked");
+				player.RunFrames(30);
+				Assert.Equal("Customization", Application.loadedLevelName);
+				// Leaving the look goes back to player select, still uncommitted.
+				player.Type("back");
+				player.RunFrames(30);
+				Assert.Equal("PlayerSelect", Application.loadedLevelName);
+				Assert.Equal(0, vars.GetValue("player_selected"));
+
+				player.Type("tap PlayerSelectUI.OnDoneClicked");
+				player.RunFrames(60);
+				Assert.Equal("home_apartment", Application.loadedLevelName);
+				Assert.True(Guid.TryParse(me.PlayerId, out _));
+				Assert.Equal(me.PlayerId, PlayerPrefs.GetString("player_id"));
+				Assert.Equal(1, vars.GetValue("player_selected"));
+				Assert.Equal("he", vars.GetString("player_heshe"));
+				Assert.Equal(500, me.Data.GetValue("cash"));
+
+				// The server holds the new player's public record, with the random name commit gave.
+				string summary = new HttpClient().GetStringAsync(server.BaseUrl + "/char_summary/" + me.PlayerId + "/char_1").Result;
+				Assert.True(summary.Contains("\"name\":\"" + vars.GetString("player_name") + "\""), summary);
+				Assert.Contains("\"sex\":0", summary);
+
+				// The name entry (the launch_keyboard quest event's popup) refuses a profane name, and
+				// the record takes the typed one.
+				player.Type("back");
+				player.RunFrames(30);
+				GameManager.Instance.GetGtComponent<PopupManager>().PopupKeyboard("player_name", vars.GetString("player_name"));
+				player.RunFrames(30);
+				player.Type("tap SelectableKeyboardText");
+				player.Type("type darn it");
+				Assert.Contains("Looks like your text contains profanity", player.Type("look"));
+				Assert.NotEqual("darn it", vars.GetString("player_name"));
+				player.RunFrames(30);
+				player.Type("tap SimplePopup.HandleButtonPressed");
+				player.RunFrames(30);
+				player.Type("tap SelectableKeyboardText");
+				player.Type("type Robin");
+				player.RunFrames(30);
+				summary = new HttpClient().GetStringAsync(server.BaseUrl + "/char_summary/" + me.PlayerId + "/char_1").Result;
+				Assert.True(summary.Contains("\"name\":\"Robin\""), summary);
+			}
+		}
+	}
+}
