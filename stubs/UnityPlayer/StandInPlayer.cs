@@ -6,6 +6,7 @@
 // runs frames. Everything past that is the game's own code.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
@@ -87,15 +88,28 @@ namespace UnityPlayer
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
 			{ "MasteryManager", "masteryCSV", "masteries" },
 			{ "gtGameManager", "linksCSV", "links" },
+			{ "CustomizationEngine", "storeItemsCsv", "store_items" },
+			{ "CustomizationEngine", "storeColoursCsv", "store_colours" },
+			{ "CustomizationEngine", "featuredItemsCsv", "featured_items" },
 			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
+			{ "NPCManager", "npcsCsv", "npcs" },
+			{ "NPCManager", "jobsCsv", "npc_jobs" },
 			{ "SocialNetwork", "videoPostsCsv", "video_posts" },
 		};
+
+		/// <summary>
+		/// The character prefabs under Resources/Characters, each built from its flash scene file there.
+		/// </summary>
+		static readonly string[] Characters = { "girl", "boy" };
 
 		/// <summary>
 		/// The player's values (currencies and counters): the level table pays cash, energy and gems,
 		/// the community event counts droplets.
 		/// </summary>
 		static readonly string[] PlayerValues = { "energy", "xp", "cash", "gems", "droplets" };
+
+		/// <summary>The icon cache's folder under Resources (its blank art lists the icons there are).</summary>
+		const string IconDirectory = "Icons";
 
 		/// <summary>The scene addition prefabs (Prefabs/SceneAdditions), each a flash scene.</summary>
 		static readonly string[] SceneAdditions = { "fountain_anim", "pigeons_anim" };
@@ -188,6 +202,8 @@ namespace UnityPlayer
 
 		static void BuildBootScene(string serverUrl)
 		{
+			// The ad networks' reward callback goes to the game's server.
+			Plugins.AdNetworks.RewardCallbackUrl = serverUrl + "/video_reward";
 			GameObject managerObject = new GameObject("GameManager");
 			managerObject.SetActive(false);
 			GameManager manager = managerObject.AddComponent<GameManager>();
@@ -198,6 +214,7 @@ namespace UnityPlayer
 			manager.playerValues = new List<string>(PlayerValues);
 			SceneObjects.SetField(manager, "loadSceneName", SceneTable.LoadingScene);
 
+			RegisterCharacterPrefabs();
 			managerObject.SetActive(true);
 
 			SceneTable.Build(SceneTable.LoadingScene);
@@ -239,6 +256,12 @@ namespace UnityPlayer
 				if (popups != null)
 				{
 					UIPrefabs.AssignPopups(popups);
+				}
+
+				CustIconCache icons = component as CustIconCache;
+				if (icons != null)
+				{
+					SceneObjects.SetField(icons, "iconDirectory", IconDirectory);
 				}
 
 				NotificationTray tray = component as NotificationTray;
@@ -302,6 +325,32 @@ namespace UnityPlayer
 			SceneObjects.FillSerializedFields(transition);
 			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// The character prefabs ("Characters/girl"...): a blank object carrying a gtFlashScene with the
+		/// character's scene file and the slot selections the editor saved on it, which the file's slot
+		/// rows give (slot, name, colour category, pieces, mandatory 1/0, selected piece number).
+		/// </summary>
+		static void RegisterCharacterPrefabs()
+		{
+			foreach (string name in Characters)
+			{
+				TextAsset sceneFile = LoadData("Characters/" + name);
+				GameObject prefab = new GameObject(name);
+				prefab.SetActive(false);
+				gtFlashScene scene = prefab.AddComponent<gtFlashScene>();
+				SceneObjects.FillSerializedFields(scene);
+				scene.sceneFile = sceneFile;
+				foreach (List<string> row in gtCSV.GetCSVDataFromTextAsset(sceneFile))
+				{
+					if (row[0] == "slot" && row.Count >= 6)
+					{
+						scene.serializedCustomizations.Add(new SerializedCust { SlotName = row[1], Manditory = row[4] == "1", SelectedCust = int.Parse(row[5]) });
+					}
+				}
+				Resources.Register("Characters/" + name, prefab);
+			}
 		}
 
 		/// <summary>
@@ -377,6 +426,7 @@ namespace UnityPlayer
 				{ "MasteryProgress", typeof(MasteryNotification), NotificationTray.QueueType.Notification, 3f },
 				{ "EventProgress", typeof(EventPopIn), NotificationTray.QueueType.Notification, 4f },
 				{ "project_5star", typeof(ProjectProgressUI), NotificationTray.QueueType.Hud, 5f },
+				{ "new_customization", typeof(CustomizationPopIn), NotificationTray.QueueType.Hud, 6f },
 			};
 			List<NotificationTray.TrayItem> trayItems = new List<NotificationTray.TrayItem>();
 			for (int i = 0; i < items.GetLength(0); i++)
@@ -414,6 +464,12 @@ namespace UnityPlayer
 			{
 				object moPub = SceneObjects.GetField(ads, "moPubManager");
 				SceneObjects.SetField(moPub, "settings", LoadData("ad_settings"));
+				// A rewarded video zone of each network for each currency a video can pay.
+				string[] videoTypes = { "cash", "gems", "energy" };
+				SceneObjects.SetField(SceneObjects.GetField(ads, "adColonyManager"), "zones",
+					Array.ConvertAll(videoTypes, t => new AdManager.AdColonyManager.AdZone { type = t, zoneId = "vz_" + t }));
+				SceneObjects.SetField(SceneObjects.GetField(ads, "unityAdsManager"), "zones",
+					Array.ConvertAll(videoTypes, t => new AdManager.UnityAdsManager.AdZone { type = t, zoneId = "rewardedVideo" }));
 			}
 		}
 
@@ -429,8 +485,8 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// The scene manager's location list, read from locations.csv (id, scene, name, ui_screen,
-		/// adjacent ids separated by ';', sound category, task category, label on entrances; row 0 is
-		/// the header).
+		/// adjacent ids separated by ';', sound category, task category, label on entrances, social
+		/// (random NPCs stand there: 1/0), the fame cap of those NPCs; row 0 is the header).
 		/// </summary>
 		static gtLocationData[] ReadLocations()
 		{
@@ -448,6 +504,8 @@ namespace UnityPlayer
 				location.soundCatagory = row[5];
 				location.taskCatagory = row[6];
 				location.label = row.Count > 7 ? row[7] : string.Empty;
+				location.isSocial = row.Count > 8 && row[8] == "1";
+				double.TryParse(row.Count > 9 ? row[9] : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out location.maxFame);
 				locations.Add(location);
 			}
 			return locations.ToArray();

@@ -3,6 +3,7 @@
 // gtCanvas on the same object, its buttons and texts blank children), with the few inspector values the
 // player knows (layers, priorities, the bottom bar's buttons and their lock variables).
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using pellaNo.Manager;
@@ -106,6 +107,7 @@ namespace UnityPlayer
 			{
 				ui.ScreenPrefabs[i] = new gtUIManager.ScreenPrefab { ScreenName = Screens[i].Name, canvasPrefab = Make(Screens[i].Name, Screens[i].Screen, gtUIManager.Priority.Medium) };
 			}
+			AddSpecialFilter(Array.Find(ui.ScreenPrefabs, p => p.ScreenName == "IAP").canvasPrefab.GetComponent<IAPScreen>(), "starter_tab");
 			// The quest screen's rows show their selection on an Animator of their own.
 			QuestItemUI questItem = (QuestItemUI)SceneObjects.GetField(((GameObject)Resources.Load("Prefabs/UI/Quest")).GetComponent<QuestScreenUI>(), "QuestItemPrefab");
 			questItem.gameObject.AddComponent<Animator>();
@@ -115,9 +117,84 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("TopHUD", typeof(TopHUD), gtUIManager.Priority.AlwaysOn) },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = MakeBottomHud() },
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("bottom_options_canvas", typeof(OptionsHandler), gtUIManager.Priority.AlwaysOn) },
+				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("CallChat", typeof(CallChat), gtUIManager.Priority.AlwaysOn, "", MakeCallChatOption) },
 			};
+			MakeContactRow(((GameObject)Resources.Load("Prefabs/UI/Contacts")).GetComponent<ContactsScreen>());
+			MakeChatBubble("chat_bubble_canvas-dev");
+			MakeChatBubble("chat_bubble_canvas_flipped-dev");
 			// The followers HUD's counter and sticker animations play on its own Animator.
 			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn, "", hud => hud.gameObject.AddComponent<Animator>()) };
+		}
+
+		/// <summary>
+		/// The store screen's special tab, named as the special IAP tab of iap_products.csv: a blank
+		/// tab object with its normal, selected and pressed images and its text.
+		/// </summary>
+		static void AddSpecialFilter(IAPScreen store, string name)
+		{
+			GameObject tab = new GameObject(name, typeof(RectTransform));
+			tab.transform.SetParent(store.transform, false);
+			List<IAPScreen.SpecialFilter> filters = (List<IAPScreen.SpecialFilter>)SceneObjects.GetField(store, "specialFilters");
+			filters.Add(new IAPScreen.SpecialFilter
+			{
+				FilterName = name, FilterObject = tab, FilterNormal = Part<gtImage>(tab, "normal"), FilterSelected = Part<gtImage>(tab, "selected"),
+				FilterPressed = Part<gtImage>(tab, "pressed"), FilterText = Part<gtUIText>(tab, "text"),
+			});
+		}
+
+		static T Part<T>(GameObject owner, string name) where T : Component
+		{
+			GameObject part = new GameObject(name, typeof(RectTransform));
+			part.transform.SetParent(owner.transform, false);
+			return part.AddComponent<T>();
+		}
+
+		/// <summary>
+		/// The Contacts screen's row: one UI object carrying the contact's parts (ContactUI and the
+		/// group roles it switches off) on the row's rect; the list's and the row's sizes.
+		/// </summary>
+		static void MakeContactRow(ContactsScreen contacts)
+		{
+			GameObject row = new GameObject("contact_item", typeof(RectTransform));
+			row.SetActive(false);
+			foreach (Type part in new Type[] { typeof(BaseContactUIItem), typeof(GroupInviteUI), typeof(GroupMemberUI), typeof(GroupJoinUI), typeof(GroupLeaderUI), typeof(ContactUI) })
+			{
+				SceneObjects.FillUIFields((MonoBehaviour)(row.GetComponent(part) ?? row.AddComponent(part)));
+			}
+			// A row 100 high in a list 1000 high; the gift button shows its sprite on an image.
+			row.GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 100f);
+			((gtScrollRect)SceneObjects.GetField(contacts, "gtScrollRect")).GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 1000f);
+			((gtButton)SceneObjects.GetField(contacts, "sendGiftButton")).gameObject.AddComponent<gtImage>();
+			Resources.Register("Prefabs/UI/contact_item", row);
+			SceneObjects.SetField(contacts, "contactUIPrefab", row.GetComponent<BaseContactUIItem>());
+		}
+
+		/// <summary>
+		/// The phone call's animations (its own Animator) and its option row: a button with its open
+		/// animation and its row height.
+		/// </summary>
+		static void MakeCallChatOption(MonoBehaviour callChat)
+		{
+			callChat.gameObject.AddComponent<Animator>();
+			GameObject option = new GameObject("CallChatOption", typeof(RectTransform), typeof(gtButton), typeof(Animator), typeof(UnityEngine.UI.LayoutElement));
+			option.SetActive(false);
+			SceneObjects.FillUIFields(option.AddComponent<CallChatOption>());
+			Resources.Register("Prefabs/UI/CallChatOption", option);
+			SceneObjects.SetField(callChat, "optionPrefab", option.GetComponent<CallChatOption>());
+		}
+
+		/// <summary>
+		/// A chat bubble over a character (the character factory loads it from Prefabs/UI): a
+		/// world-space canvas carrying ChatWindow, its option a ChatUIOption with its Animator.
+		/// </summary>
+		static void MakeChatBubble(string name)
+		{
+			GameObject option = new GameObject("ChatUIOption", typeof(RectTransform), typeof(Animator));
+			option.SetActive(false);
+			ChatUIOption chatOption = option.AddComponent<ChatUIOption>();
+			SceneObjects.FillUIFields(chatOption);
+			Resources.Register("Prefabs/UI/" + name + "/ChatUIOption", option);
+			Make(name, typeof(ChatWindow), gtUIManager.Priority.AlwaysOn, "", window => SceneObjects.SetField(window, "optionPrefab", chatOption));
 		}
 
 		/// <summary>
