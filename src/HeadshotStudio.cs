@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using pellaNo.Objects;
 
@@ -6,15 +7,37 @@ using pellaNo.Objects;
 /// Makes and serves the small portrait pictures (headshots) of the player and the NPCs, by id:
 /// loading one is asynchronous, a caller that no longer wants it cancels, and a caller that is
 /// done with a texture releases it.
+/// The renderer is not rebuilt, so a headshot is a blank texture, made and kept per character; a
+/// load hands out a copy of it (made first when the character has none yet), on the next frame.
 /// </summary>
 public class HeadshotStudio : gtComponent
 {
+    /// <summary>Side of a headshot, in pixels.</summary>
+    private const int HeadshotSize = 128;
+
+    private readonly Dictionary<string, Texture2D> headshots = new Dictionary<string, Texture2D>();
+    private readonly List<KeyValuePair<string, Action<Texture2D>>> pendingLoads = new List<KeyValuePair<string, Action<Texture2D>>>();
+
     /// <summary>
     /// Renders the headshot of the NPC, or of the player when npc is null.
     /// </summary>
     public void GenerateHeadshot(NPC npc)
     {
-        throw new NotImplementedException();
+        if (KillSwitchManager.IsKilled(KillSwitchManager.HEADSHOTS_SAVE))
+        {
+            gtLogger.Log("headshots", "Headshots are switched off; none is made.");
+            return;
+        }
+
+        string id = npc != null ? npc.UniqueId : GameManager.Instance.GetGtComponent<Player>().PlayerId;
+        if (string.IsNullOrEmpty(id))
+        {
+            gtLogger.LogWarning("headshots", "No character id to make a headshot for.");
+            return;
+        }
+
+        MakeHeadshot(id);
+        gtLogger.Log("headshots", "Made the headshot of {0}.", id);
     }
 
     /// <summary>
@@ -22,7 +45,7 @@ public class HeadshotStudio : gtComponent
     /// </summary>
     public bool HeadshotExists(string id)
     {
-        throw new NotImplementedException();
+        return !string.IsNullOrEmpty(id) && headshots.ContainsKey(id);
     }
 
     /// <summary>
@@ -30,7 +53,18 @@ public class HeadshotStudio : gtComponent
     /// </summary>
     public void LoadHeadshot(string id, Action<Texture2D> onLoaded)
     {
-        throw new NotImplementedException();
+        if (string.IsNullOrEmpty(id) || onLoaded == null)
+        {
+            return;
+        }
+
+        if (KillSwitchManager.IsKilled(KillSwitchManager.HEADSHOTS_LOAD))
+        {
+            gtLogger.Log("headshots", "Headshot loading is switched off; {0} is not loaded.", id);
+            return;
+        }
+
+        pendingLoads.Add(new KeyValuePair<string, Action<Texture2D>>(id, onLoaded));
     }
 
     /// <summary>
@@ -38,7 +72,7 @@ public class HeadshotStudio : gtComponent
     /// </summary>
     public void CancelLoadHeadshot(string id, Action<Texture2D> onLoaded)
     {
-        throw new NotImplementedException();
+        pendingLoads.RemoveAll(load => load.Key == id && load.Value == onLoaded);
     }
 
     /// <summary>
@@ -46,6 +80,43 @@ public class HeadshotStudio : gtComponent
     /// </summary>
     public void ReleaseHeadshot(Texture2D headshot)
     {
-        throw new NotImplementedException();
+        if (headshot != null)
+        {
+            Destroy(headshot);
+        }
+    }
+
+    /// <summary>
+    /// Finishes the loads asked for before this frame.
+    /// </summary>
+    protected override void OnUpdate()
+    {
+        if (pendingLoads.Count == 0)
+        {
+            return;
+        }
+
+        List<KeyValuePair<string, Action<Texture2D>>> loads = new List<KeyValuePair<string, Action<Texture2D>>>(pendingLoads);
+        pendingLoads.Clear();
+        for (int i = 0; i < loads.Count; ++i)
+        {
+            Texture2D kept;
+            if (!headshots.TryGetValue(loads[i].Key, out kept))
+            {
+                kept = MakeHeadshot(loads[i].Key);
+            }
+
+            Texture2D copy = new Texture2D(kept.width, kept.height);
+            copy.name = kept.name;
+            loads[i].Value(copy);
+        }
+    }
+
+    private Texture2D MakeHeadshot(string id)
+    {
+        Texture2D headshot = new Texture2D(HeadshotSize, HeadshotSize);
+        headshot.name = id;
+        headshots[id] = headshot;
+        return headshot;
     }
 }

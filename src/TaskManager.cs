@@ -736,6 +736,24 @@ public class TaskManager : gtTaskManager
 		return FindTask(taskId) as GigTask;
 	}
 
+	/// <summary>A group gig task's options were opened (GigTask.OptionsOpened).</summary>
+	public void GigTaskOptionsOpened(GigTask task)
+	{
+		OnGigTaskOptionsOpened(task);
+	}
+
+	/// <summary>A group gig task's option was clicked; the gig manager decides whether it progresses.</summary>
+	public void GigTaskOptionClicked(GigTask task, gtTaskOption option, GigManager.ServerCallResponse response)
+	{
+		OnGigTaskOptionClicked(task, option, response);
+	}
+
+	/// <summary>A group gig task's option completed; the gig manager reports it to the server.</summary>
+	public void GigTaskOptionCompleted(GigTask task, gtTaskOption option, GigManager.ServerCallResponse response)
+	{
+		OnGigTaskOptionCompleted(task, option, response);
+	}
+
 	/// <summary>
 	/// Makes exactly the group gig tasks with these ids active.
 	/// </summary>

@@ -43,6 +43,51 @@ namespace GameServer
 			public string Body;
 		}
 
+		/// <summary>A refused request: answered with this status and the error body.</summary>
+		sealed class Refusal : Exception
+		{
+			public readonly int Status;
+
+			public Refusal(int status, string reason) : base(reason)
+			{
+				Status = status;
+			}
+		}
+
+		/// <summary>A krew: its members in join order (the leader first), the open invites and the gigs it finished.</summary>
+		sealed class Group
+		{
+			public string Id;
+			public string Name;
+			public int Capacity = 3;
+			public int Gigs;
+			public string LeaderId;
+			public List<KeyValuePair<string, long>> Members = new List<KeyValuePair<string, long>>();
+			public Dictionary<string, long> Invites = new Dictionary<string, long>();
+		}
+
+		/// <summary>A group gig: its definition's tasks, each with three options (state, owner, project reward).</summary>
+		sealed class Gig
+		{
+			public string Id;
+			public string GroupId;
+			public string ProjectName;
+			public long StartTime;
+			public int MaxActiveTasks;
+			public string State = "active";
+			public List<string> Members = new List<string>();
+			public List<string> TaskIds = new List<string>();
+			public List<string> ActiveTaskIds = new List<string>();
+			public Dictionary<string, GigOption[]> Tasks = new Dictionary<string, GigOption[]>();
+		}
+
+		sealed class GigOption
+		{
+			public string State = "unclaimed";
+			public string Owner = string.Empty;
+			public int Reward;
+		}
+
 		sealed class Route
 		{
 			public string Method;
@@ -72,6 +117,11 @@ namespace GameServer
 		readonly Dictionary<string, JsonElement> saves = new Dictionary<string, JsonElement>();
 		/// <summary>The social account labels attached to each player ("fb_&lt;id&gt;").</summary>
 		readonly Dictionary<string, HashSet<string>> labels = new Dictionary<string, HashSet<string>>();
+		/// <summary>The krews and the group gigs, by id.</summary>
+		readonly Dictionary<string, Group> groups = new Dictionary<string, Group>();
+		readonly Dictionary<string, Gig> gigs = new Dictionary<string, Gig>();
+		int lastGroupId;
+		int lastGigId;
 
 		/// <summary>"http://127.0.0.1:&lt;port&gt;": the game's server setting (host, no path).</summary>
 		public string BaseUrl { get; }
@@ -139,6 +189,20 @@ namespace GameServer
 			AddRoute("GET", "/save_info", SaveInfo);
 			AddRoute("POST", "/save_delete/{pid}", DeleteSave);
 			AddRoute("POST", "/labels_add/{pid}", AddLabels);
+			AddRoute("GET", "/group/{gid}", GetGroup);
+			AddRoute("POST", "/group_create", CreateGroup);
+			AddRoute("POST", "/group_join/{gid}", JoinGroup);
+			AddRoute("POST", "/group_name/{gid}", RenameGroup);
+			AddRoute("POST", "/group_invite/{gid}", InviteToGroup);
+			AddRoute("POST", "/group_cancel_invite/{gid}", CancelGroupInvite);
+			AddRoute("POST", "/group_leave/{gid}", LeaveGroup);
+			AddRoute("POST", "/group_kick/{gid}/{mid}", KickFromGroup);
+			AddRoute("POST", "/group_request_invite/{gid}", RequestGroupInvite);
+			AddRoute("GET", "/gig/{gig}", GetGig);
+			AddRoute("POST", "/gig_create", CreateGig);
+			AddRoute("POST", "/gig_join/{gig}", JoinGig);
+			AddRoute("POST", "/gig_claim_task/{gig}/{task}/{option}", ClaimGigTask);
+			AddRoute("POST", "/gig_complete_task/{gig}/{task}/{option}", CompleteGigTask);
 		}
 
 		/// <summary>
@@ -352,6 +416,393 @@ namespace GameServer
 
 		#endregion
 
+		#region Groups and gigs
+
+		/// <summary>
+		/// The group JSON: {"result": {"&lt;id&gt;": {"name", "capacity", "id", "gigs", "members":
+		/// {"&lt;n&gt;": {"id", "rank", "join_time"}}, "invites": {"&lt;friendId&gt;": {"sent_at"}}}}}.
+		/// </summary>
+		static object GroupAnswer(Group group)
+		{
+			Dictionary<string, object> members = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, long> member in group.Members)
+			{
+				members[members.Count.ToString()] = new Dictionary<string, object>
+				{
+					{ "id", member.Key }, { "rank", member.Key == group.LeaderId ? "leader" : "member" }, { "join_time", member.Value }
+				};
+			}
+			Dictionary<string, object> invites = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, long> invite in group.Invites)
+				invites[invite.Key] = new Dictionary<string, object> { { "sent_at", invite.Value } };
+			return new Dictionary<string, object>
+			{
+				{ "result", new Dictionary<string, object>
+					{
+						{ group.Id, new Dictionary<string, object>
+							{
+								{ "name", group.Name }, { "capacity", group.Capacity }, { "id", group.Id }, { "gigs", group.Gigs },
+								{ "members", members }, { "invites", invites }
+							}
+						}
+					}
+				}
+			};
+		}
+
+		Group FindGroup(Request request)
+		{
+			Group group;
+			if (!groups.TryGetValue(request.Args["gid"], out group))
+				throw new Refusal(404, "No group " + request.Args["gid"]);
+			return group;
+		}
+
+		static bool IsMember(Group group, string playerId)
+		{
+			return group.Members.Exists(member => member.Key == playerId);
+		}
+
+		/// <summary>
+		/// Takes the player out of the group; the oldest member left leads, and an empty group is gone.
+		/// </summary>
+		void RemoveMember(Group group, string playerId)
+		{
+			group.Members.RemoveAll(member => member.Key == playerId);
+			if (group.Members.Count == 0)
+				groups.Remove(group.Id);
+			else if (group.LeaderId == playerId)
+				group.LeaderId = group.Members[0].Key;
+		}
+
+		/// <summary>
+		/// Puts a group message into a player's box: {"msg_data": {"friendId", "groupId", "groupName"}}.
+		/// </summary>
+		void SendGroupMessage(string recipient, uint type, string friendId, Group group)
+		{
+			Dictionary<string, object> data = new Dictionary<string, object>
+			{
+				{ "msg_data", new Dictionary<string, object> { { "friendId", friendId }, { "groupId", group.Id }, { "groupName", group.Name } } }
+			};
+			Message message = new Message { Type = type, From = friendId, Data = JsonSerializer.SerializeToElement(data) };
+			message.Id = (++lastMessageId).ToString();
+			MessageBox(recipient).Add(message);
+		}
+
+		/// <summary>Tells every member but one that the group changed (type 100).</summary>
+		void SendGroupUpdated(Group group, string changedBy)
+		{
+			foreach (KeyValuePair<string, long> member in group.Members)
+			{
+				if (member.Key != changedBy)
+					SendGroupMessage(member.Key, 100, changedBy, group);
+			}
+		}
+
+		object GetGroup(Request request)
+		{
+			lock (state)
+				return GroupAnswer(FindGroup(request));
+		}
+
+		/// <summary>?id=&lt;leader&gt;&amp;name=: a new krew led by the player, who leaves any other.</summary>
+		object CreateGroup(Request request)
+		{
+			string playerId = request.Query["id"];
+			lock (state)
+			{
+				foreach (Group other in new List<Group>(groups.Values))
+				{
+					if (IsMember(other, playerId))
+						RemoveMember(other, playerId);
+				}
+				Group group = new Group { Id = "g" + (++lastGroupId), Name = request.Query["name"] ?? string.Empty, LeaderId = playerId };
+				group.Members.Add(new KeyValuePair<string, long>(playerId, DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
+				groups[group.Id] = group;
+				return GroupAnswer(group);
+			}
+		}
+
+		/// <summary>
+		/// The player joins (leaving any other krew) and the members hear it (108); a full krew answers
+		/// 400 and its leader hears of the attempt (106).
+		/// </summary>
+		object JoinGroup(Request request)
+		{
+			string playerId = request.Query["id"];
+			lock (state)
+			{
+				Group group = FindGroup(request);
+				if (IsMember(group, playerId))
+					return GroupAnswer(group);
+				if (group.Members.Count >= group.Capacity)
+				{
+					SendGroupMessage(group.LeaderId, 106, playerId, group);
+					throw new Refusal(400, "The group is full");
+				}
+				foreach (Group other in new List<Group>(groups.Values))
+				{
+					if (other != group && IsMember(other, playerId))
+					{
+						RemoveMember(other, playerId);
+						SendGroupUpdated(other, playerId);
+					}
+				}
+				group.Invites.Remove(playerId);
+				foreach (KeyValuePair<string, long> member in group.Members)
+					SendGroupMessage(member.Key, 108, playerId, group);
+				group.Members.Add(new KeyValuePair<string, long>(playerId, DateTimeOffset.UtcNow.ToUnixTimeSeconds()));
+				return GroupAnswer(group);
+			}
+		}
+
+		object RenameGroup(Request request)
+		{
+			lock (state)
+			{
+				Group group = FindGroup(request);
+				if (!IsMember(group, request.Query["id"]))
+					throw new Refusal(403, "Not a member");
+				group.Name = request.Query["name"] ?? group.Name;
+				SendGroupUpdated(group, request.Query["id"]);
+				return GroupAnswer(group);
+			}
+		}
+
+		/// <summary>?invitee=: the invite is kept and sent to the invitee (107).</summary>
+		object InviteToGroup(Request request)
+		{
+			lock (state)
+			{
+				Group group = FindGroup(request);
+				if (!IsMember(group, request.Query["id"]))
+					throw new Refusal(403, "Not a member");
+				string invitee = request.Query["invitee"];
+				group.Invites[invitee] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				SendGroupMessage(invitee, 107, request.Query["id"], group);
+				return GroupAnswer(group);
+			}
+		}
+
+		/// <summary>
+		/// ?invitee=: the invite is dropped; the invitee declining tells the leader (109), a member
+		/// cancelling tells the invitee (110).
+		/// </summary>
+		object CancelGroupInvite(Request request)
+		{
+			lock (state)
+			{
+				Group group = FindGroup(request);
+				string invitee = request.Query["invitee"];
+				group.Invites.Remove(invitee);
+				if (request.Query["id"] == invitee)
+					SendGroupMessage(group.LeaderId, 109, invitee, group);
+				else
+					SendGroupMessage(invitee, 110, request.Query["id"], group);
+				return GroupAnswer(group);
+			}
+		}
+
+		object LeaveGroup(Request request)
+		{
+			lock (state)
+			{
+				Group group = FindGroup(request);
+				RemoveMember(group, request.Query["id"]);
+				SendGroupUpdated(group, request.Query["id"]);
+				return new Dictionary<string, object>();
+			}
+		}
+
+		/// <summary>The leader takes a member out; the member and the rest hear the group changed (100).</summary>
+		object KickFromGroup(Request request)
+		{
+			lock (state)
+			{
+				Group group = FindGroup(request);
+				if (group.LeaderId != request.Query["id"])
+					throw new Refusal(403, "Only the leader kicks");
+				string kicked = request.Args["mid"];
+				if (IsMember(group, kicked))
+				{
+					RemoveMember(group, kicked);
+					SendGroupMessage(kicked, 100, request.Query["id"], group);
+					SendGroupUpdated(group, request.Query["id"]);
+				}
+				return GroupAnswer(group);
+			}
+		}
+
+		/// <summary>The player asks to be invited; the leader hears it (103).</summary>
+		object RequestGroupInvite(Request request)
+		{
+			lock (state)
+			{
+				Group group = FindGroup(request);
+				SendGroupMessage(group.LeaderId, 103, request.Query["id"], group);
+				return GroupAnswer(group);
+			}
+		}
+
+		/// <summary>
+		/// The gig JSON: {"result": {"&lt;id&gt;": {"id", "project_name", "start_time", "progress",
+		/// "members", "state", "active_tasks": {"&lt;taskId&gt;": {"options": [{"state", "owner"} x3]}}}}}.
+		/// </summary>
+		static object GigAnswer(Gig gig)
+		{
+			int progress = 0;
+			Dictionary<string, object> active = new Dictionary<string, object>();
+			foreach (string taskId in gig.ActiveTaskIds)
+			{
+				List<object> options = new List<object>();
+				foreach (GigOption option in gig.Tasks[taskId])
+				{
+					options.Add(new Dictionary<string, object> { { "state", option.State }, { "owner", option.Owner } });
+					if (option.State == "complete")
+						progress += option.Reward;
+				}
+				active[taskId] = new Dictionary<string, object> { { "options", options } };
+			}
+			return new Dictionary<string, object>
+			{
+				{ "result", new Dictionary<string, object>
+					{
+						{ gig.Id, new Dictionary<string, object>
+							{
+								{ "id", gig.Id }, { "project_name", gig.ProjectName }, { "start_time", gig.StartTime }, { "progress", progress },
+								{ "members", gig.Members }, { "state", gig.State }, { "active_tasks", active }
+							}
+						}
+					}
+				}
+			};
+		}
+
+		Gig FindGig(Request request)
+		{
+			Gig gig;
+			if (!gigs.TryGetValue(request.Args["gig"], out gig))
+				throw new Refusal(404, "No gig " + request.Args["gig"]);
+			return gig;
+		}
+
+		static bool IsTaskComplete(GigOption[] options)
+		{
+			return Array.TrueForAll(options, option => option.State == "complete");
+		}
+
+		/// <summary>
+		/// Tasks become active in their order while fewer than max_active_tasks active ones are
+		/// unfinished; when every task is complete the gig is "complete" and its krew counts it.
+		/// </summary>
+		void UpdateGigTasks(Gig gig)
+		{
+			foreach (string taskId in gig.TaskIds)
+			{
+				if (gig.ActiveTaskIds.FindAll(id => !IsTaskComplete(gig.Tasks[id])).Count >= gig.MaxActiveTasks)
+					break;
+				if (!gig.ActiveTaskIds.Contains(taskId))
+					gig.ActiveTaskIds.Add(taskId);
+			}
+			if (gig.State != "complete" && gig.TaskIds.TrueForAll(id => IsTaskComplete(gig.Tasks[id])))
+			{
+				gig.State = "complete";
+				Group group;
+				if (groups.TryGetValue(gig.GroupId, out group))
+					group.Gigs++;
+			}
+		}
+
+		object GetGig(Request request)
+		{
+			lock (state)
+				return GigAnswer(FindGig(request));
+		}
+
+		/// <summary>
+		/// {"gig_def": {"group_id", "project_name", "target", "duration", "max_active_tasks", "capacity",
+		/// "tasks": {"&lt;taskId&gt;": {"option_rewards": [p0, p1, p2], "cooldown"}}}}: a gig started by the player.
+		/// </summary>
+		object CreateGig(Request request)
+		{
+			JsonElement definition = JsonSerializer.Deserialize<JsonElement>(request.Body).GetProperty("gig_def");
+			Gig gig = new Gig
+			{
+				GroupId = definition.GetProperty("group_id").GetString(),
+				ProjectName = definition.GetProperty("project_name").GetString(),
+				StartTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+				MaxActiveTasks = definition.GetProperty("max_active_tasks").GetInt32()
+			};
+			gig.Members.Add(request.Query["id"]);
+			foreach (JsonProperty task in definition.GetProperty("tasks").EnumerateObject())
+			{
+				List<GigOption> options = new List<GigOption>();
+				foreach (JsonElement reward in task.Value.GetProperty("option_rewards").EnumerateArray())
+					options.Add(new GigOption { Reward = reward.GetInt32() });
+				gig.TaskIds.Add(task.Name);
+				gig.Tasks[task.Name] = options.ToArray();
+			}
+			lock (state)
+			{
+				gig.Id = "gig" + (++lastGigId);
+				UpdateGigTasks(gig);
+				gigs[gig.Id] = gig;
+				return GigAnswer(gig);
+			}
+		}
+
+		object JoinGig(Request request)
+		{
+			lock (state)
+			{
+				Gig gig = FindGig(request);
+				if (!gig.Members.Contains(request.Query["id"]))
+					gig.Members.Add(request.Query["id"]);
+				return GigAnswer(gig);
+			}
+		}
+
+		GigOption FindGigOption(Gig gig, Request request)
+		{
+			GigOption[] options;
+			int index;
+			if (!gig.Tasks.TryGetValue(request.Args["task"], out options) || !int.TryParse(request.Args["option"], out index) || index < 0 || index >= options.Length)
+				throw new Refusal(404, "No such task option");
+			return options[index];
+		}
+
+		/// <summary>An unclaimed option of an active task becomes the player's; answers 400 once taken.</summary>
+		object ClaimGigTask(Request request)
+		{
+			lock (state)
+			{
+				Gig gig = FindGig(request);
+				GigOption option = FindGigOption(gig, request);
+				if (option.State != "unclaimed" || !gig.ActiveTaskIds.Contains(request.Args["task"]))
+					throw new Refusal(400, "The option is taken");
+				option.State = "claimed";
+				option.Owner = request.Query["id"];
+				return GigAnswer(gig);
+			}
+		}
+
+		/// <summary>The player's claimed option is complete; answers 400 for another's option.</summary>
+		object CompleteGigTask(Request request)
+		{
+			lock (state)
+			{
+				Gig gig = FindGig(request);
+				GigOption option = FindGigOption(gig, request);
+				if (option.Owner != request.Query["id"])
+					throw new Refusal(400, "Not the player's option");
+				option.State = "complete";
+				UpdateGigTasks(gig);
+				return GigAnswer(gig);
+			}
+		}
+
+		#endregion
+
 		#region HTTP
 
 		void AddRoute(string method, string path, Handler answer)
@@ -405,6 +856,11 @@ namespace GameServer
 				{
 					body = route.Answer(request);
 				}
+			}
+			catch (Refusal refusal)
+			{
+				status = refusal.Status;
+				body = Error(status, "Refused", refusal.Message);
 			}
 			catch (Exception e)
 			{

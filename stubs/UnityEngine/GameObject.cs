@@ -69,6 +69,9 @@ namespace UnityEngine
 		#region components
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
+		/// <summary>The components being added while their required ones are added first.</summary>
+		readonly List<Type> requiring = new List<Type>();
+
 		public Component AddComponent(Type componentType)
 		{
 			if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
@@ -82,12 +85,15 @@ namespace UnityEngine
 					Engine.ReplaceTransform(this);
 				return ownTransform;
 			}
+			// Components that require each other are each added once: one being added is not added again.
+			requiring.Add(componentType);
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				Type needed = req.m_Type0;
-				if (needed != null && !needed.IsAbstract && GetComponent(needed) == null)
+				if (needed != null && !needed.IsAbstract && GetComponent(needed) == null && !requiring.Contains(needed))
 					AddComponent(needed);
 			}
+			requiring.Remove(componentType);
 			Component component = (Component)Activator.CreateInstance(componentType, true);
 			component.owner = this;
 			components.Add(component);

@@ -69,6 +69,7 @@ namespace UnityPlayer
 			{
 				ui.ScreenPrefabs[i] = new gtUIManager.ScreenPrefab { ScreenName = Screens[i].Name, canvasPrefab = Make(Screens[i].Name, Screens[i].Screen, gtUIManager.Priority.Medium) };
 			}
+			AddGroupRoles(ui.ScreenPrefabs[0].canvasPrefab.GetComponent<ContactsScreen>());
 
 			ui.HudPrefabs = new gtUIManager.HudPrefab[]
 			{
@@ -77,6 +78,24 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("bottom_options_canvas", typeof(OptionsHandler), gtUIManager.Priority.AlwaysOn) },
 			};
 			ui.PersistentHUDs = new gtCanvas[] { Make("FollowersHUD", typeof(FollowersHUD), gtUIManager.Priority.AlwaysOn) };
+		}
+
+		/// <summary>
+		/// The Contacts screen's row is a UI object (a RectTransform, whose height the list reads) that
+		/// also carries the group tab's roles (leader, member, join and invite; each requires the
+		/// others), their buttons and title blank children; the group tab's rows show in its scroller.
+		/// </summary>
+		static void AddGroupRoles(ContactsScreen contacts)
+		{
+			GameObject row = ((Component)SceneObjects.GetField(contacts, "contactUIPrefab")).gameObject;
+			row.AddComponent<RectTransform>();
+			row.AddComponent<GroupLeaderUI>();
+			GroupTab groupTab = contacts.GetComponentInChildren<GroupTab>();
+			((Transform)SceneObjects.GetField(groupTab, "groupContent")).SetParent(((GameObject)SceneObjects.GetField(groupTab, "groupScroller")).transform, false);
+			foreach (MonoBehaviour role in new MonoBehaviour[] { row.GetComponent<GroupLeaderUI>(), row.GetComponent<GroupMemberUI>(), row.GetComponent<GroupJoinUI>(), row.GetComponent<GroupInviteUI>(), row.GetComponent<ContactUI>() })
+			{
+				SceneObjects.FillUIFields(role);
+			}
 		}
 
 		/// <summary>

@@ -1,0 +1,160 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+using GameServer;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Krews and group gigs with players (data folders) taking turns on one server stand-in: a krew
+	/// made on the Contacts screen's group tab, an invite accepted, a full krew, a kick; the server's
+	/// gig rules; the gig console commands.
+	/// </summary>
+	public class GroupTests : IDisposable
+	{
+		static readonly HttpClient client = new HttpClient();
+
+		readonly string root = Path.Combine(Path.GetTempPath(), "group-tests-" + Guid.NewGuid().ToString("N"));
+		readonly LocalServer server = LocalServer.Start();
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			server.Dispose();
+			if (Directory.Exists(root))
+			{
+				Directory.Delete(root, true);
+			}
+		}
+
+		/// <summary>A player already created (its id in PlayerPrefs), booted, who knows the other players as friends.</summary>
+		StandInPlayer Boot(string playerId, params Friend[] friends)
+		{
+			FrameDriver.Reset();
+			string folder = Path.Combine(root, playerId);
+			Directory.CreateDirectory(folder);
+			Application.persistentDataPath = folder;
+			PlayerPrefs.SetString("player_id", playerId);
+			PlayerPrefs.Save();
+			// The messages waiting wait until the friends are known (the friends list is not the server's here).
+			JsonElement waiting = JsonSerializer.Deserialize<JsonElement>(client.GetStringAsync(server.BaseUrl + "/msg/" + playerId).Result);
+			List<string> ids = new List<string>();
+			foreach (JsonElement message in waiting.GetProperty("messages").EnumerateArray())
+				ids.Add(message.GetProperty("id").GetString());
+			Post("/msg_delete/" + playerId, JsonSerializer.Serialize(new { ids }));
+			StandInPlayer player = StandInPlayer.Boot(folder, server.BaseUrl);
+			GameManager.Instance.GetGtComponent<SocialManager>().Friends.AddRange(friends);
+			foreach (JsonElement message in waiting.GetProperty("messages").EnumerateArray())
+				Post("/msg/" + playerId + "?id=" + message.GetProperty("from").GetString() + "&type=" + message.GetProperty("type").GetUInt32(), message.GetProperty("data").GetRawText());
+			return player;
+		}
+
+		static Friend Friend(string id, string name, string groupName = "")
+		{
+			return new Friend { Id = id, Name = name, GroupName = groupName };
+		}
+
+		static SocialGroup Krew
+		{
+			get { return GameManager.Instance.GetGtComponent<GroupManager>().JoinedGroup; }
+		}
+
+		static void Until(StandInPlayer player, Func<bool> done)
+		{
+			for (int i = 0; i < 200 && !done(); i++)
+			{
+				player.RunFrames(5);
+			}
+		}
+
+		/// <summary>Checks the message box until a popup showing the text is open; answers look.</summary>
+		static string WaitForPopup(StandInPlayer player, string text)
+		{
+			Until(player, () => { player.Type("msgchk"); return player.Type("look").Contains(text); });
+			return player.Type("look");
+		}
+
+		static void OpenGroupTab(StandInPlayer player)
+		{
+			player.Type("setv contacts_menu 1");
+			player.Type("setv show_bot_hud 1");
+			player.Type("reload");
+			player.Type("tap contactsButton");
+			player.Type("tap ContactsScreen.ShowGroup");
+		}
+
+		string Post(string path, string body = "post")
+		{
+			return client.PostAsync(server.BaseUrl + path, new StringContent(body)).Result.Content.ReadAsStringAsync().Result;
+		}
+
+		[Fact]
+		public void KrewMadeOnTheGroupTabTakesAnInvitedFriendRefusesWhenFullAndClearsAKickedMember()
+		{
+			string groupId;
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.OnStartButton");
+				Until(ann, () => Krew != null);
+				Assert.Equal("ann", Krew.LeaderId);
+				groupId = Krew.Id;
+
+				ann.Type("tap GroupTab.OnInviteButton");
+				Assert.Contains("Ben", ann.Type("look"));
+				ann.Type("tap GroupInviteUI.OnInviteButton");
+				Assert.Contains("Would you like to invite Ben to your group?", ann.Type("look"));
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				Until(ann, () => Krew.Invitations.Count == 1);
+				Assert.Equal("ben", Krew.Invitations[0].FriendId);
+			}
+
+			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
+			{
+				Assert.Contains("Ann wants to you to be in their group", WaitForPopup(ben, "Group Invitation"));
+				ben.Type("tap Alert.HandlePositiveButtonPressed");
+				Until(ben, () => Krew != null);
+				Assert.Equal(new[] { "ann", "ben" }, Krew.Members.ConvertAll(member => member.FriendId));
+				Assert.Empty(Krew.Invitations);
+			}
+
+			// A third member fills the krew; a fourth player's accepted invite is refused.
+			Post("/group_join/" + groupId + "?id=cat");
+			Post("/group_invite/" + groupId + "?id=ann&invitee=dan");
+			using (StandInPlayer dan = Boot("dan", Friend("ann", "Ann", "Rooftop Crew")))
+			{
+				WaitForPopup(dan, "Group Invitation");
+				dan.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Contains("You cannot join Ann's krew because Rooftop Crew is full.", WaitForPopup(dan, "is full"));
+				Assert.Null(Krew);
+			}
+
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				Assert.Contains("Ben has joined your group.", WaitForPopup(ann, "has joined"));
+				Until(ann, () => Krew != null && Krew.Members.Count == 3);
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.RemoveGroupMember cat Cat");
+				Assert.Contains("Are you sure you want to remove Cat from your group?", ann.Type("look"));
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				Until(ann, () => Krew.Members.Count == 2);
+				Assert.Equal(new[] { "ann", "ben" }, Krew.Members.ConvertAll(member => member.FriendId));
+			}
+
+			// The leader kicks the member while the member plays.
+			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
+			{
+				Until(ben, () => Krew != null);
+				Post("/group_kick/" + groupId + "/ben?id=ann");
+				Assert.Contains("Ann has kicked you from", WaitForPopup(ben, "kicked"));
+				Assert.Null(Krew);
+			}
+		}
+	}
+}
