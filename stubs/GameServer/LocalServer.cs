@@ -794,7 +794,7 @@ namespace GameServer
 				Gig gig = FindGig(request);
 				GigOption option = FindGigOption(gig, request);
 				if (option.Owner != request.Query["id"])
-					throw new Refusal(400, "Not the player's option");
+					throw new Refusal(400, "Not the owner");
 				option.State = "complete";
 				UpdateGigTasks(gig);
 				return GigAnswer(gig);

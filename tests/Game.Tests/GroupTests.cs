@@ -156,5 +156,55 @@ namespace Game.Tests
 				Assert.Null(Krew);
 			}
 		}
+
+		string Get(string path)
+		{
+			return client.GetStringAsync(server.BaseUrl + path).Result;
+		}
+
+		/// <summary>
+		/// The gig console and the gig button: sgig without the project's definition sends nothing,
+		/// jgig joins a gig on the server; the server's gig rules (one owner an option, only the owner
+		/// completes it, all tasks complete end the gig and count for the krew).
+		/// </summary>
+		[Fact]
+		public void GigCommandsAndTheServersGigRules()
+		{
+			string groupId = System.Text.RegularExpressions.Regex.Match(Post("/group_create?id=eve&name=Crew"), "\"id\":\"(g\\d+)\"").Groups[1].Value;
+			Post("/group_join/" + groupId + "?id=fay");
+			string created = Post("/gig_create?id=eve", "{\"gig_def\":{\"group_id\":\"" + groupId + "\",\"project_name\":\"gig_beach_party\",\"target\":10,\"duration\":3600,\"max_active_tasks\":1,\"capacity\":3,\"tasks\":{\"t1\":{\"option_rewards\":[1,2,3],\"cooldown\":0},\"t2\":{\"option_rewards\":[4,0,0],\"cooldown\":0}}}}");
+			Assert.Contains("\"state\":\"active\",\"active_tasks\":{\"t1\"", created);
+
+			using (StandInPlayer fay = Boot("fay"))
+			{
+				Assert.Equal("No active gig.", fay.Type("pgig"));
+				Assert.Equal("Usage: jgig <gig_id>", fay.Type("jgig"));
+				Assert.Equal("Request to start new gig has been sent", fay.Type("sgig " + groupId + " gig_beach_party"));
+				Assert.Equal("No active gig.", fay.Type("pgig"));
+				Assert.Equal("failServerCalls: True", fay.Type("fgig"));
+				Assert.Equal("failServerCalls: False", fay.Type("laggig"));
+				Assert.Equal("Request to join gig has been sent", fay.Type("jgig gig1"));
+				Until(fay, () => Get("/gig/gig1").Contains("\"members\":[\"eve\",\"fay\"]"));
+				Assert.Contains("\"members\":[\"eve\",\"fay\"]", Get("/gig/gig1"));
+			}
+
+			Assert.Contains("\"owner\":\"eve\"", Post("/gig_claim_task/gig1/t1/0?id=eve", "{}"));
+			Assert.Contains("The option is taken", Post("/gig_claim_task/gig1/t1/0?id=fay", "{}"));
+			Assert.Contains("The option is taken", Post("/gig_claim_task/gig1/t2/0?id=fay", "{}"));
+			Assert.Contains("Not the owner", Post("/gig_complete_task/gig1/t1/0?id=fay", "{}"));
+			Post("/gig_complete_task/gig1/t1/0?id=eve", "{}");
+			Post("/gig_claim_task/gig1/t1/1?id=fay", "{}");
+			Post("/gig_complete_task/gig1/t1/1?id=fay", "{}");
+			Post("/gig_claim_task/gig1/t1/2?id=fay", "{}");
+			Assert.Contains("\"progress\":6,\"members\":[\"eve\",\"fay\"],\"state\":\"active\"", Post("/gig_complete_task/gig1/t1/2?id=fay", "{}"));
+			Assert.Contains("\"t2\"", Get("/gig/gig1"));
+			for (int option = 0; option < 3; option++)
+			{
+				Post("/gig_claim_task/gig1/t2/" + option + "?id=eve", "{}");
+				Post("/gig_complete_task/gig1/t2/" + option + "?id=eve", "{}");
+			}
+			Assert.Contains("\"progress\":10,\"members\":[\"eve\",\"fay\"],\"state\":\"complete\"", Get("/gig/gig1"));
+			Assert.Contains("\"gigs\":1", Get("/group/" + groupId + "?id=eve"));
+		}
 	}
 }
