@@ -206,5 +206,29 @@ namespace Game.Tests
 			Assert.Contains("\"progress\":10,\"members\":[\"eve\",\"fay\"],\"state\":\"complete\"", Get("/gig/gig1"));
 			Assert.Contains("\"gigs\":1", Get("/group/" + groupId + "?id=eve"));
 		}
+
+		/// <summary>A friend's join request reaches the leader, who accepts it with an invite; the friend then declines it.</summary>
+		[Fact]
+		public void JoinRequestAcceptedByTheLeaderAndTheInviteDeclined()
+		{
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.OnStartButton");
+				Until(ann, () => Krew != null);
+				string groupId = Krew.Id;
+
+				Post("/group_request_invite/" + groupId + "?id=ben");
+				Assert.Contains("Ben wants to join your krew. Would you like to add Ben to your krew?", WaitForPopup(ann, "wants to join"));
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				Until(ann, () => Krew.Invitations.Count == 1);
+				Assert.Equal("ben", Krew.Invitations[0].FriendId);
+
+				Post("/group_cancel_invite/" + groupId + "?id=ben&invitee=ben");
+				Assert.Contains("Ben has declined your group invitation.", WaitForPopup(ann, "declined"));
+				Until(ann, () => Krew.Invitations.Count == 0);
+				Assert.Empty(Krew.Invitations);
+			}
+		}
 	}
 }
