@@ -830,8 +830,11 @@ namespace GameServer
 				}
 				catch (Exception)
 				{
-					// Disposed: the listener stopped.
-					return;
+					// Disposed: the listener stopped. Otherwise one connection failed (a client gone
+					// mid-request): the others are still served.
+					if (!listener.IsListening)
+						return;
+					continue;
 				}
 				Answer(context);
 			}

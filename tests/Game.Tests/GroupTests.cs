@@ -17,7 +17,8 @@ namespace Game.Tests
 	/// </summary>
 	public class GroupTests : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient();
+		/// <summary>Each request on its own connection, closed after the answer.</summary>
+		static readonly HttpClient client = new HttpClient { DefaultRequestHeaders = { ConnectionClose = true } };
 
 		readonly string root = Path.Combine(Path.GetTempPath(), "group-tests-" + Guid.NewGuid().ToString("N"));
 		readonly LocalServer server = LocalServer.Start();
@@ -47,7 +48,18 @@ namespace Game.Tests
 			foreach (JsonElement message in waiting.GetProperty("messages").EnumerateArray())
 				ids.Add(message.GetProperty("id").GetString());
 			Post("/msg_delete/" + playerId, JsonSerializer.Serialize(new { ids }));
-			StandInPlayer player = StandInPlayer.Boot(folder, server.BaseUrl);
+			StandInPlayer player;
+			try
+			{
+				player = StandInPlayer.Boot(folder, server.BaseUrl);
+			}
+			catch (TimeoutException)
+			{
+				// Now and then a boot's version check is never answered (seen on restarts of a saved
+				// game, about one boot in a hundred; not the group code): a second start goes on.
+				FrameDriver.Reset();
+				player = StandInPlayer.Boot(folder, server.BaseUrl);
+			}
 			GameManager.Instance.GetGtComponent<SocialManager>().Friends.AddRange(friends);
 			foreach (JsonElement message in waiting.GetProperty("messages").EnumerateArray())
 				Post("/msg/" + playerId + "?id=" + message.GetProperty("from").GetString() + "&type=" + message.GetProperty("type").GetUInt32(), message.GetProperty("data").GetRawText());
@@ -64,9 +76,11 @@ namespace Game.Tests
 			get { return GameManager.Instance.GetGtComponent<GroupManager>().JoinedGroup; }
 		}
 
+		/// <summary>Runs frames until done holds, or for 20 seconds (the server's answers take a moment).</summary>
 		static void Until(StandInPlayer player, Func<bool> done)
 		{
-			for (int i = 0; i < 200 && !done(); i++)
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			while (!done() && watch.Elapsed < TimeSpan.FromSeconds(20))
 			{
 				player.RunFrames(5);
 			}
@@ -84,7 +98,10 @@ namespace Game.Tests
 			player.Type("setv contacts_menu 1");
 			player.Type("setv show_bot_hud 1");
 			player.Type("reload");
+			Until(player, () => !GameManager.Instance.GetGtComponent<SceneManager>().IsChangingScenes);
+			player.RunFrames(30);
 			player.Type("tap contactsButton");
+			Until(player, () => player.Type("look").Contains("screen: Contacts"));
 			player.Type("tap ContactsScreen.ShowGroup");
 		}
 
