@@ -95,6 +95,8 @@ namespace Game.Tests
 
 		static void OpenGroupTab(StandInPlayer player)
 		{
+			// A goal the start completed shows its popup in front of the ones the krew opens.
+			Until(player, () => !player.Type("look").Contains("GoalCompletePopup") || player.Type("tap GoalCompletePopup.HandleButtonPressed") == null);
 			player.Type("setv contacts_menu 1");
 			player.Type("setv show_bot_hud 1");
 			player.Type("reload");

@@ -28,6 +28,14 @@ namespace Game.Tests
 
 		static FurnitureManager Furniture { get { return GameManager.Instance.GetGtComponent<FurnitureManager>(); } }
 
+		/// <summary>A new player, taken home.</summary>
+		static StandInPlayer BootAtHome(string folder)
+		{
+			StandInPlayer player = StandInPlayer.Boot(folder);
+			GameHost.GoHome(player);
+			return player;
+		}
+
 		/// <summary>Taps a furniture spot, then the options (the n-th in the bar) in turn.</summary>
 		static void Buy(StandInPlayer player, string node, params int[] options)
 		{
@@ -48,7 +56,7 @@ namespace Game.Tests
 		[Fact]
 		public void FurnitureBoughtForItsPriceStaysPlacedAfterARestartAndTooLittleCashIsRefused()
 		{
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			using (StandInPlayer player = BootAtHome(dataFolder))
 			{
 				int cash = Data.GetValue("cash");
 				player.Type("tap FurnitureClickable@furniture_couch_spot");
@@ -84,7 +92,7 @@ namespace Game.Tests
 		[Fact]
 		public void GemPiecesAreBoughtOnlyAfterTheAlertIsConfirmed()
 		{
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			using (StandInPlayer player = BootAtHome(dataFolder))
 			{
 				int gems = Data.GetValue("gems");
 				Buy(player, "furniture_couch", 2, 1);
@@ -110,7 +118,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFedPetIsHappyAndCantBeFedAgainUntilItsCooldownPasses()
 		{
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			using (StandInPlayer player = BootAtHome(dataFolder))
 			{
 				player.Type("addcash 1000");
 				Buy(player, "furniture_pet", 1);
