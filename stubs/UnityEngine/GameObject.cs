@@ -69,8 +69,8 @@ namespace UnityEngine
 		#region components
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		/// <summary>The components being added while their required ones are added first.</summary>
-		readonly List<Type> requiring = new List<Type>();
+		/// <summary>The component types whose required components are being added.</summary>
+		static readonly System.Collections.Generic.HashSet<Type> requiring = new System.Collections.Generic.HashSet<Type>();
 
 		public Component AddComponent(Type componentType)
 		{
@@ -85,15 +85,21 @@ namespace UnityEngine
 					Engine.ReplaceTransform(this);
 				return ownTransform;
 			}
-			// Components that require each other are each added once: one being added is not added again.
+			// Components that require each other (a cycle) are each added once.
 			requiring.Add(componentType);
-			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			try
 			{
-				Type needed = req.m_Type0;
-				if (needed != null && !needed.IsAbstract && GetComponent(needed) == null && !requiring.Contains(needed))
-					AddComponent(needed);
+				foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				{
+					Type needed = req.m_Type0;
+					if (needed != null && !needed.IsAbstract && GetComponent(needed) == null && !requiring.Contains(needed))
+						AddComponent(needed);
+				}
 			}
-			requiring.Remove(componentType);
+			finally
+			{
+				requiring.Remove(componentType);
+			}
 			Component component = (Component)Activator.CreateInstance(componentType, true);
 			component.owner = this;
 			components.Add(component);

@@ -6,6 +6,7 @@
 // runs frames. Everything past that is the game's own code.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
@@ -91,6 +92,8 @@ namespace UnityPlayer
 			{ "CustomizationEngine", "storeColoursCsv", "store_colours" },
 			{ "CustomizationEngine", "featuredItemsCsv", "featured_items" },
 			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
+			{ "NPCManager", "npcsCsv", "npcs" },
+			{ "NPCManager", "jobsCsv", "npc_jobs" },
 			{ "SocialNetwork", "videoPostsCsv", "video_posts" },
 		};
 
@@ -199,6 +202,8 @@ namespace UnityPlayer
 
 		static void BuildBootScene(string serverUrl)
 		{
+			// The ad networks' reward callback goes to the game's server.
+			Plugins.AdNetworks.RewardCallbackUrl = serverUrl + "/video_reward";
 			GameObject managerObject = new GameObject("GameManager");
 			managerObject.SetActive(false);
 			GameManager manager = managerObject.AddComponent<GameManager>();
@@ -458,6 +463,12 @@ namespace UnityPlayer
 			{
 				object moPub = SceneObjects.GetField(ads, "moPubManager");
 				SceneObjects.SetField(moPub, "settings", LoadData("ad_settings"));
+				// A rewarded video zone of each network for each currency a video can pay.
+				string[] videoTypes = { "cash", "gems", "energy" };
+				SceneObjects.SetField(SceneObjects.GetField(ads, "adColonyManager"), "zones",
+					Array.ConvertAll(videoTypes, t => new AdManager.AdColonyManager.AdZone { type = t, zoneId = "vz_" + t }));
+				SceneObjects.SetField(SceneObjects.GetField(ads, "unityAdsManager"), "zones",
+					Array.ConvertAll(videoTypes, t => new AdManager.UnityAdsManager.AdZone { type = t, zoneId = "rewardedVideo" }));
 			}
 		}
 
@@ -473,8 +484,8 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// The scene manager's location list, read from locations.csv (id, scene, name, ui_screen,
-		/// adjacent ids separated by ';', sound category, task category, label on entrances; row 0 is
-		/// the header).
+		/// adjacent ids separated by ';', sound category, task category, label on entrances, social
+		/// (random NPCs stand there: 1/0), the fame cap of those NPCs; row 0 is the header).
 		/// </summary>
 		static gtLocationData[] ReadLocations()
 		{
@@ -492,6 +503,8 @@ namespace UnityPlayer
 				location.soundCatagory = row[5];
 				location.taskCatagory = row[6];
 				location.label = row.Count > 7 ? row[7] : string.Empty;
+				location.isSocial = row.Count > 8 && row[8] == "1";
+				double.TryParse(row.Count > 9 ? row[9] : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out location.maxFame);
 				locations.Add(location);
 			}
 			return locations.ToArray();
