@@ -1,0 +1,253 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+using GameServer;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Krews and group gigs with players (data folders) taking turns on one server stand-in: a krew
+	/// made on the Contacts screen's group tab, an invite accepted, a full krew, a kick; the server's
+	/// gig rules; the gig console commands.
+	/// </summary>
+	public class GroupTests : IDisposable
+	{
+		/// <summary>Each request on its own connection, closed after the answer.</summary>
+		static readonly HttpClient client = new HttpClient { DefaultRequestHeaders = { ConnectionClose = true } };
+
+		readonly string root = Path.Combine(Path.GetTempPath(), "group-tests-" + Guid.NewGuid().ToString("N"));
+		readonly LocalServer server = LocalServer.Start();
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			server.Dispose();
+			if (Directory.Exists(root))
+			{
+				Directory.Delete(root, true);
+			}
+		}
+
+		/// <summary>A player already created (its id in PlayerPrefs), booted, who knows the other players as friends.</summary>
+		StandInPlayer Boot(string playerId, params Friend[] friends)
+		{
+			FrameDriver.Reset();
+			string folder = Path.Combine(root, playerId);
+			Directory.CreateDirectory(folder);
+			Application.persistentDataPath = folder;
+			PlayerPrefs.SetString("player_id", playerId);
+			PlayerPrefs.Save();
+			// The messages waiting wait until the friends are known (the friends list is not the server's here).
+			JsonElement waiting = JsonSerializer.Deserialize<JsonElement>(client.GetStringAsync(server.BaseUrl + "/msg/" + playerId).Result);
+			List<string> ids = new List<string>();
+			foreach (JsonElement message in waiting.GetProperty("messages").EnumerateArray())
+				ids.Add(message.GetProperty("id").GetString());
+			Post("/msg_delete/" + playerId, JsonSerializer.Serialize(new { ids }));
+			StandInPlayer player;
+			try
+			{
+				player = StandInPlayer.Boot(folder, server.BaseUrl);
+			}
+			catch (TimeoutException)
+			{
+				// Now and then a boot's version check is never answered (seen on restarts of a saved
+				// game, about one boot in a hundred; not the group code): a second start goes on.
+				FrameDriver.Reset();
+				player = StandInPlayer.Boot(folder, server.BaseUrl);
+			}
+			GameManager.Instance.GetGtComponent<SocialManager>().Friends.AddRange(friends);
+			foreach (JsonElement message in waiting.GetProperty("messages").EnumerateArray())
+				Post("/msg/" + playerId + "?id=" + message.GetProperty("from").GetString() + "&type=" + message.GetProperty("type").GetUInt32(), message.GetProperty("data").GetRawText());
+			return player;
+		}
+
+		static Friend Friend(string id, string name, string groupName = "")
+		{
+			return new Friend { Id = id, Name = name, GroupName = groupName };
+		}
+
+		static SocialGroup Krew
+		{
+			get { return GameManager.Instance.GetGtComponent<GroupManager>().JoinedGroup; }
+		}
+
+		/// <summary>Runs frames until done holds, or for 20 seconds (the server's answers take a moment).</summary>
+		static void Until(StandInPlayer player, Func<bool> done)
+		{
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			while (!done() && watch.Elapsed < TimeSpan.FromSeconds(20))
+			{
+				player.RunFrames(5);
+			}
+		}
+
+		/// <summary>Checks the message box until a popup showing the text is open; answers look.</summary>
+		static string WaitForPopup(StandInPlayer player, string text)
+		{
+			Until(player, () => { player.Type("msgchk"); return player.Type("look").Contains(text); });
+			return player.Type("look");
+		}
+
+		static void OpenGroupTab(StandInPlayer player)
+		{
+			// A goal the start completed shows its popup in front of the ones the krew opens.
+			Until(player, () => !player.Type("look").Contains("GoalCompletePopup") || player.Type("tap GoalCompletePopup.HandleButtonPressed") == null);
+			player.Type("setv contacts_menu 1");
+			player.Type("setv show_bot_hud 1");
+			player.Type("reload");
+			Until(player, () => !GameManager.Instance.GetGtComponent<SceneManager>().IsChangingScenes);
+			player.RunFrames(30);
+			player.Type("tap contactsButton");
+			Until(player, () => player.Type("look").Contains("screen: Contacts"));
+			player.Type("tap ContactsScreen.ShowGroup");
+		}
+
+		string Post(string path, string body = "post")
+		{
+			return client.PostAsync(server.BaseUrl + path, new StringContent(body)).Result.Content.ReadAsStringAsync().Result;
+		}
+
+		[Fact]
+		public void KrewMadeOnTheGroupTabTakesAnInvitedFriendRefusesWhenFullAndClearsAKickedMember()
+		{
+			string groupId;
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.OnStartButton");
+				Until(ann, () => Krew != null);
+				Assert.Equal("ann", Krew.LeaderId);
+				groupId = Krew.Id;
+
+				ann.Type("tap GroupTab.OnInviteButton");
+				Assert.Contains("Ben", ann.Type("look"));
+				ann.Type("tap GroupInviteUI.OnInviteButton");
+				Assert.Contains("Would you like to invite Ben to your group?", ann.Type("look"));
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				Until(ann, () => Krew.Invitations.Count == 1);
+				Assert.Equal("ben", Krew.Invitations[0].FriendId);
+			}
+
+			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
+			{
+				Assert.Contains("Ann wants to you to be in their group", WaitForPopup(ben, "Group Invitation"));
+				ben.Type("tap Alert.HandlePositiveButtonPressed");
+				Until(ben, () => Krew != null);
+				Assert.Equal(new[] { "ann", "ben" }, Krew.Members.ConvertAll(member => member.FriendId));
+				Assert.Empty(Krew.Invitations);
+			}
+
+			// A third member fills the krew; a fourth player's accepted invite is refused.
+			Post("/group_join/" + groupId + "?id=cat");
+			Post("/group_invite/" + groupId + "?id=ann&invitee=dan");
+			using (StandInPlayer dan = Boot("dan", Friend("ann", "Ann", "Rooftop Crew")))
+			{
+				WaitForPopup(dan, "Group Invitation");
+				dan.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Contains("You cannot join Ann's krew because Rooftop Crew is full.", WaitForPopup(dan, "is full"));
+				Assert.Null(Krew);
+			}
+
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				Assert.Contains("Ben has joined your group.", WaitForPopup(ann, "has joined"));
+				Until(ann, () => Krew != null && Krew.Members.Count == 3);
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.RemoveGroupMember cat Cat");
+				Assert.Contains("Are you sure you want to remove Cat from your group?", ann.Type("look"));
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				Until(ann, () => Krew.Members.Count == 2);
+				Assert.Equal(new[] { "ann", "ben" }, Krew.Members.ConvertAll(member => member.FriendId));
+			}
+
+			// The leader kicks the member while the member plays.
+			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
+			{
+				Until(ben, () => Krew != null);
+				Post("/group_kick/" + groupId + "/ben?id=ann");
+				Assert.Contains("Ann has kicked you from", WaitForPopup(ben, "kicked"));
+				Assert.Null(Krew);
+			}
+		}
+
+		string Get(string path)
+		{
+			return client.GetStringAsync(server.BaseUrl + path).Result;
+		}
+
+		/// <summary>
+		/// The gig console and the gig button: sgig without the project's definition sends nothing,
+		/// jgig joins a gig on the server; the server's gig rules (one owner an option, only the owner
+		/// completes it, all tasks complete end the gig and count for the krew).
+		/// </summary>
+		[Fact]
+		public void GigCommandsAndTheServersGigRules()
+		{
+			string groupId = System.Text.RegularExpressions.Regex.Match(Post("/group_create?id=eve&name=Crew"), "\"id\":\"(g\\d+)\"").Groups[1].Value;
+			Post("/group_join/" + groupId + "?id=fay");
+			string created = Post("/gig_create?id=eve", "{\"gig_def\":{\"group_id\":\"" + groupId + "\",\"project_name\":\"gig_beach_party\",\"target\":10,\"duration\":3600,\"max_active_tasks\":1,\"capacity\":3,\"tasks\":{\"t1\":{\"option_rewards\":[1,2,3],\"cooldown\":0},\"t2\":{\"option_rewards\":[4,0,0],\"cooldown\":0}}}}");
+			Assert.Contains("\"state\":\"active\",\"active_tasks\":{\"t1\"", created);
+
+			using (StandInPlayer fay = Boot("fay"))
+			{
+				Assert.Equal("No active gig.", fay.Type("pgig"));
+				Assert.Equal("Usage: jgig <gig_id>", fay.Type("jgig"));
+				Assert.Equal("Request to start new gig has been sent", fay.Type("sgig " + groupId + " gig_beach_party"));
+				Assert.Equal("No active gig.", fay.Type("pgig"));
+				Assert.Equal("failServerCalls: True", fay.Type("fgig"));
+				Assert.Equal("failServerCalls: False", fay.Type("laggig"));
+				Assert.Equal("Request to join gig has been sent", fay.Type("jgig gig1"));
+				Until(fay, () => Get("/gig/gig1").Contains("\"members\":[\"eve\",\"fay\"]"));
+				Assert.Contains("\"members\":[\"eve\",\"fay\"]", Get("/gig/gig1"));
+			}
+
+			Assert.Contains("\"owner\":\"eve\"", Post("/gig_claim_task/gig1/t1/0?id=eve", "{}"));
+			Assert.Contains("The option is taken", Post("/gig_claim_task/gig1/t1/0?id=fay", "{}"));
+			Assert.Contains("The option is taken", Post("/gig_claim_task/gig1/t2/0?id=fay", "{}"));
+			Assert.Contains("Not the owner", Post("/gig_complete_task/gig1/t1/0?id=fay", "{}"));
+			Post("/gig_complete_task/gig1/t1/0?id=eve", "{}");
+			Post("/gig_claim_task/gig1/t1/1?id=fay", "{}");
+			Post("/gig_complete_task/gig1/t1/1?id=fay", "{}");
+			Post("/gig_claim_task/gig1/t1/2?id=fay", "{}");
+			Assert.Contains("\"progress\":6,\"members\":[\"eve\",\"fay\"],\"state\":\"active\"", Post("/gig_complete_task/gig1/t1/2?id=fay", "{}"));
+			Assert.Contains("\"t2\"", Get("/gig/gig1"));
+			for (int option = 0; option < 3; option++)
+			{
+				Post("/gig_claim_task/gig1/t2/" + option + "?id=eve", "{}");
+				Post("/gig_complete_task/gig1/t2/" + option + "?id=eve", "{}");
+			}
+			Assert.Contains("\"progress\":10,\"members\":[\"eve\",\"fay\"],\"state\":\"complete\"", Get("/gig/gig1"));
+			Assert.Contains("\"gigs\":1", Get("/group/" + groupId + "?id=eve"));
+		}
+
+		/// <summary>A friend's join request reaches the leader, who accepts it with an invite; the friend then declines it.</summary>
+		[Fact]
+		public void JoinRequestAcceptedByTheLeaderAndTheInviteDeclined()
+		{
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.OnStartButton");
+				Until(ann, () => Krew != null);
+				string groupId = Krew.Id;
+
+				Post("/group_request_invite/" + groupId + "?id=ben");
+				Assert.Contains("Ben wants to join your krew. Would you like to add Ben to your krew?", WaitForPopup(ann, "wants to join"));
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				Until(ann, () => Krew.Invitations.Count == 1);
+				Assert.Equal("ben", Krew.Invitations[0].FriendId);
+
+				Post("/group_cancel_invite/" + groupId + "?id=ben&invitee=ben");
+				Assert.Contains("Ben has declined your group invitation.", WaitForPopup(ann, "declined"));
+				Until(ann, () => Krew.Invitations.Count == 0);
+				Assert.Empty(Krew.Invitations);
+			}
+		}
+	}
+}
