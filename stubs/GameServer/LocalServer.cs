@@ -68,6 +68,8 @@ namespace GameServer
 		readonly Dictionary<string, object> constants = new Dictionary<string, object>();
 		readonly Dictionary<string, List<Message>> messageBoxes = new Dictionary<string, List<Message>>();
 		int lastMessageId;
+		/// <summary>Each player's crossover variables, by game id.</summary>
+		readonly Dictionary<string, Dictionary<string, Dictionary<string, string>>> crossoverVars = new Dictionary<string, Dictionary<string, Dictionary<string, string>>>();
 
 		/// <summary>"http://127.0.0.1:&lt;port&gt;": the game's server setting (host, no path).</summary>
 		public string BaseUrl { get; }
@@ -130,6 +132,8 @@ namespace GameServer
 			AddRoute("GET", "/msg/{pid}", GetMessages);
 			AddRoute("POST", "/msg/{pid}", SendMessage);
 			AddRoute("POST", "/msg_delete/{pid}", DeleteMessages);
+			AddRoute("GET", "/xvars/{pid}", GetCrossoverVars);
+			AddRoute("POST", "/xvars/{pid}", SetCrossoverVars);
 		}
 
 		/// <summary>
@@ -248,6 +252,55 @@ namespace GameServer
 				deleted = MessageBox(request.Args["pid"]).RemoveAll(message => ids.Contains(message.Id));
 			}
 			return new Dictionary<string, object> { { "deleted", deleted } };
+		}
+
+		/// <summary>
+		/// The player's crossover variables of every game: {"games": {"&lt;game id&gt;": {"&lt;var&gt;": "&lt;value&gt;"}}}.
+		/// </summary>
+		object GetCrossoverVars(Request request)
+		{
+			Dictionary<string, object> games = new Dictionary<string, object>();
+			lock (state)
+			{
+				Dictionary<string, Dictionary<string, string>> playerVars;
+				if (crossoverVars.TryGetValue(request.Args["pid"], out playerVars))
+				{
+					foreach (KeyValuePair<string, Dictionary<string, string>> game in playerVars)
+						games[game.Key] = new Dictionary<string, string>(game.Value);
+				}
+			}
+			return new Dictionary<string, object> { { "games", games } };
+		}
+
+		/// <summary>
+		/// Sets the player's crossover variables of the game ?game=&lt;id&gt; from the body {"&lt;var&gt;": "&lt;value&gt;"};
+		/// answers {"set"}, how many.
+		/// </summary>
+		object SetCrossoverVars(Request request)
+		{
+			string gameId = request.Query["game"];
+			int set = 0;
+			lock (state)
+			{
+				Dictionary<string, Dictionary<string, string>> playerVars;
+				if (!crossoverVars.TryGetValue(request.Args["pid"], out playerVars))
+				{
+					playerVars = new Dictionary<string, Dictionary<string, string>>();
+					crossoverVars[request.Args["pid"]] = playerVars;
+				}
+				Dictionary<string, string> gameVars;
+				if (!playerVars.TryGetValue(gameId, out gameVars))
+				{
+					gameVars = new Dictionary<string, string>();
+					playerVars[gameId] = gameVars;
+				}
+				foreach (JsonProperty property in JsonSerializer.Deserialize<JsonElement>(request.Body).EnumerateObject())
+				{
+					gameVars[property.Name] = property.Value.ToString();
+					set++;
+				}
+			}
+			return new Dictionary<string, object> { { "set", set } };
 		}
 
 		List<Message> MessageBox(string playerId)
