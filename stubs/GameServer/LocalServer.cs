@@ -68,6 +68,9 @@ namespace GameServer
 		readonly Dictionary<string, object> constants = new Dictionary<string, object>();
 		readonly Dictionary<string, List<Message>> messageBoxes = new Dictionary<string, List<Message>>();
 		int lastMessageId;
+		/// <summary>The community event's goals (totals), and each player's contribution.</summary>
+		static readonly int[] CommunityGoals = { 1000, 5000, 20000 };
+		readonly Dictionary<string, long> contributions = new Dictionary<string, long>();
 		/// <summary>Each player's crossover variables, by game id.</summary>
 		readonly Dictionary<string, Dictionary<string, Dictionary<string, string>>> crossoverVars = new Dictionary<string, Dictionary<string, Dictionary<string, string>>>();
 
@@ -134,6 +137,7 @@ namespace GameServer
 			AddRoute("POST", "/msg_delete/{pid}", DeleteMessages);
 			AddRoute("GET", "/xvars/{pid}", GetCrossoverVars);
 			AddRoute("POST", "/xvars/{pid}", SetCrossoverVars);
+			AddRoute("POST", "/community/{pid}", Contribute);
 		}
 
 		/// <summary>
@@ -301,6 +305,23 @@ namespace GameServer
 				}
 			}
 			return new Dictionary<string, object> { { "set", set } };
+		}
+
+		/// <summary>
+		/// Sets the player's contribution to the community event from {"droplets": n}; answers the total
+		/// of every player's and the goals: {"progress", "goals": [...]}.
+		/// </summary>
+		object Contribute(Request request)
+		{
+			long droplets = JsonSerializer.Deserialize<JsonElement>(request.Body).GetProperty("droplets").GetInt64();
+			long total = 0;
+			lock (state)
+			{
+				contributions[request.Args["pid"]] = droplets;
+				foreach (long contribution in contributions.Values)
+					total += contribution;
+			}
+			return new Dictionary<string, object> { { "progress", total }, { "goals", CommunityGoals } };
 		}
 
 		List<Message> MessageBox(string playerId)
