@@ -62,6 +62,11 @@ namespace UnityPlayer
 					}
 					Type fieldType = ChildClass != null ? ChildClass(target.GetType(), field.Name) ?? field.FieldType : field.FieldType;
 					object value = BlankValue(fieldType, field.Name, owner, depth, scriptsAsChildren);
+					if (value is Component && field.FieldType == typeof(GameObject))
+					{
+						// A GameObject field the PartClasses table gives a class: the object carrying it.
+						value = ((Component)value).gameObject;
+					}
 					if (value != null)
 					{
 						field.SetValue(target, value);

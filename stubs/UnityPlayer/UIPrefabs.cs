@@ -28,10 +28,11 @@ namespace UnityPlayer
 			("giftboxButton", typeof(GiftboxButton), "giftbox_menu"), ("goalsButton", typeof(GoalsButton), "quest_menu"),
 		};
 
-		/// <summary>Parts whose class is a subclass of their field's type: owner, field, class.</summary>
+		/// <summary>Parts whose class is a subclass of their field's type (a GameObject field: the class its object carries): owner, field, class.</summary>
 		static readonly (Type Owner, string Field, Type Class)[] PartClasses =
 		{
 			(typeof(KeyboardPopup), "keyboardText", typeof(SelectableKeyboardText)),
+			(typeof(PromoScreen), "bundleAnimPrefab", typeof(PromoBundleAnim)),
 		};
 
 		public static Type PartClass(Type owner, string field)
