@@ -47,6 +47,10 @@ namespace UnityPlayer
 		/// (the owner's type and the field's name give it; null: the field's type).</summary>
 		public static Func<Type, string, Type> ChildClass;
 
+		/// <summary>The length of an array the editor filled (the owner's type and the field's name give
+		/// it; 0: an empty array).</summary>
+		public static Func<Type, string, int> ArrayLength;
+
 		/// <summary>The script a UI tree is filled for: its parts' references to it point back at it.</summary>
 		static MonoBehaviour uiRoot;
 
@@ -62,6 +66,17 @@ namespace UnityPlayer
 					}
 					Type fieldType = ChildClass != null ? ChildClass(target.GetType(), field.Name) ?? field.FieldType : field.FieldType;
 					object value = BlankValue(fieldType, field.Name, owner, depth, scriptsAsChildren);
+					int length = ArrayLength != null && fieldType.IsArray ? ArrayLength(target.GetType(), field.Name) : 0;
+					if (length > 0)
+					{
+						// An array the editor filled: its elements, each one's parts under a child of its own.
+						Array array = Array.CreateInstance(fieldType.GetElementType(), length);
+						for (int i = 0; i < length; i++)
+						{
+							array.SetValue(BlankValue(fieldType.GetElementType(), field.Name, BlankChild(owner, field.Name + (i + 1)).gameObject, depth, scriptsAsChildren), i);
+						}
+						value = array;
+					}
 					if (value is Component && field.FieldType == typeof(GameObject))
 					{
 						// A GameObject field the PartClasses table gives a class: the object carrying it.

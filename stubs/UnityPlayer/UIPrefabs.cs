@@ -35,6 +35,25 @@ namespace UnityPlayer
 			(typeof(PromoScreen), "bundleAnimPrefab", typeof(PromoBundleAnim)),
 		};
 
+		/// <summary>Arrays the editor filled: owner, field, length (a currency icon each for cash, gems,
+		/// energy, project, xp and date; six event tiers).</summary>
+		static readonly (Type Owner, string Field, int Length)[] ArrayLengths =
+		{
+			(typeof(ContentsItem), "currencyIcons", 6), (typeof(PromoProgress), "progressTiers", 6),
+		};
+
+		public static int ArrayLength(Type owner, string field)
+		{
+			foreach (var array in ArrayLengths)
+			{
+				if (array.Owner.IsAssignableFrom(owner) && array.Field == field)
+				{
+					return array.Length;
+				}
+			}
+			return 0;
+		}
+
 		public static Type PartClass(Type owner, string field)
 		{
 			foreach (var part in PartClasses)
@@ -63,6 +82,7 @@ namespace UnityPlayer
 		public static void Assign(gtUIManager ui, gtCanvas transition)
 		{
 			SceneObjects.ChildClass = PartClass;
+			SceneObjects.ArrayLength = ArrayLength;
 			ui.UIPrefabs = new gtCanvas[] { transition, Make("SwipeGuide", typeof(SwipeGuide), gtUIManager.Priority.AlwaysOn) };
 
 			ui.ScreenPrefabs = new gtUIManager.ScreenPrefab[Screens.Length];
