@@ -6,22 +6,14 @@ using pellaNo.Web;
 /// <summary>
 /// Cross-promotion with the companion game ("KKH"): variables shared between the two games,
 /// launching the other game and the rewards for playing both.
-/// The variables are kept on the game server per player and per game
-/// (GET /xvars/{pid}: {"games": {"&lt;game id&gt;": {"&lt;var&gt;": "&lt;value&gt;"}}}; POST
-/// /xvars/{pid}?game=&lt;game id&gt; {"&lt;var&gt;": "&lt;value&gt;"} sets this game's). A game index is the
-/// game's place in Games: 0 this game, 1 KKH.
+/// The variables the two games share are kept on the game server per player (GET /xvars/{pid}:
+/// {"vars": {"&lt;var&gt;": "&lt;value&gt;"}}; POST /xvars/{pid} {"&lt;var&gt;": "&lt;value&gt;"} sets them).
 /// </summary>
 public class CrossoverManager : gtCrossoverManager
 {
 	const string VarsEndpoint = "/xvars/{0}";
-	const string SetVarEndpoint = "/xvars/{0}?game={1}";
 	const string VarsSalt = "SALT_CROSSOVER_VARS_PLACEHOLDER";
 	const string SetVarSalt = "SALT_CROSSOVER_SET_PLACEHOLDER";
-
-	/// <summary>The ids of this game and of KKH on the server.</summary>
-	const int GameId = 1;
-	const int KKHGameId = 2;
-	static readonly int[] Games = { GameId, KKHGameId };
 
 	/// <summary>The store page that installs or opens KKH.</summary>
 	const string KKHStoreUrl = "market://details?id=com.example.kkh";
@@ -29,8 +21,8 @@ public class CrossoverManager : gtCrossoverManager
 	/// <summary>The rewards for playing both games are those of this crossover offer.</summary>
 	const string KKHRewardsPromoId = SpecialOffer.SpecialOffer_CrossoverKKHFirst;
 
-	/// <summary>Each game's variables, by game index.</summary>
-	readonly Dictionary<string, string>[] vars = { new Dictionary<string, string>(), new Dictionary<string, string>() };
+	/// <summary>The variables shared with KKH.</summary>
+	readonly Dictionary<string, string> vars = new Dictionary<string, string>();
 	bool receivedVars;
 
 	public override void OnPostLoadInit()
@@ -82,7 +74,7 @@ public class CrossoverManager : gtCrossoverManager
 	public string GetCrossoverVar(int gameIndex, string varName)
 	{
 		string value;
-		if (gameIndex >= 0 && gameIndex < vars.Length && vars[gameIndex].TryGetValue(varName, out value))
+		if (gameIndex == KKHGameIndex && vars.TryGetValue(varName, out value))
 		{
 			return value;
 		}
@@ -92,7 +84,7 @@ public class CrossoverManager : gtCrossoverManager
 	/// <summary>Sets one of this game's shared variables.</summary>
 	public void SetVar(string varName, string value)
 	{
-		vars[0][varName] = value;
+		vars[varName] = value;
 
 		string playerId = PlayerId;
 		if (string.IsNullOrEmpty(playerId))
@@ -105,7 +97,7 @@ public class CrossoverManager : gtCrossoverManager
 		request.Init();
 		request.Method = gtRequest.RequestMethod.Post;
 		request.BodyData = MiniJSON.Json.Serialize(new Dictionary<string, object> { { varName, value } });
-		gtErrorCode err = request.SetEndpoint(string.Format(SetVarEndpoint, gtNetworkManager.EscapeURL(playerId), GameId));
+		gtErrorCode err = request.SetEndpoint(string.Format(VarsEndpoint, gtNetworkManager.EscapeURL(playerId)));
 		if (err == gtErrorCode.Success)
 		{
 			request.CallOnComplete = delegate(gtResponse response)
@@ -122,10 +114,16 @@ public class CrossoverManager : gtCrossoverManager
 		}
 	}
 
+	/// <summary>
+	/// The companion game's index among the games whose variables are shared (GetCrossoverVar's
+	/// gameIndex); it is the only one.
+	/// </summary>
+	const int KKHGameIndex = 0;
+
 	/// <summary>The companion game's id, reported with analytics.</summary>
 	public int GetKKHGameId()
 	{
-		return KKHGameId;
+		return KKHGameIndex;
 	}
 
 	/// <summary>Opens KKH (its store page, which launches it when installed).</summary>
@@ -172,17 +170,13 @@ public class CrossoverManager : gtCrossoverManager
 		}
 
 		Dictionary<string, object> body = MiniJSON.Json.Deserialize(response.ResponseString) as Dictionary<string, object>;
-		Dictionary<string, object> games = body != null ? body["games"] as Dictionary<string, object> : null;
-		for (int i = 0; i < Games.Length; i++)
+		Dictionary<string, object> received = body != null ? body["vars"] as Dictionary<string, object> : null;
+		vars.Clear();
+		if (received != null)
 		{
-			vars[i].Clear();
-			object gameVars;
-			if (games != null && games.TryGetValue(Games[i].ToString(), out gameVars) && gameVars is Dictionary<string, object>)
+			foreach (KeyValuePair<string, object> receivedVar in received)
 			{
-				foreach (KeyValuePair<string, object> gameVar in (Dictionary<string, object>)gameVars)
-				{
-					vars[i][gameVar.Key] = Convert.ToString(gameVar.Value);
-				}
+				vars[receivedVar.Key] = Convert.ToString(receivedVar.Value);
 			}
 		}
 		receivedVars = true;

@@ -71,8 +71,8 @@ namespace GameServer
 		/// <summary>The community event's goals (totals), and each player's contribution.</summary>
 		static readonly int[] CommunityGoals = { 1000, 5000, 20000 };
 		readonly Dictionary<string, long> contributions = new Dictionary<string, long>();
-		/// <summary>Each player's crossover variables, by game id.</summary>
-		readonly Dictionary<string, Dictionary<string, Dictionary<string, string>>> crossoverVars = new Dictionary<string, Dictionary<string, Dictionary<string, string>>>();
+		/// <summary>The crossover variables each player's games share.</summary>
+		readonly Dictionary<string, Dictionary<string, string>> crossoverVars = new Dictionary<string, Dictionary<string, string>>();
 		/// <summary>Each player's last uploaded save, {"meta", "summary", "save"}, by player id.</summary>
 		readonly Dictionary<string, JsonElement> saves = new Dictionary<string, JsonElement>();
 		/// <summary>The social account labels attached to each player ("fb_&lt;id&gt;").</summary>
@@ -268,48 +268,36 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The player's crossover variables of every game: {"games": {"&lt;game id&gt;": {"&lt;var&gt;": "&lt;value&gt;"}}}.
+		/// The crossover variables the player's games share: {"vars": {"&lt;var&gt;": "&lt;value&gt;"}}.
 		/// </summary>
 		object GetCrossoverVars(Request request)
 		{
-			Dictionary<string, object> games = new Dictionary<string, object>();
+			Dictionary<string, string> vars;
 			lock (state)
 			{
-				Dictionary<string, Dictionary<string, string>> playerVars;
-				if (crossoverVars.TryGetValue(request.Args["pid"], out playerVars))
-				{
-					foreach (KeyValuePair<string, Dictionary<string, string>> game in playerVars)
-						games[game.Key] = new Dictionary<string, string>(game.Value);
-				}
+				vars = crossoverVars.TryGetValue(request.Args["pid"], out vars) ? new Dictionary<string, string>(vars) : new Dictionary<string, string>();
 			}
-			return new Dictionary<string, object> { { "games", games } };
+			return new Dictionary<string, object> { { "vars", vars } };
 		}
 
 		/// <summary>
-		/// Sets the player's crossover variables of the game ?game=&lt;id&gt; from the body {"&lt;var&gt;": "&lt;value&gt;"};
+		/// Sets crossover variables the player's games share from the body {"&lt;var&gt;": "&lt;value&gt;"};
 		/// answers {"set"}, how many.
 		/// </summary>
 		object SetCrossoverVars(Request request)
 		{
-			string gameId = request.Query["game"];
 			int set = 0;
 			lock (state)
 			{
-				Dictionary<string, Dictionary<string, string>> playerVars;
-				if (!crossoverVars.TryGetValue(request.Args["pid"], out playerVars))
+				Dictionary<string, string> vars;
+				if (!crossoverVars.TryGetValue(request.Args["pid"], out vars))
 				{
-					playerVars = new Dictionary<string, Dictionary<string, string>>();
-					crossoverVars[request.Args["pid"]] = playerVars;
-				}
-				Dictionary<string, string> gameVars;
-				if (!playerVars.TryGetValue(gameId, out gameVars))
-				{
-					gameVars = new Dictionary<string, string>();
-					playerVars[gameId] = gameVars;
+					vars = new Dictionary<string, string>();
+					crossoverVars[request.Args["pid"]] = vars;
 				}
 				foreach (JsonProperty property in JsonSerializer.Deserialize<JsonElement>(request.Body).EnumerateObject())
 				{
-					gameVars[property.Name] = property.Value.ToString();
+					vars[property.Name] = property.Value.ToString();
 					set++;
 				}
 			}
