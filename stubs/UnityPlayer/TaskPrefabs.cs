@@ -11,7 +11,7 @@ namespace UnityPlayer
 	internal static class TaskPrefabs
 	{
 		/// <summary>The reward types a pickup is dropped for.</summary>
-		static readonly string[] RewardTypes = { "cash", "gems", "xp", "energy", "energy_max", "droplets", "project", "date", "giftbox", "npcdate", "npcprof" };
+		static readonly string[] RewardTypes = { "cash", "gems", "xp", "energy", "energy_max", "droplets", "project", "date", "giftbox", "npcdate", "npcprof", "promoEvent" };
 
 		/// <summary>
 		/// Sets the task and reward prefabs on the component that holds them in the inspector.
