@@ -87,15 +87,26 @@ namespace UnityPlayer
 			{ "LoadScene", "tipsAndroidFile", "tips_android" },
 			{ "MasteryManager", "masteryCSV", "masteries" },
 			{ "gtGameManager", "linksCSV", "links" },
+			{ "CustomizationEngine", "storeItemsCsv", "store_items" },
+			{ "CustomizationEngine", "storeColoursCsv", "store_colours" },
+			{ "CustomizationEngine", "featuredItemsCsv", "featured_items" },
 			{ "gtHuntPeckManager", "huntPeckCsv", "hunt_peck" },
 			{ "SocialNetwork", "videoPostsCsv", "video_posts" },
 		};
+
+		/// <summary>
+		/// The character prefabs under Resources/Characters, each built from its flash scene file there.
+		/// </summary>
+		static readonly string[] Characters = { "girl", "boy" };
 
 		/// <summary>
 		/// The player's values (currencies and counters): the level table pays cash, energy and gems,
 		/// the community event counts droplets.
 		/// </summary>
 		static readonly string[] PlayerValues = { "energy", "xp", "cash", "gems", "droplets" };
+
+		/// <summary>The icon cache's folder under Resources (its blank art lists the icons there are).</summary>
+		const string IconDirectory = "Icons";
 
 		/// <summary>The scene addition prefabs (Prefabs/SceneAdditions), each a flash scene.</summary>
 		static readonly string[] SceneAdditions = { "fountain_anim", "pigeons_anim" };
@@ -198,6 +209,7 @@ namespace UnityPlayer
 			manager.playerValues = new List<string>(PlayerValues);
 			SceneObjects.SetField(manager, "loadSceneName", SceneTable.LoadingScene);
 
+			RegisterCharacterPrefabs();
 			managerObject.SetActive(true);
 
 			SceneTable.Build(SceneTable.LoadingScene);
@@ -239,6 +251,12 @@ namespace UnityPlayer
 				if (popups != null)
 				{
 					UIPrefabs.AssignPopups(popups);
+				}
+
+				CustIconCache icons = component as CustIconCache;
+				if (icons != null)
+				{
+					SceneObjects.SetField(icons, "iconDirectory", IconDirectory);
 				}
 
 				NotificationTray tray = component as NotificationTray;
@@ -301,6 +319,32 @@ namespace UnityPlayer
 			SceneObjects.FillSerializedFields(transition);
 			Resources.Register("Prefabs/UI/TransitionCanvas", prefab);
 			return canvas;
+		}
+
+		/// <summary>
+		/// The character prefabs ("Characters/girl"...): a blank object carrying a gtFlashScene with the
+		/// character's scene file and the slot selections the editor saved on it, which the file's slot
+		/// rows give (slot, name, colour category, pieces, mandatory 1/0, selected piece number).
+		/// </summary>
+		static void RegisterCharacterPrefabs()
+		{
+			foreach (string name in Characters)
+			{
+				TextAsset sceneFile = LoadData("Characters/" + name);
+				GameObject prefab = new GameObject(name);
+				prefab.SetActive(false);
+				gtFlashScene scene = prefab.AddComponent<gtFlashScene>();
+				SceneObjects.FillSerializedFields(scene);
+				scene.sceneFile = sceneFile;
+				foreach (List<string> row in gtCSV.GetCSVDataFromTextAsset(sceneFile))
+				{
+					if (row[0] == "slot" && row.Count >= 6)
+					{
+						scene.serializedCustomizations.Add(new SerializedCust { SlotName = row[1], Manditory = row[4] == "1", SelectedCust = int.Parse(row[5]) });
+					}
+				}
+				Resources.Register("Characters/" + name, prefab);
+			}
 		}
 
 		/// <summary>
@@ -376,6 +420,7 @@ namespace UnityPlayer
 				{ "MasteryProgress", typeof(MasteryNotification), NotificationTray.QueueType.Notification, 3f },
 				{ "EventProgress", typeof(EventPopIn), NotificationTray.QueueType.Notification, 4f },
 				{ "project_5star", typeof(ProjectProgressUI), NotificationTray.QueueType.Hud, 5f },
+				{ "new_customization", typeof(CustomizationPopIn), NotificationTray.QueueType.Hud, 6f },
 			};
 			List<NotificationTray.TrayItem> trayItems = new List<NotificationTray.TrayItem>();
 			for (int i = 0; i < items.GetLength(0); i++)
