@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using GameServer;
@@ -38,6 +39,223 @@ namespace Game.Tests
 			Application.persistentDataPath = dataFolder;
 			PlayerPrefs.SetString("player_id", playerId);
 			PlayerPrefs.Save();
+		}
+
+		static int Value(string name)
+		{
+			return GameManager.Instance.GetGtComponent<Player>().Data.GetValue(name);
+		}
+
+		static int Var(string name)
+		{
+			return GameManager.Instance.GetGtComponent<VariableTable>().GetValue(name);
+		}
+
+		static PromoManager Promos
+		{
+			get { return GameManager.Instance.GetGtComponent<PromoManager>(); }
+		}
+
+		static string Shown()
+		{
+			return UnityEngine.Object.FindObjectOfType<PromoScreen>().CurrentPromo.PromoID;
+		}
+
+		/// <summary>Past the tutorial: the Promos screen opens by itself.</summary>
+		static void SkipTutorial(StandInPlayer player)
+		{
+			player.Type("skiptut");
+			// The tutorial's goal popup goes first.
+			for (int i = 0; i < 4 && !player.Type("look").Contains("screen: Promos"); i++)
+			{
+				player.Type("back");
+			}
+			Assert.Contains("screen: Promos", player.Type("look"));
+		}
+
+		/// <summary>Backs out of the Promos screen.</summary>
+		static void CloseScreen(StandInPlayer player)
+		{
+			for (int i = 0; i < 8 && !player.Type("look").Contains("screen: none"); i++)
+			{
+				player.Type("back");
+			}
+			Assert.Contains("screen: none", player.Type("look"));
+		}
+
+		/// <summary>Closes the promos shown until the one asked for is on the screen.</summary>
+		static string ShowPromo(StandInPlayer player, string promoId)
+		{
+			for (int i = 0; i < 8 && Shown() != promoId; i++)
+			{
+				player.Type("tap PromoScreen.CloseCurrentPromo");
+			}
+			Assert.Equal(promoId, Shown());
+			return player.Type("look");
+		}
+
+		/// <summary>Runs lines while catching what the game writes to standard output.</summary>
+		static string Output(Action lines)
+		{
+			TextWriter console = Console.Out;
+			StringWriter output = new StringWriter();
+			Console.SetOut(output);
+			try
+			{
+				lines();
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			return output.ToString();
+		}
+
+		[Fact]
+		public void EventProgressFillsTheTiersAndPaysEachTierOnce()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				SkipTutorial(player);
+				// The running event is offered, the ended one is not.
+				Assert.Equal("city_lights_event", Promos.CurrentEvent.PromoCsv);
+				Assert.True(Promos.IsPromoActive("city_lights_event"));
+				Assert.False(Promos.IsPromoActive("spring_event"));
+				Promo promo = Promos.GetActivePromo("city_lights_event");
+				CloseScreen(player);
+
+				Assert.Equal("5 progress added to promo: city_lights_event", player.Type("progcur 5"));
+				Assert.Equal(5, promo.CurrentEventProgress);
+				Assert.Equal(0, Var("event_sticker_sun"));
+
+				// The first tier (a sticker at 10) is paid when reached, and only then.
+				Assert.Equal("7 progress added to promo: city_lights_event", player.Type("progcur 7"));
+				Assert.Equal(1, Var("event_sticker_sun"));
+				Assert.Contains("title: Event Reward!", player.Type("look"));
+				player.Type("back");
+				player.Type("setv event_sticker_sun 0");
+				player.Type("progcur 1");
+				Assert.Equal(0, Var("event_sticker_sun"));
+
+				// The progress pop-in opens the event on the screen: the first tier full, the second 13 of 25.
+				player.Type("tap EventPopIn.OnClick");
+				string look = player.Type("look");
+				Assert.Equal("city_lights_event", Shown());
+				Assert.Contains("progressBar/progressTiers2/progressText: 13/25", look);
+				Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<PromoProgress>().transform.Find("progressTiers1/progressFill").GetComponent<pellaNo.UI.gtImage>().fillAmount);
+			}
+		}
+
+		[Fact]
+		public void AnOutfitPromoIsBoughtWithGemsOnceAndRefusedWithTooFew()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+				player.Type("setv promo_outfit 1");
+				string look = ShowPromo(player, "city_lights_outfit");
+				// 5 + 10 K-Gems of clothing, 25% off.
+				Assert.Contains("okButton/oldCostText: 15", look);
+				Assert.Contains("okButton/costText: 11", look);
+
+				int gems = Value("gems");
+				Assert.True(gems < 11);
+				player.Type("tap BottomHUD.HandleOkButtonPressed");
+				Assert.Contains("bodyText: This costs 11 K-Gems. Would you like to get more?", player.Type("look"));
+				Assert.Equal(gems, Value("gems"));
+				player.Type("back");
+
+				player.Type("addgems 20");
+				player.Type("tap BottomHUD.HandleOkButtonPressed");
+				Assert.Contains("contentText: This costs 11 K-Gems. Touch the OK button to use them.", player.Type("look"));
+				player.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Equal(gems + 20 - 11, Value("gems"));
+				CustomizationHandler wardrobe = GameManager.Instance.GetGtComponent<Player>().CustomizationHandler;
+				Assert.True(wardrobe.IsItemUnlocked("top_girl_sequin"));
+				Assert.True(wardrobe.IsItemUnlocked("acc_girl_tiara"));
+				// Bought, it is not offered again.
+				Assert.DoesNotContain(Promos.GetSortedActivePromos(), promo => promo.PromoID == "city_lights_outfit");
+			}
+		}
+
+		[Fact]
+		public void FeaturedCommunityAndBundlePromosTakeThePlayerOn()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+
+				// A promo that starts opens the screen by itself; the bundle's art plays in place of its reward list.
+				Assert.Contains("Bundle animation bundle_city_lights_f, currencies 1;2", Output(() =>
+				{
+					player.Type("setv promo_bundle 1");
+					ShowPromo(player, "city_lights_bundle");
+				}));
+				Assert.False(UnityEngine.Object.FindObjectOfType<PromoScreen>().transform.Find("eventList").gameObject.activeSelf);
+				CloseScreen(player);
+
+				player.Type("setv promo_community 1");
+				Assert.Contains("okButton/mainText: Get Droplets", ShowPromo(player, "city_lights_community"));
+				player.Type("tap BottomHUD.HandleOkButtonPressed");
+				Assert.Contains("screen: IAP", player.Type("look"));
+				CloseScreen(player);
+
+				player.Type("setv promo_featured 1");
+				string look = ShowPromo(player, "city_lights_featured");
+				Assert.Contains("urlButtonText: See the collection", look);
+				Assert.Contains("Application.OpenURL: https://example.invalid/city-lights", Output(() => player.Type("tap PromoScreen.OnUrlButtonClicked")));
+				player.Type("tap BottomHUD.HandleOkButtonPressed");
+				Assert.Contains("screen: Customization", player.Type("look"));
+			}
+		}
+
+		[Fact]
+		public void CrossoverPromosLaunchTheOtherGameAndPayTheirRewardOnce()
+		{
+			server = LocalServer.Start();
+			GivePlayerId("carol");
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+				player.Type("level 5");
+				// The other game has not shown its promo: this game's goes first, and says so.
+				Assert.Contains("okButton/mainText: Try Kim's Game", ShowPromo(player, "crossover_kk_first"));
+				Assert.Equal("promo_shown = 1", player.Type("cross_get promo_shown"));
+				Assert.True(Promos.Offers["crossover_kkh_first"].IsExpired);
+				Assert.Contains("Application.OpenURL: market://details?id=com.example.kkh", Output(() => player.Type("tap BottomHUD.HandleOkButtonPressed")));
+			}
+		}
+
+		[Fact]
+		public void TheKKHFirstPromoPaysItsRewardOnce()
+		{
+			server = LocalServer.Start();
+			GivePlayerId("dave");
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+				// This game's promo was shown: the one for players of both games comes next.
+				player.Type("cross_set promo_shown 1");
+				player.Type("level 5");
+				Assert.Contains("okButton/mainText: Collect + Kim's Game", ShowPromo(player, "crossover_kkh_first"));
+				Assert.Equal("promo_shown = 2", player.Type("cross_get promo_shown"));
+				Assert.Equal(1, Var("pending_kkh_crossover_rewards"));
+
+				int gems = Value("gems");
+				Assert.Contains("Application.OpenURL: market://details?id=com.example.kkh", Output(() => player.Type("tap BottomHUD.HandleOkButtonPressed")));
+				Assert.Equal(gems + 10, Value("gems"));
+				Assert.Equal(1, Var("awarded_kkh_crossover_rewards"));
+				Assert.True(Promos.Offers["crossover_kkh_first"].IsExpired);
+				GameManager.Instance.GetGtComponent<CrossoverManager>().AwardKKHCrossoverRewards();
+				Assert.Equal(gems + 10, Value("gems"));
+			}
 		}
 
 		[Fact]
