@@ -18,6 +18,9 @@ namespace UnityPlayer
 		/// <summary>The marker of a location where the player's character (AvatarController) stands.</summary>
 		const string AvatarMarker = "_character_marker";
 
+		/// <summary>The marker of a location where an NPC (CharacterFactory) stands.</summary>
+		const string NpcMarker = "npc_0_marker";
+
 		/// <summary>Scene name to the screen its root carries; any other scene is a location.</summary>
 		static readonly Dictionary<string, Type> Screens = new Dictionary<string, Type>
 		{
@@ -68,6 +71,11 @@ namespace UnityPlayer
 						marker.sortOrder = place.sortOrder;
 					}
 					SceneObjects.FillSerializedFields(avatarMarker.AddComponent<AvatarController>());
+					// The scene's NPC stands on its NPC marker, where the editor put a character factory.
+					GameObject npcMarker = new GameObject(NpcMarker);
+					npcMarker.transform.SetParent(mainScene.transform, false);
+					npcMarker.AddComponent<pellaNo.Objects.gtMarker>();
+					SceneObjects.FillSerializedFields(npcMarker.AddComponent<CharacterFactory>());
 				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
 				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);
@@ -91,6 +99,11 @@ namespace UnityPlayer
 				SceneObjects.FillUIFields(script);
 				UIPrefabs.WireLists(script);
 				StandInPlayer.AssignDataFiles(script);
+				if (screen == typeof(AvatarSelecter))
+				{
+					// The player select scene's buttons stand beside its avatar selecter.
+					screenObject.AddComponent<PlayerSelectUI>();
+				}
 				roots.Add(screenObject);
 			}
 
