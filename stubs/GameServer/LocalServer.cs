@@ -128,6 +128,11 @@ namespace GameServer
 		readonly Dictionary<string, object> constants = new Dictionary<string, object>();
 		readonly Dictionary<string, List<Message>> messageBoxes = new Dictionary<string, List<Message>>();
 		int lastMessageId;
+		/// <summary>The community event's goals (totals), and each player's contribution.</summary>
+		static readonly int[] CommunityGoals = { 1000, 5000, 20000 };
+		readonly Dictionary<string, long> contributions = new Dictionary<string, long>();
+		/// <summary>The crossover variables each player's games share.</summary>
+		readonly Dictionary<string, Dictionary<string, string>> crossoverVars = new Dictionary<string, Dictionary<string, string>>();
 		/// <summary>Each player's last uploaded save, {"meta", "summary", "save"}, by player id.</summary>
 		readonly Dictionary<string, JsonElement> saves = new Dictionary<string, JsonElement>();
 		/// <summary>The social account labels attached to each player ("fb_&lt;id&gt;").</summary>
@@ -207,6 +212,9 @@ namespace GameServer
 			AddRoute("GET", "/msg/{pid}", GetMessages);
 			AddRoute("POST", "/msg/{pid}", SendMessage);
 			AddRoute("POST", "/msg_delete/{pid}", DeleteMessages);
+			AddRoute("GET", "/xvars/{pid}", GetCrossoverVars);
+			AddRoute("POST", "/xvars/{pid}", SetCrossoverVars);
+			AddRoute("POST", "/community/{pid}", Contribute);
 			AddRoute("POST", "/save/{pid}", UploadSave);
 			AddRoute("GET", "/save/{pid}", DownloadSave);
 			AddRoute("GET", "/save_info", SaveInfo);
@@ -356,6 +364,60 @@ namespace GameServer
 				deleted = MessageBox(request.Args["pid"]).RemoveAll(message => ids.Contains(message.Id));
 			}
 			return new Dictionary<string, object> { { "deleted", deleted } };
+		}
+
+		/// <summary>
+		/// The crossover variables the player's games share: {"vars": {"&lt;var&gt;": "&lt;value&gt;"}}.
+		/// </summary>
+		object GetCrossoverVars(Request request)
+		{
+			Dictionary<string, string> vars;
+			lock (state)
+			{
+				vars = crossoverVars.TryGetValue(request.Args["pid"], out vars) ? new Dictionary<string, string>(vars) : new Dictionary<string, string>();
+			}
+			return new Dictionary<string, object> { { "vars", vars } };
+		}
+
+		/// <summary>
+		/// Sets crossover variables the player's games share from the body {"&lt;var&gt;": "&lt;value&gt;"};
+		/// answers {"set"}, how many.
+		/// </summary>
+		object SetCrossoverVars(Request request)
+		{
+			int set = 0;
+			lock (state)
+			{
+				Dictionary<string, string> vars;
+				if (!crossoverVars.TryGetValue(request.Args["pid"], out vars))
+				{
+					vars = new Dictionary<string, string>();
+					crossoverVars[request.Args["pid"]] = vars;
+				}
+				foreach (JsonProperty property in JsonSerializer.Deserialize<JsonElement>(request.Body).EnumerateObject())
+				{
+					vars[property.Name] = property.Value.ToString();
+					set++;
+				}
+			}
+			return new Dictionary<string, object> { { "set", set } };
+		}
+
+		/// <summary>
+		/// Sets the player's contribution to the community event from {"droplets": n}; answers the total
+		/// of every player's and the goals: {"progress", "goals": [...]}.
+		/// </summary>
+		object Contribute(Request request)
+		{
+			long droplets = JsonSerializer.Deserialize<JsonElement>(request.Body).GetProperty("droplets").GetInt64();
+			long total = 0;
+			lock (state)
+			{
+				contributions[request.Args["pid"]] = droplets;
+				foreach (long contribution in contributions.Values)
+					total += contribution;
+			}
+			return new Dictionary<string, object> { { "progress", total }, { "goals", CommunityGoals } };
 		}
 
 		/// <summary>

@@ -29,11 +29,31 @@ namespace UnityPlayer
 			("giftboxButton", typeof(GiftboxButton), "giftbox_menu"), ("goalsButton", typeof(GoalsButton), "quest_menu"),
 		};
 
-		/// <summary>Parts whose class is a subclass of their field's type: owner, field, class.</summary>
+		/// <summary>Parts whose class is a subclass of their field's type (a GameObject field: the class its object carries): owner, field, class.</summary>
 		static readonly (Type Owner, string Field, Type Class)[] PartClasses =
 		{
 			(typeof(KeyboardPopup), "keyboardText", typeof(SelectableKeyboardText)),
+			(typeof(PromoScreen), "bundleAnimPrefab", typeof(PromoBundleAnim)),
 		};
+
+		/// <summary>Arrays the editor filled: owner, field, length (a currency icon each for cash, gems,
+		/// energy, project, xp and date; six event tiers).</summary>
+		static readonly (Type Owner, string Field, int Length)[] ArrayLengths =
+		{
+			(typeof(ContentsItem), "currencyIcons", 6), (typeof(PromoProgress), "progressTiers", 6),
+		};
+
+		public static int ArrayLength(Type owner, string field)
+		{
+			foreach (var array in ArrayLengths)
+			{
+				if (array.Owner.IsAssignableFrom(owner) && array.Field == field)
+				{
+					return array.Length;
+				}
+			}
+			return 0;
+		}
 
 		public static Type PartClass(Type owner, string field)
 		{
@@ -100,6 +120,7 @@ namespace UnityPlayer
 		public static void Assign(gtUIManager ui, gtCanvas transition)
 		{
 			SceneObjects.ChildClass = PartClass;
+			SceneObjects.ArrayLength = ArrayLength;
 			ui.UIPrefabs = new gtCanvas[] { transition, Make("SwipeGuide", typeof(SwipeGuide), gtUIManager.Priority.AlwaysOn) };
 
 			ui.ScreenPrefabs = new gtUIManager.ScreenPrefab[Screens.Length];
