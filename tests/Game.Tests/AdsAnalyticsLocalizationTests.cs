@@ -42,11 +42,7 @@ namespace Game.Tests
 		/// </summary>
 		StandInPlayer BootPlayerWithId(bool level5 = true)
 		{
-			FrameDriver.Reset();
-			Directory.CreateDirectory(dataFolder);
-			Application.persistentDataPath = dataFolder;
-			PlayerPrefs.SetString("player_id", "p23");
-			PlayerPrefs.Save();
+			GameHost.GivePlayerId(dataFolder, "p23");
 			StandInPlayer player = StandInPlayer.Boot(dataFolder);
 			GameHost.GoHome(player);
 			if (level5)

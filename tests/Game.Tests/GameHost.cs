@@ -39,6 +39,19 @@ namespace Game.Tests
 		/// first quest, whose popup is collected; then the back key until no screen is open (a running
 		/// event opens its promo screen by itself).
 		/// </summary>
+		/// <summary>
+		/// A device whose player was already created: a fresh engine whose PlayerPrefs, in the
+		/// given data folder, hold the player's id.
+		/// </summary>
+		public static void GivePlayerId(string folder, string playerId)
+		{
+			FrameDriver.Reset();
+			Directory.CreateDirectory(folder);
+			Application.persistentDataPath = folder;
+			PlayerPrefs.SetString("player_id", playerId);
+			PlayerPrefs.Save();
+		}
+
 		public static void GoHome(UnityPlayer.StandInPlayer player)
 		{
 			player.Type("loc home_apartment");

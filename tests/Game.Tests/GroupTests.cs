@@ -36,12 +36,8 @@ namespace Game.Tests
 		/// <summary>A player already created (its id in PlayerPrefs), booted, who knows the other players as friends.</summary>
 		StandInPlayer Boot(string playerId, params Friend[] friends)
 		{
-			FrameDriver.Reset();
 			string folder = Path.Combine(root, playerId);
-			Directory.CreateDirectory(folder);
-			Application.persistentDataPath = folder;
-			PlayerPrefs.SetString("player_id", playerId);
-			PlayerPrefs.Save();
+			GameHost.GivePlayerId(folder, playerId);
 			// The messages waiting wait until the friends are known (the friends list is not the server's here).
 			JsonElement waiting = JsonSerializer.Deserialize<JsonElement>(client.GetStringAsync(server.BaseUrl + "/msg/" + playerId).Result);
 			List<string> ids = new List<string>();

@@ -31,14 +31,9 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A device whose player was already created: its id is in PlayerPrefs.</summary>
 		void GivePlayerId(string playerId)
 		{
-			FrameDriver.Reset();
-			Directory.CreateDirectory(dataFolder);
-			Application.persistentDataPath = dataFolder;
-			PlayerPrefs.SetString("player_id", playerId);
-			PlayerPrefs.Save();
+			GameHost.GivePlayerId(dataFolder, playerId);
 		}
 
 		static int Value(string name)

@@ -39,16 +39,9 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>
-		/// A device whose player was already created: its id is in PlayerPrefs.
-		/// </summary>
 		void GivePlayerId(string playerId)
 		{
-			FrameDriver.Reset();
-			Directory.CreateDirectory(dataFolder);
-			Application.persistentDataPath = dataFolder;
-			PlayerPrefs.SetString("player_id", playerId);
-			PlayerPrefs.Save();
+			GameHost.GivePlayerId(dataFolder, playerId);
 		}
 
 		/// <summary>Another player sends a message of that type to playerId, as its game would.</summary>

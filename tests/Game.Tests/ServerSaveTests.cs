@@ -41,12 +41,9 @@ namespace Game.Tests
 		/// <summary>A device whose player was already created (its id in PlayerPrefs), booted.</summary>
 		StandInPlayer Boot(string playerId)
 		{
-			FrameDriver.Reset();
-			ASocial_Wrapper.Instance.LogoutFB();
 			string folder = Path.Combine(root, playerId);
-			Directory.CreateDirectory(folder);
-			Application.persistentDataPath = folder;
-			PlayerPrefs.SetString("player_id", playerId);
+			GameHost.GivePlayerId(folder, playerId);
+			ASocial_Wrapper.Instance.LogoutFB();
 			PlayerPrefs.SetString("auth_code", playerId + "-auth");
 			PlayerPrefs.Save();
 			return StandInPlayer.Boot(folder, server.BaseUrl);

@@ -39,11 +39,7 @@ namespace Game.Tests
 		StandInPlayer BootAs(string playerId)
 		{
 			string folder = Path.Combine(root, playerId);
-			FrameDriver.Reset();
-			Directory.CreateDirectory(folder);
-			Application.persistentDataPath = folder;
-			PlayerPrefs.SetString("player_id", playerId);
-			PlayerPrefs.Save();
+			GameHost.GivePlayerId(folder, playerId);
 			StandInPlayer player = StandInPlayer.Boot(folder, server.BaseUrl);
 			player.RunFrames(30);
 			return player;
