@@ -282,6 +282,7 @@ public class NPCManager : gtComponent
 		npc.FirstName = friend.Name;
 		npc.Name = friend.Name;
 		npc.Sex = friend.Sex;
+		npc.PrefabName = friend.Sex == Player.SexType.girl ? "girl" : "boy";
 		npc.Fame = friend.Fame;
 		npc.GroupName = friend.GroupName;
 		if (!friends.Contains(npc))

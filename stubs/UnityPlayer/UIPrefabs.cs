@@ -34,6 +34,7 @@ namespace UnityPlayer
 		{
 			(typeof(KeyboardPopup), "keyboardText", typeof(SelectableKeyboardText)),
 			(typeof(PromoScreen), "bundleAnimPrefab", typeof(PromoBundleAnim)),
+			(typeof(MFContactUI), "contactBacking", typeof(gtImage)), (typeof(MFContactUI), "selectCircle", typeof(gtImage)),
 		};
 
 		/// <summary>Arrays the editor filled: owner, field, length (a currency icon each for cash, gems,
@@ -142,6 +143,7 @@ namespace UnityPlayer
 				new gtUIManager.HudPrefab { HudNodeName = HudNode, canvasPrefab = Make("CallChat", typeof(CallChat), gtUIManager.Priority.AlwaysOn, "", MakeCallChatOption) },
 			};
 			MakeContactRow(((GameObject)Resources.Load("Prefabs/UI/Contacts")).GetComponent<ContactsScreen>());
+			MakeMostFollowedRows(((GameObject)Resources.Load("Prefabs/UI/MostFollowed")).GetComponent<MostFollowedScreen>());
 			MakeChatBubble("chat_bubble_canvas-dev");
 			MakeChatBubble("chat_bubble_canvas_flipped-dev");
 			// The followers HUD's counter and sticker animations play on its own Animator.
@@ -207,6 +209,29 @@ namespace UnityPlayer
 			((gtButton)SceneObjects.GetField(contacts, "sendGiftButton")).gameObject.AddComponent<gtImage>();
 			Resources.Register("Prefabs/UI/contact_item", row);
 			SceneObjects.SetField(contacts, "contactUIPrefab", row.GetComponent<BaseContactUIItem>());
+		}
+
+		/// <summary>
+		/// The most-followed screen's rows, UI objects 100 high in a list 1000 high: a contact's
+		/// (MFBaseUI with MFContactUI) and a reward's to collect (MFBaseUI with the club's and the
+		/// rank's parts, which switch each other off).
+		/// </summary>
+		static void MakeMostFollowedRows(MostFollowedScreen screen)
+		{
+			foreach (var row in new (string Field, Type[] Parts)[] { ("mostFollowedItemPrefab", new Type[] { typeof(MFBaseUI), typeof(MFContactUI) }),
+				("mostFollowedCollectItemPrefab", new Type[] { typeof(MFBaseUI), typeof(MFClubUI), typeof(MFRankUI) }) })
+			{
+				GameObject item = new GameObject(row.Field, typeof(RectTransform));
+				item.SetActive(false);
+				foreach (Type part in row.Parts)
+				{
+					SceneObjects.FillUIFields((MonoBehaviour)item.AddComponent(part));
+				}
+				item.GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 100f);
+				Resources.Register("Prefabs/UI/MostFollowed/" + row.Field, item);
+				SceneObjects.SetField(screen, row.Field, item.GetComponent<MFBaseUI>());
+			}
+			((gtScrollRect)SceneObjects.GetField(screen, "scroller")).GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 1000f);
 		}
 
 		/// <summary>
