@@ -29,6 +29,9 @@ public class FameManager : gtStaticComponent<FameManager>
 	private const string ClubCollectedSaveKey = "club_collected";
 	private const string RanksCollectedSaveKey = "ranks_collected";
 
+	/// <summary>The notification tray's item for a post's likes.</summary>
+	private const string PostNotificationItem = "social_post";
+
 	/// <summary>Followers per point of fame.</summary>
 	private const double FollowersPerFame = 10;
 
@@ -215,6 +218,10 @@ public class FameManager : gtStaticComponent<FameManager>
 		info.likesAwarded = (float)(fame * LikesPerFame);
 		gtLogger.Log("fame", "{0} post live {1}s earned {2} fame, {3} followers, {4} likes.", isProject ? "Project" : "Player",
 			endTime - startTime, info.fameAwarded, info.followersAwarded, info.likesAwarded);
+
+		SocialNetwork socialNetwork = GameManager.Instance.GetGtComponent<SocialNetwork>();
+		LocalPostData post = socialNetwork != null ? socialNetwork.PlayerPosts.Find(p => p.PostTime == startTime) : null;
+		QueuePostNotification(post != null ? post.PostText : string.Empty, 0, info);
 	}
 
 	/// <summary>
@@ -223,12 +230,36 @@ public class FameManager : gtStaticComponent<FameManager>
 	/// </summary>
 	public void FriendLikedPost(LocalPostData post, double friendFame)
 	{
+		double likesBefore = post.TotalLikes;
 		post.FriendLikes += 1;
 		post.LikesAwarded += friendFame;
 
 		double followersBefore = GetPlayerFollowers();
-		IncrementFame(Math.Max(1, friendFame * FriendLikeFameShare));
+		double fame = Math.Max(1, friendFame * FriendLikeFameShare);
+		IncrementFame(fame);
 		post.FollowersAwarded += GetPlayerFollowers() - followersBefore;
+
+		PostFameInfo info = new PostFameInfo();
+		info.fameAwarded = (int)fame;
+		info.followersAwarded = (int)post.FollowersAwarded;
+		info.likesAwarded = (float)post.LikesAwarded;
+		info.numFriendsLiked = post.FriendLikes;
+		QueuePostNotification(post.PostText, likesBefore, info);
+	}
+
+	/// <summary>
+	/// The notification tray shows the player's post (its text, the player's headshot) with its
+	/// likes ticking up from oldLikes.
+	/// </summary>
+	private void QueuePostNotification(string text, double oldLikes, PostFameInfo info)
+	{
+		NotificationTray tray = GameManager.Instance.GetGtComponent<NotificationTray>();
+		GameObject item = tray != null ? tray.QueueItem(PostNotificationItem) : null;
+		if (item == null)
+		{
+			return;
+		}
+		item.GetComponent<SocialPostNotification>().Initialize(GameManager.Instance.GetGtComponent<Player>().PlayerId, text, oldLikes, info);
 	}
 
 	/// <summary>The last club whose follower count is reached.</summary>

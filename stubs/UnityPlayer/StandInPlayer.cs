@@ -427,6 +427,7 @@ namespace UnityPlayer
 				{ "EventProgress", typeof(EventPopIn), NotificationTray.QueueType.Notification, 4f },
 				{ "project_5star", typeof(ProjectProgressUI), NotificationTray.QueueType.Hud, 5f },
 				{ "new_customization", typeof(CustomizationPopIn), NotificationTray.QueueType.Hud, 6f },
+				{ "social_post", typeof(SocialPostNotification), NotificationTray.QueueType.Notification, 7f },
 			};
 			List<NotificationTray.TrayItem> trayItems = new List<NotificationTray.TrayItem>();
 			for (int i = 0; i < items.GetLength(0); i++)
@@ -438,6 +439,15 @@ namespace UnityPlayer
 				Resources.Register("Prefabs/Tray/" + items[i, 0], prefab);
 				trayItems.Add(new NotificationTray.TrayItem { Name = (string)items[i, 0], Prefab = prefab,
 					QueueType = (NotificationTray.QueueType)items[i, 2], Priority = (float)items[i, 3] });
+			}
+			// The post notification's like and follower tickers are parts of its row, shown with it.
+			GameObject postRow = trayItems.Find(item => item.Name == "social_post").Prefab;
+			foreach (string ticker in new string[] { "likesTicker", "followersTicker" })
+			{
+				GameObject part = new GameObject(ticker, typeof(RectTransform));
+				part.transform.SetParent(postRow.transform, false);
+				SceneObjects.FillUIFields(part.AddComponent<ValueTicker>());
+				SceneObjects.SetField(postRow.GetComponent<SocialPostNotification>(), ticker, part.GetComponent<ValueTicker>());
 			}
 			return trayItems;
 		}
