@@ -31,6 +31,7 @@ public class SocialNetwork : gtComponent
 	private const int currentSaveVersion = 1;
 	private const string PostsSaveKey = "player_posts";
 	private const string LikesAwardedSaveKey = "likes_awarded";
+	private const string GamePostsSaveKey = "game_posts";
 
 	/// <summary>Posts asked for per page of the feed.</summary>
 	private const int FeedPageSize = 10;
@@ -101,6 +102,7 @@ public class SocialNetwork : gtComponent
 		}
 		saveData = new SaveFile(new SaveMetaData(SaveDataId, currentSaveVersion));
 		saveData.AddToSave(PostsSaveKey, new List<object>());
+		saveData.AddToSave(GamePostsSaveKey, new List<object>());
 		sgManager.OnGameSaveHighestTriggered += OnSaveTriggered;
 
 		List<List<string>> rows = videoPostsCsv != null ? gtCSV.GetCSVDataFromTextAsset(videoPostsCsv) : null;
@@ -112,6 +114,24 @@ public class SocialNetwork : gtComponent
 				continue;
 			}
 			videoPosts[row[0]] = new VideoPostData(row[0], row[1] == "1", row[2], int.Parse(row[3]), row[4] == "1", row[5], row[6], row[7], row[8] == "1");
+		}
+
+		// The posts made in an NPC's name (or a video's) are kept on the device too, while they live.
+		List<object> savedGamePosts = loadedData != null && loadedData.ContainsKey(GamePostsSaveKey) ? loadedData[GamePostsSaveKey] as List<object> : null;
+		if (savedGamePosts != null)
+		{
+			foreach (object savedPost in savedGamePosts)
+			{
+				Dictionary<string, object> data = (Dictionary<string, object>)savedPost;
+				SocialPostData post = new SocialPostData();
+				post.Deserialize(data);
+				post.LikesAwarded = Convert.ToDouble(data[LikesAwardedSaveKey]);
+				if (post.PostTime + (uint)post.LifeTime > gtTime.SecondsSince1970())
+				{
+					gamePosts.Add(post);
+					globalPosts.Add(post);
+				}
+			}
 		}
 
 		networkLayer = SocialNetworkLayer.GetNetworkLayerGameObject();
@@ -329,6 +349,14 @@ public class SocialNetwork : gtComponent
 				posts.Add(data);
 			}
 			saveData.UpdateInSave(PostsSaveKey, posts);
+			List<object> npcPosts = new List<object>();
+			foreach (SocialPostData post in gamePosts)
+			{
+				Dictionary<string, object> data = post.Serialize();
+				data[LikesAwardedSaveKey] = post.LikesAwarded;
+				npcPosts.Add(data);
+			}
+			saveData.UpdateInSave(GamePostsSaveKey, npcPosts);
 			bool dirty = saveData.Dirty;
 			if (saveData.DoFinalize())
 			{

@@ -99,6 +99,11 @@ namespace UnityPlayer
 				SceneObjects.FillUIFields(script);
 				UIPrefabs.WireLists(script);
 				StandInPlayer.AssignDataFiles(script);
+				if (script is FeedUI)
+				{
+					// The feed's list is 1000 high: the posts that fit show at once.
+					((gtScrollRect)SceneObjects.GetField(script, "feedScroller")).GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 1000f);
+				}
 				if (screen == typeof(AvatarSelecter))
 				{
 					// The player select scene's buttons stand beside its avatar selecter.
