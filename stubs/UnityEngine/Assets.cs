@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine asset types Texture, Texture2D, Sprite, Material, Font, CharacterInfo,
 // FontStyle and AudioClip: blank data holders (nothing is drawn or played).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -33,6 +34,35 @@ namespace UnityEngine
 		/// keeps no pixels).
 		/// </summary>
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
+
+		/// <summary>The texture's pixels, row by row from the bottom; all transparent until set.</summary>
+		Color[] pixels;
+
+		/// <summary>A copy of the pixels, row by row from the bottom (width * height of them).</summary>
+		public Color[] GetPixels()
+		{
+			return pixels != null ? (Color[])pixels.Clone() : new Color[width * height];
+		}
+
+		/// <summary>Sets every pixel, row by row from the bottom; there must be width * height of them.</summary>
+		public void SetPixels(Color[] colors)
+		{
+			if (colors == null || colors.Length != width * height)
+				throw new ArgumentException("SetPixels needs width * height colours");
+			pixels = (Color[])colors.Clone();
+		}
+
+		/// <summary>Changes the texture's size; its pixels are undefined after (here: transparent).</summary>
+		public bool Resize(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+			pixels = null;
+			return true;
+		}
+
+		/// <summary>Uploads the pixels to the graphics card (the stand-in has none).</summary>
+		public void Apply() { }
 	}
 
 	public sealed class Sprite : Object
