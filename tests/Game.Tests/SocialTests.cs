@@ -45,6 +45,17 @@ namespace Game.Tests
 			return player;
 		}
 
+		/// <summary>
+		/// The created player past the tutorial: its first quest (to PlayerSelect and home) ends
+		/// at home and the tutorial's next ones do not start.
+		/// </summary>
+		static void PastTheTutorial(StandInPlayer player)
+		{
+			player.Type("setv player_selected 1");
+			player.Type("setv kk_tutorial_done 1");
+			GameHost.GoHome(player);
+		}
+
 		static FameManager Fame { get { return GameManager.Instance.GetGtComponent<FameManager>(); } }
 
 		static int Gems { get { return GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"); } }
@@ -65,17 +76,28 @@ namespace Game.Tests
 			string postId;
 			using (StandInPlayer alice = BootAs("alice"))
 			{
+				PastTheTutorial(alice);
 				alice.Type("famei 2");
 				Assert.Equal("MakePost sent!", alice.Type("socpost"));
 				alice.RunFrames(30);
 				Assert.Equal("GetFeed sent!", alice.Type("socfeed"));
 				alice.RunFrames(30);
 				postId = GameManager.Instance.GetGtComponent<SocialNetwork>().PlayerPosts[0].Id;
+
+				// A selfie posted from the selfie popup (the selfie screen once its headshot is
+				// done): its picture is uploaded; the post earns 1 fame.
+				GameManager.Instance.GetGtComponent<SelfieEngine>().engineState = SelfieEngine.State.Selfie;
+				GameManager.Instance.GetGtComponent<PopupManager>().PopupSelfie("READY?", "", "my selfie", 1, null, null);
+				alice.RunFrames(10);
+				alice.Type("tap SelfieSharePopup.HandlePostToFeedButtonPressed");
+				alice.RunFrames(60);
+				Assert.Equal("my selfie", GameManager.Instance.GetGtComponent<SocialNetwork>().PlayerPosts[0].PostText);
 				alice.Quit();
 			}
 
 			using (StandInPlayer bob = BootAs("bob"))
 			{
+				PastTheTutorial(bob);
 				// Bob's public record (character creation sends it) and his friendship with Alice.
 				bob.Type("sfr");
 				bob.Type("friends alice");
@@ -83,7 +105,10 @@ namespace Game.Tests
 				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("Feed");
 				bob.RunFrames(120);
 				string screen = bob.Type("look");
-				Assert.True(screen.Contains("here is my post, it is awesome"), screen);
+				Assert.True(screen.Contains("here is my post, it is awesome") && screen.Contains("my selfie"), screen);
+				SocialPostData selfie = GameManager.Instance.GetGtComponent<SocialNetwork>().GetCurrentFeedPosts(SocialNetwork.FeedFilter.Global).Find(post => post.PostText == "my selfie");
+				Assert.Contains("/upload/posts/", selfie.PostImageURL);
+				Assert.NotNull(Array.Find(UnityEngine.Object.FindObjectsOfType<SocialPost>(), row => row.PostData == selfie).PostImage);
 
 				Assert.Equal("Liking post.", bob.Type("likepost " + postId));
 				bob.RunFrames(30);
@@ -96,42 +121,77 @@ namespace Game.Tests
 			{
 				// Bob (no fame yet) liked: the feed fetched at start brings at least 1 fame, and its
 				// followers; a later fetch counts the like no more.
-				Assert.Equal(3d, Fame.PlayerFame);
-				Assert.Equal(30d, Fame.GetPlayerFollowers());
+				Assert.Equal(4d, Fame.PlayerFame);
+				Assert.Equal(40d, Fame.GetPlayerFollowers());
 				alice.Type("socfeed");
 				alice.RunFrames(30);
-				Assert.Equal(3d, Fame.PlayerFame);
+				Assert.Equal(4d, Fame.PlayerFame);
+				// The running event's promotions open at start; closed.
+				GameHost.GoHome(alice);
 
 				// The most-followed screen ranks the players by followers: Alice above her friend Bob.
 				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("MostFollowed");
 				alice.RunFrames(30);
 				List<FameLeaderboard.LeaderboardItemData> board = Fame.FameLeaderboard.Leaderboard;
 				Assert.Equal(new[] { "alice", "bob" }, board.ConvertAll(item => item.npcId));
+				string rows = alice.Type("look");
+				Assert.True(rows.IndexOf("followersText: 40") >= 0 && rows.IndexOf("followersText: 40") < rows.IndexOf("followersText: 0"), rows);
+				// Bob's row shows him.
+				alice.Type("tap MFContactUI#2.OnPressed");
+				MFContactUI bobRow = Array.Find(UnityEngine.Object.FindObjectsOfType<MFContactUI>(), row => row.FriendId == "bob");
+				Assert.NotNull(bobRow.Base.MostFollowedScreen.GetComponentInChildren<PlacedCharacter>().FlashScene);
+				alice.Type("back");
+
+				// The tray shows the liked post (after the location's banner).
+				string tray = alice.Type("look");
+				for (int i = 0; i < 4 && !tray.Contains("postContent: here is my post"); i++)
+				{
+					alice.Type("timeskips 4");
+					alice.RunFrames(30);
+					tray += alice.Type("look");
+				}
+				Assert.True(tray.Contains("SocialPostNotification(Clone)/postContent: here is my post, it is awesome"), tray);
 			}
 		}
 
 		[Fact]
-		public void QuestPostsInAnNpcsNameStayInTheFeedAndEarnFame()
+		public void AQuestsPostsInNpcsNamesStayInTheFeedAndEarnFame()
 		{
 			server = LocalServer.Start();
 			using (StandInPlayer player = BootAs("gail"))
 			{
-				SocialNetwork social = GameManager.Instance.GetGtComponent<SocialNetwork>();
-				// What the quest outcomes "follow" and "feed_video" do.
-				social.MakeNPCPost("rival", "Rival follows you!", 40, 4, true, false, string.Empty, string.Empty);
-				Assert.Null(social.GetVideoPost("no_such_video"));
-				social.MakeVideoPost(social.GetVideoPost("intro_video"));
+				// "The Buzz" starts at home: the rival follows (2 fame), the agent posts (0.5 of the
+				// player's fame, then 1) and the rival's video; its goal, downtown, offers Facebook.
+				player.Type("skiptut");
+				player.Type("setv social_buzz 1");
+				GameHost.GoHome(player);
 				Assert.Equal(4d, Fame.PlayerFame);
-
 				player.Type("socpost");
 				player.RunFrames(20);
 				player.Type("socfeed");
 				player.RunFrames(20);
+				SocialNetwork social = GameManager.Instance.GetGtComponent<SocialNetwork>();
 				List<SocialPostData> feed = social.GetCurrentFeedPosts(SocialNetwork.FeedFilter.Global);
-				Assert.Equal(3, feed.Count);
+				Assert.Equal(5, feed.Count);
 				Assert.Equal("Check out my new music video!", feed.Find(post => post.VideoData != null).PostText);
-				Assert.Equal(40d, feed.Find(post => post.AuthorId == "rival" && post.VideoData == null).LikesAwarded);
+				Assert.Equal(40d, feed.Find(post => post.PostText == "Vanessa follows you now!").LikesAwarded);
+				Assert.Equal("https://example.invalid/news", feed.Find(post => post.AuthorId == "perry_young" && post.ExternalLink != string.Empty).ExternalLink);
 				Assert.Single(social.GetCurrentFeedPosts(SocialNetwork.FeedFilter.Me));
+				Assert.Null(social.GetVideoPost("no_such_video"));
+
+				player.Type("loc downtown");
+				for (int i = 0; i < 5 && !player.Type("look").Contains("FacebookLoginPopup"); i++)
+				{
+					player.Type("tap GoalCompletePopup#1.HandleButtonPressed");
+				}
+				Assert.Contains("FacebookLoginPopup", player.Type("look"));
+				player.Quit();
+			}
+
+			// The NPCs' and the video's posts are kept on the device.
+			using (StandInPlayer player = BootAs("gail"))
+			{
+				Assert.Equal(4, GameManager.Instance.GetGtComponent<SocialNetwork>().GetCurrentFeedPosts(SocialNetwork.FeedFilter.Global).FindAll(post => post.PostType == SocialPostData.PostTypes.GamePost).Count);
 			}
 		}
 
