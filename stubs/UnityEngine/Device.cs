@@ -33,6 +33,12 @@ namespace UnityEngine
 			pressedKey = key;
 			pressedFrame = Time.frameCount + 1;
 		}
+
+		/// <summary>A new boot: a key pressed on the last device does not go down on this one.</summary>
+		internal static void Reset()
+		{
+			pressedFrame = -1;
+		}
 	}
 
 	public static class SystemInfo

@@ -49,6 +49,7 @@ namespace UnityEngine
 			Resources.ResetState();
 			PlayerPrefs.Unload();
 			Camera.ResetMain();
+			Input.Reset();
 			focusSent = false;
 		}
 

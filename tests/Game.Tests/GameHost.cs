@@ -35,11 +35,6 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Takes a new player, whom the first quest sent to PlayerSelect, home: arriving completes the
-		/// first quest, whose popup is collected; then the back key until no screen is open (a running
-		/// event opens its promo screen by itself).
-		/// </summary>
-		/// <summary>
 		/// A device whose player was already created: a fresh engine whose PlayerPrefs, in the
 		/// given data folder, hold the player's id.
 		/// </summary>
@@ -52,6 +47,11 @@ namespace Game.Tests
 			PlayerPrefs.Save();
 		}
 
+		/// <summary>
+		/// Takes a new player, whom the first quest sent to PlayerSelect, home: arriving completes the
+		/// first quest, whose popup is collected; then the back key until no screen is open (a running
+		/// event opens its promo screen by itself).
+		/// </summary>
 		public static void GoHome(UnityPlayer.StandInPlayer player)
 		{
 			player.Type("loc home_apartment");
@@ -61,6 +61,16 @@ namespace Game.Tests
 			for (int i = 0; i < 5 && GameManager.Instance.GetGtComponent<UIManager>().CurrentUIScreen != null; i++)
 			{
 				player.Type("back");
+			}
+		}
+
+		/// <summary>Runs frames until done holds, or for 20 seconds (the server's answers take a moment).</summary>
+		public static void Until(UnityPlayer.StandInPlayer player, Func<bool> done)
+		{
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			while (!done() && watch.Elapsed < TimeSpan.FromSeconds(20))
+			{
+				player.RunFrames(5);
 			}
 		}
 	}

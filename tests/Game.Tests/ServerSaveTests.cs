@@ -75,31 +75,22 @@ namespace Game.Tests
 			client.PostAsync(server.BaseUrl + path, new StringContent(body)).Result.EnsureSuccessStatusCode();
 		}
 
-		/// <summary>Runs frames until done holds, or for a while (the server's answers take a moment).</summary>
-		static void Until(StandInPlayer player, Func<bool> done)
-		{
-			for (int i = 0; i < 200 && !done(); i++)
-			{
-				player.RunFrames(5);
-			}
-		}
-
 		string WaitForSaveInfo(StandInPlayer player, string id, string text)
 		{
-			Until(player, () => SaveInfo(id).Contains(text));
+			GameHost.Until(player, () => SaveInfo(id).Contains(text));
 			return SaveInfo(id);
 		}
 
 		/// <summary>Runs frames while the game fades out, restarts and loads again.</summary>
 		static void WaitForRestart(StandInPlayer player)
 		{
-			Until(player, () => GameManager.Instance.IsLoading);
-			Until(player, () => !GameManager.Instance.IsLoading);
+			GameHost.Until(player, () => GameManager.Instance.IsLoading);
+			GameHost.Until(player, () => !GameManager.Instance.IsLoading);
 		}
 
 		static string WaitForPopup(StandInPlayer player, string text)
 		{
-			Until(player, () => player.Type("look").Contains(text));
+			GameHost.Until(player, () => player.Type("look").Contains(text));
 			return player.Type("look");
 		}
 
@@ -183,7 +174,7 @@ namespace Game.Tests
 				Assert.Equal(ownCash, Value("cash"));
 				Assert.Equal("Your PlayerId is: ben", second.Type("playerid"));
 				// The found saves are gone; the account now finds this device's game.
-				Until(second, () => SaveInfo("fb_shared_account").StartsWith("{\"saves\":[{\"meta\":{\"player_id\":\"ben\"") && SaveInfo("fb_shared_account").EndsWith("}}]}"));
+				GameHost.Until(second, () => SaveInfo("fb_shared_account").StartsWith("{\"saves\":[{\"meta\":{\"player_id\":\"ben\"") && SaveInfo("fb_shared_account").EndsWith("}}]}"));
 				string found = SaveInfo("fb_shared_account");
 				Assert.Contains("\"player_id\":\"ben\"", found);
 				Assert.DoesNotContain("\"ann\"", found);
@@ -233,7 +224,7 @@ namespace Game.Tests
 				Assert.Equal("Key: player_name, value: ", player.Type("svars player_name"));
 
 				Assert.Equal("Save wiped. Now restarting...", player.Type("wipesave"));
-				Until(player, () => SaveInfo("cat") == "{\"saves\":[]}");
+				GameHost.Until(player, () => SaveInfo("cat") == "{\"saves\":[]}");
 				Assert.Equal("{\"saves\":[]}", SaveInfo("cat"));
 				WaitForRestart(player);
 				Assert.False(GameManager.Instance.IsLoading);
