@@ -222,8 +222,10 @@ public class ChatWindow : gtBaseChatWindow
 			case ChatType.Quest:
 			case ChatType.ProjectAudition:
 			case ChatType.FanMeetAndGreet:
-			case ChatType.ProjectDate:
 				return gtChatDataManager.Instance.GetChatNodeForEntity(ChatLocation, ChatEntity, ChatAnchor, 0);
+			case ChatType.ProjectDate:
+				// Whoever the date is, the date's chat is the scene's.
+				return gtChatDataManager.Instance.GetChatNodeForEntity(ChatLocation, string.Empty, ChatAnchor, 0);
 			default:
 				return null;
 		}

@@ -1,6 +1,7 @@
 // Stand-in for the project manager's inspector values: its project files (Resources/Projects/*.json),
 // the roles they name (the performance asked for, the time, the rewards), a prefix and the date
-// settings by relationship mastery, as the editor would have saved them.
+// settings by relationship mastery, as the editor would have saved them; and the "Add date" and "Add
+// costar" button prefabs their placers load (Prefabs/UI).
 using System.Collections.Generic;
 using UnityEngine;
 using pellaNo.Manager;
@@ -26,6 +27,8 @@ namespace UnityPlayer
 				files.Add(Resources.Load<TextAsset>("Projects/" + name));
 			}
 			SceneObjects.SetField(projects, "projectFiles", files.ToArray());
+			Button<AddDateButton>("add_date_button_canvas-dev");
+			Button<AddCostarButton>("add_costar_button_canvas-dev");
 
 			SceneObjects.SetField(projects, "projectRoles", new List<gtProjectManager.ProjectRole>
 			{
@@ -42,6 +45,14 @@ namespace UnityPlayer
 				new gtProjectManager.ProjectDateData { MinMastery = 0, MaxMastery = 100000, MinFame = 10, MaxFame = 30, Duration = 1800,
 					TargetPerformance = 10, CashReward = 50, XpReward = 10, GiftboxId = "box_daily", NumGiftboxes = 1 },
 			});
+		}
+
+		/// <summary>A button prefab: a blank canvas carrying the button's script.</summary>
+		static void Button<T>(string name) where T : MonoBehaviour
+		{
+			GameObject prefab = new GameObject(name, typeof(RectTransform), typeof(Canvas), typeof(T));
+			prefab.SetActive(false);
+			Resources.Register("Prefabs/UI/" + name, prefab);
 		}
 
 		static gtProjectManager.ProjectRole Role(string id, float target, int seconds, params ProjectReward[] rewards)

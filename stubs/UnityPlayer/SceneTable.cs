@@ -76,6 +76,19 @@ namespace UnityPlayer
 					npcMarker.transform.SetParent(mainScene.transform, false);
 					npcMarker.AddComponent<pellaNo.Objects.gtMarker>();
 					SceneObjects.FillSerializedFields(npcMarker.AddComponent<CharacterFactory>());
+					// The button spots the editor put in some scenes (where their scene file has their
+					// marker): adding a date, adding a costar to the scene's project.
+					foreach (var spot in new[] { ("add_date_marker", typeof(AddDateButtonPlacer)), ("add_costar_marker", typeof(AddCostarButtonPlacer)) })
+					{
+						gtFlashSceneData.MarkerData at = location.mainScene.sceneFile != null
+							? new gtFlashSceneData(location.mainScene.sceneFile).markers.Find(m => m.name == spot.Item1) : null;
+						if (at != null)
+						{
+							GameObject spotObject = new GameObject(spot.Item1, typeof(pellaNo.Objects.gtMarker), spot.Item2);
+							spotObject.transform.SetParent(mainScene.transform, false);
+							spotObject.transform.localPosition = at.position;
+						}
+					}
 				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
 				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);
