@@ -153,5 +153,169 @@ namespace Game.Tests
 				Assert.False(ProjectManager.Instance.ProjectInScene("beach_house"));
 			}
 		}
+
+		static NPC Npc(string id)
+		{
+			return GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(id);
+		}
+
+		/// <summary>The relationship as one number that only rises: its level, then its points.</summary>
+		static float Relationship(NPC npc)
+		{
+			return npc.RelationshipLevel * 1000 + npc.RelationshipPoints;
+		}
+
+		[Fact]
+		public void ADateWithAContactStartsFromTheirChatRaisesTheRelationshipAndPays()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				Assert.Equal("Started the test date.", player.Type("startadate"));
+				player.Type("loc beach_house");
+				player.RunFrames(60);
+				// The date stands where the date's audition puts them, their chat asks them out.
+				player.Type("tap ChatWindow@Sarah_chat");
+				Assert.Contains("chatText: The beach looks perfect today. Shall we?", player.Type("look"));
+				player.Type("tap gtButton@OptionButton#1");
+				gtProjectManager.ProjectInstance date = ProjectManager.Instance.CurrentActiveProject;
+				Assert.True(date.IsDate);
+				Assert.Equal("Sarah", date.DateNpcId);
+				Assert.Null(ProjectManager.Instance.GetAuditionProjectForScene("beach_house"));
+
+				float relationship = Relationship(Npc("Sarah"));
+				TapTask(player, "walk_on_beach");
+				Assert.Equal(10, date.Progress);
+				Assert.True(Relationship(Npc("Sarah")) > relationship);
+				PassTime(player, 1801);
+				string look = player.Type("look");
+				Assert.Contains("ProjectNoPostPopup", look);
+				Assert.Contains("rewardContainer/cash/amount: +50", look);
+				Assert.Contains("rewardContainer/xp/amount: +10", look);
+			}
+		}
+
+		[Fact]
+		public void TheAddDateButtonStartsADateAuditionWithTheContactPicked()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				player.Type("skiptut");
+				player.Type("addcontacts 1 rom");
+				player.Type("loc beach_house");
+				player.RunFrames(30);
+				player.Type("tap AddDateButton.OnButtonPress");
+				Assert.Contains("screen: Contacts", player.Type("look"));
+				player.Type("tap BaseContactUIItem#1");
+				player.Type("tap ContactsScreen.GiftButtonClicked");
+				player.RunFrames(60);
+
+				ProjectManager.ProjectDefinition audition = ProjectManager.Instance.GetAuditionProjectForScene("beach_house");
+				Assert.Equal("project_date_santa_monica_beach", audition.Name);
+				Assert.True(Npc(audition.DateNpc).isRomanticContact());
+				string look = player.Type("look");
+				Assert.Contains("[" + audition.DateNpc + "_chat]", look);
+				Assert.DoesNotContain("AddDateButton", look);
+			}
+		}
+
+		[Fact]
+		public void TheAddCostarButtonPutsAProfessionalContactInTheProject()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				player.Type("skiptut");
+				player.Type("addcontacts 1 pro");
+				player.Type("proj office_shoot");
+				player.Type("loc npc_office");
+				player.RunFrames(30);
+				player.Type("tap AddCostarButton.OnButtonPress");
+				player.Type("tap BaseContactUIItem#1");
+				player.Type("tap ContactsScreen.GiftButtonClicked");
+				player.RunFrames(60);
+
+				gtProjectManager.ProjectInstance project = ProjectManager.Instance.CurrentActiveProject;
+				NPC costar = Npc(project.CostarNpcId);
+				Assert.True(costar.isProfessionalContact());
+				Assert.Equal(costar.UniqueId, GameObject.Find("npc_0_marker").GetComponent<CharacterFactory>().NPCUniqueId);
+				Assert.DoesNotContain("AddCostarButton", player.Type("look"));
+				float relationship = Relationship(costar);
+				TapTask(player, "pose_for_camera");
+				Assert.True(Relationship(costar) > relationship);
+			}
+		}
+
+		[Fact]
+		public void ATakenRandomProjectOfferIsAuditionedAtTheBigLoftAndStarts()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				Assert.Equal("Forcing random project call.", player.Type("agent"));
+				player.RunFrames(150);
+				player.Type("tap gtButton@CallChatOption(Clone)#1");
+				ProjectManager.ProjectDefinition offer = GameManager.Instance.GetGtComponent<Player>().AssignedRandomProject;
+				Assert.Same(offer, ProjectManager.Instance.GetAuditionProjectForScene("loft_large"));
+
+				// The host meets the player there, and the chat opens by itself.
+				player.Type("loc loft_large");
+				player.RunFrames(60);
+				Assert.Contains("Show me what you've got!", player.Type("look"));
+				player.Type("tap gtButton@OptionButton#1");
+				Assert.NotNull(ProjectManager.Instance.GetProjectInstance(offer.Name));
+				Assert.Null(ProjectManager.Instance.GetAuditionProjectForScene("loft_large"));
+				Assert.Equal("key: " + offer.Name + ", value: 1", player.Type("vars " + offer.Name));
+			}
+		}
+
+		[Fact]
+		public void ARushedDelayedProjectCallPaidInGemsStartsItsAudition()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				player.Type("queste start_delayed_project office_shoot 3600");
+				Assert.Equal("Triggered the delayed project chat early.", player.Type("rushdelay office_shoot"));
+				player.RunFrames(150);
+				Assert.Contains("bodyText: Street Style Shoot at the Office starts in 1:00:00. Want to skip the wait?", player.Type("look"));
+				int gems = Value("gems");
+				player.Type("tap gtButton@CallChatOption(Clone)#1");
+				player.Type("tap Alert.HandlePositiveButtonPressed");
+				player.RunFrames(150);
+				player.Type("tap gtButton@CallChatOption(Clone)#1");
+				Assert.Equal(gems - 1, Value("gems"));
+				Assert.Equal("office_shoot", ProjectManager.Instance.GetAuditionProjectForScene("npc_office").Name);
+			}
+		}
+
+		[Fact]
+		public void QuestEventsStartProjectsAndQueueTheNextOffer()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				player.Type("queste start_project office_shoot");
+				Assert.NotNull(ProjectManager.Instance.GetProjectInstance("office_shoot"));
+
+				Player me = GameManager.Instance.GetGtComponent<Player>();
+				player.Type("queste set_random_project loft_ad Big_Ad dancer");
+				Assert.Equal(0u, me.NextOfferTime);
+				player.Type("queste start_random_project");
+				Assert.Equal("loft_ad", me.AssignedRandomProject.Name);
+				Assert.Equal("Big_Ad", ProjectManager.Instance.GetAuditionProjectForScene("loft_large").ProjectTitle);
+
+				player.Type("queste queue_random_project");
+				Assert.Null(me.AssignedRandomProject);
+				Assert.InRange(me.NextOfferTime - pellaNo.gtTime.SecondsSince1970(false), 3590u, 3600u);
+			}
+		}
 	}
 }
