@@ -85,6 +85,43 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APostedProjectGivesItsFameAndRewardsOnce()
+		{
+			// Posting needs the player's id, as character creation leaves it.
+			GameHost.GivePlayerId(dataFolder, "project_poster");
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				player.Type("proj office_shoot");
+				player.Type("loc npc_office");
+				player.RunFrames(30);
+				Assert.Equal("Adding 10 rewards to active project", player.Type("prew 10"));
+				PassTime(player, 3601);
+				int cash = Value("cash");
+				int shown = int.Parse(System.Text.RegularExpressions.Regex.Match(player.Type("look"), @"rewardLayout/cash/amount: \+(\d+)").Groups[1].Value);
+				Assert.InRange(shown, 100, 200);
+				player.Type("tap ProjectCompletePopup.HandlePostToFeedButtonPressed");
+				player.RunFrames(120);
+				Assert.Contains("scene: Feed", player.Type("look"));
+				// Five stars as a model: the role's most fame, 100.
+				Assert.Equal("Your current fame is: 100.", player.Type("getfame"));
+				while (UnityEngine.Object.FindObjectsOfType<RewardObject>().Length > 0)
+				{
+					player.Type("tap RewardObject#1");
+				}
+				int paid = Value("cash");
+				// At least the cash shown: other pickups on the screen are collected with it.
+				Assert.True(paid - cash >= shown);
+
+				player.Type("loc npc_office");
+				player.RunFrames(60);
+				Assert.DoesNotContain("ProjectCompletePopup", player.Type("look"));
+				Assert.Equal(paid, Value("cash"));
+				Assert.Equal("Your current fame is: 100.", player.Type("getfame"));
+			}
+		}
+
+		[Fact]
 		public void ACanceledProjectEndsWithNoReward()
 		{
 			FrameDriver.Reset();
