@@ -140,7 +140,7 @@ namespace Game.Tests
 				Assert.Equal(xp, Value("xp"));
 			}
 		}
-			[Fact]
+		[Fact]
 		public void AProjectWithNoPostPaysItsRewardsOnceWhenItsPopupIsClosed()
 		{
 			FrameDriver.Reset();
@@ -173,7 +173,7 @@ namespace Game.Tests
 				Assert.DoesNotContain("ProjectNoPostPopup", player.Type("look"));
 			}
 		}
-			[Fact]
+		[Fact]
 		public void ADateAuditionNotTakenUpIsCanceledAfterHalfAnHour()
 		{
 			FrameDriver.Reset();
