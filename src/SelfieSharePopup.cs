@@ -84,7 +84,7 @@ public class SelfieSharePopup : Popup {
 
             // GetSelfieSavePath writes the JPG on first use, so the post always refers to a file
             // on disk.
-            MakePost(GetSelfieSavePath());
+            MakePost(SelfieCache.GetPlayerSelfieSavePath() + GetSelfieSavePath());
 
             if (this.selfieOnlySource)
                 GameManager.Instance.GetGtComponent<MasteryManager>().AwardMastery("selfie", 1);

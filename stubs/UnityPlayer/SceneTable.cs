@@ -94,6 +94,10 @@ namespace UnityPlayer
 				{
 					CustomizationScene.Build((CustScreen)script);
 				}
+				if (script is SelfieCustScreen)
+				{
+					SelfieScene.Build((SelfieCustScreen)script, canvas);
+				}
 				UIPrefabs.UseOwnCanvas(script, canvas);
 				UIPrefabs.MakeLayoutRows(script);
 				SceneObjects.FillUIFields(script);

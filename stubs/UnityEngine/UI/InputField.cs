@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.InputField: an editable text. A click or selection starts an edit;
 // deselecting, or submitting while editing, ends it and hands the text to the onEndEdit listeners.
-// Text is typed by setting text.
+// Text is typed by setting text, or on the on-screen keyboard an edit opens (closing it ends the edit).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -73,6 +73,26 @@ namespace UnityEngine.UI
 			if (!IsActive() || !IsInteractable())
 				return;
 			editing = true;
+			// On a phone the field edits through the on-screen keyboard.
+			keyboard = TouchScreenKeyboard.Open(m_Text, TouchScreenKeyboardType.ASCIICapable);
+		}
+
+		TouchScreenKeyboard keyboard;
+
+		/// <summary>
+		/// While editing, the field shows what is typed on its keyboard; closing the keyboard (done)
+		/// ends the edit.
+		/// </summary>
+		void Update()
+		{
+			if (!editing || keyboard == null)
+				return;
+			m_Text = keyboard.text ?? string.Empty;
+			if (!keyboard.active)
+			{
+				keyboard = null;
+				DeactivateInputField();
+			}
 		}
 
 		void DeactivateInputField()
