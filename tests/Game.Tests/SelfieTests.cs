@@ -136,6 +136,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SharingASelfieAlsoPostsItAndCountsTheShareMasteryOnceTheShareIsDone()
+		{
+			using (StandInPlayer player = OpenSelfieScreen(dataFolder))
+			{
+				VariableTable vars = GameManager.Instance.GetGtComponent<VariableTable>();
+				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
+				Tap(player, "tap textField");
+				player.Type("type Look at me");
+				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
+				Tap(player, "tap SelfieSharePopup.HandleShareItButtonPressed");
+				player.RunFrames(120);
+
+				// The post went to the feed; the feed hands the native share its result.
+				string look = player.Type("look");
+				Assert.Contains("screen: Feed", look);
+				Assert.Contains("bodyText: Look at me", look);
+				Assert.Equal(1, vars.GetValue("num_selfie_shares"));
+				Assert.Equal(1, vars.GetValue("mastery_share"));
+			}
+		}
+
+		[Fact]
 		public void LockedOptionsAreRefusedOrHiddenUntilUnlocked()
 		{
 			using (StandInPlayer player = OpenSelfieScreen(dataFolder))
