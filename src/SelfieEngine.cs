@@ -123,10 +123,8 @@ public class SelfieEngine : gtComponent
 		{
 			SelfieTexture = new Texture2D(SelfieSize, SelfieSize);
 		}
-		Texture2D copy = new Texture2D(SelfieTexture.width, SelfieTexture.height);
-		copy.SetPixels(((Texture2D)SelfieTexture).GetPixels());
-		copy.Apply();
-		return copy;
+		// The picture is blank (nothing is rendered), so its copy is a blank texture of its size.
+		return new Texture2D(SelfieTexture.width, SelfieTexture.height);
 	}
 
 	/// <summary>
