@@ -190,7 +190,13 @@ public class GroupManager : gtComponent
     private void OnDestroy()
     {
         base.OnDestroy();
-        GameManager.Instance.GetGtComponent<SaveGameManager>().OnGameSaveHighestTriggered -= OnSaveTriggered;
+        // The game manager drops each component from its list as it goes (at a quit or restart),
+        // so the save manager may already be gone here, as GigManager allows for.
+        SaveGameManager saveManager = GameManager.Instance.GetGtComponent<SaveGameManager>();
+        if (saveManager != null)
+        {
+            saveManager.OnGameSaveHighestTriggered -= OnSaveTriggered;
+        }
         messagingManager.DeregisterHandler(idGroupUpdated, OnGroupUpdated);
         messagingManager.DeregisterHandler(idGroupInvite, OnGroupUpdated);
         messagingManager.DeregisterHandler(idInviteRequest, OnInviteRequestReceived);

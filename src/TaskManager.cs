@@ -135,6 +135,18 @@ public class TaskManager : gtTaskManager
 			AddCategory(sceneData.UniqueId, sceneData.taskCatagory, int.MaxValue, false);
 		}
 
+		// A project running here since an earlier session (restored from the save) runs its category again.
+		ProjectManager projectManager = GameManager.Instance.GetGtComponent<ProjectManager>();
+		gtProjectManager.ProjectInstance project = projectManager != null ? projectManager.GetProjectInstanceForScene(sceneData.UniqueId) : null;
+		for (int i = 0; project != null && i < project.ProjectDefinition.ProjectScenes.Count; ++i)
+		{
+			gtProjectManager.ProjectScene scene = project.ProjectDefinition.ProjectScenes[i];
+			if (scene.SceneName == sceneData.UniqueId && !string.IsNullOrEmpty(scene.TaskCategory.CategoryId) && FindCategory(scene.SceneName, scene.TaskCategory.CategoryId) == null)
+			{
+				AddCategory(scene.SceneName, scene.TaskCategory.CategoryId, scene.TaskCategory.DisplayType == gtProjectManager.TaskDisplayType.Random ? scene.TaskCategory.DisplayAmt : int.MaxValue, true);
+			}
+		}
+
 		for (int i = 0; i < activeCategories.Count; ++i)
 		{
 			if (activeCategories[i].LocationId == sceneData.UniqueId)
@@ -764,7 +776,11 @@ public class TaskManager : gtTaskManager
 			GigTask gigTask = tasks[i] as GigTask;
 			if (gigTask != null && gigTask.Definition != null)
 			{
-				gigTask.SetActive(activeTaskIds.Contains(gigTask.Definition.TaskId));
+				// An inactive gig task is also disabled, so it does not come back by itself.
+				bool active = activeTaskIds.Contains(gigTask.Definition.TaskId);
+				gigTask.SetDisabled(!active);
+				gigTask.SetActive(active);
+				SaveTaskData(gigTask);
 			}
 		}
 	}

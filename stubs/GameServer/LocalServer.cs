@@ -1056,9 +1056,15 @@ namespace GameServer
 			return gig;
 		}
 
-		static bool IsTaskComplete(GigOption[] options)
+		/// <summary>
+		/// A task is complete when as many of its options are as its krew has members (all of them for
+		/// a full krew): a member takes one option a task, so a krew of two finishes a task with two.
+		/// </summary>
+		bool IsTaskComplete(Gig gig, GigOption[] options)
 		{
-			return Array.TrueForAll(options, option => option.State == "complete");
+			Group group;
+			int needed = groups.TryGetValue(gig.GroupId, out group) ? Math.Min(group.Members.Count, options.Length) : options.Length;
+			return Array.FindAll(options, option => option.State == "complete").Length >= needed;
 		}
 
 		/// <summary>
@@ -1069,12 +1075,12 @@ namespace GameServer
 		{
 			foreach (string taskId in gig.TaskIds)
 			{
-				if (gig.ActiveTaskIds.FindAll(id => !IsTaskComplete(gig.Tasks[id])).Count >= gig.MaxActiveTasks)
+				if (gig.ActiveTaskIds.FindAll(id => !IsTaskComplete(gig, gig.Tasks[id])).Count >= gig.MaxActiveTasks)
 					break;
 				if (!gig.ActiveTaskIds.Contains(taskId))
 					gig.ActiveTaskIds.Add(taskId);
 			}
-			if (gig.State != "complete" && gig.TaskIds.TrueForAll(id => IsTaskComplete(gig.Tasks[id])))
+			if (gig.State != "complete" && gig.TaskIds.TrueForAll(id => IsTaskComplete(gig, gig.Tasks[id])))
 			{
 				gig.State = "complete";
 				Group group;

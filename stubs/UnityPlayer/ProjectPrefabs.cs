@@ -10,7 +10,7 @@ namespace UnityPlayer
 	internal static class ProjectPrefabs
 	{
 		/// <summary>The project files under Resources/Projects.</summary>
-		static readonly string[] ProjectFiles = { "office_shoot", "project_date_santa_monica_beach", "loft_video", "loft_ad", "resort_show" };
+		static readonly string[] ProjectFiles = { "office_shoot", "project_date_santa_monica_beach", "loft_video", "loft_ad", "resort_show", "gig_beach_party" };
 
 		public static void Assign(Component component)
 		{

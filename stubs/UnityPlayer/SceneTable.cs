@@ -21,6 +21,9 @@ namespace UnityPlayer
 		/// <summary>The marker of a location where an NPC (CharacterFactory) stands.</summary>
 		const string NpcMarker = "npc_0_marker";
 
+		/// <summary>The start of the markers of a group gig's scene where krew members (PlacedCharacter) stand.</summary>
+		const string MemberMarkerPrefix = "member_";
+
 		/// <summary>Scene name to the screen its root carries; any other scene is a location.</summary>
 		static readonly Dictionary<string, Type> Screens = new Dictionary<string, Type>
 		{
@@ -76,6 +79,19 @@ namespace UnityPlayer
 					npcMarker.transform.SetParent(mainScene.transform, false);
 					npcMarker.AddComponent<pellaNo.Objects.gtMarker>();
 					SceneObjects.FillSerializedFields(npcMarker.AddComponent<CharacterFactory>());
+					// A group gig's scene has a placed character on each krew member's marker
+					// (member_<n>_marker in its scene file), where the members stand.
+					if (location.mainScene.sceneFile != null)
+					{
+						foreach (gtFlashSceneData.MarkerData member in new gtFlashSceneData(location.mainScene.sceneFile).markers.FindAll(m => m.name.StartsWith(MemberMarkerPrefix)))
+						{
+							GameObject memberMarker = new GameObject(member.name);
+							memberMarker.transform.SetParent(mainScene.transform, false);
+							memberMarker.transform.localPosition = member.position;
+							memberMarker.AddComponent<pellaNo.Objects.gtMarker>().markerScale = member.scale;
+							memberMarker.AddComponent<PlacedCharacter>();
+						}
+					}
 				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
 				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);

@@ -52,11 +52,11 @@ namespace UnityPlayer
 		static readonly Type[] GameComponents =
 		{
 			typeof(Player), typeof(PopupManager), typeof(QuestManager), typeof(ProjectManager), typeof(PromoManager),
-			typeof(SocialManager), typeof(GigManager), typeof(GroupManager), typeof(AdManager), typeof(AnalyticsManager),
+			typeof(SocialManager), typeof(TaskManager), typeof(GigManager), typeof(GroupManager), typeof(AdManager), typeof(AnalyticsManager),
 			typeof(IAPManager), typeof(NotificationTray), typeof(HomeManager), typeof(RewardManager), typeof(ListManager),
 			typeof(SelfieCustDataSource), typeof(HelpshiftManager), typeof(SceneAdditionFactory), typeof(HuntPeckManager),
 			typeof(NPCManager), typeof(CustIconCache), typeof(AudioManager), typeof(CustomizationEngine),
-			typeof(MasteryManager), typeof(FameManager), typeof(SocialNetwork), typeof(GachaManager), typeof(TaskManager),
+			typeof(MasteryManager), typeof(FameManager), typeof(SocialNetwork), typeof(GachaManager),
 			typeof(HeadshotStudio), typeof(CrossoverManager), typeof(FurnitureManager), typeof(FacebookManager),
 			typeof(NotificationManager), typeof(GiftingEngine), typeof(SelfieEngine), typeof(MessagingManager),
 			typeof(CommunityEventManager), typeof(AWSManager),

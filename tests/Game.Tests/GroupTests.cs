@@ -177,49 +177,160 @@ namespace Game.Tests
 			return client.GetStringAsync(server.BaseUrl + path).Result;
 		}
 
+		static GroupGig Gig
+		{
+			get { return GameManager.Instance.GetGtComponent<GigManager>().ActiveGroupGig; }
+		}
+
+		static int Value(string name)
+		{
+			return GameManager.Instance.GetGtComponent<Player>().Data.GetValue(name);
+		}
+
+		/// <summary>Opens the task's options and taps the option card showing the text.</summary>
+		static void TapOption(StandInPlayer player, string taskId, string text)
+		{
+			player.Type("tap TaskUIObject@" + taskId + ".OpenTaskOptions");
+			List<string> options = new List<string>();
+			foreach (string line in player.Type("look").Split('\n'))
+			{
+				if (line.Contains("TaskOption(Clone)/optionText: "))
+					options.Add(line.Substring(line.IndexOf(": ") + 2).Trim());
+			}
+			player.Type("tap TaskOptionUIObject#" + (options.IndexOf(text) + 1) + ".ClickOption");
+		}
+
+		/// <summary>A first tap on an option claims it through the server.</summary>
+		static void ClaimOption(StandInPlayer player, string playerId, string taskId, string text)
+		{
+			TapOption(player, taskId, text);
+			Until(player, () => Gig.AssignedTasks.Exists(task => task.TaskId == taskId && task.Member == playerId));
+		}
+
+		/// <summary>A tap on the player's claimed option works it; its pickups are collected.</summary>
+		static void WorkOption(StandInPlayer player, string playerId, string taskId, string text)
+		{
+			TapOption(player, taskId, text);
+			Until(player, () => Gig == null || Gig.AssignedTasks.Exists(task => task.TaskId == taskId && task.Member == playerId && task.Complete));
+			while (UnityEngine.Object.FindObjectsOfType<RewardObject>().Length > 0)
+				player.Type("tap RewardObject#1");
+		}
+
+		/// <summary>The project's end: its popup's cash is paid once when it is closed and its pickups collected.</summary>
+		static void CollectGigEnd(StandInPlayer player)
+		{
+			string look = WaitFor(player, "ProjectNoPostPopup");
+			int reward = int.Parse(System.Text.RegularExpressions.Regex.Match(look, "rewardContainer/cash/amount: \\+(\\d+)").Groups[1].Value);
+			int cash = Value("cash");
+			player.Type("tap ProjectNoPostPopup.HandleButtonPressed");
+			player.RunFrames(60);
+			while (UnityEngine.Object.FindObjectsOfType<RewardObject>().Length > 0)
+				player.Type("tap RewardObject#1");
+			Assert.Equal(cash + reward, Value("cash"));
+			player.RunFrames(200);
+			Assert.DoesNotContain("ProjectNoPostPopup", player.Type("look"));
+			Assert.Equal(cash + reward, Value("cash"));
+		}
+
+		static string WaitFor(StandInPlayer player, string text)
+		{
+			Until(player, () => player.Type("look").Contains(text));
+			return player.Type("look");
+		}
+
 		/// <summary>
-		/// The gig console and the gig button: sgig without the project's definition sends nothing,
-		/// jgig joins a gig on the server; the server's gig rules (one owner an option, only the owner
-		/// completes it, all tasks complete end the gig and count for the krew).
+		/// The leader starts a gig of the krew; in the gig's scene each member claims and works an
+		/// option of each task (another's option asks for a poke); the gig complete, each member is
+		/// paid the project's rewards once, and the leader's next gig waits a day.
 		/// </summary>
 		[Fact]
-		public void GigCommandsAndTheServersGigRules()
+		public void GigStartedByTheLeaderIsWorkedByBothMembersWhoAreEachPaidOnce()
+		{
+			string groupId, gigId;
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.OnStartButton");
+				Until(ann, () => Krew != null);
+				groupId = Krew.Id;
+				Post("/group_join/" + groupId + "?id=ben");
+				Assert.Equal("Request to start new gig has been sent", ann.Type("sgig " + groupId + " gig_beach_party"));
+				Until(ann, () => Gig != null && Gig.GigId != "");
+				gigId = Gig.GigId;
+				Assert.Equal("Going to gig space", ann.Type("gotogig"));
+				WaitFor(ann, "TaskUIObject@gig_host");
+				ClaimOption(ann, "ann", "gig_set_up", "Hang the lights");
+				WorkOption(ann, "ann", "gig_set_up", "Hang the lights");
+				ClaimOption(ann, "ann", "gig_host", "Spin the music");
+				Assert.Contains("Progress: 3", ann.Type("pgig"));
+			}
+
+			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
+			{
+				Assert.Equal("Request to join gig has been sent", ben.Type("jgig " + gigId));
+				WaitFor(ben, "TaskUIObject@gig_host");
+				Assert.Contains(UnityEngine.Object.FindObjectsOfType<PlacedCharacter>(), placed => placed.name == "member_1_marker" && placed.FlashScene != null);
+				TapOption(ben, "gig_host", "Spin the music");
+				Assert.Contains("A different member of your krew must complete this task.", ben.Type("look"));
+				ben.Type("tap Alert.HandleNegativeButtonPressed");
+				ClaimOption(ben, "ben", "gig_set_up", "Set up the speakers");
+				WorkOption(ben, "ben", "gig_set_up", "Set up the speakers");
+				ClaimOption(ben, "ben", "gig_host", "Greet the guests");
+				WorkOption(ben, "ben", "gig_host", "Greet the guests");
+				Assert.Contains("Progress: 8", ben.Type("pgig"));
+			}
+
+			// The leader works the option left; the gig complete, the leader is paid and the next gig waits a day.
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				Until(ann, () => Gig != null && Gig.AssignedTasks.Count == 4);
+				ann.Type("gotogig");
+				WaitFor(ann, "TaskUIObject@gig_host");
+				WorkOption(ann, "ann", "gig_host", "Spin the music");
+				Assert.Null(Gig);
+				Assert.Contains("Free Giftbox", ann.Type("look"));
+				ann.Type("tap Alert.HandleNegativeButtonPressed");
+				CollectGigEnd(ann);
+				ann.Type("sgig " + groupId + " gig_beach_party");
+				Assert.Contains("You can ask for another gig in", WaitFor(ann, "another gig"));
+				Assert.Equal("No active gig.", ann.Type("pgig"));
+			}
+			Assert.Contains("\"gigs\":1", Get("/group/" + groupId + "?id=ann"));
+
+			// The member learns of the end at the next start.
+			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
+			{
+				Until(ben, () => Gig == null);
+				CollectGigEnd(ben);
+			}
+		}
+
+		/// <summary>
+		/// The gig console's usage answers; with server calls failing (fgig) a join is dropped with a
+		/// popup; the server refuses a taken option and another's completion.
+		/// </summary>
+		[Fact]
+		public void GigConsoleAndFailedCallsAndTheServersOptionRules()
 		{
 			string groupId = System.Text.RegularExpressions.Regex.Match(Post("/group_create?id=eve&name=Crew"), "\"id\":\"(g\\d+)\"").Groups[1].Value;
 			Post("/group_join/" + groupId + "?id=fay");
-			string created = Post("/gig_create?id=eve", "{\"gig_def\":{\"group_id\":\"" + groupId + "\",\"project_name\":\"gig_beach_party\",\"target\":10,\"duration\":3600,\"max_active_tasks\":1,\"capacity\":3,\"tasks\":{\"t1\":{\"option_rewards\":[1,2,3],\"cooldown\":0},\"t2\":{\"option_rewards\":[4,0,0],\"cooldown\":0}}}}");
-			Assert.Contains("\"state\":\"active\",\"active_tasks\":{\"t1\"", created);
-
+			Post("/gig_create?id=eve", "{\"gig_def\":{\"group_id\":\"" + groupId + "\",\"project_name\":\"gig_beach_party\",\"target\":10,\"duration\":3600,\"max_active_tasks\":1,\"capacity\":3,\"tasks\":{\"t1\":{\"option_rewards\":[1,2,3],\"cooldown\":0}}}}");
 			using (StandInPlayer fay = Boot("fay"))
 			{
 				Assert.Equal("No active gig.", fay.Type("pgig"));
 				Assert.Equal("Usage: jgig <gig_id>", fay.Type("jgig"));
-				Assert.Equal("Request to start new gig has been sent", fay.Type("sgig " + groupId + " gig_beach_party"));
-				Assert.Equal("No active gig.", fay.Type("pgig"));
+				Assert.Equal("Usage: sgig <group_id> <project_name>", fay.Type("sgig " + groupId));
+				Assert.Equal("No active gig", fay.Type("gotogig"));
 				Assert.Equal("failServerCalls: True", fay.Type("fgig"));
+				fay.Type("jgig gig1");
+				Assert.Contains("Something happened and your project wan unable to be started.", WaitFor(fay, "Whoops!"));
+				Assert.Equal("No active gig.", fay.Type("pgig"));
 				Assert.Equal("failServerCalls: False", fay.Type("laggig"));
-				Assert.Equal("Request to join gig has been sent", fay.Type("jgig gig1"));
-				Until(fay, () => Get("/gig/gig1").Contains("\"members\":[\"eve\",\"fay\"]"));
-				Assert.Contains("\"members\":[\"eve\",\"fay\"]", Get("/gig/gig1"));
 			}
 
 			Assert.Contains("\"owner\":\"eve\"", Post("/gig_claim_task/gig1/t1/0?id=eve", "{}"));
 			Assert.Contains("The option is taken", Post("/gig_claim_task/gig1/t1/0?id=fay", "{}"));
-			Assert.Contains("The option is taken", Post("/gig_claim_task/gig1/t2/0?id=fay", "{}"));
 			Assert.Contains("Not the owner", Post("/gig_complete_task/gig1/t1/0?id=fay", "{}"));
-			Post("/gig_complete_task/gig1/t1/0?id=eve", "{}");
-			Post("/gig_claim_task/gig1/t1/1?id=fay", "{}");
-			Post("/gig_complete_task/gig1/t1/1?id=fay", "{}");
-			Post("/gig_claim_task/gig1/t1/2?id=fay", "{}");
-			Assert.Contains("\"progress\":6,\"members\":[\"eve\",\"fay\"],\"state\":\"active\"", Post("/gig_complete_task/gig1/t1/2?id=fay", "{}"));
-			Assert.Contains("\"t2\"", Get("/gig/gig1"));
-			for (int option = 0; option < 3; option++)
-			{
-				Post("/gig_claim_task/gig1/t2/" + option + "?id=eve", "{}");
-				Post("/gig_complete_task/gig1/t2/" + option + "?id=eve", "{}");
-			}
-			Assert.Contains("\"progress\":10,\"members\":[\"eve\",\"fay\"],\"state\":\"complete\"", Get("/gig/gig1"));
-			Assert.Contains("\"gigs\":1", Get("/group/" + groupId + "?id=eve"));
 		}
 
 		/// <summary>A friend's join request reaches the leader, who accepts it with an invite; the friend then declines it.</summary>
