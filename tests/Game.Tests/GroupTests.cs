@@ -254,9 +254,15 @@ namespace Game.Tests
 				Until(ann, () => Krew != null);
 				groupId = Krew.Id;
 				Post("/group_join/" + groupId + "?id=ben");
-				Assert.Equal("Request to start new gig has been sent", ann.Type("sgig " + groupId + " gig_beach_party"));
-				Until(ann, () => Gig != null && Gig.GigId != "");
+				// The Contacts screen's gig button: its explanation once, then the start popup, whose gig post opens the feed.
+				ann.Type("tap ContactsScreen.GigButtonClicked");
+				Assert.Contains("You can do a gig with", ann.Type("look"));
+				ann.Type("tap SimplePopup.HandleButtonPressed");
+				ann.Type("tap GigStartPopup.OnOkButtonClicked");
+				Until(ann, () => Gig != null && Gig.GigId != "" && ann.Type("look").Contains("scene: Feed"));
 				gigId = Gig.GigId;
+				Until(ann, () => Get("/feed_global/ann?count=10").Contains("\"gig_id\":\"" + gigId + "\""));
+				Assert.Contains("\"gig_id\":\"" + gigId + "\"", Get("/feed_global/ann?count=10"));
 				Assert.Equal("Going to gig space", ann.Type("gotogig"));
 				WaitFor(ann, "TaskUIObject@gig_host");
 				ClaimOption(ann, "ann", "gig_set_up", "Hang the lights");
