@@ -72,34 +72,24 @@ namespace Game.Tests
 			get { return GameManager.Instance.GetGtComponent<GroupManager>().JoinedGroup; }
 		}
 
-		/// <summary>Runs frames until done holds, or for 20 seconds (the server's answers take a moment).</summary>
-		static void Until(StandInPlayer player, Func<bool> done)
-		{
-			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-			while (!done() && watch.Elapsed < TimeSpan.FromSeconds(20))
-			{
-				player.RunFrames(5);
-			}
-		}
-
 		/// <summary>Checks the message box until a popup showing the text is open; answers look.</summary>
 		static string WaitForPopup(StandInPlayer player, string text)
 		{
-			Until(player, () => { player.Type("msgchk"); return player.Type("look").Contains(text); });
+			GameHost.Until(player, () => { player.Type("msgchk"); return player.Type("look").Contains(text); });
 			return player.Type("look");
 		}
 
 		static void OpenGroupTab(StandInPlayer player)
 		{
 			// A goal the start completed shows its popup in front of the ones the krew opens.
-			Until(player, () => !player.Type("look").Contains("GoalCompletePopup") || player.Type("tap GoalCompletePopup.HandleButtonPressed") == null);
+			GameHost.Until(player, () => !player.Type("look").Contains("GoalCompletePopup") || player.Type("tap GoalCompletePopup.HandleButtonPressed") == null);
 			player.Type("setv contacts_menu 1");
 			player.Type("setv show_bot_hud 1");
 			player.Type("reload");
-			Until(player, () => !GameManager.Instance.GetGtComponent<SceneManager>().IsChangingScenes);
+			GameHost.Until(player, () => !GameManager.Instance.GetGtComponent<SceneManager>().IsChangingScenes);
 			player.RunFrames(30);
 			player.Type("tap contactsButton");
-			Until(player, () => player.Type("look").Contains("screen: Contacts"));
+			GameHost.Until(player, () => player.Type("look").Contains("screen: Contacts"));
 			player.Type("tap ContactsScreen.ShowGroup");
 		}
 
@@ -116,7 +106,7 @@ namespace Game.Tests
 			{
 				OpenGroupTab(ann);
 				ann.Type("tap GroupTab.OnStartButton");
-				Until(ann, () => Krew != null);
+				GameHost.Until(ann, () => Krew != null);
 				Assert.Equal("ann", Krew.LeaderId);
 				groupId = Krew.Id;
 
@@ -125,7 +115,7 @@ namespace Game.Tests
 				ann.Type("tap GroupInviteUI.OnInviteButton");
 				Assert.Contains("Would you like to invite Ben to your group?", ann.Type("look"));
 				ann.Type("tap Alert.HandlePositiveButtonPressed");
-				Until(ann, () => Krew.Invitations.Count == 1);
+				GameHost.Until(ann, () => Krew.Invitations.Count == 1);
 				Assert.Equal("ben", Krew.Invitations[0].FriendId);
 			}
 
@@ -133,7 +123,7 @@ namespace Game.Tests
 			{
 				Assert.Contains("Ann wants to you to be in their group", WaitForPopup(ben, "Group Invitation"));
 				ben.Type("tap Alert.HandlePositiveButtonPressed");
-				Until(ben, () => Krew != null);
+				GameHost.Until(ben, () => Krew != null);
 				Assert.Equal(new[] { "ann", "ben" }, Krew.Members.ConvertAll(member => member.FriendId));
 				Assert.Empty(Krew.Invitations);
 			}
@@ -152,20 +142,20 @@ namespace Game.Tests
 			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
 			{
 				Assert.Contains("Ben has joined your group.", WaitForPopup(ann, "has joined"));
-				Until(ann, () => Krew != null && Krew.Members.Count == 3);
+				GameHost.Until(ann, () => Krew != null && Krew.Members.Count == 3);
 				ann.Type("tap Alert.HandlePositiveButtonPressed");
 				OpenGroupTab(ann);
 				ann.Type("tap GroupTab.RemoveGroupMember cat Cat");
 				Assert.Contains("Are you sure you want to remove Cat from your group?", ann.Type("look"));
 				ann.Type("tap Alert.HandlePositiveButtonPressed");
-				Until(ann, () => Krew.Members.Count == 2);
+				GameHost.Until(ann, () => Krew.Members.Count == 2);
 				Assert.Equal(new[] { "ann", "ben" }, Krew.Members.ConvertAll(member => member.FriendId));
 			}
 
 			// The leader kicks the member while the member plays.
 			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
 			{
-				Until(ben, () => Krew != null);
+				GameHost.Until(ben, () => Krew != null);
 				Post("/group_kick/" + groupId + "/ben?id=ann");
 				Assert.Contains("Ann has kicked you from", WaitForPopup(ben, "kicked"));
 				Assert.Null(Krew);
@@ -204,14 +194,14 @@ namespace Game.Tests
 		static void ClaimOption(StandInPlayer player, string playerId, string taskId, string text)
 		{
 			TapOption(player, taskId, text);
-			Until(player, () => Gig.AssignedTasks.Exists(task => task.TaskId == taskId && task.Member == playerId));
+			GameHost.Until(player, () => Gig.AssignedTasks.Exists(task => task.TaskId == taskId && task.Member == playerId));
 		}
 
 		/// <summary>A tap on the player's claimed option works it; its pickups are collected.</summary>
 		static void WorkOption(StandInPlayer player, string playerId, string taskId, string text)
 		{
 			TapOption(player, taskId, text);
-			Until(player, () => Gig == null || Gig.AssignedTasks.Exists(task => task.TaskId == taskId && task.Member == playerId && task.Complete));
+			GameHost.Until(player, () => Gig == null || Gig.AssignedTasks.Exists(task => task.TaskId == taskId && task.Member == playerId && task.Complete));
 			while (UnityEngine.Object.FindObjectsOfType<RewardObject>().Length > 0)
 				player.Type("tap RewardObject#1");
 		}
@@ -234,7 +224,7 @@ namespace Game.Tests
 
 		static string WaitFor(StandInPlayer player, string text)
 		{
-			Until(player, () => player.Type("look").Contains(text));
+			GameHost.Until(player, () => player.Type("look").Contains(text));
 			return player.Type("look");
 		}
 
@@ -251,7 +241,7 @@ namespace Game.Tests
 			{
 				OpenGroupTab(ann);
 				ann.Type("tap GroupTab.OnStartButton");
-				Until(ann, () => Krew != null);
+				GameHost.Until(ann, () => Krew != null);
 				groupId = Krew.Id;
 				Post("/group_join/" + groupId + "?id=ben");
 				// The Contacts screen's gig button: its explanation once, then the start popup, whose gig post opens the feed.
@@ -259,9 +249,9 @@ namespace Game.Tests
 				Assert.Contains("You can do a gig with", ann.Type("look"));
 				ann.Type("tap SimplePopup.HandleButtonPressed");
 				ann.Type("tap GigStartPopup.OnOkButtonClicked");
-				Until(ann, () => Gig != null && Gig.GigId != "" && ann.Type("look").Contains("scene: Feed"));
+				GameHost.Until(ann, () => Gig != null && Gig.GigId != "" && ann.Type("look").Contains("scene: Feed"));
 				gigId = Gig.GigId;
-				Until(ann, () => Get("/feed_global/ann?count=10").Contains("\"gig_id\":\"" + gigId + "\""));
+				GameHost.Until(ann, () => Get("/feed_global/ann?count=10").Contains("\"gig_id\":\"" + gigId + "\""));
 				Assert.Contains("\"gig_id\":\"" + gigId + "\"", Get("/feed_global/ann?count=10"));
 				Assert.Equal("Going to gig space", ann.Type("gotogig"));
 				WaitFor(ann, "TaskUIObject@gig_host");
@@ -289,7 +279,7 @@ namespace Game.Tests
 			// The leader works the option left; the gig complete, the leader is paid and the next gig waits a day.
 			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
 			{
-				Until(ann, () => Gig != null && Gig.AssignedTasks.Count == 4);
+				GameHost.Until(ann, () => Gig != null && Gig.AssignedTasks.Count == 4);
 				ann.Type("gotogig");
 				WaitFor(ann, "TaskUIObject@gig_host");
 				WorkOption(ann, "ann", "gig_host", "Spin the music");
@@ -306,7 +296,7 @@ namespace Game.Tests
 			// The member learns of the end at the next start.
 			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
 			{
-				Until(ben, () => Gig == null);
+				GameHost.Until(ben, () => Gig == null);
 				CollectGigEnd(ben);
 			}
 		}
@@ -347,18 +337,18 @@ namespace Game.Tests
 			{
 				OpenGroupTab(ann);
 				ann.Type("tap GroupTab.OnStartButton");
-				Until(ann, () => Krew != null);
+				GameHost.Until(ann, () => Krew != null);
 				string groupId = Krew.Id;
 
 				Post("/group_request_invite/" + groupId + "?id=ben");
 				Assert.Contains("Ben wants to join your krew. Would you like to add Ben to your krew?", WaitForPopup(ann, "wants to join"));
 				ann.Type("tap Alert.HandlePositiveButtonPressed");
-				Until(ann, () => Krew.Invitations.Count == 1);
+				GameHost.Until(ann, () => Krew.Invitations.Count == 1);
 				Assert.Equal("ben", Krew.Invitations[0].FriendId);
 
 				Post("/group_cancel_invite/" + groupId + "?id=ben&invitee=ben");
 				Assert.Contains("Ben has declined your group invitation.", WaitForPopup(ann, "declined"));
-				Until(ann, () => Krew.Invitations.Count == 0);
+				GameHost.Until(ann, () => Krew.Invitations.Count == 0);
 				Assert.Empty(Krew.Invitations);
 			}
 		}
