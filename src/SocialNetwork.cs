@@ -389,8 +389,7 @@ public class SocialNetwork : gtComponent
 		Action<SocialPostData> onPosted = posted => AddPlayerPost(post, posted, fame);
 		if (!string.IsNullOrEmpty(selfiePath) && !KillSwitchManager.IsKilled("social_post_upload"))
 		{
-			// The selfie is a file of the player's selfie folder, where the selfie popup saved it.
-			networkLayer.MakePost_AWSUpload(playerId, post, System.IO.Path.Combine(SelfieCache.GetPlayerSelfieSavePath(), selfiePath), onPosted);
+			networkLayer.MakePost_AWSUpload(playerId, post, selfiePath, onPosted);
 		}
 		else
 		{

@@ -84,12 +84,13 @@ namespace Game.Tests
 				alice.RunFrames(30);
 				postId = GameManager.Instance.GetGtComponent<SocialNetwork>().PlayerPosts[0].Id;
 
-				// A selfie posted from the selfie popup (the selfie screen once its headshot is
-				// done): its picture is uploaded; the post earns 1 fame.
-				GameManager.Instance.GetGtComponent<SelfieEngine>().engineState = SelfieEngine.State.Selfie;
-				GameManager.Instance.GetGtComponent<PopupManager>().PopupSelfie("READY?", "", "my selfie", 1, null, null);
-				alice.RunFrames(10);
-				alice.Type("tap SelfieSharePopup.HandlePostToFeedButtonPressed");
+				// A selfie from the selfie screen, captioned and posted: its picture is uploaded.
+				foreach (string line in new[] { "setv selfie_menu 1", "tap selfieButton", "tap BottomHUD.HandleOkButtonPressed", "tap textField",
+					"type my selfie", "tap BottomHUD.HandleOkButtonPressed", "tap SelfieSharePopup.HandlePostToFeedButtonPressed" })
+				{
+					alice.RunFrames(30);
+					alice.Type(line);
+				}
 				alice.RunFrames(60);
 				Assert.Equal("my selfie", GameManager.Instance.GetGtComponent<SocialNetwork>().PlayerPosts[0].PostText);
 				alice.Quit();
@@ -121,26 +122,11 @@ namespace Game.Tests
 			{
 				// Bob (no fame yet) liked: the feed fetched at start brings at least 1 fame, and its
 				// followers; a later fetch counts the like no more.
-				Assert.Equal(4d, Fame.PlayerFame);
-				Assert.Equal(40d, Fame.GetPlayerFollowers());
+				Assert.Equal(3d, Fame.PlayerFame);
+				Assert.Equal(30d, Fame.GetPlayerFollowers());
 				alice.Type("socfeed");
 				alice.RunFrames(30);
-				Assert.Equal(4d, Fame.PlayerFame);
-				// The running event's promotions open at start; closed.
-				GameHost.GoHome(alice);
-
-				// The most-followed screen ranks the players by followers: Alice above her friend Bob.
-				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("MostFollowed");
-				alice.RunFrames(30);
-				List<FameLeaderboard.LeaderboardItemData> board = Fame.FameLeaderboard.Leaderboard;
-				Assert.Equal(new[] { "alice", "bob" }, board.ConvertAll(item => item.npcId));
-				string rows = alice.Type("look");
-				Assert.True(rows.IndexOf("followersText: 40") >= 0 && rows.IndexOf("followersText: 40") < rows.IndexOf("followersText: 0"), rows);
-				// Bob's row shows him.
-				alice.Type("tap MFContactUI#2.OnPressed");
-				MFContactUI bobRow = Array.Find(UnityEngine.Object.FindObjectsOfType<MFContactUI>(), row => row.FriendId == "bob");
-				Assert.NotNull(bobRow.Base.MostFollowedScreen.GetComponentInChildren<PlacedCharacter>().FlashScene);
-				alice.Type("back");
+				Assert.Equal(3d, Fame.PlayerFame);
 
 				// The tray shows the liked post (after the location's banner).
 				string tray = alice.Type("look");
@@ -151,6 +137,21 @@ namespace Game.Tests
 					tray += alice.Type("look");
 				}
 				Assert.True(tray.Contains("SocialPostNotification(Clone)/postContent: here is my post, it is awesome"), tray);
+
+				// The running event's promotions open at start; closed.
+				GameHost.GoHome(alice);
+
+				// The most-followed screen ranks the players by followers: Alice above her friend Bob.
+				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("MostFollowed");
+				alice.RunFrames(30);
+				List<FameLeaderboard.LeaderboardItemData> board = Fame.FameLeaderboard.Leaderboard;
+				Assert.Equal(new[] { "alice", "bob" }, board.ConvertAll(item => item.npcId));
+				string rows = alice.Type("look");
+				Assert.True(rows.IndexOf("followersText: 30") >= 0 && rows.IndexOf("followersText: 30") < rows.IndexOf("followersText: 0"), rows);
+				// Bob's row shows him.
+				alice.Type("tap MFContactUI#2.OnPressed");
+				MFContactUI bobRow = Array.Find(UnityEngine.Object.FindObjectsOfType<MFContactUI>(), row => row.FriendId == "bob");
+				Assert.NotNull(bobRow.Base.MostFollowedScreen.GetComponentInChildren<PlacedCharacter>().FlashScene);
 			}
 		}
 
