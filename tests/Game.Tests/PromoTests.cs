@@ -21,6 +21,7 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			FrameDriver.Reset();
+			pellaNo.gtTime.ResetDebugOffset();
 			if (server != null)
 			{
 				server.Dispose();
@@ -130,7 +131,8 @@ namespace Game.Tests
 				Assert.Contains("title: Event Reward!", player.Type("look"));
 				player.Type("back");
 				player.Type("setv event_sticker_sun 0");
-				player.Type("progcur 1");
+				Assert.Equal("Failed to add progress to promo: spring_event - Promo not found!", player.Type("progpromo spring_event 1"));
+				Assert.Equal("1 progress added to promo: city_lights_event", player.Type("progpromo city_lights_event 1"));
 				Assert.Equal(0, Var("event_sticker_sun"));
 
 				// The progress pop-in opens the event on the screen: the first tier full, the second 13 of 25.
@@ -177,6 +179,46 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheStarterOfferIsBoughtThroughTheStoreOnlyWhenPaid()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+				// Closed, the screen waits out the promos' delay of an hour before it opens again.
+				player.Type("timeskip 50");
+				Assert.Contains("screen: none", player.Type("look"));
+				player.Type("timeskip 11");
+				Assert.Contains("screen: Promos", player.Type("look"));
+				CloseScreen(player);
+
+				// At level 6 the offer starts: it opens the screen and warns an hour before it ends.
+				player.Type("level 6");
+				string look = ShowPromo(player, "starter_offer");
+				Assert.Contains("offer_starter_offer in 82800 s: Your starter offer ends in one hour!", look);
+				Assert.Contains("eventList/ContentsItem(Clone)/amountText: x2000", look);
+
+				// The store answers unpaid: nothing is given and the offer stays.
+				int gems = Value("gems"), cash = Value("cash");
+				player.Type("tap BottomHUD.HandleOkButtonPressed");
+				Assert.Contains("message: Unable to complete your transaction. Please try again later.", player.Type("look"));
+				Assert.Equal(gems, Value("gems"));
+				Assert.False(Promos.Offers["starter_offer"].IsExpired);
+				player.Type("tap SimplePopup.HandleButtonPressed");
+
+				pellaNo.IAP.AndroidIAPModule<IAPProduct>.AnswerNextPurchasePaid("offer-receipt");
+				player.Type("tap BottomHUD.HandleOkButtonPressed");
+				Assert.Equal(gems + 100, Value("gems"));
+				Assert.Equal(cash + 2000, Value("cash"));
+				player.RunFrames(5);
+				Assert.True(Promos.Offers["starter_offer"].IsExpired);
+				Assert.False(Promos.IsPromoActive("starter_offer"));
+				Assert.DoesNotContain("offer_starter_offer", player.Type("look"));
+			}
+		}
+
+		[Fact]
 		public void FeaturedCommunityAndBundlePromosTakeThePlayerOn()
 		{
 			FrameDriver.Reset();
@@ -206,6 +248,7 @@ namespace Game.Tests
 				Assert.Contains("Application.OpenURL: https://example.invalid/city-lights", Output(() => player.Type("tap PromoScreen.OnUrlButtonClicked")));
 				player.Type("tap BottomHUD.HandleOkButtonPressed");
 				Assert.Contains("screen: Customization", player.Type("look"));
+				Assert.Equal("Test opened featured screen.", player.Type("testfeature"));
 			}
 		}
 
@@ -270,6 +313,15 @@ namespace Game.Tests
 			{
 				Assert.True(GameManager.Instance.GetGtComponent<CrossoverManager>().HasReceivedVars());
 				Assert.Equal("promo_shown = 1", player.Type("cross_get promo_shown"));
+
+				// The other game writes a variable: asked again, the server's answer replaces the one held.
+				using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+				{
+					client.PostAsync(server.BaseUrl + "/xvars/alice", new System.Net.Http.StringContent("{\"promo_shown\": \"2\"}")).Result.EnsureSuccessStatusCode();
+				}
+				Assert.Equal("Getting vars!", player.Type("cross_getall"));
+				player.RunFrames(10);
+				Assert.Equal("promo_shown = 2", player.Type("cross_get promo_shown"));
 			}
 		}
 
