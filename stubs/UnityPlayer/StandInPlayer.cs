@@ -95,6 +95,8 @@ namespace UnityPlayer
 			{ "NPCManager", "npcsCsv", "npcs" },
 			{ "NPCManager", "jobsCsv", "npc_jobs" },
 			{ "SocialNetwork", "videoPostsCsv", "video_posts" },
+			{ "GachaManager", "giftboxesCsv", "giftboxes" },
+			{ "GachaManager", "avatarItemsCsv", "avatar_items" },
 		};
 
 		/// <summary>
