@@ -12,13 +12,14 @@ public class VariableTable : gtVariableTable
 
 	public override void SetValue(string key, int value)
 	{
-		base.SetValue(key, value);
-
-		// The base refuses a variable without a name; nothing was set then, so nothing is raised.
+		// The base refuses a variable without a name; nothing is set then, so nothing is raised.
+		// Raised before the value changes: a listener (GachaGifter) reads the old value.
 		if (!string.IsNullOrEmpty(key))
 		{
 			OnValueSetEvent(key, value);
 		}
+
+		base.SetValue(key, value);
 	}
 
 	/// <summary>

@@ -130,6 +130,7 @@ namespace UnityPlayer
 			}
 			AddGroupRoles(ui.ScreenPrefabs[0].canvasPrefab.GetComponent<ContactsScreen>());
 			AddSpecialFilter(Array.Find(ui.ScreenPrefabs, p => p.ScreenName == "IAP").canvasPrefab.GetComponent<IAPScreen>(), "starter_tab");
+			GachaPrefabs.Assign();
 			// The quest screen's rows show their selection on an Animator of their own.
 			QuestItemUI questItem = (QuestItemUI)SceneObjects.GetField(((GameObject)Resources.Load("Prefabs/UI/Quest")).GetComponent<QuestScreenUI>(), "QuestItemPrefab");
 			questItem.gameObject.AddComponent<Animator>();

@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using UnityPlayer;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Gift boxes (jobs.md J26): buying and opening a box on the Gacha and GiftSelect screens, the
+	/// console commands, the daily gift, the draw's rules; gifts between friends (J19).
+	/// </summary>
+	public class GachaTests : IDisposable
+	{
+		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "gacha-tests-" + Guid.NewGuid().ToString("N"));
+
+		public void Dispose()
+		{
+			FrameDriver.Reset();
+			pellaNo.gtTime.ResetDebugOffset();
+			if (Directory.Exists(dataFolder))
+			{
+				Directory.Delete(dataFolder, true);
+			}
+		}
+
+		static GachaManager Gacha
+		{
+			get { return GameManager.Instance.GetGtComponent<GachaManager>(); }
+		}
+
+		static Player ThePlayer
+		{
+			get { return GameManager.Instance.GetGtComponent<Player>(); }
+		}
+
+		static void Tap(StandInPlayer player, string line)
+		{
+			player.RunFrames(30);
+			string answer = player.Type(line);
+			Assert.True(answer.StartsWith("tapped"), answer);
+		}
+
+		/// <summary>A player past the tutorial, below the running event's level (its screen would open by itself).</summary>
+		static StandInPlayer Boot(string folder)
+		{
+			StandInPlayer player = StandInPlayer.Boot(folder);
+			player.Type("skiptut");
+			player.Type("level 2");
+			GameHost.GoHome(player);
+			return player;
+		}
+
+		[Fact]
+		public void ABoxBoughtOnTheGachaScreenCostsItsGemsAfterTheConfirmationAndGivesAnItemTheWardrobeHolds()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = Boot(dataFolder))
+			{
+				ThePlayer.Data.IncrementValue("gems", 10 - ThePlayer.Data.GetValue("gems"));
+				Tap(player, "tap giftboxButton");
+				string look = player.Type("look");
+				Assert.Contains("screen: Gacha", look);
+				Assert.Contains("GiftboxUI(Clone)/buttonText: buy", look);
+				Assert.Contains("GiftboxUI(Clone)/costText: 10", look);
+
+				// Cancel changes nothing; OK pays and opens the box's nine boxes.
+				Tap(player, "tap GiftboxUI.OnBuyButton");
+				Tap(player, "tap Alert.HandleNegativeButtonPressed");
+				Assert.Equal(10, ThePlayer.Data.GetValue("gems"));
+				Tap(player, "tap GiftboxUI.OnBuyButton");
+				Tap(player, "tap Alert.HandlePositiveButtonPressed");
+				Assert.Equal(0, ThePlayer.Data.GetValue("gems"));
+				Assert.Equal(1, Gacha.PendingGiftboxes["box_daily"]);
+				player.RunFrames(30);
+				Assert.Contains("screen: GiftSelect", player.Type("look"));
+
+				// The box's prioritized item comes first: the girl's blouse, into the wardrobe.
+				Tap(player, "tap GiftItemOpen#4.OnPressed");
+				player.RunFrames(30);
+				Assert.False(Gacha.PendingGiftboxes.ContainsKey("box_daily"));
+				Assert.True(ThePlayer.CustomizationHandler.IsItemUnlocked("top_girl_blouse"));
+				Assert.True(Gacha.CurrentGiftboxProgress["box_daily"].ItemIsCollected["top_girl_blouse"]);
+
+				// Collected, the other boxes show what they held, then "Open More" for the price.
+				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
+				player.RunFrames(120);
+				look = player.Type("look");
+				Assert.Contains("okButton/mainText: Open More", look);
+				Assert.Contains("okButton/costText: 10", look);
+
+				// With too few gems it is refused: the not-enough popup, nothing spent or opened.
+				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
+				Assert.Contains("NotEnoughPopup", player.Type("look"));
+				Assert.Equal(0, ThePlayer.Data.GetValue("gems"));
+				Assert.Empty(Gacha.PendingGiftboxes);
+			}
+		}
+
+		[Fact]
+		public void ConsoleCommandsRewardProgressCollectAndOpenBoxesAndTheBoxesAreSaved()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = Boot(dataFolder))
+			{
+				// A giftbox reward drops a pickup that unlocks the box when collected.
+				Assert.Equal("Spawning 1 reward objects of type giftbox", player.Type("reward giftbox 1 box_daily"));
+				Assert.Equal("Giftbox with id = nope does not exist.", player.Type("reward giftbox 1 nope"));
+				Tap(player, "tap RewardObject#1");
+				player.RunFrames(60);
+				Assert.Equal(1, Gacha.PendingGiftboxes["box_daily"]);
+
+				// Stickers reaching a reward's threshold collect it, shown in the event reward popup.
+				Assert.Equal("Giftbox box_daily progressed to 3", player.Type("gbprog box_daily 3"));
+				Assert.Equal(3, Gacha.CurrentGiftboxProgress["box_daily"].Progress);
+				Assert.True(ThePlayer.CustomizationHandler.IsItemUnlocked("top_girl_blouse"));
+				Assert.Contains("popups: EventRewardPopup", player.Type("look"));
+				Tap(player, "tap EventRewardPopup.OnCollectClicked");
+				Assert.Equal("shoes_girl_heels", Gacha.GetNextItem("box_daily").ItemId);
+
+				Assert.Equal("shoes_girl_heels unlocked.", player.Type("gbcol box_daily shoes_girl_heels"));
+				Assert.True(ThePlayer.CustomizationHandler.IsItemUnlocked("shoes_girl_heels"));
+				Assert.Equal("Invalid item", player.Type("gbcol box_daily nope"));
+				int cash = ThePlayer.Data.GetValue("cash");
+				player.Type("gbcol box_daily cash_small");
+				Assert.Equal(cash + 250, ThePlayer.Data.GetValue("cash"));
+				Assert.True(Gacha.IsGiftboxComplete("box_daily"));
+
+				// gb opens the box: the unopened one is used.
+				Assert.Equal("Opening gift box..", player.Type("gb box_daily"));
+				player.RunFrames(30);
+				Tap(player, "tap GiftItemOpen#1.OnPressed");
+				Assert.Empty(Gacha.PendingGiftboxes);
+				player.Type("reward giftbox 1 box_city_lights");
+				Tap(player, "tap RewardObject#1");
+				player.RunFrames(60);
+				player.Quit();
+			}
+
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.True(Gacha.CurrentGiftboxProgress["box_daily"].Progress >= 3);
+				Assert.True(Gacha.CurrentGiftboxProgress["box_daily"].ItemIsCollected["shoes_girl_heels"]);
+				Assert.False(Gacha.CurrentGiftboxProgress["box_daily"].ItemIsCollected["cash_small"]);
+				Assert.Equal(1, Gacha.PendingGiftboxes["box_city_lights"]);
+			}
+		}
+
+		[Fact]
+		public void TheDailyGiftComesOnceADayAfterTheLastOneIsOpened()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = Boot(dataFolder))
+			{
+				player.Type("setv daily_giftbox_available 1");
+				player.Quit();
+			}
+
+			// A day later the free box is there; the next comes a day after it is opened, never two.
+			for (int day = 0; day < 3; day++)
+			{
+				pellaNo.gtTime.SetDebugOffset(pellaNo.gtTime.SECONDS_IN_DAY);
+				FrameDriver.Reset();
+				using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+				{
+					player.RunFrames(30);
+					Assert.Equal(1, Gacha.PendingGiftboxes["box_daily"]);
+					if (day > 0)
+					{
+						player.Quit();
+						continue;
+					}
+					GameHost.GoHome(player);
+					player.Type("gb box_daily");
+					player.RunFrames(30);
+					Tap(player, "tap GiftItemOpen#1.OnPressed");
+					Assert.Empty(Gacha.PendingGiftboxes);
+					Assert.InRange(Gacha.Gifter.GetSecondsRemaining("box_daily"), pellaNo.gtTime.SECONDS_IN_DAY - 5, pellaNo.gtTime.SECONDS_IN_DAY);
+					player.Quit();
+				}
+			}
+		}
+	}
+}
