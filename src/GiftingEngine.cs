@@ -41,19 +41,70 @@ public class GiftingEngine : gtComponent
 	{
 		base.OnPostLoadInit();
 		networkLayer = new GiftingNetworkLayer();
-		networkLayer.Init(this, delegate { OnGiftSent(); }, null);
+		networkLayer.Init(this, GiftSent, null);
 	}
 
-	/// <summary>Starts dressing the friend (or NPC contact) with this id.</summary>
+	/// <summary>
+	/// Starts dressing the friend (or NPC contact) with this id: the customization screen opens on
+	/// them, with the gift prices, until the gift is sent or the screen closes.
+	/// </summary>
 	public void StartGifting(string friendId)
 	{
-		throw new NotImplementedException();
+		Friend friend = GameManager.Instance.GetGtComponent<SocialManager>().GetFriend(friendId);
+		NPC npc = GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(friendId);
+		if (friend == null && npc == null)
+		{
+			gtLogger.LogWarning("GiftingEngine", "No friend or contact {0} to gift", friendId);
+			return;
+		}
+
+		CustFriend = friend;
+		CustNPC = friend == null ? npc : null;
+		CustCharType = friend != null ? CharacterType.Friend : CharacterType.NPC;
+		IsActive = true;
+		gtLogger.Log("GiftingEngine", "Gifting to {0} ({1})", friendId, CustCharType);
+
+		UIManager uiManager = GameManager.Instance.GetGtComponent<UIManager>();
+		uiManager.OnUIScreenClosed -= OnScreenClosed;
+		uiManager.OnUIScreenClosed += OnScreenClosed;
+		uiManager.OpenScreen("Customization", null);
 	}
 
-	/// <summary>Sends the items (unlock ids) and the look they make up.</summary>
+	/// <summary>
+	/// Sends the items (unlock ids) and the look they make up: to a friend as a gift message, which
+	/// arrives as an item gift; an NPC contact wears them at once.
+	/// </summary>
 	public void SendGiftedItems(string[] giftItems, Dictionary<string, string> customizations, Dictionary<string, string> colours)
 	{
-		throw new NotImplementedException();
+		gtLogger.Log("GiftingEngine", "Sending {0} items: {1}", giftItems.Length, string.Join(", ", giftItems));
+		if (CustCharType == CharacterType.Friend && CustFriend != null)
+		{
+			networkLayer.SendGifts(giftItems, CustFriend.Id);
+		}
+		else
+		{
+			GiftSent();
+		}
+	}
+
+	/// <summary>The gift is out: the customization screen closes and gifting ends.</summary>
+	void GiftSent()
+	{
+		IsActive = false;
+		Action sent = OnGiftSent;
+		// Each gift's screen listens once.
+		OnGiftSent = delegate { };
+		sent();
+	}
+
+	/// <summary>Closing the customization screen without sending ends the gifting.</summary>
+	void OnScreenClosed(string screenName)
+	{
+		if (screenName == "Customization")
+		{
+			IsActive = false;
+			GameManager.Instance.GetGtComponent<UIManager>().OnUIScreenClosed -= OnScreenClosed;
+		}
 	}
 
 	/// <summary>
@@ -67,8 +118,28 @@ public class GiftingEngine : gtComponent
 		GameManager.Instance.GetGtComponent<PopupManager>().PopupSimple(title, message, "ok");
 	}
 
+	/// <summary>
+	/// A friend's gift: the items are unlocked in the wardrobe, and the gift popup offers to send
+	/// one back or to see its contents.
+	/// </summary>
 	public void OnItemGiftReceived(string[] items, string friendId, string message)
 	{
-		throw new NotImplementedException();
+		gtLogger.Log("GiftingEngine", "Received {0} items from {1}", items.Length, friendId);
+		CustomizationHandler wardrobe = GameManager.Instance.GetGtComponent<Player>().CustomizationHandler;
+		foreach (string item in items)
+		{
+			wardrobe.UnlockItem(item);
+		}
+
+		Friend friend = GameManager.Instance.GetGtComponent<SocialManager>().GetFriend(friendId);
+		string text = string.Format("{0} sent you a gift!", friend != null && !string.IsNullOrEmpty(friend.Name) ? friend.Name : "A friend");
+		if (!string.IsNullOrEmpty(message))
+		{
+			text += "\n" + message;
+		}
+		GameManager.Instance.GetGtComponent<PopupManager>().PopupGiftReceived("Gift Received!", text,
+			delegate { StartGifting(friendId); },
+			delegate { GameManager.Instance.GetGtComponent<PopupManager>().PopupGiftContents("Gift Received!", text, "ok", items, GameManager.Instance.GetGtComponent<Player>().GetAvatarFlashScene()); },
+			null);
 	}
 }

@@ -342,6 +342,9 @@ namespace GameServer
 				From = request.Query["id"] ?? string.Empty,
 				Data = JsonSerializer.Deserialize<JsonElement>(request.Body)
 			};
+			// A gift a player sends (type 200, {"gifts"}) reaches the friend as an item gift (type 10).
+			if (message.Type == 200)
+				message.Type = 10;
 			lock (state)
 			{
 				message.Id = (++lastMessageId).ToString();

@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using UnityPlayer;
+using GameServer;
 
 namespace Game.Tests
 {
@@ -15,9 +16,15 @@ namespace Game.Tests
 	{
 		readonly string dataFolder = Path.Combine(Path.GetTempPath(), "gacha-tests-" + Guid.NewGuid().ToString("N"));
 
+		LocalServer server;
+
 		public void Dispose()
 		{
 			FrameDriver.Reset();
+			if (server != null)
+			{
+				server.Dispose();
+			}
 			pellaNo.gtTime.ResetDebugOffset();
 			if (Directory.Exists(dataFolder))
 			{
@@ -180,6 +187,73 @@ namespace Game.Tests
 					Assert.InRange(Gacha.Gifter.GetSecondsRemaining("box_daily"), pellaNo.gtTime.SECONDS_IN_DAY - 5, pellaNo.gtTime.SECONDS_IN_DAY);
 					player.Quit();
 				}
+			}
+		}
+
+		/// <summary>A created player (its id in PlayerPrefs) on the shared server, at home.</summary>
+		StandInPlayer BootAs(string playerId, bool goHome = true)
+		{
+			string folder = Path.Combine(dataFolder, playerId);
+			GameHost.GivePlayerId(folder, playerId);
+			StandInPlayer player = StandInPlayer.Boot(folder, server.BaseUrl);
+			if (goHome)
+			{
+				GameHost.GoHome(player);
+			}
+			return player;
+		}
+
+		static CustItem Item(string name)
+		{
+			return Array.Find(UnityEngine.Object.FindObjectsOfType<CustItem>(), item => item.CustInfo != null && item.CustInfo.Name == name);
+		}
+
+		[Fact]
+		public void AGiftDressedOnAFriendReachesTheFriendsWardrobeAtItsNextMessageCheckOnce()
+		{
+			server = LocalServer.Start();
+			using (StandInPlayer bob = BootAs("bob"))
+			{
+				bob.Type("sfr");
+				// Bob's wardrobe (saved once it changes) is there when his messages come at start.
+				bob.Type("gbcol box_daily top_girl_blouse");
+				bob.RunFrames(30);
+				bob.Quit();
+			}
+
+			FrameDriver.Reset();
+			using (StandInPlayer ann = BootAs("ann"))
+			{
+				ann.Type("level 2");
+				ann.Type("setv player_selected 1");
+				ann.Type("friends bob");
+				ann.RunFrames(60);
+				int gems = ThePlayer.Data.GetValue("gems");
+				// The Contacts screen's gift button: the wardrobe dresses Bob, at the gift prices.
+				GameManager.Instance.GetGtComponent<GiftingEngine>().StartGifting("bob");
+				ann.RunFrames(60);
+				Assert.True(GameManager.Instance.GetGtComponent<GiftingEngine>().IsActive);
+				Tap(ann, "tap Toggle@tops");
+				Item("top_girl_sequin").OnClicked();
+				Tap(ann, "tap BottomHUD.HandleOkButtonPressed");
+				Assert.Contains("Checkout?", ann.Type("look"));
+				Tap(ann, "tap LevelupPopup.HandleButtonPressed");
+				ann.RunFrames(60);
+				Assert.Equal(gems - 5, ThePlayer.Data.GetValue("gems"));
+				Assert.False(ThePlayer.CustomizationHandler.IsItemUnlocked("top_girl_sequin"));
+				Assert.False(GameManager.Instance.GetGtComponent<GiftingEngine>().IsActive);
+				Assert.Equal("home_apartment", Application.loadedLevelName);
+				ann.Quit();
+			}
+
+			FrameDriver.Reset();
+			using (StandInPlayer bob = BootAs("bob", false))
+			{
+				// Bob's messages are checked at start.
+				bob.RunFrames(60);
+				Assert.True(ThePlayer.CustomizationHandler.IsItemUnlocked("top_girl_sequin"));
+				// Handled, the gift is out of Bob's box: a later check brings nothing more.
+				Assert.Contains("\"messages\":[]", new System.Net.Http.HttpClient().GetStringAsync(server.BaseUrl + "/msg/bob").Result);
 			}
 		}
 	}
