@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using UnityPlayer;
@@ -50,9 +51,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>A player past the tutorial, below the running event's level (its screen would open by itself).</summary>
-		static StandInPlayer Boot(string folder)
+		static StandInPlayer Boot(string folder, string serverUrl = null)
 		{
-			StandInPlayer player = StandInPlayer.Boot(folder);
+			StandInPlayer player = serverUrl == null ? StandInPlayer.Boot(folder) : StandInPlayer.Boot(folder, serverUrl);
 			player.Type("skiptut");
 			player.Type("level 2");
 			GameHost.GoHome(player);
@@ -187,6 +188,70 @@ namespace Game.Tests
 					Assert.InRange(Gacha.Gifter.GetSecondsRemaining("box_daily"), pellaNo.gtTime.SECONDS_IN_DAY - 5, pellaNo.gtTime.SECONDS_IN_DAY);
 					player.Quit();
 				}
+			}
+		}
+
+		[Fact]
+		public void TheDrawGivesPrioritizedItemsFirstThenWeighsWhatThePlayerCanStillGetAndRevealsByCategory()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = Boot(dataFolder))
+			{
+				GachaManager gacha = Gacha;
+				int highest;
+				Assert.False(gacha.IsGiftboxProgressComplete("box_daily", out highest));
+				Assert.Equal(5, highest);
+
+				// A girl gets the girl's prioritized top first; the boy's items never come.
+				Queue<string> prioritized = gacha.GetPrioritizedItems("box_daily");
+				Assert.Equal(new[] { "top_girl_blouse" }, prioritized.ToArray());
+				int weight = 10 + 5 + 10 + 5;
+				string used = string.Empty;
+				GachaDataManager.GiftboxItem first = gacha.GetRandomGift("box_daily", 0, ref weight, ref prioritized, ref used);
+				Assert.Equal("top_girl_blouse", first.ItemId);
+				Assert.Equal("top_girl_blouse", used);
+				gacha.ProgressGift(first, 0);
+
+				// Collected, a one-time item is drawn no more; the rest come by weight.
+				HashSet<string> drawn = new HashSet<string>();
+				for (int i = 0; i < 60; i++)
+				{
+					int total = 10 + 5 + 10 + 5;
+					drawn.Add(gacha.GetRandomGift("box_daily", i % 9, ref total, ref prioritized, ref used).ItemId);
+				}
+				Assert.Equal(new[] { "cash_small", "gems_small", "shoes_girl_heels", "sticker_heart" }, drawn.OrderBy(id => id));
+
+				// The other boxes show one of each reveal category the box names, never the item given.
+				used = "shoes_girl_heels";
+				int[] remaining = null;
+				List<GachaDataManager.GiftboxItem>[] lists = null;
+				int[] weights = null;
+				Assert.Equal("sticker_heart", gacha.GetRevealGift("box_daily", false, ref used, ref remaining, ref lists, ref weights).ItemId);
+				Assert.Equal(new[] { "cash_small", "gems_small", "sticker_heart" }, Enumerable.Range(0, 8).Select(i => gacha.GetRevealGift("box_daily", false, ref used, ref remaining, ref lists, ref weights).ItemId).Distinct().OrderBy(id => id));
+
+				// Progress complete: stickers are drawn no more.
+				player.Type("gbprog box_daily 5");
+				Assert.True(gacha.IsGiftboxProgressComplete("box_daily", out highest));
+				Assert.True(gacha.IsItemIgnored(gacha.Data.Giftboxes["box_daily"].GiftboxItems["sticker_heart"], true));
+
+				// An event box is active between its start and end.
+				Assert.True(gacha.GiftboxIsActive("box_city_lights"));
+				pellaNo.gtTime.SetDebugOffset(10 * 365 * pellaNo.gtTime.SECONDS_IN_DAY);
+				Assert.False(gacha.GiftboxIsActive("box_city_lights"));
+				Assert.True(gacha.GiftboxIsActive("box_daily"));
+				pellaNo.gtTime.ResetDebugOffset();
+
+			}
+
+			// With the gacha kill switch on, the gift button opens nothing.
+			server = LocalServer.Start();
+			server.Command("set gacha 1");
+			FrameDriver.Reset();
+			using (StandInPlayer player = Boot(Path.Combine(dataFolder, "killed"), server.BaseUrl))
+			{
+				Tap(player, "tap giftboxButton");
+				string look = player.Type("look");
+				Assert.True(look.Contains("screen: none"), look);
 			}
 		}
 
