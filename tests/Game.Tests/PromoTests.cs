@@ -219,6 +219,46 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheGiftBoxPromoSellsItsBoxAndOpensAPendingOneFree()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+				GachaManager gacha = GameManager.Instance.GetGtComponent<GachaManager>();
+				player.Type("setv promo_giftbox 1");
+				Assert.Contains("GiftboxUI(Clone)/progressText: 0/3", ShowPromo(player, "city_lights_giftbox"));
+
+				// Bought with gems, the box waits to be opened and the player picks it.
+				player.Type("addgems 30");
+				int gems = Value("gems");
+				player.Type("tap BottomHUD.HandleOkButtonPressed");
+				player.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Equal(gems - 20, Value("gems"));
+				Assert.Equal(1, gacha.PendingGiftboxes["box_city_lights"]);
+				Assert.Contains("screen: GiftSelect", player.Type("look"));
+
+				// Back on the promo, the waiting box opens for nothing.
+				player.Type("back");
+				Assert.Equal("city_lights_giftbox", Shown());
+				player.Type("tap BottomHUD.HandleOkButtonPressed");
+				Assert.Contains("screen: GiftSelect", player.Type("look"));
+				Assert.Equal(gems - 20, Value("gems"));
+				CloseScreen(player);
+
+				// A quest's award_giftbox drops one more box.
+				player.Type("queste award_giftbox box_city_lights 1");
+				player.Type("tap RewardObject#1");
+				Assert.Equal(2, gacha.PendingGiftboxes["box_city_lights"]);
+
+				// The promo ends with boxes waiting: the player is taken to pick them.
+				player.Type("setv promo_giftbox 0");
+				Assert.Contains("screen: GiftSelect", player.Type("look"));
+			}
+		}
+
+		[Fact]
 		public void FeaturedCommunityAndBundlePromosTakeThePlayerOn()
 		{
 			FrameDriver.Reset();
