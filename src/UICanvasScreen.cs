@@ -169,8 +169,10 @@ public abstract class UICanvasScreen : gtUIScreen
         }
 
         canvasClosed = true;
-        if (waitForClose)
+        // A canvas that another closes for good (GiftboxOpenUI closes GiftSelect's) ends its screen.
+        if (waitForClose || !closing && !screenCanvas.ClosingForAWhile)
         {
+            closing = true;
             Shutdown();
         }
 

@@ -70,6 +70,15 @@ namespace Game.Tests
 				Assert.NotEqual("Contacts", UI.CurrentUIScreenName);
 				CloseScreens(player);
 
+				// A screen whose canvas another closes (as GiftboxOpenUI closes GiftSelect's) ends with it.
+				player.Type("tap goalsButton");
+				UnityEngine.Object.FindObjectOfType<QuestScreenUI>().GetComponent<pellaNo.UI.gtCanvas>().Close();
+				player.RunFrames(30);
+				Assert.Contains("screen: none", player.Type("look"));
+				player.Type("tap goalsButton");
+				Assert.Equal("Quest", UI.CurrentUIScreenName);
+				CloseScreens(player);
+
 				// A scene screen, then back to the location it was opened from.
 				player.Type("tap customizationButton");
 				Assert.Equal("Customization", Application.loadedLevelName);

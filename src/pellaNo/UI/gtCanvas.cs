@@ -108,6 +108,10 @@ namespace pellaNo.UI
 			}
 		}
 
+		/// <summary>Whether the close under way is for a while: a higher canvas of the layer came
+		/// over this one, which opens again after it.</summary>
+		public bool ClosingForAWhile { get { return pendingTemporaryClose && allowQueuing; } }
+
 		/// <summary>Takes touches even while another canvas has exclusive touch (the bottom HUD
 		/// during the gift screens).</summary>
 		public bool IgnoreExclusiveTouch { get; set; }
