@@ -227,7 +227,17 @@ namespace Game.Tests
 				List<GachaDataManager.GiftboxItem>[] lists = null;
 				int[] weights = null;
 				Assert.Equal("sticker_heart", gacha.GetRevealGift("box_daily", false, ref used, ref remaining, ref lists, ref weights).ItemId);
-				Assert.Equal(new[] { "cash_small", "gems_small", "sticker_heart" }, Enumerable.Range(0, 8).Select(i => gacha.GetRevealGift("box_daily", false, ref used, ref remaining, ref lists, ref weights).ItemId).Distinct().OrderBy(id => id));
+				// (Eight boxes a screen, for five screens: the draw is by weight.)
+				Assert.Equal(new[] { "cash_small", "gems_small", "sticker_heart" }, Enumerable.Range(0, 40).Select(i =>
+				{
+					if (i % 8 == 0)
+					{
+						remaining = null;
+						lists = null;
+						weights = null;
+					}
+					return gacha.GetRevealGift("box_daily", false, ref used, ref remaining, ref lists, ref weights).ItemId;
+				}).Distinct().OrderBy(id => id));
 
 				// Progress complete: stickers are drawn no more.
 				player.Type("gbprog box_daily 5");
