@@ -242,6 +242,9 @@ public class Player : gtPlayer
 			// Loading must run before SetupSaveData. SetupSaveData snapshots the loaded values and
 			// the loaded CustomizationHandler into the new save file.
 			this.LoadSavedData(savedData);
+			// The public record's name and username, as the saved variables hold them.
+			this.friendRecord.Name = this.VarTable.GetString("player_name");
+			this.friendRecord.Username = this.VarTable.GetString("player_username");
 			
 			this.SetupSaveData();
 			
