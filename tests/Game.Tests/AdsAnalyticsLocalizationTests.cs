@@ -25,11 +25,7 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			Console.SetOut(console);
-			FrameDriver.Reset();
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		static VariableTable Variables { get { return GameManager.Instance.GetGtComponent<VariableTable>(); } }

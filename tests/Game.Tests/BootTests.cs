@@ -17,11 +17,7 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		[Fact]

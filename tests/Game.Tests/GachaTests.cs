@@ -21,16 +21,12 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
 			if (server != null)
 			{
 				server.Dispose();
 			}
 			pellaNo.gtTime.ResetDebugOffset();
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		static GachaManager Gacha

@@ -64,6 +64,16 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>After a test: the engine reset (PlayerPrefs let go) and the test's data folder deleted.</summary>
+		public static void CleanUp(string folder)
+		{
+			FrameDriver.Reset();
+			if (Directory.Exists(folder))
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
 		/// <summary>Runs frames until done holds, or for 20 seconds (the server's answers take a moment).</summary>
 		public static void Until(UnityPlayer.StandInPlayer player, Func<bool> done)
 		{

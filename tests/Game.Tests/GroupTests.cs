@@ -25,12 +25,8 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
 			server.Dispose();
-			if (Directory.Exists(root))
-			{
-				Directory.Delete(root, true);
-			}
+			GameHost.CleanUp(root);
 		}
 
 		/// <summary>A player already created (its id in PlayerPrefs), booted, who knows the other players as friends.</summary>

@@ -20,11 +20,7 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		static gtPlayerData Data { get { return GameManager.Instance.GetGtComponent<Player>().Data; } }

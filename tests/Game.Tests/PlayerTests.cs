@@ -18,15 +18,11 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
 			if (server != null)
 			{
 				server.Dispose();
 			}
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		[Fact]

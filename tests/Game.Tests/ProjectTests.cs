@@ -17,13 +17,9 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
 			// The hours the tests let pass stay out of the tests after them.
 			pellaNo.gtTime.ResetDebugOffset();
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		static int Value(string name)

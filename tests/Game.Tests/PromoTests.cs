@@ -20,16 +20,12 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
 			pellaNo.gtTime.ResetDebugOffset();
 			if (server != null)
 			{
 				server.Dispose();
 			}
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		void GivePlayerId(string playerId)

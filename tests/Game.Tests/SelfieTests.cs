@@ -18,11 +18,7 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		static int Cash()

@@ -29,13 +29,9 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
 			ASocial_Wrapper.Instance.LogoutFB();
 			server.Dispose();
-			if (Directory.Exists(root))
-			{
-				Directory.Delete(root, true);
-			}
+			GameHost.CleanUp(root);
 		}
 
 		/// <summary>A device whose player was already created (its id in PlayerPrefs), booted.</summary>

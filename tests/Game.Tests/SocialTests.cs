@@ -19,17 +19,13 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
 			// The Facebook stand-in stays signed in for the process; the next test's player starts signed out.
 			ASocial_Wrapper.Instance.LogoutFB();
 			if (server != null)
 			{
 				server.Dispose();
 			}
-			if (Directory.Exists(root))
-			{
-				Directory.Delete(root, true);
-			}
+			GameHost.CleanUp(root);
 		}
 
 		/// <summary>

@@ -16,11 +16,7 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			FrameDriver.Reset();
-			if (Directory.Exists(dataFolder))
-			{
-				Directory.Delete(dataFolder, true);
-			}
+			GameHost.CleanUp(dataFolder);
 		}
 
 		/// <summary>The wardrobe's item showing the store item (what the user taps on the screen).</summary>
