@@ -1104,7 +1104,7 @@ public class SelfieCustScreen : UISceneScreen
 		itemCreator.UpdateItems();
 
 		// Force an update to VIP options to refresh their respective list.
-		SelfieCustDataSource.CustType selectedType = currentlySelectedType.Value;
+		SelfieCustDataSource.CustType? selectedType = currentlySelectedType; // null: no list open (the purchase closed it)
 		ISelfieCustData selectedOption = cell.CustOption;
 		if (selectedType == SelfieCustDataSource.CustType.KrewVIP)
 		{

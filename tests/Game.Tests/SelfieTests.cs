@@ -218,6 +218,28 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AChatBubbleBoughtWithGemsFromItsBuyButtonIsOwnedAndPostingAsksForNothingMore()
+		{
+			using (StandInPlayer player = OpenSelfieScreen(dataFolder))
+			{
+				player.Type("level 2");
+				Player p = GameManager.Instance.GetGtComponent<Player>();
+				int gems = p.Data.GetValue("gems");
+				Tap(player, "tap gtToggle@selfie_category_Chat");
+				Array.Find(UnityEngine.Object.FindObjectsOfType<SelfieCustOptionCell>(), c => c.CustOption.Id == "chat_cloud").HandleBuyButtonClicked();
+				Tap(player, "tap Alert.HandlePositiveButtonPressed");
+				Assert.Equal(gems - 3, p.Data.GetValue("gems"));
+				Assert.Contains("chat_cloud", Used());
+				Assert.True(GameManager.Instance.GetGtComponent<SelfieCustDataSource>().IsOptionPurchased(Engine().GetAllUsedOptions().Last()));
+				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
+				string look = player.Type("look");
+				Assert.DoesNotContain("UnpaidItemsPopup", look);
+				Assert.Contains("okButton/mainText: Done", look);
+				Assert.Equal(gems - 3, p.Data.GetValue("gems"));
+			}
+		}
+
 		/// <summary>
 		/// A finger on the preview (positions in the preview's pixels from its centre): a tap when it
 		/// does not move, else a drag to the end.
