@@ -37,7 +37,8 @@ public class gtFlashSceneData
 
     /// <summary>
     /// Reads the scene file, one row a slot or a marker; rows starting with # are comments:
-    /// slot,name,colour_category,piece;piece;...
+    /// slot,name,colour_category,piece;piece;... where a piece is name[:icon[:tint[:slot|slot...]]]
+    /// (its icon's name, the icon's hex tint, the slots it takes off when worn)
     /// marker,name,x,y,scale_x,scale_y,sorting_layer,sort_order
     /// </summary>
     public gtFlashSceneData(TextAsset sceneFile)
@@ -58,9 +59,13 @@ public class gtFlashSceneData
                 slot.ColourCategory = row[2];
                 foreach (string piece in row[3].Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 {
+                    string[] parts = piece.Split(':');
                     pellaNo.Rendering.Customization customization = new pellaNo.Rendering.Customization();
-                    customization.name = piece;
+                    customization.name = parts[0];
                     customization.slot = slot.name;
+                    customization.icon = parts.Length > 1 ? parts[1] : string.Empty;
+                    customization.iconColor = parts.Length > 2 && parts[2] != string.Empty ? gtConvert.ConvertStringToColor(parts[2]) : Color.white;
+                    customization.excludeSlots.AddRange(parts.Length > 3 ? parts[3].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries) : new string[0]);
                     slot.customizations.Add(customization);
                 }
                 slots[slot.name] = slot;

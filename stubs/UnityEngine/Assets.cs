@@ -82,6 +82,12 @@ namespace UnityEngine
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
+		/// <summary>A blank material asset (Resources.Load's placeholder).</summary>
+		internal Material(string name)
+		{
+			this.name = name;
+		}
+
 		public Material(Material source)
 		{
 			name = source.name;
@@ -97,6 +103,7 @@ namespace UnityEngine
 
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
+		public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
 	}
 
 	public enum FontStyle

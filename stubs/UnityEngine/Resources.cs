@@ -69,7 +69,7 @@ namespace UnityEngine
 
 		/// <summary>
 		/// A registered object; else a text file (path + .txt/.csv/.json/.bytes/.xml) as TextAsset;
-		/// else, when a Sprite, texture, AudioClip or Font is asked for, a blank one named after the
+		/// else, when a Sprite, texture, AudioClip, Font or Material is asked for, a blank one named after the
 		/// file, unless its folder lists its art and that name is not there; else null.
 		/// </summary>
 		static Object Load(string path, Type type)
@@ -113,6 +113,8 @@ namespace UnityEngine
 				return new AudioClip { name = name };
 			if (type == typeof(Font))
 				return new Font(name);
+			if (type == typeof(Material))
+				return new Material(name);
 			return null;
 		}
 

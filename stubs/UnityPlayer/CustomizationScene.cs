@@ -1,6 +1,7 @@
 // Stand-in for what the editor saved in the Customization scene beside its CustScreen: the category tabs
 // (each a toggle wired to its CustType), the item list (a scroll rect the screen fills, UIPrefabs wires it,
-// with cell prefabs of two items each), the colour picker and its swatch prefab, and the marker the character stands on.
+// with cell prefabs of two items each; an item's icon draws its layers through a blank material), the colour
+// picker and its swatch prefab, and the marker the character stands on.
 // Everything else the screen refers to is blank, as SceneObjects fills it.
 using System;
 using UnityEngine;
@@ -76,6 +77,8 @@ namespace UnityPlayer
 				items[i] = Child(cell, itemName + i);
 				SceneObjects.FillUIFields(items[i].AddComponent<CustItem>());
 				SceneObjects.FillUIFields(items[i].AddComponent<CustItemIcon>());
+				// The icon's layers are drawn through the layered-icon material.
+				SceneObjects.SetField(SceneObjects.GetField(items[i].GetComponent<CustItemIcon>(), "layeredSprite"), "layeredMatPrefab", Resources.Load<Material>("Materials/LayeredIcon"));
 			}
 			CellsSet set = cell.AddComponent<CellsSet>();
 			SceneObjects.SetField(set, "items", items);

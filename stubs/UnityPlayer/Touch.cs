@@ -247,6 +247,15 @@ namespace UnityPlayer
 						text.AppendLine("  " + PathUnder(label.transform, canvas.transform) + ": " + label.text.Replace("\n", " / "));
 					}
 				}
+				// A layered icon (LayeredSprite) shows the art of its material's layers.
+				foreach (Image image in canvas.GetComponentsInChildren<Image>())
+				{
+					string[] layers = image.material == null ? new string[0] : Enumerable.Range(0, 5).Select(i => image.material.GetTexture("texArray" + i)).Where(t => t != null).Select(t => t.name).ToArray();
+					if (layers.Length > 0)
+					{
+						text.AppendLine("  " + PathUnder(image.transform, canvas.transform) + ": icon " + string.Join(" + ", layers));
+					}
+				}
 				IEnumerable<string> scripts = canvas.GetComponentsInChildren<MonoBehaviour>()
 					.Where(b => b.GetType().Assembly != typeof(GameObject).Assembly && !(b is pellaNo.UI.gtCanvas))
 					.Select(b => b.gameObject == canvas.gameObject ? b.GetType().Name : b.GetType().Name + "@" + b.gameObject.name);

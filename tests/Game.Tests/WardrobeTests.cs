@@ -99,6 +99,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheWardrobesItemsShowTheIconsTheirPiecesName()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				player.Type("skiptut");
+				player.Type("level 2");
+				Tap(player, "tap BottomHUDButton@customizationButton");
+				string look = player.Type("look");
+				Assert.Contains("featured_0/iconPlaceholder/iconPrefab(Clone): icon top_girl_sequin_icon_[1]", look);
+				Assert.Contains("item_1/iconPlaceholder/iconPrefab(Clone): icon dress_girl_red_icon_[1]", look);
+			}
+		}
+
+		[Fact]
 		public void ABoughtLookStaysOnTheAvatarAfterARestart()
 		{
 			FrameDriver.Reset();
