@@ -114,6 +114,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATopTakesOffTheDressADressTheTopAndPantsAndTheSaveKeepsIt()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				player.Type("skiptut");
+				player.Type("level 2");
+				Tap(player, "tap BottomHUDButton@customizationButton");
+				CustomizationHandler handler = GameManager.Instance.GetGtComponent<Player>().CustomizationHandler;
+				Item("dress_girl_red").OnClicked();
+				Assert.Equal(new[] { "dress_girl_red", "", "" }, new[] { handler.EquippedCustomizations["dresses"], handler.EquippedCustomizations["tops"], handler.EquippedCustomizations["pants"] });
+				Item("top_girl_sequin").OnClicked();
+				Assert.Equal(string.Empty, handler.EquippedCustomizations["dresses"]);
+				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
+				Tap(player, "tap LevelupPopup.HandleButtonPressed");
+				player.RunFrames(30);
+				player.Quit();
+			}
+
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				CustomizationHandler handler = GameManager.Instance.GetGtComponent<Player>().CustomizationHandler;
+				Assert.Equal("top_girl_sequin", handler.EquippedCustomizations["tops"]);
+				Assert.Equal(string.Empty, handler.EquippedCustomizations["dresses"]);
+			}
+		}
+
+		[Fact]
 		public void ABoughtLookStaysOnTheAvatarAfterARestart()
 		{
 			FrameDriver.Reset();
