@@ -213,9 +213,13 @@ namespace pellaNo.Manager
 
 		#region Component
 
-		public override void OnPostLoadInit()
+		/// <summary>
+		/// Reads the project files when the component is made, so that every component's
+		/// OnPostLoadInit (QuestManager's rebuilds a taken offer's quest) finds the definitions.
+		/// </summary>
+		protected override void OnAwake()
 		{
-			base.OnPostLoadInit();
+			base.OnAwake();
 
 			projectDefinitions.Clear();
 			for (int i = 0; i < projectFiles.Length; ++i)
