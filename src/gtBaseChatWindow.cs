@@ -117,8 +117,8 @@ public class gtBaseChatWindow : MonoBehaviour
     #region Chat
 
     /// <summary>
-    /// Shows the chat node: its texts become the pages (from the first) and its options the
-    /// options.
+    /// Shows the chat node: its texts, variables filled in, become the pages (from the first) and
+    /// its options the options.
     /// </summary>
     public virtual void RefreshUI(ChatNodeData chatNode)
     {
@@ -129,14 +129,15 @@ public class gtBaseChatWindow : MonoBehaviour
             return;
         }
 
+        VariableTable variables = GameManager.Instance.GetGtComponent<VariableTable>();
         List<Option> options = new List<Option>();
         for (int i = 0; i < chatNode.options.Count; ++i)
         {
             ChatOptionData optionData = chatNode.options[i];
-            options.Add(new Option(optionData.text, optionData.style, optionData, GetOptionCallBack(chatNode, i)));
+            options.Add(new Option(variables.FillInString(optionData.text), optionData.style, optionData, GetOptionCallBack(chatNode, i)));
         }
 
-        currentWindow = new ChatPages(chatNode.text, options);
+        currentWindow = new ChatPages(chatNode.text.ConvertAll(variables.FillInString), options);
     }
 
     /// <summary>
