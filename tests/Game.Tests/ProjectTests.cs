@@ -77,6 +77,8 @@ namespace Game.Tests
 				Assert.Contains("ProjectCompletePopup", look);
 				Assert.Contains("headerText: Superstar!", look);
 				Assert.Equal(cash, Value("cash"));
+				// office_shoot is a modeling job.
+				Assert.Equal("key: mastery_modeling, value: 1", player.Type("vars mastery_modeling"));
 			}
 		}
 
@@ -304,6 +306,29 @@ namespace Game.Tests
 				Assert.NotNull(ProjectManager.Instance.GetProjectInstance(offer.Name));
 				Assert.Null(ProjectManager.Instance.GetAuditionProjectForScene("loft_large"));
 				Assert.Equal("key: " + offer.Name + ", value: 1", player.Type("vars " + offer.Name));
+			}
+		}
+
+		[Fact]
+		public void ASaveHoldingATakenOfferLoadsWithTheOffersQuest()
+		{
+			FrameDriver.Reset();
+			string offer;
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				GameHost.GoHome(player);
+				player.Type("agent");
+				player.RunFrames(150);
+				player.Type("tap gtButton@CallChatOption(Clone)#1");
+				offer = GameManager.Instance.GetGtComponent<Player>().AssignedRandomProject.ProjectName;
+				player.Quit();
+			}
+
+			// The quest is rebuilt from the offer's project definition as the save loads.
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				ActiveQuest quest = GameManager.Instance.GetGtComponent<QuestManager>().Data.GetActiveQuests().Find(q => q.extraData.StartsWith("random_project_"));
+				Assert.Equal(offer, quest.linkedQuest.questName);
 			}
 		}
 

@@ -297,6 +297,42 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PerrysChatGreetsThePlayerByName()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				player.Type("tap AvatarSelecter.SetSex girl");
+				player.Type("tap PlayerSelectUI.OnDoneClicked");
+				player.Type("setv tutorial_step 2");
+				player.Type("loc downtown");
+				CloseScreens(player);
+				player.Type("tap ChatWindow@perry_young_chat");
+				string name = GameManager.Instance.GetGtComponent<VariableTable>().GetString("player_name");
+				Assert.Contains("chatText: Hi " + name + ", I'm Perry", player.Type("look"));
+			}
+		}
+
+		[Fact]
+		public void CompletingTheFirstOfTwoGoalsShowsTheGoalCompleteBanner()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				player.Type("setv tutorial_step 2");
+				player.Type("loc downtown");
+				CloseScreens(player);
+				ActiveQuest shop = FindActive("Dress to Impress");
+				player.Type("tap ChatWindow@perry_young_chat");
+				player.Type("tap gtButton@OptionButton#1");
+				Assert.Equal(GoalStatus.Complete, shop.activeGoals[0].currentStatus);
+				Assert.False(shop.goalsComplete);
+				Assert.True(GameManager.Instance.GetGtComponent<NotificationTray>().IsQueued("goal_complete"));
+				// Once the location's banner has had its time.
+				player.Type("timeskips 4");
+				Assert.Contains("GoalNotification(Clone)/goalText: Meet Perry, your agent", player.Type("look"));
+			}
+		}
+
+		[Fact]
 		public void MasteryPointsReachALevelAndShowItsPopup()
 		{
 			using (StandInPlayer player = Boot())
