@@ -22,4 +22,36 @@ public class PlayerData : gtPlayerData
 	public PlayerData(TextAsset levelUpTable) : base(levelUpTable)
 	{
 	}
+
+	/// <summary>
+	/// A level reached shows its level-up popup (OnLevelPrePopup just before it opens); once it closes,
+	/// OnLevelPostPopup hands out the level's rewards (dropped at the avatar, paid when picked up) and the
+	/// next level is checked. Where the popup shows nothing (a UI-screen location) the level waits for the
+	/// next check; ignorePopup reaches it without the popup.
+	/// </summary>
+	public override bool LevelUpCheck(bool ignorePopup = false)
+	{
+		PlayerLevelData current = CurrentLevelData;
+		if (current == null || current.IsMaxLevel || GetValue("xp") < current.XpCutoff)
+		{
+			return false;
+		}
+		PlayerLevelData data = NextLevelData;
+		if (!ignorePopup && !GameManager.Instance.GetGtComponent<PopupManager>().PopupLevelup(data, popup => LevelReached(data), OnLevelPrePopup))
+		{
+			return false;
+		}
+		SetCurrentLevel(CurrentLevel + 1);
+		if (ignorePopup)
+		{
+			LevelReached(data);
+		}
+		return true;
+	}
+
+	void LevelReached(PlayerLevelData data)
+	{
+		OnLevelPostPopup(data.Rewards);
+		LevelUpCheck();
+	}
 }
