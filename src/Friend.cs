@@ -26,9 +26,9 @@ public class Friend
 
 	public string Id { get; set; }
 
-	public string Name { get; set; }
+	public virtual string Name { get; set; }
 
-	public string Username { get; set; }
+	public virtual string Username { get; set; }
 
 	public int Level { get; set; }
 
@@ -49,12 +49,12 @@ public class Friend
 	public uint LastHeadshotUpdateTime { get; set; }
 
 	/// <summary>Equipped item name by slot.</summary>
-	public Dictionary<string, string> Customizations { get; set; }
+	public virtual Dictionary<string, string> Customizations { get; set; }
 
 	/// <summary>Equipped colour id by colour category.</summary>
-	public Dictionary<string, string> CustomizationColours { get; set; }
+	public virtual Dictionary<string, string> CustomizationColours { get; set; }
 
-	public List<string> UnlockedItems { get; set; }
+	public virtual List<string> UnlockedItems { get; set; }
 
 	public Friend()
 	{

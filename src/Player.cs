@@ -242,9 +242,6 @@ public class Player : gtPlayer
 			// Loading must run before SetupSaveData. SetupSaveData snapshots the loaded values and
 			// the loaded CustomizationHandler into the new save file.
 			this.LoadSavedData(savedData);
-			// The public record's name and username, as the saved variables hold them.
-			this.friendRecord.Name = this.VarTable.GetString("player_name");
-			this.friendRecord.Username = this.VarTable.GetString("player_username");
 			
 			this.SetupSaveData();
 			
@@ -788,9 +785,6 @@ public class Player : gtPlayer
 		Dictionary<string, object> summary = new Dictionary<string, object>();
 
 		Dictionary<string, object> playerInfo = new Dictionary<string, object>();
-		// The record carries the name and username the variable table holds.
-		this.friendRecord.Name = this.VarTable.GetString("player_name");
-		this.friendRecord.Username = this.VarTable.GetString("player_username");
 		playerInfo.Add("name", this.friendRecord.Name);
 		playerInfo.Add("username", this.friendRecord.Username);
 		playerInfo.Add("level", this.Data.CurrentLevel);
