@@ -39,6 +39,13 @@ public class gtLoadScene : MonoBehaviour
         leaving = true;
         gtSceneManager sceneManager = gameManager.GetGtComponent<gtSceneManager>();
         gtLocationData firstScene = sceneManager != null ? sceneManager.GetDefaultScene() : null;
+        // A new player who left PlayerSelect uncommitted (player_selected 0, the first quest, which sent
+        // them there, still running) goes through PlayerSelect again.
+        gtVariableTable variables = gameManager.GetGtComponent<gtVariableTable>();
+        if (variables.GetValue("player_selected") == 0 && variables.GetValue("tutorial_step") == 0 && gameManager.GetGtComponent<gtQuestManager>().Data.GetActiveQuests().Count > 0)
+        {
+            firstScene = sceneManager.GetPlayerSelectScene();
+        }
         if (firstScene == null)
         {
             gtLogger.LogError("LoadScene", "Loading finished but there is no location to go to.");
