@@ -30,6 +30,12 @@ namespace Game.Tests
 		{
 			server = LocalServer.Start();
 			FrameDriver.Reset();
+			// Quitting in PlayerSelect, uncommitted, leads back to PlayerSelect at the next start.
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				Assert.Equal("PlayerSelect", Application.loadedLevelName);
+				player.Quit();
+			}
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
 			{
 				Player me = GameManager.Instance.GetGtComponent<Player>();
@@ -60,6 +66,9 @@ namespace Game.Tests
 				string summary = new HttpClient().GetStringAsync(server.BaseUrl + "/char_summary/" + me.PlayerId + "/char_1").Result;
 				Assert.True(summary.Contains("\"name\":\"" + vars.GetString("player_name") + "\""), summary);
 				Assert.Contains("\"sex\":0", summary);
+				// It carries the look the player's handler holds.
+				Assert.Contains("\"hair\":\"" + me.CustomizationHandler.EquippedCustomizations["hair"] + "\"", summary);
+				Assert.Contains("\"hair_colour\":\"" + me.CustomizationHandler.EquippedColours["hair_colour"] + "\"", summary);
 
 				// The name entry (the launch_keyboard quest event's popup) refuses a profane name, and
 				// the record takes the typed one.
@@ -79,6 +88,46 @@ namespace Game.Tests
 				player.RunFrames(30);
 				summary = new HttpClient().GetStringAsync(server.BaseUrl + "/char_summary/" + me.PlayerId + "/char_1").Result;
 				Assert.True(summary.Contains("\"name\":\"Robin\""), summary);
+			}
+		}
+
+		/// <summary>
+		/// A level reached in PlayerSelect (a UI-screen location) waits; at home it opens the level-up
+		/// popup, whose close drops the level's rewards at the avatar, paid once by their pickups, and the
+		/// top bar shows the new level.
+		/// </summary>
+		[Fact]
+		public void ALevelReachedShowsItsPopupAndItsRewardsArePaidByTheirPickups()
+		{
+			FrameDriver.Reset();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				PlayerData data = GameManager.Instance.GetGtComponent<Player>().Data;
+				player.Type("xp 10");
+				Assert.Equal(1, data.CurrentLevel);
+				Assert.Contains("popups: none", player.Type("look"));
+
+				player.Type("tap PlayerSelectUI.OnDoneClicked");
+				player.RunFrames(60);
+				string look = player.Type("look");
+				Assert.Contains("popups: LevelupPopup, GoalCompletePopup", look);
+				Assert.Contains("You reached level 2! New projects are waiting.", look);
+				Assert.Equal(2, data.CurrentLevel);
+				int cash = data.GetValue("cash");
+				int gems = data.GetValue("gems");
+
+				player.Type("tap LevelupPopup.HandleButtonPressed");
+				player.RunFrames(30);
+				Assert.Equal(cash, data.GetValue("cash"));
+				for (int i = 0; i < 10 && player.Type("tap RewardObject#1").StartsWith("tapped"); i++)
+				{
+				}
+				player.RunFrames(60);
+				Assert.Equal(cash + 150, data.GetValue("cash"));
+				Assert.Equal(gems + 1, data.GetValue("gems"));
+				// The first quest's popup collected, the top bar shows.
+				player.Type("back");
+				Assert.Contains("levelText: 2", player.Type("look"));
 			}
 		}
 	}
