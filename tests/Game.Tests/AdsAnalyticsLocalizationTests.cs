@@ -44,6 +44,7 @@ namespace Game.Tests
 			if (level5)
 			{
 				player.Type("level 5");
+				CloseShown(player);
 			}
 			return player;
 		}
@@ -61,6 +62,7 @@ namespace Game.Tests
 
 				// From level 5 the not-enough popups offer a video (a promo screen opens meanwhile).
 				player.Type("level 5");
+				CloseShown(player);
 				player.Type("makepoor");
 				GameManager.Instance.GetGtComponent<PopupManager>().PopupNotEnoughCurrency("cash", 300);
 				Assert.Contains("getMoreFreeOnText: watch video", player.Type("look"));

@@ -93,6 +93,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
+				player.Type("tap PlayerSelectUI.OnDoneClicked");
 				player.Type("setv boot_test_value 42");
 				player.Type("loc downtown");
 				player.Type("save");

@@ -31,8 +31,8 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				// A new player's first quest has sent them to PlayerSelect.
-				player.Type("loc home_apartment");
+				// A new player's first quest has sent them to PlayerSelect; Done takes them home.
+				player.Type("tap PlayerSelectUI.OnDoneClicked");
 				Assert.Equal("search_closet_hunt", UnityEngine.Object.FindObjectOfType<HuntPeck>().name);
 
 				// A task named by a hunt's target gets that hunt when its scene fades in.
@@ -140,7 +140,6 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				Assert.True(Silent());
 				Assert.Equal("Playing BGM: city", player.Type("playbgm city"));
 				Assert.True(Silent());
 				Assert.Equal("Turning sound on", player.Type("mute false"));

@@ -55,6 +55,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
+				player.Type("tap PlayerSelectUI.OnDoneClicked");
 				GoTo(player, "home_apartment");
 				Assert.Contains("resort_town", player.Type("loclist"));
 				// The path tree from the current location: the other city is two hops away.

@@ -77,7 +77,8 @@ namespace Game.Tests
 				NavigationButton hint = Array.Find(UnityEngine.Object.FindObjectsOfType<NavigationButton>(), b => b.ClosestNode);
 				Assert.Equal("nav_home_marker", hint.markerName);
 
-				player.Type("loc home_apartment");
+				player.Type("loc PlayerSelect");
+				player.Type("tap PlayerSelectUI.OnDoneClicked");
 				Assert.Equal(GoalStatus.Complete, quest.activeGoals[0].currentStatus);
 				Assert.True(quest.goalsComplete);
 				Assert.Contains("message: You've completed Create Your Star.\n", player.Type("look"));

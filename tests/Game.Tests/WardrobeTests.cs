@@ -106,7 +106,7 @@ namespace Game.Tests
 			{
 				// The avatar of a location gives a new player the look of the prefab (or keeps the one
 				// chosen in PlayerSelect) and saves it.
-				player.Type("loc home_apartment");
+				player.Type("tap PlayerSelectUI.OnDoneClicked");
 				Player p = GameManager.Instance.GetGtComponent<Player>();
 				CustomizationEngine engine = GameManager.Instance.GetGtComponent<CustomizationEngine>();
 				CustomizationHandler handler = p.CustomizationHandler;
