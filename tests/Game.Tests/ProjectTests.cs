@@ -108,8 +108,8 @@ namespace Game.Tests
 					player.Type("tap RewardObject#1");
 				}
 				int paid = Value("cash");
-				// At least the cash shown: other pickups on the screen are collected with it.
-				Assert.True(paid - cash >= shown);
+				// The role's cash, drawn again when it is paid (the popup's amount is a draw of its own).
+				Assert.InRange(paid - cash, 100, 200);
 
 				player.Type("loc npc_office");
 				player.RunFrames(60);
