@@ -16,6 +16,9 @@ public class SocialPost : MonoBehaviour
     [SerializeField] private float followersHeight = 0f;
     [SerializeField] private float likesHeight = 0f;
     [SerializeField] private float urlButtonHeight = 0f;
+    [SerializeField] private Text likesText = null;
+    [SerializeField] private Text followersText = null;
+    [SerializeField] private gtButton likeButton = null;
 
     /// <summary>The post shown.</summary>
     public SocialPostData PostData { get; private set; }
@@ -72,7 +75,8 @@ public class SocialPost : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the post; the fame manager gives its likes and followers, the feed handles taps.
+    /// Shows the post with its likes (and the followers the player's own post brought), and its
+    /// like button as liked or not.
     /// </summary>
     public void Initialize(SocialPostData post, FameManager fameManager, FeedUI feed)
     {
@@ -81,6 +85,27 @@ public class SocialPost : MonoBehaviour
         secondaryText.text = post.SecondaryText;
         secondaryText.gameObject.SetActive(!string.IsNullOrEmpty(post.SecondaryText));
         projectStars.SetActive(post.IsProjectItem);
+        // News and videos show no likes (FeedUI.GetItemHeight leaves their likes line out).
+        bool showLikes = post.PostType != SocialPostData.PostTypes.NewsMessage && post.VideoData == null;
+        likesText.gameObject.SetActive(showLikes);
+        likeButton.gameObject.SetActive(showLikes);
+        likesText.text = string.Format("{0:N0} Likes", Math.Floor(post.TotalLikes));
+        likeButton.interactable = !post.IsLiked;
+        followersText.gameObject.SetActive(ShouldShowFollowersText(post));
+        followersText.text = string.Format("+{0:N0} Followers", post.FollowersAwarded);
+    }
+
+    private void Awake()
+    {
+        likeButton.onClick.AddListener(OnLikeButtonPressed);
+    }
+
+    /// <summary>
+    /// The like button: likes the post through the social network the feed shows.
+    /// </summary>
+    public void OnLikeButtonPressed()
+    {
+        GameManager.Instance.GetGtComponent<SocialNetwork>().LikePost(PostData);
     }
 
     /// <summary>
