@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using pellaNo.Objects;
+using pellaNo.GameSystems;
 
 /// <summary>
 /// The player's fame and what it buys: followers, follower clubs and their stickers, the
@@ -276,6 +277,13 @@ public class FameManager : gtStaticComponent<FameManager>
 		return index;
 	}
 
+	/// <summary>Arriving at a location offers a club reached meanwhile (on a UI screen).</summary>
+	public override void OnPostFadeIn(gtLocationData sceneData)
+	{
+		base.OnPostFadeIn(sceneData);
+		CheckClubReached();
+	}
+
 	/// <summary>
 	/// A club above the last one collected offers its popup, once; it is collected when the popup's
 	/// button is pressed (which gives its rewards).
@@ -288,8 +296,9 @@ public class FameManager : gtStaticComponent<FameManager>
 			return;
 		}
 
+		// PopupClub shows nothing while the location is a UI screen: the club waits for a check at a location.
 		PopupManager popupManager = GameManager.Instance.GetGtComponent<PopupManager>();
-		if (popupManager == null)
+		if (popupManager == null || gtLocation.CurrentLocation == null || gtLocation.CurrentLocation.Data == null || gtLocation.CurrentLocation.Data.isUIScreen)
 		{
 			return;
 		}
