@@ -724,6 +724,9 @@ public class SocialManager : gtComponent
     friend.Id = playerId;
     friend.Name = GetJSONObject<string>(friendObject, "name");
     friend.Username = GetJSONObject<string>(friendObject, "username");
+    // The krew the friend is in; none leaves them empty (the Group tab lists friends with a krew name).
+    friend.GroupID = GetJSONObject<string>(friendObject, "group_id") ?? string.Empty;
+    friend.GroupName = GetJSONObject<string>(friendObject, "group_name") ?? string.Empty;
 
     if (friendObject.ContainsKey("level"))
     {

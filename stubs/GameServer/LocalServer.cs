@@ -554,7 +554,7 @@ namespace GameServer
 			{
 				JsonElement summary;
 				if (summaries.TryGetValue(request.Args["pid"], out summary))
-					accts[request.Args["pid"]] = Chars(summary);
+					accts[request.Args["pid"]] = Chars(request.Args["pid"], summary);
 			}
 			return new Dictionary<string, object> { { "content", new Dictionary<string, object> { { "accts", accts } } } };
 		}
@@ -569,7 +569,7 @@ namespace GameServer
 				{
 					JsonElement summary;
 					if (summaries.TryGetValue(friend, out summary))
-						listed[friend] = Chars(summary);
+						listed[friend] = Chars(friend, summary);
 				}
 			}
 			return new Dictionary<string, object> { { "summaries", listed } };
@@ -760,9 +760,19 @@ namespace GameServer
 			};
 		}
 
-		static Dictionary<string, object> Chars(JsonElement summary)
+		/// <summary>The record with the krew the player is in ("group_id", "group_name").</summary>
+		Dictionary<string, object> Chars(string playerId, JsonElement summary)
 		{
-			return new Dictionary<string, object> { { "chars", new Dictionary<string, object> { { "char_1", summary } } } };
+			Dictionary<string, object> record = JsonSerializer.Deserialize<Dictionary<string, object>>(summary.GetRawText());
+			foreach (Group group in groups.Values)
+			{
+				if (IsMember(group, playerId))
+				{
+					record["group_id"] = group.Id;
+					record["group_name"] = group.Name;
+				}
+			}
+			return new Dictionary<string, object> { { "chars", new Dictionary<string, object> { { "char_1", record } } } };
 		}
 
 		HashSet<string> Following(string playerId)
