@@ -152,6 +152,57 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARowsLikeButtonLikesThePostAndTheAuthorsRowCountsIt()
+		{
+			server = LocalServer.Start();
+			using (StandInPlayer alice = BootAs("alice"))
+			{
+				PastTheTutorial(alice);
+				alice.Type("socpost");
+				alice.RunFrames(30);
+				alice.Quit();
+			}
+
+			using (StandInPlayer bob = BootAs("bob"))
+			{
+				PastTheTutorial(bob);
+				bob.Type("friends alice");
+				bob.RunFrames(30);
+				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("Feed");
+				GameHost.Until(bob, () => bob.Type("look").Contains("likesText: 0 Likes"));
+				bob.Type("tap gtButton@likeButton");
+				GameHost.Until(bob, () => GameManager.Instance.GetGtComponent<SocialNetwork>().GetCurrentFeedPosts(SocialNetwork.FeedFilter.Global)[0].IsLiked);
+				bob.Quit();
+			}
+
+			using (StandInPlayer alice = BootAs("alice"))
+			{
+				// The feed fetched at start counts the like: 1 fame, 10 followers, shown on the post's row.
+				Assert.Equal(1d, Fame.PlayerFame);
+				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("Feed");
+				GameHost.Until(alice, () => alice.Type("look").Contains("likesText: 1 Likes"));
+				Assert.Contains("followersText: +10 Followers", alice.Type("look"));
+			}
+		}
+
+		[Fact]
+		public void AClubReachedOnTheFeedIsOfferedBackAtALocation()
+		{
+			server = LocalServer.Start();
+			using (StandInPlayer player = BootAs("erin"))
+			{
+				GameHost.GoHome(player);
+				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("Feed");
+				player.RunFrames(60);
+				player.Type("famei 10");
+				Assert.DoesNotContain("Rising Star Club", player.Type("look"));
+				player.Type("back");
+				GameHost.Until(player, () => player.Type("look").Contains("The Rising Star Club"));
+				Assert.Contains("The Rising Star Club", player.Type("look"));
+			}
+		}
+
+		[Fact]
 		public void AQuestsPostsInNpcsNamesStayInTheFeedAndEarnFame()
 		{
 			server = LocalServer.Start();
