@@ -325,6 +325,63 @@ namespace Game.Tests
 			Assert.Contains("Not the owner", Post("/gig_complete_task/gig1/t1/0?id=fay", "{}"));
 		}
 
+		/// <summary>The NPC krew offered (join_npc_group) is joined, then left from the Group tab.</summary>
+		[Fact]
+		public void NpcKrewJoinedFromItsOfferIsLeftOnTheGroupTab()
+		{
+			using (StandInPlayer gus = Boot("gus"))
+			{
+				OpenGroupTab(gus);
+				gus.Type("setv join_npc_group 1");
+				Assert.Contains("wants you to be in their group", WaitFor(gus, "Group Invitation"));
+				gus.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.True(Krew.IsNpc);
+				gus.Type("tap GroupTab.RemoveGroupMember gus Gus");
+				Assert.Contains("Are you sure you want to leave the group", gus.Type("look"));
+				gus.Type("tap Alert.HandlePositiveButtonPressed");
+				GameHost.Until(gus, () => Krew == null);
+				Assert.Null(Krew);
+			}
+		}
+
+		/// <summary>A friend's krew (from the server's summaries) is listed on the Group tab; asking to join reaches its leader, who accepts.</summary>
+		[Fact]
+		public void FriendsKrewListedOnTheGroupTabTakesAJoinRequest()
+		{
+			string groupId, krewName;
+			using (StandInPlayer ann = Boot("ann"))
+			{
+				ann.Type("sfr");
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.OnStartButton");
+				GameHost.Until(ann, () => Krew != null);
+				groupId = Krew.Id;
+				krewName = Krew.Name;
+			}
+
+			using (StandInPlayer ben = Boot("ben"))
+			{
+				ben.Type("sfr");
+				ben.Type("friends ann");
+				GameHost.Until(ben, () => GameManager.Instance.GetGtComponent<SocialManager>().Friends.Exists(friend => friend.GroupID == groupId && friend.GroupName == krewName));
+				OpenGroupTab(ben);
+				Assert.Contains("krewText: " + krewName, ben.Type("look"));
+				ben.Type("tap GroupJoinUI.OnJoinButton");
+				ben.Type("tap Alert.HandlePositiveButtonPressed");
+				GameHost.Until(ben, () => Get("/msg/ann").Contains("\"type\":103"));
+			}
+
+			// Ann knows Ben (also from the server, by his record, whose name is empty here).
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				OpenGroupTab(ann);
+				Assert.Contains("wants to join your krew.", WaitForPopup(ann, "wants to join"));
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				GameHost.Until(ann, () => Krew.Invitations.Count == 1);
+				Assert.Equal("ben", Krew.Invitations[0].FriendId);
+			}
+		}
+
 		/// <summary>A friend's join request reaches the leader, who accepts it with an invite; the friend then declines it.</summary>
 		[Fact]
 		public void JoinRequestAcceptedByTheLeaderAndTheInviteDeclined()
