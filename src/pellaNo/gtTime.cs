@@ -14,12 +14,12 @@ namespace pellaNo
 		static long debugOffset;
 
 		/// <summary>
-		/// Seconds since 1970-01-01 UTC, plus the debug offset. Every caller reads the live clock;
-		/// the argument (false where the code wants a live stamp) does not change the value.
+		/// Seconds since 1970-01-01 UTC, plus the debug offset unless withoutDebugOffset (the
+		/// console's raw time, from which settime measures the offset).
 		/// </summary>
-		public static uint SecondsSince1970(bool live = true)
+		public static uint SecondsSince1970(bool withoutDebugOffset = false)
 		{
-			long seconds = (long)(DateTime.UtcNow - UnixEpoch).TotalSeconds + debugOffset;
+			long seconds = (long)(DateTime.UtcNow - UnixEpoch).TotalSeconds + (withoutDebugOffset ? 0 : debugOffset);
 			return seconds < 0 ? 0u : (uint)seconds;
 		}
 

@@ -2,7 +2,8 @@
 // that keeps its state in memory and answers the game's requests (pellaNo.Web.gtRequest) with JSON. The
 // x-blammoapp-* headers and their md5 are accepted unchecked (the game's salts are placeholders). Routes
 // are listed in AddRoutes, one line each; in a path, "{name}" takes one segment and "{*name}" the rest.
-// Its remote constants (kill switches among them) are set by a console line (Command). Quiet: only
+// Its remote constants (kill switches among them), the live and minimum app versions and the soft update's
+// bundles, videos and level packs (files of AssetFolder) are set by console lines (Command). Quiet: only
 // errors (an unknown route, a failing answer) are written, to standard error.
 using System;
 using System.Collections.Generic;
@@ -18,10 +19,6 @@ namespace GameServer
 {
 	public sealed class LocalServer : IDisposable
 	{
-		/// <summary>The app version that is live, and the oldest one still allowed to play.</summary>
-		const string LiveVersion = "0.0.0";
-		const string MinVersion = "0.0.0";
-
 		/// <summary>The kill switches the update check hands out; 1 turns a feature off.</summary>
 		static readonly string[] KillSwitches =
 		{
@@ -246,6 +243,7 @@ namespace GameServer
 			AddRoute("POST", "/upload/{bucket}/{*key}", Upload);
 			AddRoute("GET", "/upload/{bucket}/{*key}", Download);
 			AddRoute("GET", "/video_reward/{network}", VideoReward);
+			AddRoute("GET", "/assets/{*file}", AssetFile);
 		}
 
 		/// <summary>
@@ -270,8 +268,11 @@ namespace GameServer
 						lines.Add(constant.Key + " = " + constant.Value);
 					return string.Join("\n", lines);
 				}
+				string softUpdate = SoftUpdateCommand(words);
+				if (softUpdate != null)
+					return softUpdate;
 			}
-			return "Usage: set <key> <value> | constants";
+			return "Usage: set <key> <value> | constants | " + SoftUpdateUsage;
 		}
 
 		#region Answers
@@ -279,8 +280,8 @@ namespace GameServer
 		/// <summary>
 		/// The soft update, which is also the server time sync: remote constants (kill switches), the
 		/// server's clock in Unix seconds, and the app's entry: update title and message, asset
-		/// bundles, videos, level packs and level videos (none; each would be {"url", "version",
-		/// "background_level", "immediate_level", "requires_restart"}).
+		/// bundles, videos, level packs and level videos as the console offered them (each {"url",
+		/// "version", "background_level", "immediate_level", "requires_restart"}).
 		/// </summary>
 		object UpdateCheck(Request request)
 		{
@@ -296,10 +297,10 @@ namespace GameServer
 					{
 						{ "title", "" },
 						{ "msg", "" },
-						{ "bundles", new object[0] },
-						{ "videos", new object[0] },
-						{ "level_packs", new object[0] },
-						{ "level_videos", new object[0] }
+						{ "bundles", Offered("bundles") },
+						{ "videos", Offered("videos") },
+						{ "level_packs", Offered("level_packs") },
+						{ "level_videos", Offered("level_videos") }
 					}
 				}
 			};
@@ -310,7 +311,8 @@ namespace GameServer
 		/// </summary>
 		object VersionCheck(Request request)
 		{
-			return new Dictionary<string, object> { { "live_version", LiveVersion }, { "min_version", MinVersion } };
+			lock (state)
+				return new Dictionary<string, object> { { "live_version", liveVersion }, { "min_version", minVersion } };
 		}
 
 		/// <summary>
@@ -1182,6 +1184,65 @@ namespace GameServer
 
 		#endregion
 
+		#region Soft update
+
+		/// <summary>The app version that is live, and the oldest one still allowed to play.</summary>
+		string liveVersion = "0.0.0";
+		string minVersion = "0.0.0";
+
+		/// <summary>The update check's lists as the console offered them: the entries, by list.</summary>
+		readonly Dictionary<string, List<object>> softUpdate = new Dictionary<string, List<object>>
+		{
+			{ "bundles", new List<object>() }, { "videos", new List<object>() }, { "level_packs", new List<object>() }, { "level_videos", new List<object>() }
+		};
+
+		const string SoftUpdateUsage = "version <live> [<min>] | offer <bundles|videos|level_packs|level_videos> <file> <version> [<background level> <immediate level> [restart]]";
+
+		/// <summary>The folder whose files the offered entries name (GET /assets/&lt;file&gt;); none when null.</summary>
+		public string AssetFolder { get; set; }
+
+		/// <summary>
+		/// A soft-update console line ("version", "offer": SoftUpdateUsage) done, answering what was
+		/// set; null for another line. The caller holds the state.
+		/// </summary>
+		string SoftUpdateCommand(string[] words)
+		{
+			if (words[0] == "version" && (words.Length == 2 || words.Length == 3))
+			{
+				liveVersion = words[1];
+				minVersion = words.Length == 3 ? words[2] : minVersion;
+				return "live_version = " + liveVersion + ", min_version = " + minVersion;
+			}
+			int version, background = 0, immediate = 0;
+			if (words[0] != "offer" || words.Length < 4 || words.Length > 7 || !softUpdate.ContainsKey(words[1]) || !int.TryParse(words[3], out version)
+				|| (words.Length > 4 && !int.TryParse(words[4], out background)) || (words.Length > 5 && !int.TryParse(words[5], out immediate)))
+				return null;
+			Dictionary<string, object> entry = new Dictionary<string, object>
+			{
+				{ "url", BaseUrl + "/assets/" + words[2] }, { "version", version }, { "background_level", background },
+				{ "immediate_level", immediate }, { "requires_restart", words.Length == 7 && words[6] == "restart" }
+			};
+			softUpdate[words[1]].Add(entry);
+			return words[1] + " += " + JsonSerializer.Serialize(entry);
+		}
+
+		object[] Offered(string list)
+		{
+			lock (state)
+				return softUpdate[list].ToArray();
+		}
+
+		/// <summary>An offered file, from the asset folder.</summary>
+		object AssetFile(Request request)
+		{
+			string path = AssetFolder != null ? Path.Combine(AssetFolder, request.Args["file"]) : null;
+			if (path == null || !File.Exists(path))
+				throw new Refusal(404, "No asset " + request.Args["file"]);
+			return File.ReadAllBytes(path);
+		}
+
+		#endregion
+
 		#region HTTP
 
 		void AddRoute(string method, string path, Handler answer)
@@ -1253,9 +1314,9 @@ namespace GameServer
 
 			try
 			{
-				byte[] bytes = JsonSerializer.SerializeToUtf8Bytes(body);
+				byte[] bytes = body as byte[] ?? JsonSerializer.SerializeToUtf8Bytes(body);
 				context.Response.StatusCode = status;
-				context.Response.ContentType = "application/json";
+				context.Response.ContentType = body is byte[] ? "application/octet-stream" : "application/json";
 				context.Response.ContentLength64 = bytes.Length;
 				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				context.Response.Close();

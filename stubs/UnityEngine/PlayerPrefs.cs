@@ -58,7 +58,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Remove(key); Values.ints[key] = value; }
-		public static void SetFloat(string key, float value) { Remove(key); Values.floats[key] = value; }
 		public static void SetString(string key, string value) { Remove(key); Values.strings[key] = value ?? ""; }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }

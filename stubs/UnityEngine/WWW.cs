@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine types UnityEngine.WWW, Caching and AssetBundle. WWW does real HTTP (GET, or
-// POST when given data) through one shared HttpClient, and reads file:// URLs; no asset bundles exist,
-// so assetBundle stays null and nothing is ever cached.
+// POST when given data) through one shared HttpClient, and reads file:// URLs; a file downloaded without
+// error is a plain AssetBundle named after it (holding no assets); nothing is ever cached.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +14,7 @@ namespace UnityEngine
 {
 	public sealed class AssetBundle : Object
 	{
-		AssetBundle() { }
+		internal AssetBundle(string name) { this.name = name; }
 	}
 
 	public static class Caching
@@ -34,6 +34,7 @@ namespace UnityEngine
 		byte[] data = new byte[0];
 		string errorText;
 		Dictionary<string, string> headers = new Dictionary<string, string>();
+		AssetBundle bundle;
 
 		public WWW(string url) : this(url, null, null) { }
 
@@ -66,7 +67,7 @@ namespace UnityEngine
 		public byte[] bytes { get { return finished ? data : new byte[0]; } }
 		public int bytesDownloaded { get { return finished ? data.Length : 0; } }
 		public string text { get { return finished ? new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF') : ""; } }
-		public AssetBundle assetBundle { get { return null; } }
+		public AssetBundle assetBundle { get { return finished && errorText == null ? bundle ?? (bundle = new AssetBundle(Path.GetFileName(new Uri(requestUrl).LocalPath))) : null; } }
 
 		/// <summary>
 		/// Header names in upper case, as Unity gives them; the status line is under "NULL" (as on

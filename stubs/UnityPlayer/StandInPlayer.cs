@@ -119,6 +119,9 @@ namespace UnityPlayer
 		/// <summary>The location the game starts in (the scene manager's inspector value).</summary>
 		const string DefaultLocation = "home_apartment";
 
+		/// <summary>The build's bundle id (the app settings asset's), the package its Android files path names.</summary>
+		const string BundleId = "com.zenmetor.kandk";
+
 		LocalServer server;
 
 		StandInPlayer() { }
@@ -206,6 +209,8 @@ namespace UnityPlayer
 		{
 			// The ad networks' reward callback goes to the game's server.
 			Plugins.AdNetworks.RewardCallbackUrl = serverUrl + "/video_reward";
+			// The app settings asset ("AppSettings") as the build saved it; its other values are the defaults.
+			pellaNo.gtApplication.SetBundleId(BundleId);
 			GameObject managerObject = new GameObject("GameManager");
 			managerObject.SetActive(false);
 			GameManager manager = managerObject.AddComponent<GameManager>();

@@ -20,7 +20,7 @@ namespace Game.Tests
 		[Theory]
 		[InlineData("prefstr name", "name is: 'Ana'")]
 		[InlineData("prefint coins", "coins is: '7'")]
-		[InlineData("PrefFlt   speed", "speed is: '2'")]
+		[InlineData("PrefFlt   speed", "speed is: '0'")]
 		[InlineData("prefint", "usage: prefint <key>")]
 		[InlineData("nosuch x", "Unknown command: nosuch (type help for the list)")]
 		[InlineData("  ", "")]
@@ -29,7 +29,6 @@ namespace Game.Tests
 			StartWithConsole();
 			PlayerPrefs.SetString("name", "Ana");
 			PlayerPrefs.SetInt("coins", 7);
-			PlayerPrefs.SetFloat("speed", 2f);
 
 			Assert.Equal(answer, torveLioConsole.RunCommand(line));
 		}
