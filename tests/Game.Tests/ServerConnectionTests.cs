@@ -47,6 +47,16 @@ namespace Game.Tests
 			client.PostAsync(url, new StringContent(json, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
 		}
 
+		/// <summary>A server whose asset folder holds these files (each holding its name).</summary>
+		void StartServerWithAssets(params string[] files)
+		{
+			server = LocalServer.Start();
+			server.AssetFolder = Path.Combine(dataFolder, "assets");
+			Directory.CreateDirectory(server.AssetFolder);
+			foreach (string file in files)
+				File.WriteAllText(Path.Combine(server.AssetFolder, file), file);
+		}
+
 		string MessageBox(string playerId)
 		{
 			return client.GetStringAsync(server.BaseUrl + "/msg/" + playerId).Result;
@@ -126,6 +136,92 @@ namespace Game.Tests
 
 				Assert.False(GameManager.Instance.IsLoading);
 				Assert.NotSame(before, GameManager.Instance.GetGtComponent<Player>());
+			}
+		}
+
+		/// <summary>
+		/// Loading downloads the bundle and video the server offers; a bundle offered later is found at the
+		/// next update check (the IAP screen closing) and restarts the game, whose loading downloads it.
+		/// </summary>
+		[Fact]
+		public void OfferedBundlesAndVideosDownloadAndANewOneRestartsTheGame()
+		{
+			StartServerWithAssets("clothes.unity3d", "intro.mp4", "hair.unity3d");
+			server.Command("offer bundles clothes.unity3d 1");
+			server.Command("offer videos intro.mp4 1");
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				Assert.Contains("/assets/clothes.unity3d", player.Type("assetbundles"));
+				Assert.Equal("intro.mp4", File.ReadAllText(Path.Combine(dataFolder, "videos", "intro.mp4")));
+
+				Player before = GameManager.Instance.GetGtComponent<Player>();
+				server.Command("offer bundles hair.unity3d 2");
+				GameManager.Instance.GetGtComponent<IAPManager>().EnterIAPPurchaseMode(false);
+				GameHost.Until(player, () => before != GameManager.Instance.GetGtComponent<Player>() && !GameManager.Instance.IsLoading);
+
+				Assert.Contains("/assets/hair.unity3d", player.Type("assetbundles"));
+			}
+		}
+
+		/// <summary>
+		/// A level pack (streamed in the background) downloads while loading once the player is at its level,
+		/// and the device keeps it in its list for the next start; one of a higher level waits.
+		/// </summary>
+		[Fact]
+		public void ALevelPackDownloadsAtItsLevel()
+		{
+			StartServerWithAssets("level1.unity3d", "level5.unity3d");
+			server.Command("offer level_packs level1.unity3d 1 1 0 restart");
+			server.Command("offer level_packs level5.unity3d 1 5 0 restart");
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				GameHost.Until(player, () => PlayerPrefs.GetString("downloaded_bundle_list") != "");
+
+				Assert.Equal(server.BaseUrl + "/assets/level1.unity3d+1", PlayerPrefs.GetString("downloaded_bundle_list"));
+				Assert.DoesNotContain("level5", player.Type("assetbundles"));
+			}
+		}
+
+		/// <summary>A live version above the app's holds loading at the version check until it is the app's again.</summary>
+		[Fact]
+		public void AnOutOfDateAppWaitsAtTheVersionCheck()
+		{
+			server = LocalServer.Start();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				Assert.Equal("live_version = 0.0.1, min_version = 0.0.0", server.Command("version 0.0.1"));
+				player.Type("timeskips 200");
+				GameHost.Until(player, () => GameManager.Instance.IsLoading);
+				player.RunFrames(300);
+				Assert.True(GameManager.Instance.IsLoading);
+				Assert.Equal(gtGameVersionCheck.VersionStatus.OutOfDate, GameManager.Instance.VersionStatus);
+
+				server.Command("version 0.0.0");
+				GameHost.Until(player, () => !GameManager.Instance.IsLoading);
+				Assert.Equal(gtGameVersionCheck.VersionStatus.UpToDate, GameManager.Instance.VersionStatus);
+			}
+		}
+
+		/// <summary>The build's app settings hold its bundle id.</summary>
+		[Fact]
+		public void AppInfoShowsTheBundleId()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Assert.Equal("AppName 0.0.0 com.zenmetor.kandk", player.Type("appinfo"));
+			}
+		}
+
+		/// <summary>settime measures from the time without the debug offset, which "time raw" shows.</summary>
+		[Fact]
+		public void SetTimeAnswersTheTimeSetAfterASkip()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				player.Type("timeskips 300");
+				Assert.Equal("Time is now 1800000000", player.Type("settime 1800000000"));
+				long raw = long.Parse(player.Type("time raw").Substring("Current time: ".Length));
+				Assert.InRange(raw, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 2, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 			}
 		}
 
