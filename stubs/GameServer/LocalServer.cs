@@ -268,7 +268,7 @@ namespace GameServer
 						lines.Add(constant.Key + " = " + constant.Value);
 					return string.Join("\n", lines);
 				}
-				string softUpdate = SoftUpdateCommand(words);
+				string softUpdate = words.Length > 0 ? SoftUpdateCommand(words) : null;
 				if (softUpdate != null)
 					return softUpdate;
 			}
