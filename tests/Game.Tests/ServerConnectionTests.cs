@@ -15,8 +15,9 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The game booted against a server stand-in started on its own (as players sharing one server
-	/// are): messages, remote constants and kill switches set at the server, the clock check, and
-	/// the can't-connect alert while no server answers.
+	/// are): messages, remote constants and kill switches set at the server, the soft update's files and the
+	/// version gate it offers, the app settings and the clock (check, settime), and the can't-connect alert
+	/// while no server answers.
 	/// </summary>
 	public class ServerConnectionTests : IDisposable
 	{
