@@ -47,17 +47,23 @@ public class BackKeyManager
     }
 
     /// <summary>
-    /// The Android back key: the newest popup or screen still there gets AndroidClose. A
+    /// The Android back key: the newest popup or screen still there (and shown) gets AndroidClose. A
     /// destroyed one is dropped from the stack on the way.
     /// </summary>
     public void PressBackKey()
     {
-        while (stack.Count > 0)
+        for (int i = stack.Count - 1; i >= 0; i--)
         {
-            GameObject top = stack[stack.Count - 1];
+            GameObject top = stack[i];
             if (top == null)
             {
-                stack.RemoveAt(stack.Count - 1);
+                stack.RemoveAt(i);
+                continue;
+            }
+
+            // A popup waiting hidden in its layer's queue is not the one on top.
+            if (!top.activeInHierarchy && top.GetComponent<Popup>() != null)
+            {
                 continue;
             }
 

@@ -79,6 +79,13 @@ namespace Game.Tests
 				player.Type("tap customizationButton");
 				Assert.Equal("Customization", Application.loadedLevelName);
 				Assert.Equal("Customization", UI.CurrentUIScreenName);
+				// A canvas screen over it closes and gives it back.
+				player.Type("tap TopHUD.OpenGemsIAPScreen");
+				Assert.DoesNotContain("[CustScreen]", player.Type("look"));
+				player.Type("back");
+				Assert.Contains("screen: Customization", player.Type("look"));
+				Assert.Contains("[CustScreen]", player.Type("look"));
+				Assert.DoesNotContain("[IAP]", player.Type("look"));
 
 				Assert.StartsWith("Nothing on the screen is", player.Type("tap NoSuchThing"));
 			}
@@ -120,14 +127,20 @@ namespace Game.Tests
 
 				player.Type("tap goalsButton");
 				popups.PopupGoalComplete("Goal!", "Done", new Dictionary<string, int> { { "cash", 10 } });
+				popups.PopupGoalComplete("Goal 2", "Done", new Dictionary<string, int> { { "cash", 20 } });
 				player.RunFrames(10);
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
 				player.Type("back");
-				Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
+				// Only the head of the popup layer's queue shows; the second waits.
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
 				Assert.Contains("+10", player.Type("look"));
+				Assert.DoesNotContain("+20", player.Type("look"));
 
-				// The back key closes the popup on top.
+				// The back key closes the popup on top, then the next shows.
 				player.RunFrames(30);
+				player.Type("back");
+				player.RunFrames(30);
+				Assert.Contains("+20", player.Type("look"));
 				player.Type("back");
 				player.RunFrames(30);
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());

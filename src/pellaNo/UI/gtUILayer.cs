@@ -88,6 +88,7 @@ namespace pellaNo.UI
 							else if(newCanvas.canvas.allowQueuing)
 							{
 								canvasQueue.Insert(i, newCanvas);
+								newCanvas.canvas.gameObject.SetActive(false);
 							}
 							return;
 						}
@@ -97,6 +98,8 @@ namespace pellaNo.UI
 					if(newCanvas.canvas.allowQueuing)
 					{
 						canvasQueue.Add(newCanvas);
+						// A queued canvas waits hidden until it is the head (OpenCurrentCanvas shows it).
+						newCanvas.canvas.gameObject.SetActive(false);
 					}
 				}
 			}
@@ -145,6 +148,13 @@ namespace pellaNo.UI
 						break;
 					}
 				}
+			}
+			else if(canvasQueue.Count > 1 && canvasQueue[0].canvas == canvas)
+			{
+				// The head closed for a while steps behind the higher canvas that came, which opens.
+				canvasQueue.Insert(2, canvasQueue[0]);
+				canvasQueue.RemoveAt(0);
+				OpenCurrentCanvas();
 			}
 		}
 	}
