@@ -106,6 +106,13 @@ namespace UnityPlayer
 						}
 					}
 				}
+				else if (screen == typeof(CustScreen) || screen == typeof(SelfieCustScreen))
+				{
+					// Both draw the player's character: the player's avatar stands in the scene, as at a location.
+					GameObject avatarMarker = new GameObject(AvatarMarker, typeof(pellaNo.Objects.gtMarker));
+					avatarMarker.transform.SetParent(locationObject.transform, false);
+					SceneObjects.FillSerializedFields(avatarMarker.AddComponent<AvatarController>());
+				}
 				// The scene's UI nodes, where the UI manager loads the HUDs and canvas screens.
 				new GameObject(UIPrefabs.HudNode).transform.SetParent(locationObject.transform, false);
 				new GameObject(UIPrefabs.ScreenNode).transform.SetParent(locationObject.transform, false);

@@ -57,6 +57,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheGachaScreenOverTheWardrobeShowsItsBoxes()
+		{
+			using (StandInPlayer player = Boot(dataFolder))
+			{
+				Tap(player, "tap customizationButton");
+				Tap(player, "tap giftboxButton");
+				Assert.Contains("GiftboxUI(Clone)/buttonText: buy", player.Type("look"));
+			}
+		}
+
+		[Fact]
 		public void ABoxBoughtOnTheGachaScreenCostsItsGemsAfterTheConfirmationAndGivesAnItemTheWardrobeHolds()
 		{
 			FrameDriver.Reset();
