@@ -171,12 +171,23 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// The store screen's special tab, named as the special IAP tab of iap_products.csv: a blank
-		/// tab object with its normal, selected and pressed images and its text.
+		/// tab object with its normal, selected and pressed images and its text. The filter tabs, toggles
+		/// in FilterType order (K-Gems, Cash, Energy, then Droplets: the special tab, whose special icon
+		/// the Droplets list shows), each switched on calls SetFilter with its index.
 		/// </summary>
 		static void AddSpecialFilter(IAPScreen store, string name)
 		{
 			GameObject tab = new GameObject(name, typeof(RectTransform));
-			tab.transform.SetParent(store.transform, false);
+			string[] tabs = { "kgems_tab", "cash_tab", "energy_tab", name };
+			gtToggle[] toggles = new gtToggle[tabs.Length];
+			for (int i = 0; i < tabs.Length; i++)
+			{
+				GameObject toggle = i < tabs.Length - 1 ? new GameObject(tabs[i], typeof(RectTransform)) : tab;
+				toggle.transform.SetParent(store.transform, false);
+				toggles[i] = toggle.AddComponent<gtToggle>();
+				PersistentCall.Wire(toggle, store, "SetFilter", i);
+			}
+			SceneObjects.SetField(store, "filterToggles", toggles);
 			List<IAPScreen.SpecialFilter> filters = (List<IAPScreen.SpecialFilter>)SceneObjects.GetField(store, "specialFilters");
 			filters.Add(new IAPScreen.SpecialFilter
 			{

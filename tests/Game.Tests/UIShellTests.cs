@@ -122,6 +122,9 @@ namespace Game.Tests
 				Assert.Equal("IAP", UI.CurrentUIScreenName);
 				object filter = typeof(IAPScreen).GetField("currentFilter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UI.CurrentUIScreen);
 				Assert.Equal(IAPScreen.FilterType.KGems, filter);
+				// Its tabs change the list.
+				player.Type("tap cash_tab");
+				Assert.Contains("IAPItem(Clone)/AmountText: 1000", player.Type("look"));
 				CloseScreens(player);
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<Popup>());
 
