@@ -111,7 +111,11 @@ namespace Game.Tests
 				Assert.Contains("downtown_to_loft_large/levelText: LVL3", TapEntrance(player, "nav_home_marker", "downtown_to_loft_small"));
 				Assert.Contains("title: Locked!", player.Type("look"));
 				player.Type("tap EntranceUIObject@downtown_to_loft_large.ClickOption");
-				Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<SimplePopup>().Length);
+				// The second waits behind the first.
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<SimplePopup>());
+				player.Type("tap SimplePopup.HandleButtonPressed");
+				Assert.Contains("title: Locked!", player.Type("look"));
+				player.Type("tap SimplePopup.HandleButtonPressed");
 				Assert.Equal("downtown", Application.loadedLevelName);
 
 				TapEntrance(player, "nav_street_marker", "downtown_to_beach");

@@ -118,8 +118,8 @@ namespace Game.Tests
 				player.Type("tap BaseContactUIItem#2");
 				player.Type("tap BaseContactUIItem#1");
 				player.Type("tap ContactsScreen.GiftButtonClicked");
-				Assert.Contains("Make up with Sarah Miles for 2 K-Gems?", player.Type("look"));
 				CloseGoalPopups(player);
+				Assert.Contains("Make up with Sarah Miles for 2 K-Gems?", player.Type("look"));
 				player.Type("tap Alert.HandlePositiveButtonPressed");
 				Assert.Equal(NPCRelationType.Date, Npcs.GetNPCByUniqueId("Sarah").RelationshipStatus);
 				Assert.Equal(gems - 2, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("gems"));

@@ -222,6 +222,9 @@ namespace Game.Tests
 				Assert.Equal(10, date.Progress);
 				Assert.True(Relationship(Npc("Sarah")) > relationship);
 				PassTime(player, 1801);
+				// The dates mastery's popup is in front of the date's.
+				player.Type("tap MasteryPopup.HandleButtonPressed");
+				player.RunFrames(30);
 				string look = player.Type("look");
 				Assert.Contains("ProjectNoPostPopup", look);
 				Assert.Contains("rewardContainer/cash/amount: +50", look);

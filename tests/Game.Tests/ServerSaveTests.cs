@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Net.Http;
 using UnityEngine;
 using Xunit;
@@ -249,6 +250,12 @@ namespace Game.Tests
 				player.Type("tap SaveFoundPopup.Button1Clicked");
 				player.Type("tap SaveFoundPopup.Button1Clicked");
 
+				// The failure's popup waits behind the save popup: going back and keeping the current game closes it.
+				SaveFoundPopup found = UnityEngine.Object.FindObjectOfType<SaveFoundPopup>();
+				GameHost.Until(player, () => !(bool)typeof(SaveFoundPopup).GetField("isLoading", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(found));
+				player.Type("tap SaveFoundPopup.Button2Clicked");
+				player.Type("tap SaveFoundPopup.Button2Clicked");
+				player.Type("tap SaveFoundPopup.Button1Clicked");
 				Assert.Contains("Load Failed", WaitForPopup(player, "Load Failed"));
 				Assert.Equal("Your PlayerId is: dan", player.Type("playerid"));
 				Assert.NotEqual(cash, Value("cash"));
