@@ -219,6 +219,9 @@ namespace UnityPlayer
 			row.GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 100f);
 			((gtScrollRect)SceneObjects.GetField(contacts, "gtScrollRect")).GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 1000f);
 			((gtButton)SceneObjects.GetField(contacts, "sendGiftButton")).gameObject.AddComponent<gtImage>();
+			// The krew title field's end edit reaches GroupTitleUI.OnTitleSubmitted, as the editor wired it.
+			GroupTitleUI title = (GroupTitleUI)SceneObjects.GetField(row.GetComponent<GroupLeaderUI>(), "groupTitle");
+			PersistentCall.Wire(((UnityEngine.UI.InputField)SceneObjects.GetField(title, "titleInputField")).gameObject, title, "OnTitleSubmitted");
 			Resources.Register("Prefabs/UI/contact_item", row);
 			SceneObjects.SetField(contacts, "contactUIPrefab", row.GetComponent<BaseContactUIItem>());
 		}

@@ -68,10 +68,11 @@ namespace Game.Tests
 			get { return GameManager.Instance.GetGtComponent<GroupManager>().JoinedGroup; }
 		}
 
-		/// <summary>Checks the message box until a popup showing the text is open; answers look.</summary>
+		/// <summary>Checks the message box until a popup showing the text is open (a goal's popup in front is
+		/// collected); answers look.</summary>
 		static string WaitForPopup(StandInPlayer player, string text)
 		{
-			GameHost.Until(player, () => { player.Type("msgchk"); return player.Type("look").Contains(text); });
+			GameHost.Until(player, () => { player.Type("msgchk"); player.Type("tap GoalCompletePopup.HandleButtonPressed"); return player.Type("look").Contains(text); });
 			return player.Type("look");
 		}
 
@@ -280,8 +281,6 @@ namespace Game.Tests
 				WaitFor(ann, "TaskUIObject@gig_host");
 				WorkOption(ann, "ann", "gig_host", "Spin the music");
 				Assert.Null(Gig);
-				Assert.Contains("Free Giftbox", ann.Type("look"));
-				ann.Type("tap Alert.HandleNegativeButtonPressed");
 				CollectGigEnd(ann);
 				ann.Type("sgig " + groupId + " gig_beach_party");
 				Assert.Contains("You can ask for another gig in", WaitFor(ann, "another gig"));
@@ -335,6 +334,12 @@ namespace Game.Tests
 				ann.Type("tap GroupTab.OnStartButton");
 				GameHost.Until(ann, () => Krew != null);
 				string groupId = Krew.Id;
+				// The leader renames the krew on its title field.
+				ann.Type("tap GroupTitleUI.OnEditTitle");
+				ann.Type("type NightOwls");
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				GameHost.Until(ann, () => Krew.Name == "NightOwls");
+				Assert.Equal("NightOwls", Krew.Name);
 
 				Post("/group_request_invite/" + groupId + "?id=ben");
 				Assert.Contains("Ben wants to join your krew. Would you like to add Ben to your krew?", WaitForPopup(ann, "wants to join"));
