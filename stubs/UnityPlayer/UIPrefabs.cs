@@ -130,6 +130,8 @@ namespace UnityPlayer
 				ui.ScreenPrefabs[i] = new gtUIManager.ScreenPrefab { ScreenName = Screens[i].Name, canvasPrefab = Make(Screens[i].Name, Screens[i].Screen, gtUIManager.Priority.Medium) };
 			}
 			AddGroupRoles(ui.ScreenPrefabs[0].canvasPrefab.GetComponent<ContactsScreen>());
+			// The Options screen's hidden device id button (four quick taps show the device id).
+			new GameObject("deviceIdButton", typeof(RectTransform), typeof(DebugDeviceIdButton)).transform.SetParent(Array.Find(ui.ScreenPrefabs, p => p.ScreenName == "Options").canvasPrefab.transform, false);
 			AddSpecialFilter(Array.Find(ui.ScreenPrefabs, p => p.ScreenName == "IAP").canvasPrefab.GetComponent<IAPScreen>(), "starter_tab");
 			GachaPrefabs.Assign();
 			// The quest screen's rows show their selection on an Animator of their own.

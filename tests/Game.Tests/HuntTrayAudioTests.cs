@@ -200,18 +200,23 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
 			{
-				DebugDeviceIdButton button = new GameObject("deviceId").AddComponent<DebugDeviceIdButton>();
+				// The button is on the Options screen.
+				player.Type("skiptut");
+				player.RunFrames(30);
+				player.Type("back");
+				player.RunFrames(30);
+				player.Type("tap TopHUD.ToggleOptions");
 				for (int i = 0; i < 3; i++)
 				{
-					button.HandleShowDeviceIdTapped();
+					player.Type("tap DebugDeviceIdButton.HandleShowDeviceIdTapped");
 				}
 				player.RunFrames(40);
-				button.HandleShowDeviceIdTapped();
-				Assert.Contains("popups: none", player.Type("look"));
+				Assert.StartsWith("tapped", player.Type("tap DebugDeviceIdButton.HandleShowDeviceIdTapped"));
+				Assert.DoesNotContain("Device ID", player.Type("look"));
 
 				for (int i = 0; i < 3; i++)
 				{
-					button.HandleShowDeviceIdTapped();
+					player.Type("tap DebugDeviceIdButton.HandleShowDeviceIdTapped");
 				}
 				Assert.Contains("Device ID: " + gtDevice.DeviceGUID, player.Type("look"));
 			}
