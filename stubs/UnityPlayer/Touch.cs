@@ -64,6 +64,12 @@ namespace UnityPlayer
 			}
 
 			MonoBehaviour behaviour = found[0];
+			// While the game turns touches off (a flight, a purchase) a tap reaches nothing; the
+			// flight's end is its animation's (AirTravel.FinishedAnimation), not a touch.
+			if (!gtUIManager.AllowTouches && !(behaviour is AirTravel))
+			{
+				return "Touches are off: the tap reaches nothing";
+			}
 			try
 			{
 				return method == null ? Click(behaviour) : Call(behaviour, method, args);

@@ -162,6 +162,7 @@ namespace Game.Tests
 			{
 				GoTo(player, "downtown");
 				int cash = Data.GetValue("cash");
+				player.Type("setv show_top_hud 1");
 
 				TapEntrance(player, "nav_airport_marker", "downtown_flight");
 				string shown = player.Type("look");
@@ -169,6 +170,9 @@ namespace Game.Tests
 				Assert.Contains("originText: Downtown", shown);
 				Assert.False(pellaNo.Manager.gtUIManager.AllowTouches);
 				Assert.Equal(cash, Data.GetValue("cash"));
+				// A tap on the top bar mid-flight reaches nothing.
+				Assert.StartsWith("Touches are off", player.Type("tap TopHUD.OpenGemsIAPScreen"));
+				Assert.Contains("screen: none", player.Type("look"));
 
 				// The flight animation's end.
 				player.Type("tap AirTravel.FinishedAnimation");
