@@ -34,7 +34,7 @@ namespace UnityEngine
 			int perLine = width > 0f ? Mathf.Max(1, (int)(width / CharWidth(settings))) : int.MaxValue;
 			int lines = 0;
 			foreach (string line in str.Split('\n'))
-				lines += line.Length == 0 ? 1 : (line.Length + perLine - 1) / perLine;
+				lines += line.Length == 0 ? 1 : (line.Length - 1) / perLine + 1;
 			float spacing = settings.lineSpacing > 0f ? settings.lineSpacing : 1f;
 			return lines * FontSize(settings) * spacing;
 		}

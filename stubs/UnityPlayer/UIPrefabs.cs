@@ -35,6 +35,7 @@ namespace UnityPlayer
 			(typeof(KeyboardPopup), "keyboardText", typeof(SelectableKeyboardText)),
 			(typeof(PromoScreen), "bundleAnimPrefab", typeof(PromoBundleAnim)),
 			(typeof(MFContactUI), "contactBacking", typeof(gtImage)), (typeof(MFContactUI), "selectCircle", typeof(gtImage)),
+			(typeof(QuestScreenUI), "AchievementButton", typeof(gtToggle)),
 		};
 
 		/// <summary>Arrays the editor filled: owner, field, length (a currency icon each for cash, gems,

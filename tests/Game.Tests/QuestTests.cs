@@ -297,6 +297,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ShowMeOnAMasteryPopupOpensTheAchievementsTabAtItsFirstRow()
+		{
+			using (StandInPlayer player = Boot())
+			{
+				player.Type("loc downtown");
+				player.Type("mastery hair 2");
+				player.RunFrames(30);
+				Assert.StartsWith("tapped", player.Type("tap MasteryPopup.HandleShowButtonPressed"));
+				string screen = player.Type("look");
+				Assert.Contains("screen: Quest", screen);
+				Assert.Contains("AchievementName: Glam", screen);
+			}
+		}
+
+		[Fact]
 		public void MasteryPointsReachALevelAndShowItsPopup()
 		{
 			using (StandInPlayer player = Boot())
