@@ -37,6 +37,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>
+		/// The app loses focus (the home button) or gets it back: OnApplicationFocus to every script.
+		/// </summary>
+		public static void SetFocus(bool focus)
+		{
+			Engine.SendToAll("OnApplicationFocus", focus);
+		}
+
+		/// <summary>
 		/// Destroys every object (with OnDisable/OnDestroy), drops coroutines, pending destroys and
 		/// levels, registered prefabs, the PlayerPrefs read from disk (unsaved values are lost, as
 		/// when a device app is killed), and sets time and frame count back to 0.

@@ -1,6 +1,6 @@
-// Stand-in for the engine's player, the console program: boots the game (StandInPlayer.Boot), then hands
-// each line read from standard input to the game's developer console and prints its answer, and ends
-// when input ends. Saves and PlayerPrefs go to the folder given as `--data <folder>`, else to the
+// Stand-in for the engine's player, the console program: boots the game (StandInPlayer.Boot; `look` answers
+// while it loads), then hands each line read from standard input to the game's developer console and prints
+// its answer, and ends when input ends. Saves and PlayerPrefs go to the folder given as `--data <folder>`, else to the
 // UNITY_PLAYER_DATA environment variable, else to a folder under the user's local application data.
 // With `--server http://127.0.0.1:N` the game uses that server (stubs/GameServer run by itself, shared by
 // several players) instead of starting its own. `--facebook <id>` is the Facebook account the player
@@ -27,18 +27,6 @@ namespace UnityPlayer
 				ASocial_Wrapper.FacebookAccountId = Option(args, "--facebook");
 			}
 
-			StandInPlayer player;
-			try
-			{
-				player = StandInPlayer.Boot(dataPath, Option(args, "--server"));
-			}
-			catch (Exception e)
-			{
-				Console.Error.WriteLine("[player] the game did not start: " + e);
-				return 1;
-			}
-			Console.Out.WriteLine("[player] loaded; scene " + UnityEngine.Application.loadedLevelName + ". Type console commands (help lists them).");
-
 			// Lines are read on their own thread so that frames keep running while nobody types, as
 			// on a device (the game restarts when the wall clock jumps between two frames).
 			BlockingCollection<string> lines = new BlockingCollection<string>();
@@ -54,10 +42,34 @@ namespace UnityPlayer
 			reader.IsBackground = true;
 			reader.Start();
 
-			while (!lines.IsCompleted && !UnityEngine.Application.HasQuit)
+			// While the game loads, `look` is answered (the loading screen); the first other line waits
+			// for the first scene.
+			string held = null;
+			StandInPlayer player;
+			try
 			{
-				string line;
-				if (!lines.TryTake(out line, IdleFrameMilliseconds))
+				player = StandInPlayer.Boot(dataPath, Option(args, "--server"), loading =>
+				{
+					while (held == null && lines.TryTake(out held) && held.Trim() == "look")
+					{
+						Console.Out.WriteLine("> " + held);
+						Console.Out.WriteLine(loading.Device(held).TrimEnd());
+						held = null;
+					}
+				});
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("[player] the game did not start: " + e);
+				return 1;
+			}
+			Console.Out.WriteLine("[player] loaded; scene " + UnityEngine.Application.loadedLevelName + ". Type console commands (help lists them).");
+
+			while ((held != null || !lines.IsCompleted) && !UnityEngine.Application.HasQuit)
+			{
+				string line = held;
+				held = null;
+				if (line == null && !lines.TryTake(out line, IdleFrameMilliseconds))
 				{
 					player.RunFrames(1);
 					continue;

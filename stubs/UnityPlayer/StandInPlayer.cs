@@ -129,9 +129,9 @@ namespace UnityPlayer
 		/// Starts the game as the engine's player does: a fresh engine, saves and PlayerPrefs under
 		/// persistentDataPath, the server stand-in (its own, or the one at serverUrl that other
 		/// players share), the boot scene; then runs frames until loading is done and the first
-		/// scene is in (throws when it does not get there).
+		/// scene is in (throws when it does not get there); whileLoading runs after each of those frames.
 		/// </summary>
-		public static StandInPlayer Boot(string persistentDataPath, string serverUrl = null)
+		public static StandInPlayer Boot(string persistentDataPath, string serverUrl = null, Action<StandInPlayer> whileLoading = null)
 		{
 			FrameDriver.Reset();
 			Application.persistentDataPath = persistentDataPath;
@@ -146,7 +146,7 @@ namespace UnityPlayer
 			try
 			{
 				BuildBootScene(serverUrl);
-				player.RunUntil(IsFirstSceneIn, BootTimeoutSeconds);
+				player.RunUntil(IsFirstSceneIn, BootTimeoutSeconds, whileLoading);
 			}
 			catch
 			{
@@ -170,6 +170,13 @@ namespace UnityPlayer
 				Frame();
 			}
 			return answer;
+		}
+
+		/// <summary>A device line (tap, look, back, type, pause, resume) with no frames run after it, as
+		/// while the game loads; null for a console line.</summary>
+		public string Device(string line)
+		{
+			return Touch.Handle(line, this);
 		}
 
 		public void RunFrames(int count)
@@ -545,7 +552,7 @@ namespace UnityPlayer
 			return manager != null && (manager.IsLoading || (scenes != null && scenes.IsChangingScenes));
 		}
 
-		void RunUntil(Func<bool> done, int timeoutSeconds)
+		void RunUntil(Func<bool> done, int timeoutSeconds, Action<StandInPlayer> eachFrame)
 		{
 			Stopwatch clock = Stopwatch.StartNew();
 			while (!done())
@@ -562,6 +569,10 @@ namespace UnityPlayer
 						Application.loadedLevelName));
 				}
 				Frame();
+				if (eachFrame != null)
+				{
+					eachFrame(this);
+				}
 			}
 		}
 

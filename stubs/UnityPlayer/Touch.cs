@@ -1,7 +1,8 @@
 // Stand-in for the device's touch screen, display and back key, the player's own lines (not console
 // commands): `tap <target> [args]` does what a tap on that object does (the handler its editor-wired
 // button, its pointer-click handler or its OnClick reaches), `look` prints what the screen shows, `back`
-// presses the Android back key for one frame, `type <text>` types on the on-screen keyboard and presses done.
+// presses the Android back key for one frame, `type <text>` types on the on-screen keyboard and presses done,
+// `pause` and `resume` leave the app and come back to it (OnApplicationFocus false, true).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -36,6 +37,11 @@ namespace UnityPlayer
 					return "back key pressed";
 				case "type":
 					return TypeOnKeyboard(line.Trim().Substring(4).Trim(), player);
+				case "pause":
+				case "resume":
+					// Leaving the app (the home button) and coming back.
+					FrameDriver.SetFocus(words[0] == "resume");
+					return words[0] == "resume" ? "app resumed (focus gained)" : "app left (focus lost)";
 				default:
 					return null;
 			}

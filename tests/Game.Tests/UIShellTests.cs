@@ -92,6 +92,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LookAnswersWhileLoadingAndTheAppIsLeftAndResumed()
+		{
+			string loading = null;
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, null, p => loading = loading ?? p.Device("look")))
+			{
+				Assert.Contains("[LoadScene]", loading);
+				Assert.Contains("loadingText: Loading...", loading);
+
+				// Leaving the app saves; coming back sets the day anew (and checks the clock and updates).
+				string save = Path.Combine(dataFolder, "save.json");
+				File.Delete(save);
+				player.Type("pause");
+				Assert.True(File.Exists(save));
+				player.Type("setv date_today 0");
+				player.Type("resume");
+				Assert.NotEqual(0, GameManager.Instance.GetGtComponent<VariableTable>().GetValue("date_today"));
+			}
+		}
+
+		[Fact]
 		public void ALockedButtonOpensNothingUntilItsVariableIsOne()
 		{
 			using (StandInPlayer player = BootPastTutorial(dataFolder))
