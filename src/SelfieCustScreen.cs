@@ -173,6 +173,8 @@ public class SelfieCustScreen : UISceneScreen
 		selfieEngine.engineState = SelfieEngine.State.Selfie;
 		selfiePreview.texture = selfieEngine.SelfieTexture;
 
+		// The canvas opens again when a canvas screen over it closes: one subscription only.
+		selfieEngine.OnBuyButtonPressed -= HandleOptionPurchased;
 		selfieEngine.OnBuyButtonPressed += HandleOptionPurchased;
 		selfieEngine.SetActive(true);
 

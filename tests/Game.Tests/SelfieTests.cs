@@ -192,6 +192,12 @@ namespace Game.Tests
 			using (StandInPlayer player = OpenSelfieScreen(dataFolder))
 			{
 				SelfieCustScreen screen = UnityEngine.Object.FindObjectOfType<SelfieCustScreen>();
+				// The store opened over the screen and closed gives it back; a purchase is then paid once.
+				player.Type("setv show_top_hud 1");
+				Tap(player, "tap TopHUD.OpenGemsIAPScreen");
+				player.Type("back");
+				player.RunFrames(30);
+				Assert.Contains("[SelfieCustScreen]", player.Type("look"));
 				int cash = Cash();
 
 				// A sticker for cash stands in the middle, locked until bought: a tap on it buys it.
