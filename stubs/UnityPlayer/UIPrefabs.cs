@@ -35,6 +35,7 @@ namespace UnityPlayer
 			(typeof(KeyboardPopup), "keyboardText", typeof(SelectableKeyboardText)),
 			(typeof(PromoScreen), "bundleAnimPrefab", typeof(PromoBundleAnim)),
 			(typeof(MFContactUI), "contactBacking", typeof(gtImage)), (typeof(MFContactUI), "selectCircle", typeof(gtImage)),
+			(typeof(QuestScreenUI), "AchievementButton", typeof(gtToggle)),
 		};
 
 		/// <summary>Arrays the editor filled: owner, field, length (a currency icon each for cash, gems,
@@ -130,6 +131,8 @@ namespace UnityPlayer
 				ui.ScreenPrefabs[i] = new gtUIManager.ScreenPrefab { ScreenName = Screens[i].Name, canvasPrefab = Make(Screens[i].Name, Screens[i].Screen, gtUIManager.Priority.Medium) };
 			}
 			AddGroupRoles(ui.ScreenPrefabs[0].canvasPrefab.GetComponent<ContactsScreen>());
+			// The Options screen's hidden device id button (four quick taps show the device id).
+			new GameObject("deviceIdButton", typeof(RectTransform), typeof(DebugDeviceIdButton)).transform.SetParent(Array.Find(ui.ScreenPrefabs, p => p.ScreenName == "Options").canvasPrefab.transform, false);
 			AddSpecialFilter(Array.Find(ui.ScreenPrefabs, p => p.ScreenName == "IAP").canvasPrefab.GetComponent<IAPScreen>(), "starter_tab");
 			GachaPrefabs.Assign();
 			// The quest screen's rows show their selection on an Animator of their own.
@@ -171,12 +174,23 @@ namespace UnityPlayer
 
 		/// <summary>
 		/// The store screen's special tab, named as the special IAP tab of iap_products.csv: a blank
-		/// tab object with its normal, selected and pressed images and its text.
+		/// tab object with its normal, selected and pressed images and its text. The filter tabs, toggles
+		/// in FilterType order (K-Gems, Cash, Energy, then Droplets: the special tab, whose special icon
+		/// the Droplets list shows), each switched on calls SetFilter with its index.
 		/// </summary>
 		static void AddSpecialFilter(IAPScreen store, string name)
 		{
 			GameObject tab = new GameObject(name, typeof(RectTransform));
-			tab.transform.SetParent(store.transform, false);
+			string[] tabs = { "kgems_tab", "cash_tab", "energy_tab", name };
+			gtToggle[] toggles = new gtToggle[tabs.Length];
+			for (int i = 0; i < tabs.Length; i++)
+			{
+				GameObject toggle = i < tabs.Length - 1 ? new GameObject(tabs[i], typeof(RectTransform)) : tab;
+				toggle.transform.SetParent(store.transform, false);
+				toggles[i] = toggle.AddComponent<gtToggle>();
+				PersistentCall.Wire(toggle, store, "SetFilter", i);
+			}
+			SceneObjects.SetField(store, "filterToggles", toggles);
 			List<IAPScreen.SpecialFilter> filters = (List<IAPScreen.SpecialFilter>)SceneObjects.GetField(store, "specialFilters");
 			filters.Add(new IAPScreen.SpecialFilter
 			{
@@ -208,6 +222,9 @@ namespace UnityPlayer
 			row.GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 100f);
 			((gtScrollRect)SceneObjects.GetField(contacts, "gtScrollRect")).GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 1000f);
 			((gtButton)SceneObjects.GetField(contacts, "sendGiftButton")).gameObject.AddComponent<gtImage>();
+			// The krew title field's end edit reaches GroupTitleUI.OnTitleSubmitted, as the editor wired it.
+			GroupTitleUI title = (GroupTitleUI)SceneObjects.GetField(row.GetComponent<GroupLeaderUI>(), "groupTitle");
+			PersistentCall.Wire(((UnityEngine.UI.InputField)SceneObjects.GetField(title, "titleInputField")).gameObject, title, "OnTitleSubmitted");
 			Resources.Register("Prefabs/UI/contact_item", row);
 			SceneObjects.SetField(contacts, "contactUIPrefab", row.GetComponent<BaseContactUIItem>());
 		}

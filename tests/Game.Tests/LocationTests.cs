@@ -112,7 +112,11 @@ namespace Game.Tests
 				Assert.Contains("downtown_to_loft_large/levelText: LVL3", TapEntrance(player, "nav_home_marker", "downtown_to_loft_small"));
 				Assert.Contains("title: Locked!", player.Type("look"));
 				player.Type("tap EntranceUIObject@downtown_to_loft_large.ClickOption");
-				Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<SimplePopup>().Length);
+				// The second waits behind the first.
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<SimplePopup>());
+				player.Type("tap SimplePopup.HandleButtonPressed");
+				Assert.Contains("title: Locked!", player.Type("look"));
+				player.Type("tap SimplePopup.HandleButtonPressed");
 				Assert.Equal("downtown", Application.loadedLevelName);
 
 				TapEntrance(player, "nav_street_marker", "downtown_to_beach");
@@ -159,6 +163,7 @@ namespace Game.Tests
 			{
 				GoTo(player, "downtown");
 				int cash = Data.GetValue("cash");
+				player.Type("setv show_top_hud 1");
 
 				TapEntrance(player, "nav_airport_marker", "downtown_flight");
 				string shown = player.Type("look");
@@ -166,6 +171,9 @@ namespace Game.Tests
 				Assert.Contains("originText: Downtown", shown);
 				Assert.False(pellaNo.Manager.gtUIManager.AllowTouches);
 				Assert.Equal(cash, Data.GetValue("cash"));
+				// A tap on the top bar mid-flight reaches nothing.
+				Assert.StartsWith("Touches are off", player.Type("tap TopHUD.OpenGemsIAPScreen"));
+				Assert.Contains("screen: none", player.Type("look"));
 
 				// The flight animation's end.
 				player.Type("tap AirTravel.FinishedAnimation");

@@ -79,8 +79,35 @@ namespace Game.Tests
 				player.Type("tap customizationButton");
 				Assert.Equal("Customization", Application.loadedLevelName);
 				Assert.Equal("Customization", UI.CurrentUIScreenName);
+				// A canvas screen over it closes and gives it back.
+				player.Type("tap TopHUD.OpenGemsIAPScreen");
+				Assert.DoesNotContain("[CustScreen]", player.Type("look"));
+				player.Type("back");
+				Assert.Contains("screen: Customization", player.Type("look"));
+				Assert.Contains("[CustScreen]", player.Type("look"));
+				Assert.DoesNotContain("[IAP]", player.Type("look"));
 
 				Assert.StartsWith("Nothing on the screen is", player.Type("tap NoSuchThing"));
+			}
+		}
+
+		[Fact]
+		public void LookAnswersWhileLoadingAndTheAppIsLeftAndResumed()
+		{
+			string loading = null;
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, null, p => loading = loading ?? p.Device("look")))
+			{
+				Assert.Contains("[LoadScene]", loading);
+				Assert.Contains("loadingText: Loading...", loading);
+
+				// Leaving the app saves; coming back sets the day anew (and checks the clock and updates).
+				string save = Path.Combine(dataFolder, "save.json");
+				File.Delete(save);
+				player.Type("pause");
+				Assert.True(File.Exists(save));
+				player.Type("setv date_today 0");
+				player.Type("resume");
+				Assert.NotEqual(0, GameManager.Instance.GetGtComponent<VariableTable>().GetValue("date_today"));
 			}
 		}
 
@@ -115,19 +142,28 @@ namespace Game.Tests
 				Assert.Equal("IAP", UI.CurrentUIScreenName);
 				object filter = typeof(IAPScreen).GetField("currentFilter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UI.CurrentUIScreen);
 				Assert.Equal(IAPScreen.FilterType.KGems, filter);
+				// Its tabs change the list.
+				player.Type("tap cash_tab");
+				Assert.Contains("IAPItem(Clone)/AmountText: 1000", player.Type("look"));
 				CloseScreens(player);
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<Popup>());
 
 				player.Type("tap goalsButton");
 				popups.PopupGoalComplete("Goal!", "Done", new Dictionary<string, int> { { "cash", 10 } });
+				popups.PopupGoalComplete("Goal 2", "Done", new Dictionary<string, int> { { "cash", 20 } });
 				player.RunFrames(10);
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
 				player.Type("back");
-				Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
+				// Only the head of the popup layer's queue shows; the second waits.
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
 				Assert.Contains("+10", player.Type("look"));
+				Assert.DoesNotContain("+20", player.Type("look"));
 
-				// The back key closes the popup on top.
+				// The back key closes the popup on top, then the next shows.
 				player.RunFrames(30);
+				player.Type("back");
+				player.RunFrames(30);
+				Assert.Contains("+20", player.Type("look"));
 				player.Type("back");
 				player.RunFrames(30);
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<GoalCompletePopup>());
