@@ -174,12 +174,13 @@ namespace Game.Tests
 			StartServerWithAssets("level1.unity3d", "level5.unity3d");
 			server.Command("offer level_packs level1.unity3d 1 1 0 restart");
 			server.Command("offer level_packs level5.unity3d 1 5 0 restart");
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			// Its download restarts the game: the loading scene is loaded again once the pack is there.
+			bool reloaded = false;
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl, p => reloaded |= PlayerPrefs.GetString("downloaded_bundle_list") != "" && Application.loadedLevelName == "Loading"))
 			{
-				GameHost.Until(player, () => PlayerPrefs.GetString("downloaded_bundle_list") != "");
-
 				Assert.Equal(server.BaseUrl + "/assets/level1.unity3d+1", PlayerPrefs.GetString("downloaded_bundle_list"));
 				Assert.DoesNotContain("level5", player.Type("assetbundles"));
+				Assert.True(reloaded);
 			}
 		}
 
