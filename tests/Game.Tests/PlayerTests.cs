@@ -110,7 +110,8 @@ namespace Game.Tests
 				player.Type("tap PlayerSelectUI.OnDoneClicked");
 				player.RunFrames(60);
 				string look = player.Type("look");
-				Assert.Contains("popups: LevelupPopup, GoalCompletePopup", look);
+				// The first quest's popup waits behind it.
+				Assert.Contains("popups: LevelupPopup\n", look);
 				Assert.Contains("You reached level 2! New projects are waiting.", look);
 				Assert.Equal(2, data.CurrentLevel);
 				int cash = data.GetValue("cash");

@@ -191,6 +191,7 @@ namespace Game.Tests
 
 				// At level 6 the offer starts: it opens the screen and warns an hour before it ends.
 				player.Type("level 6");
+				player.Type("tap LevelupPopup.HandleButtonPressed");
 				string look = ShowPromo(player, "starter_offer");
 				Assert.Contains("offer_starter_offer in 82800 s: Your starter offer ends in one hour!", look);
 				Assert.Contains("eventList/ContentsItem(Clone)/amountText: x2000", look);

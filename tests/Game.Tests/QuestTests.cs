@@ -204,9 +204,17 @@ namespace Game.Tests
 				Assert.Equal(2, Quests.Data.GetActiveQuests().Count);
 				Assert.Equal("Beat the Clock", Quests.CurrentQuest.linkedQuest.questName);
 
-				player.Type("timeskips 300");
+				// A minute at a time (a jump of 90 s or more restarts the game: clock manipulation).
+				for (int i = 0; i < 5; i++)
+				{
+					player.Type("timeskips 60");
+				}
 				Assert.NotNull(FindActive("Beat the Clock"));
-				player.Type("timeskips 301");
+				for (int i = 0; i < 5; i++)
+				{
+					player.Type("timeskips 60");
+				}
+				player.Type("timeskips 1");
 				Assert.Null(FindActive("Beat the Clock"));
 				Assert.Equal("Create Your Star", Quests.CurrentQuest.linkedQuest.questName);
 			}

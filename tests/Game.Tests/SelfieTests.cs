@@ -54,12 +54,13 @@ namespace Game.Tests
 			player.RunFrames(30);
 		}
 
-		static StandInPlayer OpenSelfieScreen(string dataFolder)
+		static StandInPlayer OpenSelfieScreen(string dataFolder, params string[] atHome)
 		{
 			FrameDriver.Reset();
 			StandInPlayer player = StandInPlayer.Boot(dataFolder);
 			player.Type("skiptut");
 			player.Type("back");
+			Array.ForEach(atHome, line => player.Type(line));
 			player.Type("setv selfie_menu 1");
 			Tap(player, "tap selfieButton");
 			Assert.Contains("screen: Selfie", player.Type("look"));
@@ -227,9 +228,9 @@ namespace Game.Tests
 		[Fact]
 		public void AChatBubbleBoughtWithGemsFromItsBuyButtonIsOwnedAndPostingAsksForNothingMore()
 		{
-			using (StandInPlayer player = OpenSelfieScreen(dataFolder))
+			// A level is reached at a location (its popup shows there), not on the Selfie screen.
+			using (StandInPlayer player = OpenSelfieScreen(dataFolder, "level 2", "tap LevelupPopup.HandleButtonPressed"))
 			{
-				player.Type("level 2");
 				Player p = GameManager.Instance.GetGtComponent<Player>();
 				int gems = p.Data.GetValue("gems");
 				Tap(player, "tap gtToggle@selfie_category_Chat");
