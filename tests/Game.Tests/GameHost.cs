@@ -83,5 +83,17 @@ namespace Game.Tests
 				player.RunFrames(5);
 			}
 		}
+
+		/// <summary>
+		/// Skips the device's clock forward a minute at a time (a jump of 90 s or more restarts the game: the
+		/// game's clock-manipulation check).
+		/// </summary>
+		public static void PassTime(UnityPlayer.StandInPlayer player, int seconds)
+		{
+			for (int left = seconds; left > 0; left -= 60)
+			{
+				player.Type("timeskips " + Math.Min(60, left));
+			}
+		}
 	}
 }

@@ -38,14 +38,6 @@ namespace Game.Tests
 		}
 
 		/// <summary>Lets the project's hour pass in steps the clock check lets through.</summary>
-		static void PassTime(StandInPlayer player, int seconds)
-		{
-			for (int i = 0; i < seconds; i += 60)
-			{
-				player.Type("timeskips 60");
-			}
-		}
-
 		[Fact]
 		public void AProjectsTasksGiveItFiveStarsAndItsEndPaysOnceAndOffersThePost()
 		{
@@ -70,7 +62,7 @@ namespace Game.Tests
 				Assert.Equal(10, project.Progress);
 
 				int cash = Value("cash");
-				PassTime(player, 3601);
+				GameHost.PassTime(player, 3601);
 				Assert.Null(ProjectManager.Instance.CurrentActiveProject);
 				Assert.Equal("key: office_shoot, value: 0", player.Type("vars office_shoot"));
 				string look = player.Type("look");
@@ -94,7 +86,7 @@ namespace Game.Tests
 				player.Type("loc npc_office");
 				player.RunFrames(30);
 				Assert.Equal("Adding 10 rewards to active project", player.Type("prew 10"));
-				PassTime(player, 3601);
+				GameHost.PassTime(player, 3601);
 				int cash = Value("cash");
 				int shown = int.Parse(System.Text.RegularExpressions.Regex.Match(player.Type("look"), @"rewardLayout/cash/amount: \+(\d+)").Groups[1].Value);
 				Assert.InRange(shown, 100, 200);
@@ -149,7 +141,7 @@ namespace Game.Tests
 				player.Type("loc loft_small");
 				player.RunFrames(30);
 				TapTask(player, "dance_take");
-				PassTime(player, 3601);
+				GameHost.PassTime(player, 3601);
 				string look = player.Type("look");
 				Assert.Contains("ProjectNoPostPopup", look);
 				Assert.Contains("rewardContainer/cash/amount: +80", look);
@@ -181,9 +173,9 @@ namespace Game.Tests
 				player.Type("queste start_project_audition project_date_santa_monica_beach");
 				Assert.True(ProjectManager.Instance.ProjectInScene("beach_house"));
 				Assert.True(ProjectManager.Instance.DatetInScene("beach_house"));
-				PassTime(player, 1740);
+				GameHost.PassTime(player, 1740);
 				Assert.NotNull(ProjectManager.Instance.GetAuditionProjectForScene("beach_house"));
-				PassTime(player, 120);
+				GameHost.PassTime(player, 120);
 				Assert.Null(ProjectManager.Instance.GetAuditionProjectForScene("beach_house"));
 				Assert.False(ProjectManager.Instance.ProjectInScene("beach_house"));
 			}
@@ -223,7 +215,7 @@ namespace Game.Tests
 				TapTask(player, "walk_on_beach");
 				Assert.Equal(10, date.Progress);
 				Assert.True(Relationship(Npc("Sarah")) > relationship);
-				PassTime(player, 1801);
+				GameHost.PassTime(player, 1801);
 				// The dates mastery's popup is in front of the date's.
 				player.Type("tap MasteryPopup.HandleButtonPressed");
 				player.RunFrames(30);

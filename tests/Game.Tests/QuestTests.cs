@@ -204,17 +204,9 @@ namespace Game.Tests
 				Assert.Equal(2, Quests.Data.GetActiveQuests().Count);
 				Assert.Equal("Beat the Clock", Quests.CurrentQuest.linkedQuest.questName);
 
-				// A minute at a time (a jump of 90 s or more restarts the game: clock manipulation).
-				for (int i = 0; i < 5; i++)
-				{
-					player.Type("timeskips 60");
-				}
+				GameHost.PassTime(player, 300);
 				Assert.NotNull(FindActive("Beat the Clock"));
-				for (int i = 0; i < 5; i++)
-				{
-					player.Type("timeskips 60");
-				}
-				player.Type("timeskips 1");
+				GameHost.PassTime(player, 301);
 				Assert.Null(FindActive("Beat the Clock"));
 				Assert.Equal("Create Your Star", Quests.CurrentQuest.linkedQuest.questName);
 			}

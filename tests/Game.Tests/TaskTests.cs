@@ -100,14 +100,9 @@ namespace Game.Tests
 				TapOption(player, "Look around");
 				Assert.DoesNotContain("TaskUIObject@search_street", player.Type("look"));
 				Assert.Contains("Look around: 1/1 clicks, cooldown ", player.Type("ptasks"));
-				// The cooldown waited out 50 s at a time (a jump of 90 s or more restarts the game: clock manipulation).
-				for (int i = 0; i < 4; i++)
-				{
-					player.Type("timeskips 50");
-				}
+				GameHost.PassTime(player, 200);
 				Assert.DoesNotContain("TaskUIObject@search_street", player.Type("look"));
-				player.Type("timeskips 50");
-				player.Type("timeskips 51");
+				GameHost.PassTime(player, 101);
 				Assert.Contains("TaskUIObject@search_street", player.Type("look"));
 				Assert.Contains("Look around: 0/1 clicks", player.Type("ptasks"));
 			}
