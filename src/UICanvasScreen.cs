@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using pellaNo.Manager;
 using pellaNo.UI;
 
 /// <summary>
@@ -188,6 +189,11 @@ public abstract class UICanvasScreen : gtUIScreen
 
         fullyClosed = true;
         Destroy(gameObject);
-        OnFullClose();
+        // Listeners hear the full close once the player is back from the screens: closing into
+        // another screen (Promos into Gacha) leaves it to that screen's own full close.
+        if (gtGameManager.Instance.GetGtComponent<gtUIManager>().CurrentUIScreen == null)
+        {
+            OnFullClose();
+        }
     }
 }

@@ -256,6 +256,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARoleEndingUnderTheEventScreenShowsItsPopupOnceBackFromGacha()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+				player.Type("proj office_shoot");
+				player.Type("loc npc_office");
+				player.RunFrames(30);
+				player.Type("prew 10");
+				player.Type("tap GiftboxButton@giftboxButton");
+				GameHost.PassTime(player, 3601);
+				// The last promo closes into Gacha; the project's popup waits for the player.
+				player.Type("back");
+				Assert.Contains("screen: Gacha\npopups: none", player.Type("look"));
+				player.Type("back");
+				Assert.Contains("screen: none\npopups: ProjectCompletePopup\n", player.Type("look"));
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<ProjectCompletePopup>());
+			}
+		}
+
+		[Fact]
 		public void FeaturedCommunityAndBundlePromosTakeThePlayerOn()
 		{
 			FrameDriver.Reset();
