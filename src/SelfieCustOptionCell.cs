@@ -94,6 +94,8 @@ public class SelfieCustOptionCell : MonoBehaviour
         }
         // Buy only appears for a selected, unpurchased option.
         buyButton.SetActive(isSelected && !isPurchased);
+        // The price goes once the option is bought (SetUp runs again only for another option).
+        unlockReqContainer.gameObject.SetActive(GameManager.Instance.GetGtComponent<SelfieCustDataSource>().IsOptionLocked(CustOption));
 
         UIManager uiMan = GameManager.Instance.GetGtComponent<UIManager>();
         // Selecting the option clears its new-item callout for good.

@@ -659,11 +659,12 @@ public class SelfieCustScreen : UISceneScreen
 	{
 		// This function sets the purchase for the option but this should be overriden in certain conditions
 		// to add/change the logic for what occurs on purchase.
-		purchaseSuccessCallback += () =>
+		// The purchase is recorded before the callers' own success handling (a cell's refresh) runs.
+		purchaseSuccessCallback = (Action)(() =>
 		{
 			selfieDataSource.PurchaseOption(data);
 			selfieEngine.RefreshLockedStates();
-		};
+		}) + purchaseSuccessCallback;
 
 		if (!gameManager.CheckCost("gems", data.HardCost))
 		{

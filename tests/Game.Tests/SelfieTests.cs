@@ -239,6 +239,8 @@ namespace Game.Tests
 				Assert.Equal(gems - 3, p.Data.GetValue("gems"));
 				Assert.Contains("chat_cloud", Used());
 				Assert.True(GameManager.Instance.GetGtComponent<SelfieCustDataSource>().IsOptionPurchased(Engine().GetAllUsedOptions().Last()));
+				// Its cell shows no price once bought.
+				Assert.DoesNotContain("unlockReqText: 3", player.Type("look"));
 				Tap(player, "tap BottomHUD.HandleOkButtonPressed");
 				string look = player.Type("look");
 				Assert.DoesNotContain("UnpaidItemsPopup", look);
