@@ -96,6 +96,17 @@ public class CharacterFactory : gtCharacterFactory {
         AlwaysVisible = true;
     }
 
+    /// <summary>
+    /// A marker that had no chat when the scene loaded, so no one stands there, is set up again
+    /// once one is on offer (the chats refresh: a quest collected).
+    /// </summary>
+    public void RefreshSpeaker() {
+        if ((UnityEngine.Object)chatNodeObj == (UnityEngine.Object)null && !isRandomContact && gtLocation.CurrentLocation != null
+            && gtSingleton<gtChatDataManager>.Instance.GetChatNodeForEntity(gtLocation.CurrentLocation.Data.UniqueId, string.Empty, MarkerName, 0) != null) {
+            SafeRestartFactory();
+        }
+    }
+
     protected override void InitializeFactory() {
         // Random contacts are only drawn for markers whose name contains "npc", and only at social
         // locations.

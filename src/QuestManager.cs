@@ -351,6 +351,10 @@ public partial class QuestManager : gtQuestManager
 				i--;
 			}
 		}
+		foreach (CharacterFactory factory in UnityEngine.Object.FindObjectsOfType<CharacterFactory>())
+		{
+			factory.RefreshSpeaker();
+		}
 	}
 
 	public void CloseAllChatWindows()

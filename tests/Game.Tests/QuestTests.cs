@@ -318,9 +318,15 @@ namespace Game.Tests
 		{
 			using (StandInPlayer player = Boot())
 			{
-				player.Type("setv tutorial_step 2");
+				// The tutorial's way: home, then downtown, where collecting "Explore the City" starts it;
+				// Perry is there on that first arrival.
+				player.Type("loc home_apartment");
+				player.RunFrames(30);
+				player.Type("tap GoalCompletePopup.HandleButtonPressed");
 				player.Type("loc downtown");
-				CloseScreens(player);
+				player.RunFrames(30);
+				player.Type("tap GoalCompletePopup.HandleButtonPressed");
+				Assert.Equal("key: tutorial_step, value: 2", player.Type("vars tutorial_step"));
 				ActiveQuest shop = FindActive("Dress to Impress");
 				player.Type("tap ChatWindow@perry_young_chat");
 				player.Type("tap gtButton@OptionButton#1");
