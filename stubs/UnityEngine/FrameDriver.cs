@@ -10,6 +10,7 @@ namespace UnityEngine
 		public const float StepSeconds = 1f / 30f;
 
 		static bool focusSent;
+		static bool paused;
 
 		/// <summary>
 		/// One frame: time advances; Start for scripts not yet started; the first frame sends
@@ -18,6 +19,9 @@ namespace UnityEngine
 		/// </summary>
 		public static void Step()
 		{
+			// A device runs nothing while the app is left.
+			if (paused)
+				return;
 			Time.Advance(StepSeconds);
 			RunStarts();
 			if (!focusSent)
@@ -37,10 +41,12 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// The app loses focus (the home button) or gets it back: OnApplicationFocus to every script.
+		/// The app loses focus (the home button) or gets it back: OnApplicationFocus to every script;
+		/// no frame runs while it is left.
 		/// </summary>
 		public static void SetFocus(bool focus)
 		{
+			paused = !focus;
 			Engine.SendToAll("OnApplicationFocus", focus);
 		}
 
@@ -59,6 +65,7 @@ namespace UnityEngine
 			Camera.ResetMain();
 			Input.Reset();
 			focusSent = false;
+			paused = false;
 		}
 
 		static bool IsLive(MonoBehaviour b)

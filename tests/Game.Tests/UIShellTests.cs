@@ -18,6 +18,7 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
+			pellaNo.gtTime.ResetDebugOffset();
 			GameHost.CleanUp(dataFolder);
 		}
 
@@ -108,6 +109,23 @@ namespace Game.Tests
 				player.Type("setv date_today 0");
 				player.Type("resume");
 				Assert.NotEqual(0, GameManager.Instance.GetGtComponent<VariableTable>().GetValue("date_today"));
+			}
+		}
+
+		/// <summary>A left app runs no frames: from the second session on, time away is no clock jump (no restart).</summary>
+		[Fact]
+		public void TimeAwayFromTheLeftAppRestartsNothingFromTheSecondSession()
+		{
+			StandInPlayer.Boot(dataFolder).Quit();
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				Player before = GameManager.Instance.GetGtComponent<Player>();
+				player.Type("pause");
+				player.Type("timeskips 200");
+				player.Type("resume");
+				player.RunFrames(300);
+				Assert.Same(before, GameManager.Instance.GetGtComponent<Player>());
+				Assert.False(GameManager.Instance.IsLoading);
 			}
 		}
 
