@@ -259,6 +259,14 @@ namespace UnityPlayer
 						text.AppendLine("  " + PathUnder(label.transform, canvas.transform) + ": " + label.text.Replace("\n", " / "));
 					}
 				}
+				// An input field shows its text (a name set by the game, or what was typed).
+				foreach (InputField field in canvas.GetComponentsInChildren<InputField>())
+				{
+					if (!string.IsNullOrEmpty(field.text))
+					{
+						text.AppendLine("  " + PathUnder(field.transform, canvas.transform) + ": " + field.text.Replace("\n", " / "));
+					}
+				}
 				// A layered icon (LayeredSprite) shows the art of its material's layers.
 				foreach (Image image in canvas.GetComponentsInChildren<Image>())
 				{

@@ -391,12 +391,14 @@ namespace Game.Tests
 				ann.Type("tap GroupTab.OnStartButton");
 				GameHost.Until(ann, () => Krew != null);
 				string groupId = Krew.Id;
-				// The leader renames the krew on its title field.
+				// The leader renames the krew on its title field, which shows the name.
+				Assert.Contains("titleInputField: " + Krew.Name, ann.Type("look"));
 				ann.Type("tap GroupTitleUI.OnEditTitle");
 				ann.Type("type NightOwls");
 				ann.Type("tap Alert.HandlePositiveButtonPressed");
 				GameHost.Until(ann, () => Krew.Name == "NightOwls");
 				Assert.Equal("NightOwls", Krew.Name);
+				Assert.Contains("titleInputField: NightOwls", ann.Type("look"));
 
 				Post("/group_request_invite/" + groupId + "?id=ben");
 				Assert.Contains("Ben wants to join your krew. Would you like to add Ben to your krew?", WaitForPopup(ann, "wants to join"));
