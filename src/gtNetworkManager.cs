@@ -365,13 +365,18 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
             return immediateVideos.Count > 0;
         }
 
+        /// <summary>
+        /// True for a video loaded in this run, or kept in the video folder at that version by an earlier one.
+        /// </summary>
         public bool IsVideoLoaded(gtBundleDef video)
         {
-            return video != null && loadedVideos.Exists(loaded => SameAsset(loaded, video));
+            return video != null && (loadedVideos.Exists(loaded => SameAsset(loaded, video))
+                || (PlayerPrefs.HasKey(VersionName(video)) && File.Exists(FullVideoFolderPath + Path.GetFileName(video.url))));
         }
 
         /// <summary>
-        /// Stores a downloaded video in the video folder and marks it loaded.
+        /// Stores a downloaded video in the video folder and marks it loaded; PlayerPrefs keep its version
+        /// under "name$version", gtGameManager's versionName, for the next start.
         /// </summary>
         public void RegisterVideoLoaded(gtBundleDef video, byte[] bytes)
         {
@@ -382,6 +387,8 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
             {
                 loadedVideos.Add(video);
             }
+            PlayerPrefs.SetInt(VersionName(video), 1);
+            PlayerPrefs.Save();
             UpdateFileManagerWithVideo(Path.GetFileNameWithoutExtension(video.url), FullVideoFolderPath + fileName);
         }
 
@@ -426,6 +433,11 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
             }
 
             return immediate.Count > 0 || background.Count > 0;
+        }
+
+        static string VersionName(gtBundleDef video)
+        {
+            return Path.GetFileNameWithoutExtension(video.url) + "$" + video.version;
         }
 
         static bool SameAsset(gtBundleDef a, gtBundleDef b)

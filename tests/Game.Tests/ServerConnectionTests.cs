@@ -164,6 +164,27 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A video kept from the last start (that version) is not downloaded again, and plays from the video folder.</summary>
+		[Fact]
+		public void AVideoKeptFromTheLastStartIsNotDownloadedAgain()
+		{
+			StartServerWithAssets("intro.mp4");
+			server.Command("offer videos intro.mp4 1");
+			StandInPlayer.Boot(dataFolder, server.BaseUrl).Quit();
+			File.WriteAllText(Path.Combine(server.AssetFolder, "intro.mp4"), "changed");
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			{
+				string kept = Path.Combine(dataFolder, "videos", "intro.mp4");
+				Assert.Equal("intro.mp4", File.ReadAllText(kept));
+				TextWriter console = Console.Out;
+				StringWriter output = new StringWriter();
+				Console.SetOut(output);
+				player.Type("playmovie intro");
+				Console.SetOut(console);
+				Assert.Contains("PlayFullScreenMovie(\"" + kept, output.ToString());
+			}
+		}
+
 		/// <summary>
 		/// A level pack (streamed in the background) downloads while loading once the player is at its level,
 		/// and the device keeps it in its list for the next start; one of a higher level waits.
