@@ -276,7 +276,12 @@ namespace Game.Tests
 				player.Type("setv promo_community 1");
 				Assert.Contains("okButton/mainText: Get Droplets", ShowPromo(player, "city_lights_community"));
 				player.Type("tap BottomHUD.HandleOkButtonPressed");
-				Assert.Contains("screen: IAP", player.Type("look"));
+				string droplets = player.Type("look");
+				Assert.Contains("screen: IAP", droplets);
+				Assert.Contains("AmountText: 600", droplets);
+				player.Type("tap IAPItem#1.OnIAPItemClicked");
+				Assert.Contains("Unable to complete", player.Type("look"));
+				Assert.Equal(0, Var("droplets_pending"));
 				CloseScreen(player);
 
 				player.Type("setv promo_featured 1");
