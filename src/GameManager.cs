@@ -116,13 +116,14 @@ public class GameManager : gtGameManager
     }
 
     /// <summary>
-    /// Once loaded, looks for this player's messages every message_check_delay seconds (once the
-    /// player has an id, that is a message box).
+    /// Once loaded and in its scene (the popups the handlers make go with a scene change), looks for
+    /// this player's messages every message_check_delay seconds (once the player has an id, that is a
+    /// message box).
     /// </summary>
     protected override void OnUpdate(bool isLoading)
     {
         base.OnUpdate(isLoading);
-        if (isLoading || (lastMessageCheckTime >= 0f && Time.time - lastMessageCheckTime < GetMessageCheckDelay()))
+        if (isLoading || gtSceneManager.Instance.TransitionStage != gtSceneManager.TransitionType.InScene || (lastMessageCheckTime >= 0f && Time.time - lastMessageCheckTime < GetMessageCheckDelay()))
         {
             return;
         }

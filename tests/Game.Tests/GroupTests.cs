@@ -277,6 +277,9 @@ namespace Game.Tests
 			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
 			{
 				GameHost.Until(ann, () => Gig != null && Gig.AssignedTasks.Count == 4);
+				// Ben's join, while the leader was away, shows at its start.
+				Assert.Contains("Ben has joined your group.", WaitFor(ann, "has joined"));
+				ann.Type("tap SimplePopup.HandleButtonPressed");
 				ann.Type("gotogig");
 				WaitFor(ann, "TaskUIObject@gig_host");
 				WorkOption(ann, "ann", "gig_host", "Spin the music");
@@ -373,8 +376,38 @@ namespace Game.Tests
 			// Ann knows Ben (also from the server, by his record, whose name is empty here).
 			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
 			{
-				OpenGroupTab(ann);
 				Assert.Contains("wants to join your krew.", WaitForPopup(ann, "wants to join"));
+				ann.Type("tap Alert.HandlePositiveButtonPressed");
+				GameHost.Until(ann, () => Krew.Invitations.Count == 1);
+				Assert.Equal("ben", Krew.Invitations[0].FriendId);
+			}
+		}
+
+		/// <summary>A join request sent while the leader's app is closed shows at its next start, once in its scene.</summary>
+		[Fact]
+		public void JoinRequestSentToAClosedAppShowsAtItsNextStart()
+		{
+			string groupId;
+			using (StandInPlayer ann = Boot("ann"))
+			{
+				ann.Type("sfr");
+				OpenGroupTab(ann);
+				ann.Type("tap GroupTab.OnStartButton");
+				GameHost.Until(ann, () => Krew != null);
+				groupId = Krew.Id;
+			}
+			using (StandInPlayer ben = Boot("ben"))
+			{
+				ben.Type("sfr");
+				ben.Type("friends ann");
+				ben.RunFrames(30);
+			}
+
+			Post("/group_request_invite/" + groupId + "?id=ben");
+			GameHost.GivePlayerId(Path.Combine(root, "ann"), "ann");
+			using (StandInPlayer ann = StandInPlayer.Boot(Path.Combine(root, "ann"), server.BaseUrl))
+			{
+				GameHost.Until(ann, () => { ann.Type("tap GoalCompletePopup.HandleButtonPressed"); return ann.Type("look").Contains("Group Request"); });
 				ann.Type("tap Alert.HandlePositiveButtonPressed");
 				GameHost.Until(ann, () => Krew.Invitations.Count == 1);
 				Assert.Equal("ben", Krew.Invitations[0].FriendId);
