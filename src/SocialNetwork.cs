@@ -322,7 +322,8 @@ public class SocialNetwork : gtComponent
 	}
 
 	/// <summary>
-	/// The server's answer to a like: the post as it is now (liked, its like count).
+	/// The server's answer to a like: the post as it is now (liked, its like count), drawn again on
+	/// the feed's rows that show it.
 	/// </summary>
 	void HandleLikedPost(SocialPostData liked)
 	{
@@ -335,6 +336,13 @@ public class SocialNetwork : gtComponent
 		known.FriendLikes = liked.FriendLikes;
 		known.LikesAwarded = liked.LikesAwarded;
 		gtLogger.Log("socnet", "Post {0} liked, {1} likes.", liked.Id, liked.FriendLikes);
+		foreach (SocialPost row in FindObjectsOfType<SocialPost>())
+		{
+			if (row.PostData == known)
+			{
+				row.Initialize(known, GameManager.Instance.GetGtComponent<FameManager>(), FindObjectOfType<FeedUI>());
+			}
+		}
 	}
 
 	bool OnSaveTriggered(string bucket)

@@ -171,7 +171,10 @@ namespace Game.Tests
 				GameManager.Instance.GetGtComponent<UIManager>().OpenScreen("Feed");
 				GameHost.Until(bob, () => bob.Type("look").Contains("likesText: 0 Likes"));
 				bob.Type("tap gtButton@likeButton");
-				GameHost.Until(bob, () => GameManager.Instance.GetGtComponent<SocialNetwork>().GetCurrentFeedPosts(SocialNetwork.FeedFilter.Global)[0].IsLiked);
+				// The answer draws the liker's row again: its likes, its like button off.
+				GameHost.Until(bob, () => bob.Type("look").Contains("likesText: 1 Likes"));
+				Assert.Contains("likesText: 1 Likes", bob.Type("look"));
+				Assert.False(UnityEngine.Object.FindObjectOfType<SocialPost>().GetComponentInChildren<gtButton>().interactable);
 				bob.Quit();
 			}
 
