@@ -76,6 +76,16 @@ namespace Game.Tests
 			return player.Type("look");
 		}
 
+		/// <summary>The player, with a public record, starts a krew on the Group tab; its id.</summary>
+		static string StartKrew(StandInPlayer leader)
+		{
+			leader.Type("sfr");
+			OpenGroupTab(leader);
+			leader.Type("tap GroupTab.OnStartButton");
+			GameHost.Until(leader, () => Krew != null);
+			return Krew.Id;
+		}
+
 		static void OpenGroupTab(StandInPlayer player)
 		{
 			// A goal the start completed shows its popup in front of the ones the krew opens.
@@ -353,11 +363,7 @@ namespace Game.Tests
 			string groupId, krewName;
 			using (StandInPlayer ann = Boot("ann"))
 			{
-				ann.Type("sfr");
-				OpenGroupTab(ann);
-				ann.Type("tap GroupTab.OnStartButton");
-				GameHost.Until(ann, () => Krew != null);
-				groupId = Krew.Id;
+				groupId = StartKrew(ann);
 				krewName = Krew.Name;
 			}
 
@@ -390,11 +396,7 @@ namespace Game.Tests
 			string groupId;
 			using (StandInPlayer ann = Boot("ann"))
 			{
-				ann.Type("sfr");
-				OpenGroupTab(ann);
-				ann.Type("tap GroupTab.OnStartButton");
-				GameHost.Until(ann, () => Krew != null);
-				groupId = Krew.Id;
+				groupId = StartKrew(ann);
 			}
 			using (StandInPlayer ben = Boot("ben"))
 			{
