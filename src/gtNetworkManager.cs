@@ -383,7 +383,7 @@ public class gtNetworkManager : gtStaticComponent<gtNetworkManager>
             string fileName = Path.GetFileName(video.url);
             Directory.CreateDirectory(FullVideoFolderPath);
             File.WriteAllBytes(FullVideoFolderPath + fileName, bytes);
-            if (!IsVideoLoaded(video))
+            if (!loadedVideos.Exists(loaded => SameAsset(loaded, video)))
             {
                 loadedVideos.Add(video);
             }
