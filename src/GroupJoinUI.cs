@@ -55,8 +55,7 @@ public class GroupJoinUI : MonoBehaviour
 
     public void OnJoinButton()
     {
-		// The descriptor text is passed along with the request, so it must be set in Init for the
-		// request to carry it.
-		this.baseComponent.GroupTab.AskToJoin(this.baseComponent.FriendID, this.baseComponent.ContactName, this.baseComponent.Descriptor);
+		// The row's krew text, set in Init, names the krew the request is for.
+		this.baseComponent.GroupTab.AskToJoin(this.baseComponent.FriendID, this.baseComponent.ContactName, this.baseComponent.KrewText.text);
     }
 }

@@ -346,10 +346,11 @@ public class GroupManager : gtComponent
             var friend = GetFriendFromMsgData(msgData);
             if (friend == null) continue;                 
 
-            // Holds the group name sent with a denial. The group id is added only when the request
-            // is accepted.
+            // Holds the leader's id and the group name sent with a denial. The group id is added only
+            // when the request is accepted.
             var target = new Dictionary<string,object>();
-            target.Add("name", joinedGroup.Name);
+            target.Add("friendId", PlayerId);
+            target.Add("groupName", joinedGroup.Name);
 
             if (joinedGroup.Members.Count >= joinedGroup.MaxMembers)
             {

@@ -416,6 +416,42 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// A friend asks from the Group tab's row to join the krew it names; the leader declines, and the
+		/// friend's next start tells so.
+		/// </summary>
+		[Fact]
+		public void JoinRequestFromTheGroupTabDeclinedByTheLeaderIsToldToTheFriend()
+		{
+			string krewName;
+			using (StandInPlayer ann = Boot("ann"))
+			{
+				StartKrew(ann);
+				krewName = Krew.Name;
+			}
+			using (StandInPlayer ben = Boot("ben"))
+			{
+				ben.Type("friends ann");
+				OpenGroupTab(ben);
+				ben.Type("tap GroupJoinUI.OnJoinButton");
+				Assert.Contains(" to join " + krewName + "?", ben.Type("look"));
+				ben.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.Contains("Your request to " + krewName + " has been sent.", ben.Type("look"));
+				GameHost.Until(ben, () => client.GetStringAsync(server.BaseUrl + "/msg/ann").Result.Contains("ben"));
+			}
+			using (StandInPlayer ann = Boot("ann", Friend("ben", "Ben")))
+			{
+				WaitForPopup(ann, "wants to join");
+				ann.Type("tap Alert.HandleNegativeButtonPressed");
+				GameHost.Until(ann, () => client.GetStringAsync(server.BaseUrl + "/msg/ben").Result.Contains(krewName));
+			}
+			// Ben knows Ann from the server, by her record, whose name is empty here.
+			using (StandInPlayer ben = Boot("ben"))
+			{
+				Assert.Contains(" has declined your request to join " + krewName + ".", WaitForPopup(ben, "declined"));
+			}
+		}
+
 		/// <summary>A friend's join request reaches the leader, who accepts it with an invite; the friend then declines it.</summary>
 		[Fact]
 		public void JoinRequestAcceptedByTheLeaderAndTheInviteDeclined()

@@ -164,24 +164,39 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A video kept from the last start (that version) is not downloaded again, and plays from the video folder.</summary>
+		/// <summary>
+		/// A video kept from the last start (that version), a soft-update one or a background level one, is not
+		/// downloaded again, and plays from the video folder.
+		/// </summary>
 		[Fact]
 		public void AVideoKeptFromTheLastStartIsNotDownloadedAgain()
 		{
-			StartServerWithAssets("intro.mp4");
+			StartServerWithAssets("intro.mp4", "clip.mp4");
 			server.Command("offer videos intro.mp4 1");
-			StandInPlayer.Boot(dataFolder, server.BaseUrl).Quit();
+			server.Command("offer level_videos clip.mp4 1 1 0");
+			string earlier = Path.Combine(dataFolder, "earlier"), device = Path.Combine(dataFolder, "device");
+			StandInPlayer first = StandInPlayer.Boot(earlier, server.BaseUrl);
+			GameHost.Until(first, () => File.Exists(Path.Combine(earlier, "videos", "clip.mp4")));
+			first.Quit();
+			// The saves move to another folder: the first start's registrations, which this process keeps
+			// and a new one would not, name the old one.
+			Directory.Move(earlier, device);
 			File.WriteAllText(Path.Combine(server.AssetFolder, "intro.mp4"), "changed");
-			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl))
+			File.WriteAllText(Path.Combine(server.AssetFolder, "clip.mp4"), "changed");
+			using (StandInPlayer player = StandInPlayer.Boot(device, server.BaseUrl))
 			{
-				string kept = Path.Combine(dataFolder, "videos", "intro.mp4");
-				Assert.Equal("intro.mp4", File.ReadAllText(kept));
-				TextWriter console = Console.Out;
-				StringWriter output = new StringWriter();
-				Console.SetOut(output);
-				player.Type("playmovie intro");
-				Console.SetOut(console);
-				Assert.Contains("PlayFullScreenMovie(\"" + kept, output.ToString());
+				player.RunFrames(30);
+				foreach (string name in new[] { "intro", "clip" })
+				{
+					string kept = Path.Combine(device, "videos", name + ".mp4");
+					Assert.Equal(name + ".mp4", File.ReadAllText(kept));
+					TextWriter console = Console.Out;
+					StringWriter output = new StringWriter();
+					Console.SetOut(output);
+					player.Type("playmovie " + name);
+					Console.SetOut(console);
+					Assert.Contains("PlayFullScreenMovie(\"" + kept, output.ToString());
+				}
 			}
 		}
 

@@ -919,6 +919,8 @@ namespace pellaNo.Manager
                 }
                 else
                 {
+                    // A video kept from an earlier start is registered, so it plays from its file.
+                    gtNetworkManager.Instance.Updater.UpdateFileManagerWithVideo(Path.GetFileNameWithoutExtension(def.url), gtNetworkManager.Instance.Updater.FullVideoFolderPath + Path.GetFileName(def.url));
                     ++currentAssetIndex;
                 }
                 yield return null;
