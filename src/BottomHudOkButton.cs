@@ -8,6 +8,7 @@ using UnityEngine;
 public class BottomHudOkButton : MonoBehaviour {
 	private Sprite defaultSprite;
 	private Sprite defaultSprite2x;
+	private bool defaultsCaptured;
 
     [SerializeField]
     private gtImage cart;
@@ -31,10 +32,13 @@ public class BottomHudOkButton : MonoBehaviour {
     private gtImage costImage;
 	
 	public void Init (string buttonText = "OK", int cartAmount = 0, int oldCostAmount = 0, int costAmount = 0, Sprite currencyIcon = null) {
-		// Captures the inspector sprites on every call, so after one call with a custom icon a
-		// later call without one restores that icon, not the original.
-		defaultSprite = costImage.sprite;
-		defaultSprite2x = costImage.sprite2x;
+		// Captures the inspector sprites on the first call only, so a later call without a custom
+		// icon restores the original.
+		if (!defaultsCaptured) {
+			defaultSprite = costImage.sprite;
+			defaultSprite2x = costImage.sprite2x;
+			defaultsCaptured = true;
+		}
 
 		mainText.text = buttonText;
         if (cartAmount > 0) {
