@@ -415,6 +415,13 @@ public class CallChat : gtBaseChatWindow
             manager.OnUIScreenClosed -= ReInit;
         }
 
+        SceneManager sceneManager = GameManager.Instance.GetGtComponent<SceneManager>();
+        if (sceneManager != null)
+        {
+            sceneManager.OnScenesFinishedChanging -= ReInit;
+            sceneManager.OnFlashScenesFinishedLoading -= ReInit;
+        }
+
         // closing blocks ProgressWindow calls from option handlers that finish after this point.
         // OpenChatUI clears it again.
         this.closing = true;
