@@ -83,7 +83,9 @@ public class CharacterFactory : gtCharacterFactory {
     public override void SafeRestartFactory() {
         // The chat node is destroyed and nulled before re-initialising, so that InitializeFactory
         // builds a fresh bubble.
-        UnityEngine.Object.Destroy((UnityEngine.Object)chatNodeObj);
+        if ((UnityEngine.Object)chatNodeObj != (UnityEngine.Object)null) {
+            UnityEngine.Object.Destroy((UnityEngine.Object)chatNodeObj.gameObject);
+        }
         chatNodeObj = null;
         FactoryCleanup();
         InitializeFactory();
