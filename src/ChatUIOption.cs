@@ -50,9 +50,12 @@ public class ChatUIOption : MonoBehaviour
 	/// </summary>
 	Dictionary<string, CostItemUI> backingMap = new Dictionary<string, CostItemUI>(3);
 
+	Color defaultBackingColour;
+
 	public void Awake()
 	{
 		optionAnimator = gameObject.GetComponent<Animator>();
+		defaultBackingColour = optionBacking.color;
 		backingMap["gems"] = starsBacking;
 		backingMap["cash"] = cashBacking;
 		backingMap["energy"] = energyBacking;
@@ -116,6 +119,8 @@ public class ChatUIOption : MonoBehaviour
 			gtLogger.LogWarning("chat", "More chat option costs defined than space available in the UI.");
 		}
 		
+		projectTime.gameObject.SetActive(false);
+		optionBacking.color = defaultBackingColour;
 		// Any non-empty style shows the timer. Only "professional" and "romantic" change the
 		// backing colour.
 		if(!string.IsNullOrEmpty(data.style))
