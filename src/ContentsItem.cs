@@ -199,6 +199,8 @@ public class ContentsItem : ClothingItem
 
                 // Show check mark if complete.
                 float progress = promo.GetProgressForReward(reward);
+                completeCheck.gameObject.SetActive(false);
+                completeBackground.gameObject.SetActive(false);
                 if (progress >= 1.0f)
                 {
                     var promoManager = GameManager.Instance.GetGtComponent<PromoManager>();
