@@ -111,8 +111,8 @@ public class CustItem : MonoBehaviour
 
         if (player.CanPurchaseItem(custInfo))
         {
-            // A non-zero gem cost takes priority over cash when both are set.
-            if (custInfo.HardCost != 0)
+            // Cash takes priority over a gem cost when both are set, matching the tile.
+            if (custInfo.HardCost != 0 && custInfo.SoftCost <= 0)
             {
                 GameManager.Instance.GetGtComponent<PopupManager>().PopupClothesBuy(custInfo.HardCost, true, OnBuyConfirm, ResetWaitForPopup);
             }
