@@ -201,7 +201,7 @@ public class CustScreen : UISceneScreen, gtScrollRectItemCreator
 
 					for(int i=0; i<CustomizationTypes.Count; i++)
 					{
-						CustomizationTypes[i].gameObject.SetActive(true);
+						CustomizationTypes[i].gameObject.SetActive(i >= 2 || !giftingEngine.IsActive);
 						CustomizationTypes[i].Setup(i, (id, categoryId) => CustTypeSelected(id, categoryId), playerSex);
 					}
 
@@ -246,6 +246,10 @@ public class CustScreen : UISceneScreen, gtScrollRectItemCreator
 
 	void OnDestroy ()
 	{
+		if (giftingEngine != null)
+		{
+			giftingEngine.OnGiftSent -= this.Shutdown;
+		}
 		BottomHUD.UpdateOkButton (false, "OK", 0, 0, 0, null, null);
 	}
 
@@ -641,7 +645,7 @@ public class CustScreen : UISceneScreen, gtScrollRectItemCreator
 
 	public float GetItemHeight(int index)
 	{
-		var thisScrollItem = scrollItems[index];
+		var thisScrollItem = scrollItems[index * GetItemsPerCell()];
 		if (thisScrollItem.type == CustScrollItemType.Header) {
 			return FeaturedHeaderPrefab.GetComponent<RectTransform>().rect.height;
 		} else if (thisScrollItem.type == CustScrollItemType.Featured) {
@@ -800,6 +804,7 @@ public class CustScreen : UISceneScreen, gtScrollRectItemCreator
             
 
             if( ! selected &&
+                selectedType < CustomizationTypes.Count &&
                 CustomizationTypes[selectedType].CategoryId == "makeup" &&
                 slot == "mouth") {
                 // This reads the two characters after the prefix, so both names must have at least
