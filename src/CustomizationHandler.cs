@@ -663,7 +663,7 @@ public class CustomizationHandler
 
 
                     // fix hair color and eyebrow
-                    if(slot.ColourCategory == "hair_colour" || slot.ColourCategory == "eyebrow_colour" || slot.ColourCategory == "beard_colour") {
+                    if(colour != null && (slot.ColourCategory == "hair_colour" || slot.ColourCategory == "eyebrow_colour" || slot.ColourCategory == "beard_colour")) {
 
                         // hair part
                         List<StoreColourItem> hairs = engine.GetEquippableStoreColourItems(this, "hair_colour");
@@ -677,7 +677,7 @@ public class CustomizationHandler
 
                         // if we've just selected a new hair colour item, add it to the colourIdCache
                         if(hairColourItem != null) {
-                            colourIdCache.Add("hair_colour", hairColourItem);
+                            colourIdCache["hair_colour"] = hairColourItem;
                         }
 
                         // eyebrow part
@@ -692,7 +692,7 @@ public class CustomizationHandler
 
                         // if we've just selected a new eyebrow colour item, add it to the colourIdCache
                         if(eyebrowColourItem != null) {
-                            colourIdCache.Add("eyebrow_colour", eyebrowColourItem);
+                            colourIdCache["eyebrow_colour"] = eyebrowColourItem;
                         }
 
                         // beard part
@@ -707,7 +707,7 @@ public class CustomizationHandler
 
                         // if we've just selected a new beard colour item, add it to the colourIdCache
                         if(beardColourItem != null) {
-                            colourIdCache.Add("beard_colour", beardColourItem);
+                            colourIdCache["beard_colour"] = beardColourItem;
                         }
                     }
                     else {
