@@ -141,11 +141,14 @@ public class EntranceUIObject : pellaNo.Objects.gtBehaviour
     }
 
     /// <summary>
-    /// NPC-home buttons return here at once, because entranceObject is only set by the other Init.
+    /// NPC-home buttons travel and return here at once, because entranceObject is only set by the other Init.
     /// </summary>
     public void ClickOption()
     {
         if (entranceObject == null) {
+            if (homeNpc != null && locationData != null && initialized) {
+                GameManager.Instance.GetGtComponent<HomeManager>().GoToNpcHomeScene(homeNpc, locationData);
+            }
             return;
         }
 
