@@ -46,7 +46,7 @@ public class FurnitureItem : FurnitureClickable {
 	
 	public void SetClickable() {
 		gtFlashScene scene = GetComponent<gtFlashScene> ();
-		EventTrigger trigger = scene.gameObject.AddComponent<EventTrigger> ();
+		EventTrigger trigger = scene.gameObject.GetComponent<EventTrigger> ();
 		if (trigger != null) {
 			trigger.enabled = true;
 		}
