@@ -68,6 +68,7 @@ public class GachaScreen : UICanvasScreen, gtScrollRectItemCreator
 		// Clearing the character makes FlashScene null, so the first listed box sets the avatar
 		// again on each open.
 		placedCharacter.RemovePlacedCharacter();
+		lastSelectedIndex = 0;
 		giftboxList = new List<GachaDataManager.Giftbox>();
 		List<GachaDataManager.Giftbox> completeGiftboxes = new List<GachaDataManager.Giftbox>();
 		foreach (GachaDataManager.Giftbox giftbox in gachaManager.Data.Giftboxes.Values)
