@@ -41,6 +41,11 @@ public class GiftItemUI : MonoBehaviour
 		}
 		else
 		{
+			if (amountObject != null)
+			{
+				amountObject.SetActive(true);
+			}
+
 			if (stickerSprite != null && amountSticker != null)
 			{
 				amountSticker.sprite = stickerSprite;
