@@ -42,6 +42,8 @@ public class GiftboxOpenUI : MonoBehaviour
 	
 	private int progressionRemainder = 0;
 	
+	private bool started = false;
+	
 	
 	#region Monobehaviour
 	/// <summary>
@@ -49,6 +51,12 @@ public class GiftboxOpenUI : MonoBehaviour
 	/// the time the box opening starts.
 	/// </summary>
 	void Start()
+	{
+		this.started = true;
+		this.PlayOpening();
+	}
+	
+	private void PlayOpening()
 	{
 		pellaNo.gtTweener.AddTween(this.blackFade, this.fadeDuration, pellaNo.gtTweener.ProgressStyle.Linear, false).TweenAlpha(0.8f);
 		
@@ -102,6 +110,11 @@ public class GiftboxOpenUI : MonoBehaviour
 		this.gameObject.SetActive(true);
 		BottomHUD bottomHud = this.uiManager.GetUIObjectComponent<BottomHUD>();
 		bottomHud.GetComponent<pellaNo.UI.gtCanvas>().IgnoreExclusiveTouch = false;
+		
+		if (this.started)
+		{
+			this.PlayOpening();
+		}
 	}
 	#endregion
 	
