@@ -39,7 +39,8 @@ public class GiftingNetworkLayer
 
     public void Destroy()
     {
-        messagingManager.DeregisterHandler(200u, OnGiftReceived);
+        messagingManager.DeregisterHandler(1u, OnGiftReceived);
+        messagingManager.DeregisterHandler(10u, OnGiftReceived);
     }
 
     private void OnSendMessage(gtResponse response)
