@@ -772,16 +772,16 @@ public class GigManager : gtComponent
             {
                 for (int i = 0; i < taskOption.FirstTimeCosts.Count; i++)
                 {
-                    // The separator depends only on this loop's index, so when both cost lists
-                    // have entries no ';' is placed between the last first-time cost and the first
-                    // per-click cost.
+                    // The separator depends only on this loop's index; the per-click loop below
+                    // places the ';' between the last first-time cost and the first per-click
+                    // cost.
                     costText += ((i > 0) ? ";" : string.Empty) + string.Format("{0}={1}", taskOption.FirstTimeCosts[i].Name, taskOption.FirstTimeCosts[i].Amount);
                 }
             }
 
             for (int i = 0; i < taskOption.PerClickCosts.Count; i++)
             {
-                costText += ((i > 0) ? ";" : string.Empty) + string.Format("{0}={1}", taskOption.PerClickCosts[i].Name, taskOption.PerClickCosts[i].Amount);
+                costText += ((costText.Length > 0) ? ";" : string.Empty) + string.Format("{0}={1}", taskOption.PerClickCosts[i].Name, taskOption.PerClickCosts[i].Amount);
             }
 
             completeInfo.Add("rewards", rewardText);
@@ -1592,6 +1592,8 @@ public class GigManager : gtComponent
         {
             activeGroupGig = null;
 
+            lastGetGigInfo = int.MaxValue;
+
             ShowWhoopsPopup("Something happened and your project wan unable to be started. Please try again.");
         }
     }
@@ -1601,6 +1603,8 @@ public class GigManager : gtComponent
         if (debugFail || !TryUpdateGigFromServer(response, false) || !StartActiveGigProject())
         {
             activeGroupGig = null;
+
+            lastGetGigInfo = int.MaxValue;
 
             ShowWhoopsPopup("Something happened and your project wan unable to be started. Please try again.");
         }
