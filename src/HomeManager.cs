@@ -124,6 +124,7 @@ public class HomeManager : gtComponent
 				if( table.GetValue( homeCategory.OwnedVariable ) == 1 )
 				{
 					returnVal++;
+					break;
 				}
 			}
 		}
