@@ -364,7 +364,7 @@ public class IAPManager : gtIAP<IAPProduct>
 
 				// Is Hidden flag. iap_products.csv is immutable in release, so use an extra csv column with a default of blank that can set the flag to 1, if it exists.
 				bool isHidden = false;
-				if( parse.Count > cell + 1 )
+				if( parse.Count > cell )
 				{
 					int hiddenFlag = 0;
 					string hiddenContent = parse[cell++];
