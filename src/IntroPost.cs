@@ -50,6 +50,9 @@ public class IntroPost : MonoBehaviour
   public void OnDestroy()
   {
     // Gives the loaded headshot back to the loader.
-    this.headshotLoader.ReleaseHeadshot(image.texture as Texture2D);
+    if (this.image != null)
+    {
+      this.headshotLoader.ReleaseHeadshot(image.texture as Texture2D);
+    }
   }
 }
