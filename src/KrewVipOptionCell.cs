@@ -72,5 +72,6 @@ public class KrewVipOptionCell : SelfieCustOptionCell
 
     private void ReleaseHeadshot() {
         headshotLoader.ReleaseHeadshot(iconImage.texture as Texture2D);
+        iconImage.texture = null;
     }
 }
