@@ -117,8 +117,9 @@ public class PetHandler
 				ca.enabled = false;
 			}
 		}
-		// Assumes the pet object exists and has a _feed_taskmarker child.
-		gtMarker taskMarker = pet.transform.FindChild("_feed_taskmarker").gameObject.GetComponent<gtMarker>();
+		// Looks for the _feed_taskmarker child when the pet object exists.
+		Transform markerTransform = pet != null ? pet.transform.FindChild("_feed_taskmarker") : null;
+		gtMarker taskMarker = markerTransform != null ? markerTransform.GetComponent<gtMarker>() : null;
 		
 		//make foodbowl and initalize it - model will appear on the taskMarker screen position.
 		if(taskMarker != null)
