@@ -316,6 +316,12 @@ public class PlacedCharacter : gtCharacterFactory
 	{
 		if (placeFlashScene != null)
 		{
+			string placedName = placeFlashScene.gameObject.name;
+			if (cachedCharcters.ContainsKey(placedName) && cachedCharcters[placedName] == placeFlashScene)
+			{
+				cachedCharcters.Remove(placedName);
+				cachedPrefabs.Remove(placedName);
+			}
 			Destroy(placeFlashScene.gameObject);
 			placeFlashScene = null;
 		}
