@@ -443,7 +443,7 @@ public class Player : gtPlayer
 			pellaNo.Rendering.Customization cust = handlerToUse.FlashScene.GetSceneData().GetCustomization(storeItem.Name);
 			// Tights come as a pair: buying either version also unlocks the other. For example,
 			// "x_flat" unlocks "x", and "x" unlocks "x_flat".
-			if (cust.slot == "tights")
+			if (cust != null && cust.slot == "tights")
 			{
 				// Strip the "_flat" from the name for the regular versions of the item.
 				int flatSplit = storeItem.Name.LastIndexOf("_flat");
