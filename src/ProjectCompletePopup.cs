@@ -123,10 +123,9 @@ public class ProjectCompletePopup : SelfieSharePopup
                     if (vip != null)
                     {
                         string vipEmo = string.Empty;
-                        // The pose follows the same truncated key index, so dates only show
-                        // "pose_love" with 6 or more keys and full progress; any index above 5 or
-                        // below 1 gives "pose_wtf".
-                        switch (progressKeyIndex)
+                        // The pose follows progress scaled onto the six poses and kept within
+                        // them, so full progress or more shows "pose_love" and below 1 gives "pose_wtf".
+                        switch (Mathf.Clamp((int)(GetProgressPercent() * 5), 0, 5))
                         {
                             case 5: vipEmo = "pose_love"; break;
                             case 4: vipEmo = "pose_happy"; break;
