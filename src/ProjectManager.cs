@@ -1230,7 +1230,7 @@ public class ProjectManager : gtProjectManager
         else
         {
             // Collect Rewards and Reward Scales.
-			rewards = projectInstance.ProjectRole.ProjectRewards;
+			rewards = new List<ProjectReward>(projectInstance.ProjectRole.ProjectRewards);
 
 			if (promoManager != null) 
 			{ 
@@ -1239,7 +1239,7 @@ public class ProjectManager : gtProjectManager
 				var activeEventPromo = promoManager.GetActiveEventPromo();
 				if (activeEventPromo != null && activeEventPromo.PromoType == PromoTypes.Community)
 				{
-					for ( int i = 0; i < rewards.Count; i++ )
+					for ( int i = rewards.Count - 1; i >= 0; i-- )
 					{
 						if ( rewards[i].Name == "promoEvent" )
 						{
