@@ -765,7 +765,10 @@ public class Promo
             {
                 // Granted regardless of the threshold. Any reward already earned through progress
                 // is granted again.
-                promoManager.GivePromoReward(reward, dropCurrency, PromoType, CurrentEventProgress, PromoID);
+                if (promoManager != null)
+                {
+                    promoManager.GivePromoReward(reward, dropCurrency, PromoType, CurrentEventProgress, PromoID);
+                }
                 if (reward.RewardType == PromoRewardTypes.Giftbox)
                 {
                     giftBoxes.Add(reward.StringValue1);
