@@ -1706,8 +1706,8 @@ public class PromoManager : gtComponent
         }
 
         /// <summary>
-        /// Expects at least 10 columns (indices 0 to 9), yet the timing table parser only rejects
-        /// rows with fewer than csvColumns (9), so a 9-column row reaches csvRow[9] here. Column 10
+        /// Expects at least 9 columns (indices 0 to 8), matching csvColumns. Column 9, the end
+        /// notification, is optional and stays empty when missing. Column 10
         /// is optional gender: 0 shows only to girls, 1 only to boys, and anything missing or
         /// unparsable becomes 2, which shows to both.
         /// </summary>
@@ -1737,7 +1737,8 @@ public class PromoManager : gtComponent
             }
             dayLeftNotification = csvRow[7];
             hourLeftNotification = csvRow[8];
-            eventEndNotification = csvRow[9];
+            if (csvRow.Count > 9)
+                eventEndNotification = csvRow[9];
             if (csvRow.Count > 10)
             {
                 if (!int.TryParse(csvRow[10], NumberStyles.Integer, null, out showToGender))
