@@ -233,12 +233,10 @@ public class PromoScreen : UICanvasScreen
 
     public void AwardCrossoverRewardsAndLaunchKKH()
     {
-        LaunchKKH( true );
-
         gtLogger.Log("Expiring crossover promo - " + CurrentPromo.PromoID);
         this.promoManager.Offers[CurrentPromo.PromoID].IsExpired = true;
 
-        CloseCurrentPromo();
+        LaunchKKH( true );
     }
 
     public void OpenFreeGiftbox()
