@@ -918,8 +918,8 @@ public partial class QuestManager : gtQuestManager
 				activeGoal.currentStatus = GoalStatus.Incomplete;
 				activeGoal.progressCount = 0;
 				activeGoal.linkedGoal = questGoalData;
-				// The waiting goal goes first, so it becomes the next goal shown in the preview.
-				activeQuests[i].activeGoals.Insert(0, activeGoal);
+				// The waiting goal goes last, so saved goals keep their positions for relinking.
+				activeQuests[i].activeGoals.Add(activeGoal);
 				UpdateQuestInSave(activeQuests[i]);
 				inserted = true;
 				AddCurrentQuestGoalPreview();
