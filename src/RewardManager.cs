@@ -88,8 +88,12 @@ public class RewardManager : gtRewardManager
                     if (activeProject != null)
                     {
                         // Unlike the "project" case, DateNpcId is not checked for empty before the
-                        // lookup, and the NPC is not null-checked.
-                        GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(activeProject.DateNpcId).IncrementRelationshipPoints(value);
+                        // lookup; a missing NPC is skipped.
+                        NPC npc = GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(activeProject.DateNpcId);
+                        if (npc != null)
+                        {
+                            npc.IncrementRelationshipPoints(value);
+                        }
                     }
                 }
                 break;
