@@ -148,7 +148,10 @@ public class SelfieCustDataSource : gtStaticComponent<SelfieCustDataSource>
 		SaveData loadedData = (SaveData)saveGameManager.GetSaveData(SelfieCustDataSource.SaveFileName);
 		if (loadedData != null)
 		{
-			this.LoadSavedData(loadedData);
+			if (!this.LoadSavedData(loadedData))
+			{
+				this.SetupSaveData();
+			}
 		}
 		else
 		{
@@ -520,8 +523,8 @@ public class SelfieCustDataSource : gtStaticComponent<SelfieCustDataSource>
 	/// <param name="loadedData">Loaded data.</param>
 	private bool LoadSavedData(SaveData loadedData)
 	{
-		// Without a "META" entry the loaded data is ignored and nothing is set up, so saveData
-		// stays null and saves fail.
+		// Without a "META" entry the loaded data is ignored, nothing is set up here and false is
+		// returned.
 		if (loadedData.ContainsKey("META"))
 		{
 			this.saveData = new SaveFile(new SaveMetaData(SelfieCustDataSource.SaveFileName, currentSaveVersion), loadedData);
