@@ -202,9 +202,8 @@ public class SocialNetworkLayer : MonoBehaviour {
             gtLogger.LogError("Feed", "Received null JSON!");
             return;
         }
-        // Indexing throws if the reply has no upload_info key. A value that is not an object
-        // becomes null and is logged.
-        Dictionary<string, object> uploadInfo = jsonReply["upload_info"] as Dictionary<string, object>;
+        // A missing upload_info key, or a value that is not an object, becomes null and is logged.
+        Dictionary<string, object> uploadInfo = jsonReply.ContainsKey("upload_info") ? jsonReply["upload_info"] as Dictionary<string, object> : null;
         if(uploadInfo == null)
         {
             gtLogger.LogError("Feed", "Upload Info JSON is null!");
@@ -473,7 +472,7 @@ public class SocialNetworkLayer : MonoBehaviour {
         }
 
         //Optional stuff
-        post.PostText                   = (string)data["post_text"];
+        post.PostText                   = data.ContainsKey("post_text") ? (string)data["post_text"] : null;
         post.PostImageURL               = data.ContainsKey("post_image") ? (string)data["post_image"] : null;
         post.LifeTime                   = TryInt(    "life_time",  data, jsonString, 0);
         post.GigId                      = data.ContainsKey("gig_id") ? (string)data["gig_id"] : string.Empty;
