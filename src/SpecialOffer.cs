@@ -133,13 +133,12 @@ public class SpecialOffer
 
 				if (!string.IsNullOrEmpty(localNotificationText) && isOfferActive)
 				{
-					// offerEndTime is unsigned, so this subtraction wraps instead of going
-					// negative and the test is true for any end time other than 3600.
-					if ((offerEndTime - 3600) > 0)
+					// Signed delay until one hour before the end; expired or short offers get no reminder.
+					int reminder_secs = (int)((Int64)offerEndTime - (Int64)pellaNo.gtTime.SecondsSince1970(false)) - 3600;
+					if (reminder_secs > 0)
 					{
-						// Passes an absolute time, one hour before the end, where
-						// TriggerOfferStart passes a delay in seconds.
-						GameManager.Instance.GetGtComponent<NotificationManager>().ScheduleNotification("offer_" + UniqueId, (int)(offerEndTime - 3600), localNotificationText);
+						// Passes a delay in seconds, as TriggerOfferStart does.
+						GameManager.Instance.GetGtComponent<NotificationManager>().ScheduleNotification("offer_" + UniqueId, reminder_secs, localNotificationText);
 					}
 				}
 
