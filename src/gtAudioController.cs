@@ -13,6 +13,8 @@ public class gtAudioController : MonoBehaviour
 
     private Coroutine waitCoroutine;
 
+    private bool isPaused;
+
     public AudioCallback OnFinish { get; set; }
 
     public AudioClip Clip
@@ -60,6 +62,7 @@ public class gtAudioController : MonoBehaviour
         // Always restarts from the beginning. The old wait is cancelled, so OnFinish fires at most
         // once per Play.
         audioSource.time = 0f;
+        isPaused = false;
         audioSource.Play();
 
         if(waitCoroutine != null)
@@ -77,16 +80,19 @@ public class gtAudioController : MonoBehaviour
 
     public void Pause()
     {
+        isPaused = true;
         audioSource.Pause();
     }
 
     public void UnPause()
     {
+        isPaused = false;
         audioSource.UnPause();
     }
 
     public void Stop()
     {
+        isPaused = false;
         audioSource.Stop();
     }
 
@@ -104,7 +110,7 @@ public class gtAudioController : MonoBehaviour
 
             // Polls each frame until time is within 1 ms of the clip length. A pause holds time,
             // so the wait continues.
-            while (totalDuration - audioSource.time > 0.001f)
+            while ((audioSource.isPlaying || isPaused) && totalDuration - audioSource.time > 0.001f)
             {
                 yield return null;
             }   
