@@ -92,9 +92,9 @@ namespace pellaNo.Collections
         
         public void Add(uint key, T value)
         {
-            if (!ContainsKey(key))
+            if (!ContainsKey((int)key))
             {
-                base.Add(key, value);
+                base.Add((int)key, value);
             }
             else
             {
