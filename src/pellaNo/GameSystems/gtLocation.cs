@@ -130,11 +130,13 @@ namespace pellaNo.GameSystems
 
 			if (audioMan != null && this.locationData != null)
 			{
-				// Returning here also skips the party-visibility subscription below, so party
-				// sprites stay shown.
-				if (this.usePreviousSceneAudio) return; //no audio change
-				
-				if (!string.IsNullOrEmpty(this.locationData.soundCatagory))
+				// Keeping the previous audio skips only the music change; the party-visibility
+				// subscription below still runs.
+				if (this.usePreviousSceneAudio)
+				{
+					//no audio change
+				}
+				else if (!string.IsNullOrEmpty(this.locationData.soundCatagory))
 				{
 					 audioMan.PlayBGM(this.locationData.soundCatagory);
 				}
