@@ -122,7 +122,7 @@ namespace pellaNo.GameSystems
             }
             else if (hasActiveProjectLocationIndex < targetLocationNames.Count &&  targetLocationNames[hasActiveProjectLocationIndex].buttonAppearance == gtEntranceData.EntranceButtonTypes.PROJECT && targetLocationNames.Count > 1)
             {
-                ChangeScene(gtGameManager.GetLocationDataFromLocationId(targetLocationNames[hasActiveProjectLocationIndex].locationId));
+                ChangeScene(gtGameManager.GetLocationDataFromLocationId(targetLocationNames[hasActiveProjectLocationIndex].targetLocation));
 			}
             else if (targetLocationNames.Count > 1)
             {
@@ -133,7 +133,7 @@ namespace pellaNo.GameSystems
                     gtEntranceData loc = GetLastAvailableOption();
                     gtSceneManager sceneManager = gtGameManager.Instance.GetGtComponent<gtSceneManager>();
 
-                    gtLocationData locLocationData = sceneManager.GetLocationDataFromLocationId(loc.targetLocation);
+                    gtLocationData locLocationData = loc != null ? sceneManager.GetLocationDataFromLocationId(loc.targetLocation) : null;
                     if (locLocationData != null)
                     {
                         ChangeScene(locLocationData);
