@@ -159,7 +159,8 @@ namespace pellaNo.GameSystems
 				{
 					if (currentLevel > levelList.Count)
 					{
-						SetCurrentLevel(levelList.Count);
+						currentLevel = levelList.Count;
+						gtGameManager.Instance.GetGtComponent<gtVariableTable>().SetValue("player_level", currentLevel);
 					}
 					return levelList[currentLevel - 1];
 				}
@@ -553,7 +554,7 @@ namespace pellaNo.GameSystems
 			PlayerLevelData data = CurrentLevelData;
 			if (data != null)
 			{
-				if (GetValue("xp") >= data.XpCutoff)
+				if (GetValue("xp") >= data.XpCutoff && currentLevel < levelList.Count)
 				{
 					// Increment current level
 					SetCurrentLevel(currentLevel + 1);
