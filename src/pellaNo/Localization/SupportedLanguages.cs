@@ -30,8 +30,15 @@ namespace pellaNo.Localization
 			// languageCode must not be null.
 			languageCode = languageCode.ToLower();
 
-			// Tests run per entry in list order, so an earlier prefix match beats a later exact
-			// one. With "en" before "en-gb", looking up "en-gb" returns "en".
+			// Exact and alternate codes are tested across the whole list first, so a later exact
+			// match beats an earlier prefix match. With "en" before "en-gb", looking up "en-gb" returns "en-gb".
+			int exactIndex = FindLanguageIndexByCode(languageCode);
+			if (exactIndex >= 0)
+			{
+				return this.languages[exactIndex];
+			}
+
+			// The remaining tests run per entry in list order.
 			for (int i = 0; i < this.languages.Count; i++)
 			{
 				if (this.languages[i].LanguageCode.ToLower() == languageCode)
