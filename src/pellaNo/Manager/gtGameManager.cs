@@ -487,10 +487,18 @@ namespace pellaNo.Manager
                 }
                 else if(currentAssetDownload.isDone)
                 {
-                    gtNetworkManager.Instance.Updater.RegisterVideoLoaded(currentVideoDownload, currentAssetDownload.bytes);
+                    if (string.IsNullOrEmpty(currentAssetDownload.error))
+                    {
+                        gtNetworkManager.Instance.Updater.RegisterVideoLoaded(currentVideoDownload, currentAssetDownload.bytes);
+                        ++currentAssetIndex;
+                    }
+                    else
+                    {
+                        gtLogger.LogError("softupdate", "Failed to download video, url: {0}, error: {1}", currentVideoDownload.url, currentAssetDownload.error);
+                        OnAssetBundleDownloadError(currentAssetDownload.error);
+                    }
                     currentAssetDownload.Dispose();
                     loadingAssetBundle = false;
-                    ++currentAssetIndex;
                     currentVideoDownload = null;
                     currentAssetDownload = null;
                 }
@@ -655,10 +663,16 @@ namespace pellaNo.Manager
                 }
                 else if (currentAssetDownload.isDone)
                 {
-                    if (currentBundleDef != null)
+                    AssetBundle cachedBundle = currentAssetDownload.assetBundle;
+                    if (currentBundleDef != null && cachedBundle != null)
                     {
                         gtLogger.LogSuccess("softupdate", string.Format("Loaded cached level bundle {0} - {1}", currentBundleDef.url, currentBundleDef.version));
-                        OnAssetBundleDownloadComplete(currentBundleDef, currentAssetDownload.assetBundle, true);
+                        OnAssetBundleDownloadComplete(currentBundleDef, cachedBundle, true);
+                    }
+                    else
+                    {
+                        gtLogger.LogError("softupdate", "Failed to load a cached level bundle, error: {0}", currentAssetDownload.error);
+                        ++currentAssetIndex;
                     }
                     currentAssetDownload.Dispose();
                     currentAssetDownload = null;
@@ -706,7 +720,8 @@ namespace pellaNo.Manager
                 else
                 {
                     SaveLevelBundle(bundleDef);
-                    OnAssetBundleDownloadComplete(bundleDef, asset.assetBundle);
+                    gtAssetBundleManager.AddBundle(bundleDef, asset.assetBundle);
+                    gtNetworkManager.Instance.Updater.RegisterBundleLoaded(bundleDef);
 
                     // Only background packs marked as requiring a restart set hasDownloaded.
                     // Immediate packs always set it.
@@ -751,14 +766,13 @@ namespace pellaNo.Manager
             }
 
             // During loading, no restart happens here. CheckForGameManagerUpdate is the step that
-            // restarts when hasDownloaded is set, but this method clears the flag before
-            // returning.
+            // restarts when hasDownloaded is set, so the flag is kept for it.
             if (!IsLoading)
             {
                 Restart(true);
+                hasDownloaded = false;
             }
 
-            hasDownloaded = false;
             return true;
         }
 
@@ -977,9 +991,9 @@ namespace pellaNo.Manager
                 hasImmediateLevelVideos = true;
 
                 // After a restart is triggered, the method returns above, so hasImmediateVideo is
-                // always false here. In practice background videos start alongside the immediate
-                // downloads.
-                if (!hasImmediateVideo)
+                // always false here. During loading, background videos start only once the
+                // immediate videos are done.
+                if (!hasImmediateVideo && !IsLoading)
                 {
                     StartCoroutine(DownloadBackgroundVideos());
                 }
