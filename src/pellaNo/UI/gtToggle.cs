@@ -72,6 +72,10 @@ namespace pellaNo.UI
 			offDot.rectTransform.SetParent(toggle.rectTransform);
 			gtImage onDot = gtImage.CreateUIImage("toggle-img-on", true);
 			onDot.rectTransform.SetParent(toggle.rectTransform);
+			toggle.offGameObject = offDot.gameObject;
+			toggle.onGameObject = onDot.gameObject;
+			offDot.gameObject.SetActive(!toggle.isOn);
+			onDot.gameObject.SetActive(toggle.isOn);
 			
 			gtUIObject.AttachToHierarchy(toggle.transform, ignoreHeirarchy);
 			return toggle;
