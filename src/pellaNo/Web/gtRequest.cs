@@ -298,8 +298,7 @@ namespace pellaNo.Web
             //Post request.
             else if (this.reqMethod == RequestMethod.Post)
             {
-                // The body is encoded as UTF-8, but Content-Length was set from the character
-                // count, so the two differ when the body holds non-ASCII text.
+                // The body is encoded as UTF-8, matching the byte count sent as Content-Length.
                 byte[] postBytes = Encoding.UTF8.GetBytes(this.BodyData);
 
                 request = new WWW(GetUrl(), postBytes, this.headers);
@@ -310,9 +309,8 @@ namespace pellaNo.Web
                 return gtErrorCode.BadOperation;
             }
 
-            // launchTime uses unscaled time while WaitForRequest and CompleteRequest measure
-            // against Time.time, so the timeout and the reported duration shift whenever timeScale
-            // is not 1.
+            // launchTime uses unscaled time, as do WaitForRequest and CompleteRequest, so the
+            // timeout and the reported duration do not depend on timeScale.
             launchTime = Time.unscaledTime;
             StartCoroutine(WaitForRequest());
 
@@ -354,7 +352,7 @@ namespace pellaNo.Web
         {
             // The response takes the WWW before the field is cleared, and from then on
             // gtResponse's finalizer owns its disposal.
-            CallOnComplete(new gtResponse(request, headers, errorMessage, Time.time - launchTime));
+            CallOnComplete(new gtResponse(request, headers, errorMessage, Time.unscaledTime - launchTime));
             request = null;
         }
 
@@ -366,7 +364,7 @@ namespace pellaNo.Web
             {
 
                 //If greater than time out then create an bad request response with no body.
-                if ((Time.time - launchTime) > timeOut)
+                if ((Time.unscaledTime - launchTime) > timeOut)
                 {
                     // A timeout produces a synthetic 408 status line but no "NULL" header, so
                     // gtResponse leaves StatusCode at 0 for it.
@@ -405,14 +403,13 @@ namespace pellaNo.Web
                     Dictionary<string, object> requestData = MiniJSON.Json.Deserialize(request.text) as Dictionary<string, object>;
                     if (requestData != null && requestData.ContainsKey("error"))
                     {
-                        Dictionary<string, object> errorData = requestData["error"] as Dictionary<string, object>;
+                        Dictionary<string, object> errorData = requestData["error"] as Dictionary<string, object> ?? new Dictionary<string, object>();
 
                         string codeMessage = getErrorDataString("http_code_msg", errorData);
                         string reason = getErrorDataString("reason", errorData);
                         string vReason = getErrorDataString("reason_verbose", errorData);
-                        // error_code is read without a key check, so an error object lacking it
-                        // throws KeyNotFoundException here.
-                        int errorCode = Convert.ToInt32(errorData["error_code"]);
+                        // An error object lacking error_code is reported with code 0.
+                        int errorCode = errorData.ContainsKey("error_code") ? Convert.ToInt32(errorData["error_code"]) : 0;
 
                         string message = "Message URL: " + request.url + "\nFailure Code: " + codeMessage +
                                          "\nFailure Reason: " + reason + "\n";
@@ -522,7 +519,7 @@ namespace pellaNo.Web
                 }
                 else
                 {
-                    SendHeader("Content-Length", this.bodyData != null ? this.bodyData.Length : 0);
+                    SendHeader("Content-Length", this.bodyData != null ? Encoding.UTF8.GetByteCount(this.bodyData) : 0);
                 }
                 SendHeader("User-Agent", "SolbetixHttp - " + gtApplication.GetAppName() + " - " + gtApplication.GetAppVersion());
             }
