@@ -25,6 +25,7 @@ namespace pellaNo.Web
         {
             this.requestTime = requestTime;
             this.completeRequest = completeRequest;
+            bodySize = (completeRequest != null && completeRequest.isDone) ? completeRequest.bytesDownloaded : 0;
             //copy headers.
             responseHeaders = newHeaders;
             //generate status dictionary            
