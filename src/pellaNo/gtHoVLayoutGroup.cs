@@ -17,7 +17,7 @@ namespace pellaNo
             /// <summary>
             /// Computes min, preferred and flexible sizes for one axis with each child's size
             /// multiplied by its scale on that axis, so a child at scale 0.5 with preferred width
-            /// 100 adds 50 plus scaled spacing.
+            /// 100 adds 50 plus spacing.
             /// </summary>
             protected void CalcAlongAxisScaled(int axis, bool isVertical)
             {
@@ -40,23 +40,21 @@ namespace pellaNo
 
                     if (axis == 0 ? childForceExpandWidth : childForceExpandHeight)
                     {
-                        // Force-expand gives every child at least one unit of flexible size,
-                        // weighted by its scale.
-                        flexible = Mathf.Max(flexible, 1f) * xScale;
+                        // Force-expand gives every child at least one unit of flexible size.
+                        flexible = Mathf.Max(flexible, 1f);
                     }
 
                     if (alongOtherAxis)
                     {
-                        totalMin = Mathf.Max(min + combinedPadding, totalMin) * xScale;
-                        totalPreferred = Mathf.Max(preferred + combinedPadding, totalPreferred) * xScale;
-                        totalFlexible = Mathf.Max(flexible, totalFlexible) * xScale;
+                        totalMin = Mathf.Max(min * xScale + combinedPadding, totalMin);
+                        totalPreferred = Mathf.Max(preferred * xScale + combinedPadding, totalPreferred);
+                        totalFlexible = Mathf.Max(flexible, totalFlexible);
                     }
                     else
                     {
-                        // Spacing is scaled together with the child, so each gap takes the scale
-                        // of the child it follows.
-                        totalMin += (min + spacing) * xScale;
-                        totalPreferred += (preferred + spacing) * xScale;
+                        // The child is scaled; the spacing that follows it is not.
+                        totalMin += min * xScale + spacing;
+                        totalPreferred += preferred * xScale + spacing;
                         totalFlexible += flexible * xScale;
                     }
                 }
@@ -171,7 +169,7 @@ namespace pellaNo
                     if(axis == 0)
                     {
                         float originalWidth = axis == 0 ? child.rect.width : child.rect.height;
-                        float amtToMove = originalWidth * pivotScale * xScale;
+                        float amtToMove = originalWidth * pivotScale * (1f - xScale);
                         child.anchoredPosition = new Vector2(child.anchoredPosition.x - amtToMove, child.anchoredPosition.y);
                     }
                     else
