@@ -25,9 +25,9 @@ namespace pellaNo
             /// <param name="eventData">Event data.</param>
             public override void OnDeselect(BaseEventData eventData)
             {
-                // Fires only when the deselect carries no event data and editing was not
-                // cancelled; a normal deselect from a pointer event does not submit.
-                if(!this.wasCanceled && eventData == null)
+                // Fires on any deselect where editing was not
+                // cancelled.
+                if(!this.wasCanceled)
                     this.InvokeOnSubmitEvent();
                 
                 base.OnDeselect(eventData);
