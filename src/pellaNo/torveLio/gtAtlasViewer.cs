@@ -55,9 +55,9 @@ namespace pellaNo.torveLio
 				{
 					ViewedTexture.texture = atlas.AtlasMaterial.mainTexture;
 					ViewedTexture.SetNativeSize();
-					// Scale multiplies on each load, so two loads give 1.44 unless something
-					// resets it.
-					ViewedTexture.transform.localScale *= 1.2f;
+					// Scale is set rather than multiplied, so repeated loads keep the same
+					// 1.2 size.
+					ViewedTexture.transform.localScale = Vector3.one * 1.2f;
 				}
                 ViewedTexture.rectTransform.localPosition = new Vector3(0f, 0f, 0f);
 
@@ -91,7 +91,7 @@ namespace pellaNo.torveLio
 			{
 				ViewedTexture.texture = atlas.AtlasMaterial.mainTexture;
 				ViewedTexture.SetNativeSize();
-				ViewedTexture.transform.localScale *= 1.2f;
+				ViewedTexture.transform.localScale = Vector3.one * 1.2f;
 
 			}
             ViewedTexture.rectTransform.localPosition = new Vector3(0f, 0f, 0f);
