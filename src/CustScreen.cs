@@ -363,7 +363,7 @@ public class CustScreen : UISceneScreen, gtScrollRectItemCreator
 							replacements["cash"] += unpurchasedItem.SoftCost;
 						}
 					}
-					if (unpurchasedItem.HardCost > 0)
+					if (unpurchasedItem.HardCost > 0 && unpurchasedItem.SoftCost <= 0)
 					{
 						if (!replacements.ContainsKey("gems"))
 						{
@@ -389,7 +389,7 @@ public class CustScreen : UISceneScreen, gtScrollRectItemCreator
 							replacements["cash"] += unpurchasedColourItem.SoftCost;
 						}
 					}
-					if (unpurchasedColourItem.HardCost > 0)
+					if (unpurchasedColourItem.HardCost > 0 && unpurchasedColourItem.SoftCost <= 0)
 					{
 						if (!replacements.ContainsKey("gems"))
 						{
