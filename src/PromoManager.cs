@@ -652,9 +652,7 @@ public class PromoManager : gtComponent
 						if (player.CustomizationHandler.FlashScene != null)
 						{
 							pellaNo.Rendering.Customization custo = player.CustomizationHandler.FlashScene.GetSceneData().GetCustomization(item.Name);
-							// custo is used without a null check, so the item must have
-							// customization data in the FlashScene.
-							if (custo.slot == "tights")
+							if (custo != null && custo.slot == "tights")
 							{
 								int trimSpot = item.Name.LastIndexOf("_flat");
 								// Tights come in pairs: "x_flat" unlocks "x", and "x" unlocks
