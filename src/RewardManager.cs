@@ -182,11 +182,14 @@ public class RewardManager : gtRewardManager
         base.OnPostSceneChange(sceneData);
 
         System.Collections.Generic.Dictionary<string, object> loadedData = saveGameManager.GetSaveData(fileName) as System.Collections.Generic.Dictionary<string, object>;
-        // The saveData null check makes this load run at most once, since LoadSavedData assigns
-        // saveData when META exists.
+        // The saveData null check makes this load run at most once, since saveData is set here
+        // whether or not the loaded data has META.
         if (loadedData != null && saveData == null)
         {
-            LoadSavedData(loadedData);
+            if (!LoadSavedData(loadedData))
+            {
+                SetupSaveData();
+            }
         }
     }
 
@@ -332,8 +335,8 @@ public class RewardManager : gtRewardManager
 
         if (loadedData.ContainsKey("META"))
         {
-            // Without META the data is ignored and false is returned, so saveData stays null and
-            // the next scene change tries loading again.
+            // Without META the data is ignored and false is returned; the caller then sets up a
+            // fresh save.
             saveData = new SaveFile(new SaveMetaData(fileName, currentSaveVersion), loadedData);
 
             // Restored displayed rewards become delayed rewards at the origin, since their
