@@ -72,11 +72,14 @@ public class RewardManager : gtRewardManager
                     gtProjectManager.Instance.ProgressActiveProject(value);
 
                     gtProjectManager.ProjectInstance activeProject = GameManager.Instance.GetGtComponent<ProjectManager>().CurrentActiveProject;
-                    // Only projects with a costar award relationship points; the NPC lookup result
-                    // is used without a null check.
+                    // Only projects with a costar award relationship points; a missing NPC is skipped.
                     if (activeProject != null && !string.IsNullOrEmpty( activeProject.CostarNpcId ) )
                     {
-                        GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(activeProject.CostarNpcId).IncrementRelationshipPoints(value);
+                        NPC npc = GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(activeProject.CostarNpcId);
+                        if (npc != null)
+                        {
+                            npc.IncrementRelationshipPoints(value);
+                        }
                     }
                 }
                 break;
