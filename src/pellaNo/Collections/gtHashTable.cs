@@ -56,6 +56,7 @@ namespace pellaNo.Collections
             // GetType.
             if (key.GetType() == typeof(int) || key.GetType() == typeof(uint))
             {
+                if (key is uint) key = (int)(uint)key;
                 if (value.GetType() == typeof(T))
                 {
                     if (!ContainsKey(key))
