@@ -66,6 +66,23 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// At the last level, xp past its cut-off keeps the level and pays nothing; the level never
+		/// goes past the table.
+		/// </summary>
+		[Fact]
+		public void XpPastTheLastCutOffKeepsTheLastLevel()
+		{
+			gtPlayerData player = NewPlayer();
+			player.CurrentLevel = 3;
+
+			player.IncrementValue("xp", 999999999);
+
+			Assert.Equal(3, player.CurrentLevel);
+			Assert.Equal(25, player.CurrentLevelData.MaxEnergy);
+			Assert.Equal(0, player.GetValue("cash"));
+		}
+
+		/// <summary>
 		/// The console's "level" command: xp goes to the cut-off below the target and the last step
 		/// is a real level-up; a level outside the table changes nothing.
 		/// </summary>
