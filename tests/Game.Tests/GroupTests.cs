@@ -337,6 +337,32 @@ namespace Game.Tests
 			Assert.Contains("Not the owner", Post("/gig_complete_task/gig1/t1/0?id=fay", "{}"));
 		}
 
+		/// <summary>
+		/// A claimed single-click option with a first-time cost besides its per-click cost is worked
+		/// while server calls fail (fgig): both costs are given back.
+		/// </summary>
+		[Fact]
+		public void GigOptionWithFirstTimeAndPerClickCostsGivesBothBackWhenItsCompletionFails()
+		{
+			using (StandInPlayer ann = Boot("ann"))
+			{
+				ann.Type("sgig " + StartKrew(ann) + " gig_beach_party");
+				GameHost.Until(ann, () => Gig != null && Gig.GigId != "");
+				ann.Type("gotogig");
+				WaitFor(ann, "TaskUIObject@gig_set_up");
+				GameManager.Instance.GetGtComponent<TaskManager>().GetGigTask("gig_set_up").Definition.TaskOptions[2].FirstTimeCosts = new List<pellaNo.GameSystems.TaskCurrency> { new pellaNo.GameSystems.TaskCurrency("cash", 5) };
+				ClaimOption(ann, "ann", "gig_set_up", "Lay out the snacks");
+				int cash = Value("cash"), energy = Value("energy");
+				Assert.Equal("failServerCalls: True", ann.Type("fgig"));
+				TapOption(ann, "gig_set_up", "Lay out the snacks");
+				Assert.Equal(cash - 5, Value("cash"));
+				Assert.Equal(energy - 1, Value("energy"));
+				WaitFor(ann, "We couldn't sync your group's project.");
+				Assert.Equal(cash, Value("cash"));
+				Assert.Equal(energy, Value("energy"));
+			}
+		}
+
 		/// <summary>The NPC krew offered (join_npc_group) is joined, then left from the Group tab.</summary>
 		[Fact]
 		public void NpcKrewJoinedFromItsOfferIsLeftOnTheGroupTab()
