@@ -220,6 +220,42 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// An immediate level pack downloaded while loading restarts the game, and the background pack of the
+		/// player's level downloads after it.
+		/// </summary>
+		[Fact]
+		public void AnImmediateLevelPackRestartsTheGameAndTheBackgroundPackFollows()
+		{
+			StartServerWithAssets("now.unity3d", "later.unity3d");
+			server.Command("offer level_packs now.unity3d 1 0 1");
+			server.Command("offer level_packs later.unity3d 1 1 0");
+			bool reloaded = false;
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl, p => reloaded |= PlayerPrefs.GetString("downloaded_bundle_list") != "" && Application.loadedLevelName == "Loading"))
+			{
+				GameHost.Until(player, () => player.Type("assetbundles").Contains("later.unity3d"));
+				Assert.Contains("/assets/later.unity3d", player.Type("assetbundles"));
+				Assert.True(reloaded);
+			}
+		}
+
+		/// <summary>A video whose download fails (not yet on the server) is tried again, not kept as the error's text.</summary>
+		[Fact]
+		public void AVideoWhoseDownloadFailsIsTriedAgain()
+		{
+			StartServerWithAssets();
+			server.Command("offer videos intro.mp4 1");
+			int frames = 0;
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder, server.BaseUrl, p =>
+			{
+				if (++frames == 60)
+					File.WriteAllText(Path.Combine(server.AssetFolder, "intro.mp4"), "intro.mp4");
+			}))
+			{
+				Assert.Equal("intro.mp4", File.ReadAllText(Path.Combine(dataFolder, "videos", "intro.mp4")));
+			}
+		}
+
 		/// <summary>A live version above the app's holds loading at the version check until it is the app's again.</summary>
 		[Fact]
 		public void AnOutOfDateAppWaitsAtTheVersionCheck()
