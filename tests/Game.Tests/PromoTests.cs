@@ -345,16 +345,24 @@ namespace Game.Tests
 				CloseScreen(player);
 				// This game's promo was shown: the one for players of both games comes next.
 				player.Type("cross_set promo_shown 1");
+				// The gift box promo (a later priority) waits behind it.
+				player.Type("setv promo_giftbox 1");
+				CloseScreen(player);
 				player.Type("level 5");
 				Assert.Contains("okButton/mainText: Collect + Kim's Game", ShowPromo(player, "crossover_kkh_first"));
 				Assert.Equal("promo_shown = 2", player.Type("cross_get promo_shown"));
 				Assert.Equal(1, Var("pending_kkh_crossover_rewards"));
 
 				int gems = Value("gems");
-				Assert.Contains("Application.OpenURL: market://details?id=com.example.kkh", Output(() => player.Type("tap BottomHUD.HandleOkButtonPressed")));
+				string tap = null;
+				Assert.Contains("Application.OpenURL: market://details?id=com.example.kkh", Output(() => tap = player.Type("tap BottomHUD.HandleOkButtonPressed")));
+				Assert.DoesNotContain("The tap failed", tap);
 				Assert.Equal(gems + 10, Value("gems"));
 				Assert.Equal(1, Var("awarded_kkh_crossover_rewards"));
 				Assert.True(Promos.Offers["crossover_kkh_first"].IsExpired);
+				// The promo behind it comes next, still on offer.
+				Assert.Equal("city_lights_giftbox", Shown());
+				Assert.True(Promos.IsPromoActive("city_lights_giftbox"));
 				GameManager.Instance.GetGtComponent<CrossoverManager>().AwardKKHCrossoverRewards();
 				Assert.Equal(gems + 10, Value("gems"));
 			}
