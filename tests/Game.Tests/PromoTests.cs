@@ -216,6 +216,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AReloadedStarterOfferRemindsAnHourBeforeItEnds()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+				player.Type("level 6");
+				player.Type("tap LevelupPopup.HandleButtonPressed");
+				Assert.Contains("offer_starter_offer in 82800 s", player.Type("look"));
+				player.Quit();
+			}
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				string look = player.Type("look");
+				long delay = long.Parse(System.Text.RegularExpressions.Regex.Match(look, @"offer_starter_offer in (\d+) s").Groups[1].Value);
+				Assert.InRange(delay, 1, 82800);
+			}
+		}
+
+		[Fact]
 		public void TheGiftBoxPromoSellsItsBoxAndOpensAPendingOneFree()
 		{
 			FrameDriver.Reset();
