@@ -52,7 +52,7 @@ public class CharacterFactory : gtCharacterFactory {
         base.PlaceCharacter(destroyExisting);
         // Registration and animator lookup only happen when the base placement produced an
         // instance. On failure the old characterAnimator is kept.
-        if ((UnityEngine.Object)GetDisplayObjectInstance() != (UnityEngine.Object)null) {
+        if (GetDisplayObjectInstance() != null) {
             // The player has no NPC record, so it is not registered with any NPC.
             if (NPCUniqueId.ToLower() != "player") {
                 NPC placedNpc = GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(NPCUniqueId);
@@ -75,7 +75,7 @@ public class CharacterFactory : gtCharacterFactory {
     }
 
     public virtual void PlayCharacterAnimation(string animName) {
-        if ((UnityEngine.Object)characterAnimator != (UnityEngine.Object)null) {
+        if (characterAnimator != null) {
             characterAnimator.PlayAnimation(animName);
         }
     }
@@ -83,8 +83,8 @@ public class CharacterFactory : gtCharacterFactory {
     public override void SafeRestartFactory() {
         // The chat node is destroyed and nulled before re-initialising, so that InitializeFactory
         // builds a fresh bubble.
-        if ((UnityEngine.Object)chatNodeObj != (UnityEngine.Object)null) {
-            UnityEngine.Object.Destroy((UnityEngine.Object)chatNodeObj.gameObject);
+        if (chatNodeObj != null) {
+            UnityEngine.Object.Destroy(chatNodeObj.gameObject);
         }
         chatNodeObj = null;
         FactoryCleanup();
@@ -103,7 +103,7 @@ public class CharacterFactory : gtCharacterFactory {
     /// once one is on offer (the chats refresh: a quest collected).
     /// </summary>
     public void RefreshSpeaker() {
-        if ((UnityEngine.Object)chatNodeObj == (UnityEngine.Object)null && !isRandomContact && gtLocation.CurrentLocation != null
+        if (chatNodeObj == null && !isRandomContact && gtLocation.CurrentLocation != null
             && gtSingleton<gtChatDataManager>.Instance.GetChatNodeForEntity(gtLocation.CurrentLocation.Data.UniqueId, string.Empty, MarkerName, 0) != null) {
             SafeRestartFactory();
         }
@@ -139,13 +139,13 @@ public class CharacterFactory : gtCharacterFactory {
             // isProject and CheckForProject may already start a bubble.
             CheckForProject();
 
-            if ((UnityEngine.Object)chatNodeObj == (UnityEngine.Object)null) {
+            if (chatNodeObj == null) {
                 CreateChatNode();
             }
 
-            bool hasDisplayPrefab = (UnityEngine.Object)DisplayPrefab != (UnityEngine.Object)null;
+            bool hasDisplayPrefab = DisplayPrefab != null;
             // True when there is no bubble, or the bubble has no active chat node to show.
-            bool noActiveChatNode = !((UnityEngine.Object)chatNodeObj != (UnityEngine.Object)null && chatNodeObj.GetActiveChatNode() != null);
+            bool noActiveChatNode = !(chatNodeObj != null && chatNodeObj.GetActiveChatNode() != null);
             if (!String.IsNullOrEmpty(NPCUniqueId) && hasDisplayPrefab) {
                 // The character is shown only if it has something to say, is forced visible, or is
                 // a project co-star. Otherwise both the bubble and the character are hidden.
@@ -153,19 +153,19 @@ public class CharacterFactory : gtCharacterFactory {
                     PlaceCharacter(false);
                 }
                 else {
-                    if((UnityEngine.Object)chatNodeObj != (UnityEngine.Object)null) {
-                        UnityEngine.Object.Destroy((UnityEngine.Object)chatNodeObj.gameObject);
+                    if(chatNodeObj != null) {
+                        UnityEngine.Object.Destroy(chatNodeObj.gameObject);
                     }
-                    if ((UnityEngine.Object)GetDisplayObjectInstance() != (UnityEngine.Object)null) {
+                    if (GetDisplayObjectInstance() != null) {
                         GetDisplayObjectInstance().SetActive(false);
                     }
                 }
             }
             else {
-                if ((UnityEngine.Object)chatNodeObj != (UnityEngine.Object)null) {
-                    UnityEngine.Object.Destroy((UnityEngine.Object)chatNodeObj.gameObject);
+                if (chatNodeObj != null) {
+                    UnityEngine.Object.Destroy(chatNodeObj.gameObject);
                 }
-                if ((UnityEngine.Object)GetDisplayObjectInstance() != (UnityEngine.Object)null) {
+                if (GetDisplayObjectInstance() != null) {
                     GetDisplayObjectInstance().SetActive(false);
                 }
             }
@@ -195,9 +195,9 @@ public class CharacterFactory : gtCharacterFactory {
 
     protected void FactoryCleanup() {
         // Guards against a destroyed GameManager during scene teardown or application quit.
-        if ((UnityEngine.Object)GameManager.Instance != (UnityEngine.Object)null && !String.IsNullOrEmpty(NPCUniqueId)) {
+        if (GameManager.Instance != null && !String.IsNullOrEmpty(NPCUniqueId)) {
             NPCManager npcManager = GameManager.Instance.GetGtComponent<NPCManager>();
-            if ((UnityEngine.Object)npcManager != (UnityEngine.Object)null) {
+            if (npcManager != null) {
                 NPC npcById = npcManager.GetNPCByUniqueId(NPCUniqueId);
                 if (npcById != null) {
                     npcById.IsInAScene = false;
@@ -212,7 +212,7 @@ public class CharacterFactory : gtCharacterFactory {
 
     protected override void OnNPCInfoDebug(bool visible) {
         base.OnNPCInfoDebug(visible);
-        if ((UnityEngine.Object)npcDebugDisplay != (UnityEngine.Object)null && !String.IsNullOrEmpty(NPCUniqueId)) {
+        if (npcDebugDisplay != null && !String.IsNullOrEmpty(NPCUniqueId)) {
             NPC npcById = GameManager.Instance.GetGtComponent<NPCManager>().GetNPCByUniqueId(NPCUniqueId);
             if (npcById != null) {
                 npcDebugDisplay.Text = npcById.NPCToStringFormat();
@@ -345,10 +345,10 @@ public class CharacterFactory : gtCharacterFactory {
                                     // Markers that are not assigned to the current NPC have both
                                     // the character and the bubble hidden during a project.
                                     if (!npcsForScene.ContainsKey(MarkerName) || !(NPCUniqueId == npcsForScene[MarkerName])) {
-                                        if ((UnityEngine.Object)GetDisplayObjectInstance() != (UnityEngine.Object)null) {
+                                        if (GetDisplayObjectInstance() != null) {
                                             GetDisplayObjectInstance().gameObject.SetActive(false);
                                         }
-                                        if ((UnityEngine.Object)chatNodeObj != (UnityEngine.Object)null) {
+                                        if (chatNodeObj != null) {
                                             chatNodeObj.gameObject.SetActive(false);
                                         }
                                     }
@@ -444,17 +444,17 @@ public class CharacterFactory : gtCharacterFactory {
     /// scene manager reports that flash scenes have loaded.
     /// </summary>
     private IEnumerator InstantiateChatNode(string idToUse, ChatWindow.ChatType windowType = default(ChatWindow.ChatType), ProjectManager.ProjectDefinition projectDef = null, string type = "") {
-        if ((UnityEngine.Object)ChatNodePrefab != (UnityEngine.Object)null) {
+        if (ChatNodePrefab != null) {
             for (int i = 0; i < base.transform.childCount; i++) {
                 GameObject compareObj = base.transform.GetChild(i).gameObject;
                 // Removes stale bubbles under this factory with matching canvas, tag and name.
                 // Destroy is deferred during play, so DestroyImmediate is needed in the editor.
                 if (compareObj.GetComponent<gtCanvas>() != null && compareObj.tag == "FactoryChat" && compareObj.name == ChatId) {
                     if (!UnityEngine.Application.isPlaying) {
-                        UnityEngine.Object.DestroyImmediate((UnityEngine.Object)compareObj);
+                        UnityEngine.Object.DestroyImmediate(compareObj);
                     }
                     else {
-                        UnityEngine.Object.Destroy((UnityEngine.Object)compareObj);
+                        UnityEngine.Object.Destroy(compareObj);
                     }
                 }
             }
