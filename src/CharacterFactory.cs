@@ -117,11 +117,13 @@ public class CharacterFactory : gtCharacterFactory {
             {
                 NPC tempNPC = null;
                 NPCManager mgr = GameManager.Instance.GetGtComponent<NPCManager>();
-                // Redraws until it gets an NPC not already placed elsewhere. This never ends if
-                // every candidate is in a scene or the rules keep returning null, so the error
-                // branch below is only reached by a non-looping change.
+                // Redraws until it gets an NPC not already placed elsewhere. The rules return null
+                // when no candidate is free, which ends the draws at the error branch below.
                 while(tempNPC == null) {
                     tempNPC = mgr.GetRandomNPCUsingRules(MarkerName,gtLocation.CurrentLocation.Data.maxFame);
+                    if(tempNPC == null) {
+                        break;
+                    }
                     if(tempNPC != null && tempNPC.IsInAScene) {
                         tempNPC = null;
                     }

@@ -225,6 +225,16 @@ namespace Game.Tests
 				player.Type("tap gtButton@OptionButton#1");
 				Assert.Equal(level + 1, npc.RelationshipLevel);
 				Assert.Equal(npc.isRomanticContact() ? cash : cash - 5, GameManager.Instance.GetGtComponent<Player>().Data.GetValue("cash"));
+
+				// Every NPC standing elsewhere: the marker stays empty and the scene still comes in.
+				player.Type("loc downtown");
+				foreach (string id in new string[] { "perry_young", "rival", "Sarah", "jake_rivera", "lena_park", "marco_bell", "zoe_hart", "tyler_cross", "nina_star" })
+				{
+					Npcs.GetNPCByUniqueId(id).IsInAScene = true;
+				}
+				Assert.True(System.Threading.Tasks.Task.Run(() => player.Type("loc resort_town")).Wait(TimeSpan.FromSeconds(60)));
+				Assert.Equal("resort_town", Application.loadedLevelName);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<ChatWindow>());
 			}
 		}
 	}
