@@ -966,7 +966,9 @@ public class GroupManager : gtComponent
             // An empty member list does not count as a removal.
             if (memberCount > 0 && !foundPlayer)
             {
-                if (joinedGroup != null)
+                // Only a reply for the joined group tells of a kick: another group's reply (an
+                // invite declined, a join requested) never held the player.
+                if (joinedGroup != null && joinedGroup.Id == newGroup.Id)
                 {
                     // Here joinedGroup is still the old group, and no new data is taken in.
                     PlayerHasBeenKicked();
@@ -1198,11 +1200,13 @@ public class GroupManager : gtComponent
     /// </summary>
     public void LeaveJoinedGroup()
     {
-        // Clears the flag, and the leave request is then still sent to the server, even for a
-        // computer-run group.
+        // A computer-run group exists only on this client, so it is left here and the server,
+        // which knows no such group, is not asked.
         if (joinedGroup.IsNpc)
         {
             GameManager.Instance.GetGtComponent<gtVariableTable>().SetValue(JoinNpcGroup, 0);
+            joinedGroup = null;
+            return;
         }
 
         gtRequest request = gtRequest.GetRequestGameObject("LeaveRequest");
@@ -1259,8 +1263,9 @@ public class GroupManager : gtComponent
     #region Response Callbacks
 
     /// <summary>
-    /// Shared by every group call. A 200 reply rebuilds the group from the body, and any 400 reply
-    /// is shown as a full group for the friend stored in joinAttemptFriendID.
+    /// Shared by every group call. A 200 reply rebuilds the group from the body, and a 400 reply
+    /// is shown as a full group for the friend stored in joinAttemptFriendID, when that names a
+    /// friend; otherwise it is logged as a failure.
     /// </summary>
     private void OnGroupUpdateComplete(gtResponse response)
     {
@@ -1271,7 +1276,7 @@ public class GroupManager : gtComponent
             gtLogger.LogSuccess(moduleName, "Group update succeeded!");
             UpdateGroup(response.ResponseString);
         }
-        else if (response.StatusCode == 400)
+        else if (response.StatusCode == 400 && socialManager.GetFriend(joinAttemptFriendID) != null)
         {
             Friend friend = socialManager.GetFriend(joinAttemptFriendID);
             GameManager.Instance.GetGtComponent<PopupManager>().PopupSimple("Whoops!", String.Format("You cannot join {0}'s krew because {1} is full.", friend.Name, friend.GroupName), "OK");
@@ -1287,7 +1292,11 @@ public class GroupManager : gtComponent
         if (response.StatusCode == 200)
         {
             gtLogger.LogSuccess(moduleName, "Leave group succeeded!");
-            joinedGroup = null;
+            // A computer-run group joined while the leave was on its way stays.
+            if (joinedGroup != null && !joinedGroup.IsNpc)
+            {
+                joinedGroup = null;
+            }
         }
         else
         {

@@ -988,13 +988,10 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>The NPC krew ("npc") is the device's own: leaving it is answered as done.</summary>
 		object LeaveGroup(Request request)
 		{
 			lock (state)
 			{
-				if (request.Args["gid"] == "npc")
-					return new Dictionary<string, object>();
 				Group group = FindGroup(request);
 				RemoveMember(group, request.Query["id"]);
 				SendGroupUpdated(group, request.Query["id"]);

@@ -126,13 +126,23 @@ namespace Game.Tests
 				Assert.Equal("ben", Krew.Invitations[0].FriendId);
 			}
 
-			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann")))
+			using (StandInPlayer ben = Boot("ben", Friend("ann", "Ann"), Friend("zed", "Zed")))
 			{
 				Assert.Contains("Ann wants to you to be in their group", WaitForPopup(ben, "Group Invitation"));
 				ben.Type("tap Alert.HandlePositiveButtonPressed");
 				GameHost.Until(ben, () => Krew != null);
 				Assert.Equal(new[] { "ann", "ben" }, Krew.Members.ConvertAll(member => member.FriendId));
 				Assert.Empty(Krew.Invitations);
+
+				// Invited to another krew, the member declines: his krew stays.
+				string zedKrew = System.Text.RegularExpressions.Regex.Match(Post("/group_create?id=zed&name=Zeds"), "\"id\":\"([^\"]+)\"").Groups[1].Value;
+				Post("/group_invite/" + zedKrew + "?id=zed&invitee=ben");
+				WaitForPopup(ben, "Zed wants to you to be in their group");
+				ben.Type("tap Alert.HandleNegativeButtonPressed");
+				GameHost.Until(ben, () => Get("/msg/zed").Contains("\"type\":109"));
+				ben.RunFrames(60);
+				Assert.Equal(groupId, Krew.Id);
+				Assert.DoesNotContain("kicked", ben.Type("look"));
 			}
 
 			// A third member fills the krew; a fourth player's accepted invite is refused.
@@ -363,16 +373,23 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>The NPC krew offered (join_npc_group) is joined, then left from the Group tab.</summary>
+		/// <summary>
+		/// The NPC krew offered (join_npc_group) to the leader of a krew is joined, which leaves the
+		/// other, then left from the Group tab.
+		/// </summary>
 		[Fact]
 		public void NpcKrewJoinedFromItsOfferIsLeftOnTheGroupTab()
 		{
 			using (StandInPlayer gus = Boot("gus"))
 			{
-				OpenGroupTab(gus);
+				string groupId = StartKrew(gus);
 				gus.Type("setv join_npc_group 1");
 				Assert.Contains("wants you to be in their group", WaitFor(gus, "Group Invitation"));
 				gus.Type("tap Alert.HandlePositiveButtonPressed");
+				Assert.True(Krew.IsNpc);
+				// The server's answer to leaving the other krew leaves the NPC krew joined.
+				GameHost.Until(gus, () => client.GetAsync(server.BaseUrl + "/group/" + groupId).Result.StatusCode == System.Net.HttpStatusCode.NotFound);
+				gus.RunFrames(60);
 				Assert.True(Krew.IsNpc);
 				gus.Type("tap GroupTab.RemoveGroupMember gus Gus");
 				Assert.Contains("Are you sure you want to leave the group", gus.Type("look"));
