@@ -915,6 +915,11 @@ public class ProjectManager : gtProjectManager
 
             popupManager.PopupProjectComplete(selfieText, closePopup, takeSelfie, pendingProject, true);
         }
+        else
+        {
+            // With no selfie to post, the project ends as one that makes no post does.
+            ShowProjectCompletePopupNoPost();
+        }
     }
 
     /// <summary>

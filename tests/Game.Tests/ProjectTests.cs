@@ -161,6 +161,19 @@ namespace Game.Tests
 				player.RunFrames(30);
 				Assert.Equal(cash + 80, Value("cash"));
 				Assert.DoesNotContain("ProjectNoPostPopup", player.Type("look"));
+
+				// A posting project with no selfie to post ends the same way: its popup closes it.
+				player.Type("proj office_shoot");
+				player.Type("loc npc_office");
+				player.RunFrames(30);
+				player.Type("prew 10");
+				ProjectManager.Instance.CurrentActiveProject.ProjectDefinition.SelfieCusts = null;
+				GameHost.PassTime(player, 3601);
+				player.Type("tap GoalCompletePopup.HandleButtonPressed");
+				Assert.Contains("ProjectNoPostPopup", player.Type("look"));
+				player.Type("tap ProjectNoPostPopup.HandleButtonPressed");
+				player.RunFrames(60);
+				Assert.DoesNotContain("ProjectNoPostPopup", player.Type("look"));
 			}
 		}
 		[Fact]
