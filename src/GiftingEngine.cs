@@ -41,7 +41,7 @@ public class GiftingEngine : gtComponent
 	{
 		base.OnPostLoadInit();
 		networkLayer = new GiftingNetworkLayer();
-		networkLayer.Init(this, GiftSent, null);
+		networkLayer.Init(this, GiftSent, GiftSendFailed);
 	}
 
 	/// <summary>
@@ -95,6 +95,16 @@ public class GiftingEngine : gtComponent
 		// Each gift's screen listens once.
 		OnGiftSent = delegate { };
 		sent();
+	}
+
+	/// <summary>
+	/// The gift did not reach the server: the player is told, and the customization screen stays
+	/// open until it is closed.
+	/// </summary>
+	void GiftSendFailed()
+	{
+		gtLogger.LogWarning("GiftingEngine", "The gift to {0} was not sent", CustFriend.Id);
+		GameManager.Instance.GetGtComponent<PopupManager>().PopupSimple("Whoops!", "Your gift could not be sent.", "OK");
 	}
 
 	/// <summary>Closing the customization screen without sending ends the gifting.</summary>

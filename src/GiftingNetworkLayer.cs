@@ -6,6 +6,7 @@ using UnityEngine;
 public class GiftingNetworkLayer
 {
 	private GiftSendSuccessfulCallback OnGiftSendSuccessful;
+	private GiftSendFailedCallback OnGiftSendFailed;
 
     private MessagingManager messagingManager;
     private GiftingEngine giftingEngine;
@@ -15,6 +16,7 @@ public class GiftingNetworkLayer
         this.messagingManager = GameManager.Instance.GetGtComponent<MessagingManager>();
         this.giftingEngine = giftingEngine;
         OnGiftSendSuccessful = giftSendSuccessfulCallback;
+        OnGiftSendFailed = giftSendFailedCallback;
 
         if (this.messagingManager != null)
         {
@@ -45,7 +47,14 @@ public class GiftingNetworkLayer
 
     private void OnSendMessage(gtResponse response)
     {
-        OnGiftSendSuccessful();
+        if (response.StatusCode == 200)
+        {
+            OnGiftSendSuccessful();
+        }
+        else
+        {
+            OnGiftSendFailed();
+        }
 
         gtLogger.Log("GiftingEngine", "Message send returned with code: {0}", response.StatusCode);
     }

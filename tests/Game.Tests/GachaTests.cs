@@ -272,6 +272,38 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The server gone when the gift is sent: the player is told and the wardrobe stays open, gifting.</summary>
+		[Fact]
+		public void AGiftTheServerDoesNotTakeKeepsTheWardrobeOpenAndSaysSo()
+		{
+			server = LocalServer.Start();
+			using (StandInPlayer bob = BootAs("bob"))
+			{
+				bob.Type("sfr");
+				bob.Quit();
+			}
+
+			FrameDriver.Reset();
+			using (StandInPlayer ann = BootAs("ann"))
+			{
+				ann.Type("level 2");
+				ann.Type("setv player_selected 1");
+				ann.Type("friends bob");
+				ann.RunFrames(60);
+				GameManager.Instance.GetGtComponent<GiftingEngine>().StartGifting("bob");
+				ann.RunFrames(60);
+				Tap(ann, "tap Toggle@tops");
+				Item("top_girl_sequin").OnClicked();
+				Tap(ann, "tap BottomHUD.HandleOkButtonPressed");
+				server.Dispose();
+				server = null;
+				Tap(ann, "tap LevelupPopup.HandleButtonPressed");
+				ann.RunFrames(60);
+				Assert.Contains("Your gift could not be sent.", ann.Type("look"));
+				Assert.True(GameManager.Instance.GetGtComponent<GiftingEngine>().IsActive);
+			}
+		}
+
 		/// <summary>A created player (its id in PlayerPrefs) on the shared server, at home.</summary>
 		StandInPlayer BootAs(string playerId, bool goHome = true)
 		{
