@@ -160,9 +160,10 @@ public class SceneAdditionFactory : gtComponent
 		for (int i = 0; i < data.Count; ++i)
 		{
 			List<string> lineData = data[i];
-			// Rows whose first cell starts with # are comments. Every other row needs six cells
-			// and an integer in the sixth, or parsing throws.
-			if (lineData.Count > 0 && lineData[0].Length > 0 && lineData[0][0] == '#')
+			// Rows whose first cell starts with # are comments, and rows with an empty first cell
+			// are blank. Every other row needs six cells and an integer in the sixth, or parsing
+			// throws.
+			if (lineData.Count == 0 || lineData[0].Length == 0 || lineData[0][0] == '#')
 			{
 				continue;
 			}

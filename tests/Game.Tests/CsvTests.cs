@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using pellaNo.Utilities;
@@ -27,6 +28,21 @@ namespace Game.Tests
 
 			List<string> joined = rows.ConvertAll(row => string.Join("|", row));
 			Assert.Equal(expected, joined);
+		}
+
+		/// <summary>The scene animations table, as a spreadsheet saves it: a blank row of commas is skipped.</summary>
+		[Fact]
+		public void SceneAnimationsSkipCommentsAndBlankRows()
+		{
+			GameHost.Start();
+			GameObject holder = new GameObject("SceneAdditionFactory");
+			holder.SetActive(false);
+			SceneAdditionFactory factory = holder.AddComponent<SceneAdditionFactory>();
+			typeof(SceneAdditionFactory).GetField("sceneAnimsCSV", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(factory, new TextAsset("#id,location,marker,prefab,colour,anims\n,,,,,\nfountain_anim_1,downtown,fountain_marker,fountain_anim,FFFFFFFF,1\n", "scene_anims"));
+			holder.SetActive(true);
+
+			var anims = (Dictionary<string, List<SceneAdditionFactory.SceneAnim>>)typeof(SceneAdditionFactory).GetField("sceneAnims", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(factory);
+			Assert.Equal("fountain_marker", Assert.Single(anims["downtown"]).Marker);
 		}
 	}
 }
