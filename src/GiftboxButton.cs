@@ -76,8 +76,8 @@ public class GiftboxButton : BottomHUDButton
 
     protected void SetupForNewEvent(PromoManager.PromoEvent currentEvent)
     {
-        // Events in their grace period or with the "default" icon keep the current promo sprites
-        // unchanged.
+        // Events in their grace period keep the current promo sprites unchanged; one with no icon
+        // or the "default" icon shows the default promo sprites.
         if (currentEvent != null 
             && !currentEvent.IsInGracePeriod 
             && !string.IsNullOrEmpty(currentEvent.EventIcon) 
@@ -105,6 +105,11 @@ public class GiftboxButton : BottomHUDButton
                 promoSprite = defaultPromoSprite;
                 promoSprite2x = defaultPromoSprite2x;
             }
+        }
+        else if (currentEvent != null && !currentEvent.IsInGracePeriod)
+        {
+            promoSprite = defaultPromoSprite;
+            promoSprite2x = defaultPromoSprite2x;
         }
     }
 

@@ -140,6 +140,26 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// The gift box button shows the running event's icon; an event after it with the default icon
+		/// shows the button's own promo sprite (the inspector's art, blank here).
+		/// </summary>
+		[Fact]
+		public void TheGiftBoxButtonShowsTheEventsIconOrTheDefault()
+		{
+			using (StandInPlayer player = StandInPlayer.Boot(dataFolder))
+			{
+				SkipTutorial(player);
+				CloseScreen(player);
+				GiftboxButton button = UnityEngine.Object.FindObjectOfType<GiftboxButton>();
+				Func<string, Sprite> sprite = name => (Sprite)typeof(GiftboxButton).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(button);
+				Assert.Equal("event_icon_city_lights", sprite("promoSprite").name);
+
+				Promos.OnCurrentEventChanged(new PromoManager.PromoEvent(new System.Collections.Generic.List<string> { "next_event", "1767225600", "1893369600", "1893456000", "86400", "default", "3", "", "" }));
+				Assert.Equal(sprite("defaultPromoSprite"), sprite("promoSprite"));
+			}
+		}
+
 		[Fact]
 		public void AnOutfitPromoIsBoughtWithGemsOnceAndRefusedWithTooFew()
 		{
