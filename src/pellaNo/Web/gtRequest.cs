@@ -350,8 +350,8 @@ namespace pellaNo.Web
         //On completion, outputs results of request, invokes provided callback.
         private void CompleteRequest(Dictionary<string, string> headers, string errorMessage)
         {
-            // The response takes the WWW before the field is cleared, and from then on
-            // gtResponse's finalizer owns its disposal.
+            // The response takes the WWW before the field is cleared, and from then on the WWW
+            // lives as long as the response holds it.
             CallOnComplete(new gtResponse(request, headers, errorMessage, Time.unscaledTime - launchTime));
             request = null;
         }

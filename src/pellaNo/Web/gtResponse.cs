@@ -117,15 +117,14 @@ namespace pellaNo.Web
         }
 
         /// <summary>
-        /// Deallocates and frees the associated WWW request
+        /// Lets go of the associated WWW request
         /// </summary>
         ~gtResponse()
         {
-            // The finalizer runs on the garbage collector thread, so Dispose on the WWW happens
-            // off Unity's main thread.
+            // The finalizer runs on the garbage collector thread, where Unity objects must not be
+            // touched, so the WWW is let go and its own finalizer frees it, not disposed here.
             if (this.completeRequest != null)
             {
-                this.completeRequest.Dispose();
                 this.completeRequest = null;
             }
         }
