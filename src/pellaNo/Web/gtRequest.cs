@@ -268,9 +268,9 @@ namespace pellaNo.Web
 
             url = url.Trim();
 
-            // This replaces the whole resource rather than adding to it, so "v1/login" becomes
-            // "/v1/login" whatever resource Init or SetUrl set.
-            this.resource = "/" + url;
+            // Adds to the resource Init set, so "v1/login" after the game path "/game" becomes
+            // "/game/v1/login".
+            this.resource += "/" + url;
             return gtErrorCode.Success;
         }
 
