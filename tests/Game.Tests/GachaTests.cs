@@ -286,15 +286,7 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer ann = BootAs("ann"))
 			{
-				ann.Type("level 2");
-				ann.Type("setv player_selected 1");
-				ann.Type("friends bob");
-				ann.RunFrames(60);
-				GameManager.Instance.GetGtComponent<GiftingEngine>().StartGifting("bob");
-				ann.RunFrames(60);
-				Tap(ann, "tap Toggle@tops");
-				Item("top_girl_sequin").OnClicked();
-				Tap(ann, "tap BottomHUD.HandleOkButtonPressed");
+				DressBobInTheSequinTop(ann);
 				server.Dispose();
 				server = null;
 				Tap(ann, "tap LevelupPopup.HandleButtonPressed");
@@ -315,6 +307,25 @@ namespace Game.Tests
 				GameHost.GoHome(player);
 			}
 			return player;
+		}
+
+		/// <summary>
+		/// Ann befriends Bob, dresses him in the sequin top on the Contacts screen's gift button (the
+		/// wardrobe, at the gift prices) and presses OK: the checkout popup is up.
+		/// </summary>
+		static void DressBobInTheSequinTop(StandInPlayer ann)
+		{
+			ann.Type("level 2");
+			ann.Type("setv player_selected 1");
+			ann.Type("friends bob");
+			ann.RunFrames(60);
+			GameManager.Instance.GetGtComponent<GiftingEngine>().StartGifting("bob");
+			ann.RunFrames(60);
+			Assert.True(GameManager.Instance.GetGtComponent<GiftingEngine>().IsActive);
+			Tap(ann, "tap Toggle@tops");
+			Item("top_girl_sequin").OnClicked();
+			Tap(ann, "tap BottomHUD.HandleOkButtonPressed");
+			Assert.Contains("Checkout?", ann.Type("look"));
 		}
 
 		static CustItem Item(string name)
@@ -338,19 +349,8 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			using (StandInPlayer ann = BootAs("ann"))
 			{
-				ann.Type("level 2");
-				ann.Type("setv player_selected 1");
-				ann.Type("friends bob");
-				ann.RunFrames(60);
+				DressBobInTheSequinTop(ann);
 				int gems = ThePlayer.Data.GetValue("gems");
-				// The Contacts screen's gift button: the wardrobe dresses Bob, at the gift prices.
-				GameManager.Instance.GetGtComponent<GiftingEngine>().StartGifting("bob");
-				ann.RunFrames(60);
-				Assert.True(GameManager.Instance.GetGtComponent<GiftingEngine>().IsActive);
-				Tap(ann, "tap Toggle@tops");
-				Item("top_girl_sequin").OnClicked();
-				Tap(ann, "tap BottomHUD.HandleOkButtonPressed");
-				Assert.Contains("Checkout?", ann.Type("look"));
 				Tap(ann, "tap LevelupPopup.HandleButtonPressed");
 				ann.RunFrames(60);
 				Assert.Equal(gems - 5, ThePlayer.Data.GetValue("gems"));
